@@ -1,0 +1,82 @@
+namespace ext.util {
+	public class Script {
+
+		public enum Type {
+			Year,
+			Month,
+			Time,
+			RideNum,
+			PassengerNum,
+			Population,
+			TownLevel,
+			ItemTypeNum,
+			ItemNum,
+			CustomerNum,
+			FoundTrainNum,
+			RunningTrainNum,
+			AddAreaNum,
+			BuildNum,
+			FloorAddNum,
+			Item,
+			Coin,
+			Point,
+			FindRoute,
+			PopulationUp,
+			AdultUp,
+			AttributeUp,
+			TownExp,
+			Talk,
+			Wait,
+			News,
+			EventMessage,
+			FindCharacter,
+			FindTrain,
+			FindBuilding,
+			FindMap,
+			FindMail,
+			FindItem,
+			FindResearcher,
+			Mail,
+			Menu,
+			Ranking,
+			Resident,
+			Staff,
+			Map,
+			PlatformAddNum,
+			FloorAreaAddNum,
+			ExpandNum,
+			EntranceNum,
+			AddUpperFloor,
+			AddUnderGround,
+			FoundResearcherNum,
+			FoundCharacterNum,
+			FoundBuildingNum,
+			FoundItemNum,
+			FoundMapNum,
+			FoundRouteNum,
+			CustomerMaxLevel,
+			EventExeced,
+			MoveNum,
+			TotalExitNum,
+			TotalProperty,
+			NarrowNum,
+			TotalUsers,
+			Event,
+			RouteSet,
+			Build,
+			Money,
+			OpenAddArea,
+			Delay,
+			SeasonEvent,
+			FindSeasonEvent,
+			PlayedMapNum
+		}
+
+		public const int COMPARA_OVER_UP = 0;
+		public const int COMPARA_OVER = 1;
+		public const int COMPARA_UNDER = 2;
+		public const int COMPARA_LESS = 3;
+		public const int COMPARA_EQUAL = 4;
+		public const int COMPARA_NOT_EQUAL = 5;
+	}
+}

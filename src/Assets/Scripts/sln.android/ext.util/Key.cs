@@ -1,0 +1,7 @@
+namespace ext.util {
+	public class Key {
+		private const int KEYID_USER7 = 31;
+		// key[31]
+		public const int KEY_USER7 = int.MinValue;
+	}
+}

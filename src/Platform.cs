@@ -252,7 +252,7 @@ namespace game
 				int by = mapchip.yi_;
 				int bw = bm.sizeWidth_;
 				int bh = bm.sizeHeight_;
-				if (KairoMath.CheckHitRect(xx, yy, width_, height_, bx, by, bw, bh))
+				if (BririlinMath.CheckHitRect(xx, yy, width_, height_, bx, by, bw, bh))
 				{
 					fare += bld.GetFare();
 				}

@@ -6,7 +6,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 {
     #region 施設情報
 
-    private void DrawBuildInfo(bririlin.unity.ui.Graphics g)
+    private void DrawBuildInfo(kairo.unity.ui.Graphics g)
     {
         bool detail = chipModel_.Check( 16 );
         string title = LT( "施設の情報" );
@@ -181,7 +181,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                             g.SetColor( 209, 247, 242 );
                             g.DrawString( "空き", x2+16, y2+16, 34 );
                             surface.GameView.AddTouch( g, 11, x2, y2, TYPE_MAIL, TYPE_MAIL, 131072 | i,
-                                bririlin.unity.surface.TouchOption.Create().Margin( 0, 0, 0, 0 ) );
+                                kairo.unity.surface.TouchOption.Create().Margin( 0, 0, 0, 0 ) );
                         }
                     }
                     else
@@ -199,7 +199,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                             DrawCursorRect( g, x2, y2, TYPE_MAIL, TYPE_MAIL );
                         }
                         surface.GameView.AddTouch( g, 11, x2, y2, TYPE_MAIL, TYPE_MAIL, 131072 | i,
-                            bririlin.unity.surface.TouchOption.Create().Margin( 0, 0, 0, 0 ) );
+                            kairo.unity.surface.TouchOption.Create().Margin( 0, 0, 0, 0 ) );
                     }
                 }
                 g.PopFont();
@@ -286,13 +286,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         if( detail )
         {
             surface.GameView.AddTouch( g, 13, 226, TYPE_RESEARCH_MENU, 6, 195, 917504,
-                bririlin.unity.surface.TouchOption.Create( new int[]{ pagesNum_, 1, 917504 } ).Flag( 2 ) );
+                kairo.unity.surface.TouchOption.Create( new int[]{ pagesNum_, 1, 917504 } ).Flag( 2 ) );
             apdat_.resCom_.DrawSeb( g, winW_/2, -1, TYPE_HIGHSCORE, loopCounter_, 0 );
             apdat_.resCom_.DrawSeb( g, winW_/2, winH_+1, TYPE_HIGHSCORE, loopCounter_, 1 );
             surface.GameView.AddTouch( g, 6, winW_/2 - 14, -11, TYPE_RESEARCH, 11, 65553,
-                bririlin.unity.surface.TouchOption.Create( 2 ).Margin( 120, 120, 120, 10 ) );
+                kairo.unity.surface.TouchOption.Create( 2 ).Margin( 120, 120, 120, 10 ) );
             surface.GameView.AddTouch( g, 6, winW_/2 - 14, winH_+1, TYPE_RESEARCH, 11, 65555,
-                bririlin.unity.surface.TouchOption.Create( 2 ).Margin( 120, 120, 10, 120 ) );
+                kairo.unity.surface.TouchOption.Create( 2 ).Margin( 120, 120, 10, 120 ) );
         }
 
         if( detail && building_ != null && building_.IsRent() && !building_.IsWanted() && !building_.IsConstructing() )
@@ -363,7 +363,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         else if( canvas_.CheckKeyPulse( 67108864 ) )
         {
             dialog_ = MakeCharaLevelUnlockDialog( chara_.id_ );
-            return base.Push( (bririlin.unity.form.FormBase)dialog_ );
+            return base.Push( (kairo.unity.form.FormBase)dialog_ );
         }
 
         if( apdat_.IsPushSoftLabel( 3 ) )
@@ -374,7 +374,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         return true;
     }
 
-    private void DrawCustomerInfo(bririlin.unity.ui.Graphics g)
+    private void DrawCustomerInfo(kairo.unity.ui.Graphics g)
     {
         DrawWindow( g, "お客さん情報", 1 );
 
@@ -463,14 +463,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         {
             int x5 = maxed ? 123 : TYPE_ITEM_USE_NUM_SELECT;
             DrawButton( g, "ターゲット変更", x5, 241, 103, 5, 65561,
-                bririlin.unity.surface.TouchOption.Create().Margin( 10, 10, 10, 10 ) );
+                kairo.unity.surface.TouchOption.Create().Margin( 10, 10, 10, 10 ) );
         }
 
         if( maxed )
         {
             int x6 = decideChara ? 10 : TYPE_ITEM_USE_NUM_SELECT;
             DrawButton( g, "レベル上限アップ", x6, 241, 103, 5, 65562,
-                bririlin.unity.surface.TouchOption.Create().Margin( 10, 10, 10, 10 ) );
+                kairo.unity.surface.TouchOption.Create().Margin( 10, 10, 10, 10 ) );
         }
     }
 
@@ -542,12 +542,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         apdat_.resCom_.seb[ (int)game.ResCom.Sebid.SEBID_TREE_CUSTOMER_LIST ].Frame();
         int ret = scrollList_.Update( true );
         bool upd = false;
-        if( bririlin.unity.util.BitUtil.Check( ret, 262144 ) )
+        if( kairo.unity.util.BitUtil.Check( ret, 262144 ) )
         {
             page_ = (page_+1) % pagesNum_;
             upd = true;
         }
-        else if( bririlin.unity.util.BitUtil.Check( ret, 65536 ) )
+        else if( kairo.unity.util.BitUtil.Check( ret, 65536 ) )
         {
             page_ = (page_-1+pagesNum_) % pagesNum_;
             upd = true;
@@ -568,7 +568,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             if( mode_ == 0 ) 
             {
                 chara.new_ = false;
-                return base.Push( (bririlin.unity.form.FormBase)CreateCustomerInfo( chara, 0 ) );
+                return base.Push( (kairo.unity.form.FormBase)CreateCustomerInfo( chara, 0 ) );
             }
             else if( mode_ == 1 ) 
             {
@@ -581,10 +581,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 if( chara.IsLevelLocked() )
                 {
                     dialog_ = MakeCharaLevelUnlockDialog(chara.id_);
-                    return base.Push( (bririlin.unity.form.FormBase)dialog_ );
+                    return base.Push( (kairo.unity.form.FormBase)dialog_ );
                 }
                 chara.LevelUp( false, false );
-                base.Push( (bririlin.unity.form.FormBase)CreateMessageBox( LT( "お客さんがレベルアップ\n<0>がLv<1>になりました！", chara.name_ + "\t" + chara.level_ ) ) );
+                base.Push( (kairo.unity.form.FormBase)CreateMessageBox( LT( "お客さんがレベルアップ\n<0>がLv<1>になりました！", chara.name_ + "\t" + chara.level_ ) ) );
                 return Pop( chara.id_ );
             }
         }
@@ -593,7 +593,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             if( aryList_[page_].IsEmpty() ) return true;
             data.Character chara = aryList_[page_].ElementAt( select_ ) as data.Character;
             dialog_ = MakeCharaLevelUnlockDialog(chara.id_);
-            return base.Push( (bririlin.unity.form.FormBase)dialog_ );
+            return base.Push( (kairo.unity.form.FormBase)dialog_ );
         }
         else if( canvas_.CheckKeyPulse( 67108864 ) )
         {
@@ -605,7 +605,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     ary1_.Select(c => ((data.Character)c).id_)
                         .ForEach(id => UnlockCharaLevel(id, false, null));
                     ary1_.RemoveAllElements();
-                    base.Push( (bririlin.unity.form.FormBase)MakeEvent( 18, string.Empty, null, false ) );
+                    base.Push( (kairo.unity.form.FormBase)MakeEvent( 18, string.Empty, null, false ) );
                 }
             } );
         }
@@ -619,7 +619,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         return true;
     }
 
-    private void DrawCustomerList(bririlin.unity.ui.Graphics g)
+    private void DrawCustomerList(kairo.unity.ui.Graphics g)
     {
         DrawWindow( g, LT( "客一覧" ) + " " + (page_+1) + "/" + pagesNum_, 0 );
 

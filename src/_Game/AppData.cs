@@ -1,8 +1,8 @@
 using System;
-using bririlin.unity.ui;
-using bririlin.unity.form;
-using bririlin.common.cfg;
-using bririlin.unity.m3d4.util3d;
+using kairo.unity.ui;
+using kairo.unity.form;
+using kairo.common.cfg;
+using kairo.unity.m3d4.util3d;
 using surface;
 using data;
 using game;
@@ -12,15 +12,14 @@ using java.io;
 using java.lang;
 using ext.util;
 using main;
-using java.net;
-using bririlin.unity.graphics;
-using bririlin.unity.util;
-using bririlin.unity.ad;
-using bririlin.unity.m3d4;
+using kairo.unity.graphics;
+using kairo.unity.util;
+using kairo.unity.ad;
+using kairo.unity.m3d4;
 
 namespace main
 {
-	public partial class AppData : bririlin.unity.ui.SaveRecorder
+	public partial class AppData : kairo.unity.ui.SaveRecorder
     {
 	    public static void DrawRotateImage(Graphics g, Image image, int dx, int dy, int sx, int sy, int width, int height, int angle, int quality)
 		{
@@ -275,7 +274,7 @@ namespace main
 			if (BitUtil.Check(flag, 1))
 			{
 				resCom_.DrawSeb(g, size[0] - 24, 2, 33);
-				GameView.AddTouch(g, 5, 206, 2, 22, 22, 65558, bririlin.unity.surface.TouchOption.Create(8).Margin(10, 20, 20, 20));
+				GameView.AddTouch(g, 5, 206, 2, 22, 22, 65558, kairo.unity.surface.TouchOption.Create(8).Margin(10, 20, 20, 20));
 			}
 			if (isPlate && alpha < 255)
 			{

@@ -119,7 +119,7 @@ namespace form
             {
                 AddCommand(-3, "エラー内容を表示する");
             }
-            AddCommand(-4, KairoText.LT("お問合せコードを入力"));
+            AddCommand(-4, BririlinText.LT("お問合せコードを入力"));
 
             JCalendar calen = JCalendar.GetInstance();
             JDate now = new JDate(JSystem.CurrentTimeMillis());
@@ -347,7 +347,7 @@ namespace form
                                 }
                                 if (dataId == null)
                                 {
-                                    InputPanel ipanel = new InputPanel(KairoText.LT("サポート専用\nお問合せｺｰﾄﾞを入力して下さい"), recvDataId_, 12, 0, KairoText.LT("お問合せｺｰﾄﾞ"));
+                                    InputPanel ipanel = new InputPanel(BririlinText.LT("サポート専用\nお問合せｺｰﾄﾞを入力して下さい"), recvDataId_, 12, 0, BririlinText.LT("お問合せｺｰﾄﾞ"));
                                     ipanel.Show(canvas_, (_dataId) =>
                                     {
                                         dataId = _dataId;
@@ -394,7 +394,7 @@ namespace form
                             else
                             {
                                 int nameIndex = index % 10 + 1;
-                                ShowDialog(KairoText.LT("お問合せデータを送信します\n個人情報は送信されません", "" + nameIndex), "はい" + '\t' + "いいえ");
+                                ShowDialog(BririlinText.LT("お問合せデータを送信します\n個人情報は送信されません", "" + nameIndex), "はい" + '\t' + "いいえ");
                             }
                         }
                     }
@@ -773,7 +773,7 @@ namespace form
                 Font font = g.GetFont(null);
 
                 g.SetColor(30, 30, 30);
-                String str = KairoText.LT("データの送信中");
+                String str = BririlinText.LT("データの送信中");
                 String d = string.Empty;
                 for (int i = 4; i < frame_ % 16; i += 4)
                 {

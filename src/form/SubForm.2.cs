@@ -1,11 +1,9 @@
 using data;
 using ext.util;
 using game;
-using bririlin.unity.effect;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.sound;
-using bririlin.unity.ui;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.ui;
 using main;
 using System;
 using surface;
@@ -15,7 +13,7 @@ namespace form
 {
 	public partial class SubForm : MyFormBase, java.lang.JRunnable
 	{
-		private void DrawResearchBox(bririlin.unity.ui.Graphics g, int x, int y, int index)
+		private void DrawResearchBox(kairo.unity.ui.Graphics g, int x, int y, int index)
 		{
 			int num = x + 2;
 			int num2 = y + 2;
@@ -142,7 +140,7 @@ namespace form
 			g.PopFont();
 		}
 
-		private void DrawTotalSalary(bririlin.unity.ui.Graphics g, int x, int y)
+		private void DrawTotalSalary(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			int totalSalary = ResearchManager.GetInstance().TotalSalary();
 			Lib.FillBox(g, x, y, 224, 18, new int[]
@@ -187,7 +185,7 @@ namespace form
 			return array;
 		}
 
-		private void BuildInvestListBoxRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void BuildInvestListBoxRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			if (this.page_ == 0)
 			{
@@ -201,7 +199,7 @@ namespace form
 			}
 		}
 
-		private void DrawBuildInvestBox(bririlin.unity.ui.Graphics g, int x, int y, ResearchData research)
+		private void DrawBuildInvestBox(kairo.unity.ui.Graphics g, int x, int y, ResearchData research)
 		{
 			research.deleteNew_ = true;
 			ChipModel chipModel = this.apdat_.chipModels_[research.dataId_];
@@ -244,7 +242,7 @@ namespace form
 			this.DrawCurrencyIcon(g, research.currency_, x + 209 - num5 - 2, y + 20, 4);
 		}
 
-		private void DrawInvestTermBox(bririlin.unity.ui.Graphics g, int index, int x, int y, ResearchData research)
+		private void DrawInvestTermBox(kairo.unity.ui.Graphics g, int index, int x, int y, ResearchData research)
 		{
 			Lib.FillBox(g, x, y, 216, TYPE_TOWN_DEVELOP, new int[]
 			{
@@ -314,7 +312,7 @@ namespace form
 			return array;
 		}
 
-		private void DrawMailsNumBox(bririlin.unity.ui.Graphics g, int x, int y, int mailType, int num)
+		private void DrawMailsNumBox(kairo.unity.ui.Graphics g, int x, int y, int mailType, int num)
 		{
 			g.SetColor(AppData.ColorLightGray);
 			g.DrawRect2((float)(x + 1), (float)(y + 1), 62f, 22f);
@@ -331,7 +329,7 @@ namespace form
 			}
 		}
 
-		private void DrawMailsNumBoxList(bririlin.unity.ui.Graphics g, int x, int y)
+		private void DrawMailsNumBoxList(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			for (int i = 0; i < 3; i++)
 			{
@@ -341,12 +339,12 @@ namespace form
 			}
 		}
 
-		private void MailBoxListBoxRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void MailBoxListBoxRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			this.DrawMailListBox(g, index, x, y);
 		}
 
-		private void DrawMailListBox(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void DrawMailListBox(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			Mail mail = MailManager.GetMail(index);
 			if (mail == null)
@@ -495,7 +493,7 @@ namespace form
 			}
 		}
 
-		private void DrawResearcherLevelUpItemIcon(bririlin.unity.ui.Graphics g, int x, int y, int itemId, bool addable)
+		private void DrawResearcherLevelUpItemIcon(kairo.unity.ui.Graphics g, int x, int y, int itemId, bool addable)
 		{
 			if (itemId == -1)
 			{
@@ -516,12 +514,12 @@ namespace form
 			this.DrawItemIcon(g, data, x, y, false, false, false, false);
 		}
 
-		private void ResearcherLevelUpItemListBoxRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void ResearcherLevelUpItemListBoxRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			this.DrawItemIcon(g, this.ary1_.ElementAt(index) as ItemData, x, y, true, true, false, true);
 		}
 
-		private void TrainDevelopListBoxRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void TrainDevelopListBoxRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			if (this.page_ == 0)
 			{
@@ -535,7 +533,7 @@ namespace form
 			}
 		}
 
-		private void DrawTrainDevelopBox(bririlin.unity.ui.Graphics g, int x, int y, ResearchData research)
+		private void DrawTrainDevelopBox(kairo.unity.ui.Graphics g, int x, int y, ResearchData research)
 		{
 			research.deleteNew_ = true;
 			CarModel carModel = this.apdat_.carModels_[research.dataId_];
@@ -573,7 +571,7 @@ namespace form
 			this.DrawCurrencyIcon(g, research.currency_, x + 209 - num4 - 2, y + 20, 4);
 		}
 
-		private void TownDevelopListBoxRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void TownDevelopListBoxRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			if (this.page_ == 0)
 			{
@@ -587,7 +585,7 @@ namespace form
 			}
 		}
 
-		private void DrawTownDevelopBox(bririlin.unity.ui.Graphics g, int x, int y, ResearchData research, bool rect = true)
+		private void DrawTownDevelopBox(kairo.unity.ui.Graphics g, int x, int y, ResearchData research, bool rect = true)
 		{
 			research.deleteNew_ = true;
 			Lib.FillBox(g, x, y, 216, TYPE_TOWN_DEVELOP, AppData.ColorWhite);
@@ -614,7 +612,7 @@ namespace form
 			this.DrawCurrencyIcon(g, research.currency_, x + (MyFormBase.Jp() ? 209 : 199) - num2 - 2, y + 22, 4);
 		}
 
-		private void DrawTownDevelopEffectBox(bririlin.unity.ui.Graphics g, int x, int y, string effect)
+		private void DrawTownDevelopEffectBox(kairo.unity.ui.Graphics g, int x, int y, string effect)
 		{
 			if (effect == null)
 			{
@@ -633,7 +631,7 @@ namespace form
 			}
 		}
 
-		private void DrawTargetCustomerSelectListRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void DrawTargetCustomerSelectListRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			int targetCustomerId = this.apdat_.GetTargetCustomerId(index);
 			Character c_ = null;
@@ -666,7 +664,7 @@ namespace form
 			}
 		}
 
-		private void DrawTargetCustomerAutoSelectButton(bririlin.unity.ui.Graphics g, int x, int y)
+		private void DrawTargetCustomerAutoSelectButton(kairo.unity.ui.Graphics g, int x, int y)
 		{
 			this.DrawButtonBase(g, x, y, 94);
 			this.apdat_.resCom_.DrawSeb(g, (float)(x + 3), (float)(y + 5), TYPE_MAP_LOAD);
@@ -679,7 +677,7 @@ namespace form
 			GameView.AddButton(g, 0, x, y, 94, 24, 3, 147, 0, 0, 67108864, null);
 		}
 
-		private void CarPictureBookListRender(bririlin.unity.ui.Graphics g, int index, int x, int y)
+		private void CarPictureBookListRender(kairo.unity.ui.Graphics g, int index, int x, int y)
 		{
 			CarModel data = this.aryList_[this.page_].ElementAt(index) as CarModel;
 			this.DrawCarModelBox(g, x, y, data);

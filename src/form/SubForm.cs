@@ -2,13 +2,12 @@ using main;
 using data;
 using ext.util;
 using surface;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.graph;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.unity.graph;
 using java.lang;
 using java.util;
-using app;
 
 //-----------------------------------------------------------------------------
 // SubForm
@@ -811,7 +810,7 @@ namespace form
 
                     g.SetColor(30,30,30);
                     if (i == 13 && j == 0
-                            && bririlin.common.cfg.Config.ADMOB_ENABLE)
+                            && kairo.common.cfg.Config.ADMOB_ENABLE)
                     {
                         g.SetColor(128,128,128);
                     }

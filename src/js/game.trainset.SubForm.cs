@@ -19,13 +19,13 @@ namespace form {
 				if (!apdat_.SaveDataExists(mapData.id_)) {
 					saveEventPhase = -1;
 				} else { 
-					bririlin.unity.util.Property stateData = apdat_.GetSysGame(mapData.id_);
+					kairo.unity.util.Property stateData = apdat_.GetSysGame(mapData.id_);
 					saveEventPhase = stateData.ints[2] + 1;
 				}
 				java.util.Vector<data.MapTextData> vector = apdat_.MakeMapTextVector(mapData.mapTexts_, saveEventPhase);
 				((java.util.Vector<object>) ary1_).Add(ext.util.Lib.RandomElement<data.MapTextData>(vector));
 			}
-			textLay_ = new bririlin.unity.ui.TextLayout();
+			textLay_ = new kairo.unity.ui.TextLayout();
 			textLay_.SetSize(Jp() ? 220 : DialogBoxWidth, 29);
 			textLay_.SetFontSize(10);
 			textLay_.SetAnchor(34);
@@ -87,7 +87,7 @@ namespace form {
 				}
 				if (map != null && map.dataId_ == mapData.id_) {
 					dialog_ = MakeDialog("同じマップを\n引き続きプレイしますか?", ButtonHaiIIe, 0, "確認");
-					return base.Push((bririlin.unity.form.FormBase) dialog_);
+					return base.Push((kairo.unity.form.FormBase) dialog_);
 				}
 				int[] selectMenu;
 				if (apdat_.SaveDataExists(select_)) {
@@ -103,14 +103,14 @@ namespace form {
 						selectMenu = new int[] { 5, 4 };
 					}
 				}
-				return base.Push((bririlin.unity.form.FormBase) CreateMapSelectMenu(mapData.id_, selectMenu, bool1_, bool2_));
+				return base.Push((kairo.unity.form.FormBase) CreateMapSelectMenu(mapData.id_, selectMenu, bool1_, bool2_));
 			} else if (canvas_.CheckKeyPulse(33554432)) {
 				apdat_.ShowStationNameInputPanel(select_);
 			} else if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			} 
 			// デバッグ操作
-			if (bririlin.common.cfg.Config.DEBUG) {
+			if (kairo.common.cfg.Config.DEBUG) {
 				int len = apdat_.mapTextData_.Length;
 				if (canvas_.CheckKeyRepeat(268435456)) {
 					value1_ = (value1_ + 1) % len;
@@ -123,7 +123,7 @@ namespace form {
 			
 			return true;
 		}
-		private void DrawMapSelect(bririlin.unity.ui.Graphics g)
+		private void DrawMapSelect(kairo.unity.ui.Graphics g)
 		{
 			DrawWindow(g, LT("地域のマップ") + " " + (select_ + 1) + "/" + pagesNum_, 0);
 			int x1 = 5;
@@ -140,7 +140,7 @@ namespace form {
 			g.DrawString(apdat_.GetStationName(select_), x3 + CoinShopBoxWidth, (y3 + 4), 2);
 			apdat_.resCom_.DrawSeb(g, (float) (x3 + 174), (float) (y3 + 2), TYPE_TOWN_DEVELOP_COMPLETE);
 			
-			surface.GameView.AddTouch(g, 5, x3 + 174, y3 + 2, TYPE_RESEARCH, 16, 65561, bririlin.unity.surface.TouchOption.Create().Margin(20, 20, 10, 20));
+			surface.GameView.AddTouch(g, 5, x3 + 174, y3 + 2, TYPE_RESEARCH, 16, 65561, kairo.unity.surface.TouchOption.Create().Margin(20, 20, 10, 20));
 			g.SetColor(main.AppData.ColorWhite);
 			g.DrawString(LF(", -15"), mapData.name_, x1 + 70, y1 + TYPE_RESEARCH_MENU, 2);
 			g.DrawString(LF(", -25"), "人口", x1 + 127, y1 + TYPE_RESEARCH_MENU);
@@ -168,7 +168,7 @@ namespace form {
 			x1 = 5;
 			y1 = 165;
 			data.MapTextData textData;
-			if (bririlin.common.cfg.Config.DEBUG) {
+			if (kairo.common.cfg.Config.DEBUG) {
 				textData = apdat_.mapTextData_[value1_];
 			} else {
 				textData = (((java.util.Vector<object>) ary1_).ElementAt(select_) as data.MapTextData);
@@ -181,9 +181,9 @@ namespace form {
 			
 			
 			textLay_.Draw(g, x4 + (Jp() ? 0 : 3), y4 + 2);
-			if (bririlin.common.cfg.Config.DEBUG) {
-				surface.GameView.AddTouch(g, 25, 10 - (loopCounter_ / 10) % 2 * 1, y4 + 58, apdat_.resCom_.seb[8], 3, 27, bririlin.unity.surface.TouchOption.Create().Margin(30, 10, 20, 20));
-				surface.GameView.AddTouch(g, 25, 225 + (loopCounter_ / 10) % 2 * 1, y4 + 58, apdat_.resCom_.seb[8], 1, 28, bririlin.unity.surface.TouchOption.Create().Margin(10, 20, 20, 20));
+			if (kairo.common.cfg.Config.DEBUG) {
+				surface.GameView.AddTouch(g, 25, 10 - (loopCounter_ / 10) % 2 * 1, y4 + 58, apdat_.resCom_.seb[8], 3, 27, kairo.unity.surface.TouchOption.Create().Margin(30, 10, 20, 20));
+				surface.GameView.AddTouch(g, 25, 225 + (loopCounter_ / 10) % 2 * 1, y4 + 58, apdat_.resCom_.seb[8], 1, 28, kairo.unity.surface.TouchOption.Create().Margin(10, 20, 20, 20));
 				
 				g.SetColor(main.AppData.ColorBlack);
 				g.DrawString((value1_ + "/" + (apdat_.mapTextData_.Length - 1)), x1 + 20, y4 + 57);
@@ -241,12 +241,12 @@ namespace form {
 					}
 				} else if (dialog.dialogId_ == DLGID_RENEW_PAY) {
 					if (dialog.result_ == 1) {
-						if (bririlin.common.cfg.Config.APPLI_TYPE == 2) {
+						if (kairo.common.cfg.Config.APPLI_TYPE == 2) {
 							system.billing.MyBilling billing = system.billing.MyBilling.GetInstance();
 							billingForm_ = new system.form.BillingForm(3);
 							billingForm_.item_ = billing.GetItem(apdat_.GetMapRestartBillingItemId(value1_));
 							return base.formMan_.Push(billingForm_); 
-						} else if (bririlin.common.cfg.Config.APPLI_TYPE == 3) {
+						} else if (kairo.common.cfg.Config.APPLI_TYPE == 3) {
 							data.MapData mapData = apdat_.mapList_[value1_];
 							apdat_.PayCost(mapData.restartCostCoin_, 2, delegate (bool paid) {
 								if (!paid) {
@@ -304,7 +304,7 @@ namespace form {
 			return true;
 		}
 		
-		void DrawMapSelectMenu(bririlin.unity.ui.Graphics g)
+		void DrawMapSelectMenu(kairo.unity.ui.Graphics g)
 		{
 			main.AppData.SetOffsetPosCenter(g, winW_, 80);
 			g.PushFont(10);
@@ -324,15 +324,15 @@ namespace form {
 				if (num7 == 4 || num7 == 5) {
 					text = LT(text, apdat_.GetStationName(value1_));
 				} else if (num7 == 3) {
-					if (bririlin.common.cfg.Config.APPLI_TYPE == 2) {
+					if (kairo.common.cfg.Config.APPLI_TYPE == 2) {
 						text = LT(text, apdat_.GetMapRestartBillingPrice(value1_));
-					} else if (bririlin.common.cfg.Config.APPLI_TYPE == 3) {
+					} else if (kairo.common.cfg.Config.APPLI_TYPE == 3) {
 						text = LT(text, apdat_.GetMapRestartCoinPrice(value1_));
 					}
 				} else {
 					text = LT(text).Replace("<br>", "\n");
 				}
-				string[] strArray = bririlin.unity.util.StringUtil.Split(text.Replace("<br>", "\n"), "\n");
+				string[] strArray = kairo.unity.util.StringUtil.Split(text.Replace("<br>", "\n"), "\n");
 				int yy = TYPE_MAIL;
 				switch (strArray.Length) {
 				case 2:
@@ -424,7 +424,7 @@ namespace form {
 			}
 			return true;
 		}
-		void DrawTrainSetSelect(bririlin.unity.ui.Graphics g)
+		void DrawTrainSetSelect(kairo.unity.ui.Graphics g)
 		{
 			DrawWindow(g, LT("車両の編成") + " " + game.TrainManager.GetInstance().CountTrainStock() + "/" + 30 + " " + LT("車両"), 0);
 			int x = 6;

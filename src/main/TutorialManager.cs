@@ -1,5 +1,4 @@
 using kairo.unity.ui;
-using kairo.common.util;
 using data;
 using main;
 

@@ -2,7 +2,6 @@ using System;
 using kairo.common.cfg;
 using kairo.unity.form;
 using kairo.unity.io;
-using kairo.unity.sound;
 using kairo.unity.surface;
 using kairo.unity.ui;
 using data;
@@ -13,7 +12,6 @@ using main;
 using cfg;
 using surface;
 using System.Linq;
-using kairo.unity.ui.scene;
 
 namespace form
 {

@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using java.lang;
-using bririlin.unity.form;
-using bririlin.unity.game;
-using bririlin.unity.graph;
-using bririlin.unity.sound;
-using bririlin.unity.io;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.io;
+using kairo.unity.ui;
+using kairo.unity.util;
 using game;
 using main;
 using data;
@@ -52,7 +50,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 		frame_ = 0;
 		int sfLid = configData_[type_][0];
 		int snLid = configData_[type_][1];
-		if(bririlin.common.cfg.Config.TRIAL_VERSION && IsMenu())
+		if(kairo.common.cfg.Config.TRIAL_VERSION && IsMenu())
 			sfLid = 11;
 		SetSoftLabel(AppData.softLabels_[sfLid], AppData.softLabels_[snLid]);
 		winType_ = configData_[type_][3];
@@ -298,8 +296,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 				}
 			}
 		}catch(System.Exception ie){
-			if(bririlin.common.cfg.Config.PRINT){
-				bririlin.unity.util.Log.Info(ie);
+			if(kairo.common.cfg.Config.PRINT){
+				kairo.unity.util.Log.Info(ie);
 			}
 		}
 		if(type_ == 0){ DrawTalk(g); }
@@ -488,7 +486,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	private bool UpdateTalk(){
 		textLay_.Frame();
 		apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
-		if(canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ENTRANCE_LOAD))){
+		if(canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ENTRANCE_LOAD))){
 			if(textLay_.IsEnd()){
 				textIdx_++;
 				if(textIdx_ < textAry_.Length){

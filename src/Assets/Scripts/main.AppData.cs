@@ -1,28 +1,20 @@
-using BririlinLibrary;
 using System;
 using java.io;
-using bririlin.unity.util;
-using bririlin.unity.ui;
-using bririlin.unity.io;
+using kairo.unity.util;
+using kairo.unity.ui;
+using kairo.unity.io;
 using data;
 using java.util;
 using java.lang;
 using game;
-using bririlin.unity.native;
-using bririlin.unity.util.task;
-using bririlin.unity.sns;
-using bririlin.unity.math;
+using kairo.unity.native;
+using kairo.unity.math;
 using ext.util;
-using bririlin.common.ext.util;
-using bririlin.common.cfg;
-using game.util;
-using form.menu;
+using kairo.common.cfg;
 using surface;
-using element;
 using form;
-using bririlin.unity.resource;
+using kairo.unity.resource;
 using system;
-using bririlin.unity.task;
 
 namespace main{
 public partial class AppData : SaveRecorder {

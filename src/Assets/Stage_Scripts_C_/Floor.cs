@@ -3,7 +3,6 @@ using System;
 using java.io;
 
 using ext.util;
-using ext.util.lib3d;
 
 using kairo.unity.util;
 

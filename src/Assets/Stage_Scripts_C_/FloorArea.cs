@@ -3,11 +3,9 @@ using kairo.unity.util;
 using java.io;
 
 using ext.util;
-using ext.util.lib3d;
 
 using kairo;
 using main;
-using stage;
 
 namespace game
 {

@@ -5,7 +5,6 @@ using kairo.unity.ui;
 using kairo.unity.util;
 
 using ext.util;
-using ext.util.lib3d;
 
 using kairo;
 using main;

@@ -1,7 +1,6 @@
 using java.io;
 
 using ext.util;
-using ext.util.lib3d;
 
 using kairo;
 using kairo.unity;

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using ext;
-using ext.data;
 using ext.util;
 using game;
-using game.mission;
 using java.io;
 using java.util;
 using kairo.unity.io;
@@ -13,11 +11,9 @@ using kairo.unity.ui;
 using kairo.unity.util;
 using kairo.common;
 using kairo.common.cfg;
-using main.data;
-using main.form;
-using main.game;
-using main.lang;
-using stream.phaser;
+using data;
+using form;
+using game;
 using surface;
 
 namespace main{

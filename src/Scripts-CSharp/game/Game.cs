@@ -1,7 +1,5 @@
-using ext.data;
 using ext.util;
 using game;
-using game.mission;
 using java.io;
 using java.util;
 using kairo.unity.graph;
@@ -10,9 +8,8 @@ using kairo.unity.ui;
 using kairo.unity.util;
 using kairo.common;
 using kairo.common.cfg;
-using main.data;
-using main.game;
-using stream.phaser;
+using data;
+using game;
 using surface;
 using System;
 

@@ -2,7 +2,7 @@ using System;
 using java.util;
 using kairo.unity.surface;
 using kairo.unity.ui;
-using main.data;
+using data;
 
 namespace main {
 	public class Shortcut {

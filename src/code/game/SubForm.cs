@@ -1,9 +1,9 @@
 using System;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.io;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.io;
+using kairo.unity.ui;
+using kairo.unity.util;
 using game;
 using data;
 using main;
@@ -12,7 +12,7 @@ using surface;
 
 namespace form
 {
-	using bririlin.unity.graph;
+	using kairo.unity.graph;
 	using Random = System.Random;
 
 	/// <summary>
@@ -224,7 +224,7 @@ namespace form
 					apdat_.SaveSystem();
 				}
 				catch (Exception ex) {
-					if (bririlin.common.cfg.Config.PRINT) {
+					if (kairo.common.cfg.Config.PRINT) {
 						Log.Info(ex);
 					}
 				}
@@ -299,7 +299,7 @@ namespace form
 							g.FillRect(area[0] + (area[1] - area[0]) / 2 - (boxWidth + 4) / 2 - 1, y - 1, boxWidth + 4 + 2, 14f);
 						}
 						g.SetColor(30, 30, 30);
-						if (index == 13 && i == 0 && bririlin.common.cfg.Config.ADMOB_ENABLE) {
+						if (index == 13 && i == 0 && kairo.common.cfg.Config.ADMOB_ENABLE) {
 							g.SetColor(128, 128, 128);
 						}
 						g.DrawString(CONFIG_VALUE_NAMES[index][i], area[0] + (area[1] - area[0]) / 2, y, 2);
@@ -334,7 +334,7 @@ namespace form
 
 		private void InitManual()
 		{
-			int langReg = bririlin.common.cfg.Config.APPLI_TYPE == 2 ? 0 : 1;
+			int langReg = kairo.common.cfg.Config.APPLI_TYPE == 2 ? 0 : 1;
 			textAry_ = new string[apdat_.manuals_.Length];
 			for (int i = 0; i < textAry_.Length; i++) {
 				Manual manual = apdat_.manuals_[i];
@@ -359,19 +359,19 @@ namespace form
 					if (train[4] == 1) {
 						if (train[2] > 0) {
 							if (train[3] < 100) {
-								train[0] = bririlin.unity.graph.Graph.Easing(-36, 56, 100, train[3], 100);
+								train[0] = kairo.unity.graph.Graph.Easing(-36, 56, 100, train[3], 100);
 							} else if (train[3] >= 100 && train[3] < 200) {
 								train[1] = 53 + train[3] / 10 % 2;
 							} else {
-								train[0] = bririlin.unity.graph.Graph.Easing(56, 216 + train[5] * 36, 100, train[3] - 200, -100);
+								train[0] = kairo.unity.graph.Graph.Easing(56, 216 + train[5] * 36, 100, train[3] - 200, -100);
 								train[1] = 53;
 							}
 						} else if (train[3] < 100) {
-							train[0] = bririlin.unity.graph.Graph.Easing(216, 150, 100, train[3], 100);
+							train[0] = kairo.unity.graph.Graph.Easing(216, 150, 100, train[3], 100);
 						} else if (train[3] >= 100 && train[3] < 200) {
 							train[1] = 64 + train[3] / 10 % 2;
 						} else {
-							train[0] = bririlin.unity.graph.Graph.Easing(150, -36 - train[5] * 36, 100, train[3] - 200, -100);
+							train[0] = kairo.unity.graph.Graph.Easing(150, -36 - train[5] * 36, 100, train[3] - 200, -100);
 							train[1] = 64;
 						}
 					} else {
@@ -439,7 +439,7 @@ namespace form
 				}
 				g.PopClip();
 				g.SetColor(main.AppData.ColorBlack);
-				g.DrawString(LT("箱庭シティ鉄道") + ((!bririlin.common.cfg.Config.TRIAL_VERSION) ? string.Empty : (" " + LT("体験版"))), 120f, 162f, 2);
+				g.DrawString(LT("箱庭シティ鉄道") + ((!kairo.common.cfg.Config.TRIAL_VERSION) ? string.Empty : (" " + LT("体験版"))), 120f, 162f, 2);
 				g.DrawString("(C)サンプルソフト", 120f, 178f, 2);
 				GameView.AddTouch(2, TouchOption.Create(2));
 			} else {
@@ -464,7 +464,7 @@ namespace form
 					text_ = "ゲームセーブ完了";
 				}
 				catch (Exception ex) {
-					if (bririlin.common.cfg.Config.PRINT) {
+					if (kairo.common.cfg.Config.PRINT) {
 						Log.Error(ex);
 					}
 					text_ = "セーブに失敗しました【" + apdat_.saveLine_ + "】" + ex;
@@ -542,7 +542,7 @@ namespace form
 				page_ = (page_ + 1 + pagesNum_) % pagesNum_;
 			} else if (canvas_.CheckKeyRepeat(65536)) {
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
-			} else if (canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))) {
+			} else if (canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))) {
 				page_++;
 				if (page_ >= pagesNum_) {
 					return Pop();

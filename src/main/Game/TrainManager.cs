@@ -1,5 +1,4 @@
 using System;
-using java = global::java;
 using data;
 using kairo.unity;
 using kairo.unity.ui;
@@ -179,7 +178,7 @@ namespace game
 					var model = car.GetModel();
 					var seb = apdat_.resTrain_.seb[model.seb_];
 					var rect = apdat_.GetBRectSeb(seb, x, y, 1);
-					if (!KairoMath.CheckHitRect(
+					if (!BririlinMath.CheckHitRect(
 								rect[0], rect[1], rect[2], rect[3],
 								0, 0, form.GameForm.VIEW_W, form.GameForm.VIEW_H)) {
 						continue;

@@ -528,7 +528,7 @@ namespace form
 		
 		private void DrawStateRank(Graphics g)
 		{
-            int[] res = DrawWindow(g, 180, 220, system.KairoText.LT("<0>のﾗﾝｷﾝｸﾞ", system.KairoText.LT(RANK_MENU[rankMenuSelect_])), 8, 8, 8, WNDFLAG_BOX);
+            int[] res = DrawWindow(g, 180, 220, system.BririlinText.LT("<0>のﾗﾝｷﾝｸﾞ", system.BririlinText.LT(RANK_MENU[rankMenuSelect_])), 8, 8, 8, WNDFLAG_BOX);
 
 			if (th_ == null && !connected_)
 			{

@@ -2,10 +2,10 @@ using System.Linq;
 using System.Collections.Generic;
 using java.lang;
 using java.util;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.surface;
+using kairo.unity.ui;
 using data;
 using ext.util;
 using game;
@@ -631,7 +631,7 @@ namespace form{
                           = (apdat_.sysSave_.ints[23] + 1) % 2;
                     } else {
                         string btnText;
-                        switch(bririlin.common.cfg.Config.APPLI_TYPE){
+                        switch(kairo.common.cfg.Config.APPLI_TYPE){
                         case 2:
                             btnText = "現金で購入";
                             break;

@@ -1,17 +1,16 @@
 using java.lang;
 using java.util;
-using bririlin.unity;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.io;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.io;
+using kairo.unity.surface;
+using kairo.unity.ui;
 using data;
 using ext.util;
 using game;
 using main;
 using surface;
-using util;
 
 namespace form
 {

@@ -5,7 +5,6 @@ using kairo.unity;
 using kairo.unity.ui;
 using kairo.unity.surface;
 using kairo.unity.form;
-using kairo.net.ws;
 
 using java.util;
 
@@ -13,21 +12,8 @@ using data;
 using game;
 using surface;
 using main;
-using ext.net;
 using ext.util;
-using store;
 
-using Category = main.AppData.Category;
-using VoiceType = main.AppData.VoiceType;
-using ContentsType = main.AppData.ContentsType;
-using CharacterTalkPart = main.AppData.CharacterTalkPart;
-using CharacterTalkFlag = main.AppData.CharacterTalkFlag;
-using MainMenuItemCallback = main.AppData.MainMenuItemCallback;
-using HintMessageCallback = main.AppData.HintMessageCallback;
-using ConfirmMessageCallback = main.AppData.ConfirmMessageCallback;
-using ContinueMessageCallback = main.AppData.ContinueMessageCallback;
-using ProductItemPrice = main.AppData.ProductItemPrice;
-using PaidCallback = main.AppData.PaidCallback;
 using CostPayer = main.AppData.CostPayer;
 
 using Color = kairo.unity.ui.Color;

@@ -1,13 +1,13 @@
 using ext.util;
-using bririlin.common.cfg;
-using bririlin.unity.ad;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.graphics;
-using bririlin.unity.io;
-using bririlin.unity.native;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.ad;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.graphics;
+using kairo.unity.io;
+using kairo.unity.native;
+using kairo.unity.ui;
+using kairo.unity.util;
 using system;
 using System;
 using System.Collections.Generic;
@@ -63,7 +63,7 @@ namespace form
         private JThread th_;
         private Exception e_;
         private ResourceManager resLoad_;
-        private bririlin.unity.ui.Image bgOffscreen_;
+        private kairo.unity.ui.Image bgOffscreen_;
 
         // ロード時間計測用のテーブル
         private Vector<string[]> loadElapsedTimeStrs_;

@@ -3,18 +3,15 @@ namespace form {
     using ext.util;
     using game;
     using java.util;
-    using bririlin.common.cfg;
-    using bririlin.common.lang;
-    using bririlin.runtime;
-    using bririlin.unity.form;
-    using bririlin.unity.math;
-    using bririlin.unity.surface;
-    using bririlin.unity.ui;
-    using bririlin.unity.util;
+    using kairo.common.cfg;
+    using kairo.unity.form;
+    using kairo.unity.math;
+    using kairo.unity.surface;
+    using kairo.unity.ui;
+    using kairo.unity.util;
     using main;
-    using main.form;
+    using form;
     using System;
-    using ui;
     using UnityEngine;
 
     public partial class GameForm : MyFormBase {

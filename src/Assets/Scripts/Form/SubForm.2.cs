@@ -14,7 +14,6 @@ namespace form
 
 	using java.lang;
 	using java.util;
-	using UnityEngine.Purchasing;
 
 	using game;
 

@@ -7,12 +7,7 @@ using common = ext.util.Common;
 using kairo.unity.ui;
 using kairo.unity.surface;
 using data;
-using town;
 using game;
-using games.superFestival.salequests;
-using games.superFestival.salequests.dayAndNight;
-using session;
-using sound;
 using surface;
 namespace form
 {

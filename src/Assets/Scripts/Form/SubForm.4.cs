@@ -1,8 +1,7 @@
 using System;
-using bririlin.unity;
-using bririlin.unity.debug;
-using bririlin.unity.graphics;
-using bririlin.unity.ui;
+using kairo.unity;
+using kairo.unity.graphics;
+using kairo.unity.ui;
 using surface;
 using data;
 using ext.util;
@@ -12,10 +11,9 @@ using java.lang;
 using java.util;
 using Object = java.lang.Object;
 using String = System.String;
-using Conf = main.AppData.Conf;
-using Log = bririlin.unity.util.Log;
-using Property = bririlin.unity.util.Property;
-using TouchOption = bririlin.unity.surface.TouchOption;
+using Log = kairo.unity.util.Log;
+using Property = kairo.unity.util.Property;
+using TouchOption = kairo.unity.surface.TouchOption;
 
 namespace form
 {

@@ -1,16 +1,12 @@
 using System;
 using kairo.unity.ui;
 using kairo.unity.surface;
-using kairo.unity.audio;
-using kairo.unity.surface.clip;
-using kairo.unity.storage;
 using kairo.unity.util;
 using kairo.unity.graph;
 using ext.util;
 using data;
 using game;
 using main;
-using app;
 using java.lang;
 using Integer = System.Int32;
 using Math = System.Math;
@@ -19,8 +15,6 @@ using Runnable = java.lang.JRunnable;
 using Runtime = java.lang.Runtime;
 using System.Text.RegularExpressions;
 using java.util;
-using Stores;
-using form.fmap;
 using System.Runtime.CompilerServices;
 
 namespace form {

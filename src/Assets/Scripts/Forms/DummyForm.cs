@@ -3,14 +3,7 @@ using kairo.common.cfg;
 using kairo.unity.form;
 using kairo.unity.ui;
 using main;
-using util.graphics;
-using kairo.unity.tween;
 using UnityEngine;
-using kairo.unity.sound;
-using util;
-using kairo.unity.http;
-using Assets.Scripts.kairolibrary;
-using com.google.ads.mediation;
 
 namespace form
 {

@@ -3,7 +3,6 @@ using kairo.unity;
 using kairo.unity.form;
 using kairo.unity.ui;
 using kairo.unity.surface;
-using kairo.util;
 using kairo.unity.graph;
 using main;
 

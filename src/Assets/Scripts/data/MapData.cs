@@ -2,10 +2,8 @@ using data;
 using ext.util;
 using game;
 using java.io;
-using bririlin.unity.graph;
-using bririlin.unity.script;
-using bririlin.unity.util;
-using bririlin.unity.value;
+using kairo.unity.graph;
+using kairo.unity.util;
 using main;
 
 namespace data

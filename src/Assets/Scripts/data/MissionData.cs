@@ -1,8 +1,8 @@
 using data;
 using ext.util;
 using java.io;
-using bririlin.unity.graph;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.util;
 using main;
 
 namespace data

@@ -1,7 +1,7 @@
 using data;
 using ext.util;
 using game;
-using bririlin.unity.graph;
+using kairo.unity.graph;
 using main;
 using System;
 

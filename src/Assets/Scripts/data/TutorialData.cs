@@ -1,8 +1,7 @@
 using data;
 using ext.util;
 using java.io;
-using bririlin.unity.script;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace data
 {

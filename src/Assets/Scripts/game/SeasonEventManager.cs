@@ -6,9 +6,7 @@ using kairo.common.cfg;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.util;
-using kairo.unity.sound;
 using main;
-using util;
 using ext.util;
 using java.io;
 

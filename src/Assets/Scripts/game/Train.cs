@@ -5,7 +5,6 @@ using java.util;
 using kairo.unity.graph;
 using kairo.unity.util;
 using main;
-using util;
 
 namespace game {
 	public class Train {

@@ -1,7 +1,6 @@
 using main;
-using bririlin;
 using java.io;
-using bririlin.unity.util;
+using kairo.unity.util;
 using ext.util;
 
 namespace data
@@ -345,7 +344,7 @@ namespace data
 		
 		public int GetSatisfactionToExp()
 		{
-			return bririlin.unity.graph.Graph.Easing( satisfactionMin_, satisfactionMax_, LEVEL_MAX-1, level_-1, -75 );
+			return kairo.unity.graph.Graph.Easing( satisfactionMin_, satisfactionMax_, LEVEL_MAX-1, level_-1, -75 );
 		}
 		
 		//-------------------------------------------------------------
@@ -446,7 +445,7 @@ namespace data
 	
 		public int GetProperty()
 		{
-			int property = bririlin.unity.graph.Graph.Easing( (int)propertyMin_, (int)propertyMax_, LEVEL_MAX-1, level_-1, 0);
+			int property = kairo.unity.graph.Graph.Easing( (int)propertyMin_, (int)propertyMax_, LEVEL_MAX-1, level_-1, 0);
 			return property + extraProperty_;
 		}
 
@@ -459,7 +458,7 @@ namespace data
 
 		public int GetMoney()
 		{
-			int money = bririlin.unity.graph.Graph.Easing( (int)moneyMin_, (int)moneyMax_, LEVEL_MAX-1, level_-1, 0) ;
+			int money = kairo.unity.graph.Graph.Easing( (int)moneyMin_, (int)moneyMax_, LEVEL_MAX-1, level_-1, 0) ;
 			int moneyRate = moneyRate_;
 			if (apdat_.IsSeason(season_))
 			{
@@ -473,7 +472,7 @@ namespace data
 
 		public int GetHp()
 		{
-			int hp = bririlin.unity.graph.Graph.Easing(minHp_, maxHp_, LEVEL_MAX - 1, level_- 1, 0) ;
+			int hp = kairo.unity.graph.Graph.Easing(minHp_, maxHp_, LEVEL_MAX - 1, level_- 1, 0) ;
 			int hpRate = hpRate_;
 			if (apdat_.IsSeason(season_))
 			{
@@ -486,7 +485,7 @@ namespace data
 
 		public int GetSalary(int level, int levelMax)
 		{
-			return bririlin.unity.graph.Graph.Easing(salaryMin_, salaryMax_, levelMax - 1, level - 1, 0);
+			return kairo.unity.graph.Graph.Easing(salaryMin_, salaryMax_, levelMax - 1, level - 1, 0);
 		}
 
 		public int GetSalaryMin()

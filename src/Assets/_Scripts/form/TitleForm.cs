@@ -1,12 +1,10 @@
 using java.lang;
 using kairo.common.cfg;
-using kairo.unity.app;
 using kairo.unity.graph;
 using kairo.unity.io;
 using kairo.unity.native;
 using kairo.unity.surface;
 using kairo.unity.ui;
-using kairo.unity.unity;
 using kairo.unity.util;
 using kairo.unity.m3d4.util3d;
 using ext.util;
@@ -262,7 +260,7 @@ namespace form
                             }
                             else if (i == 1)
                             {
-                                data = KairoPlugin.GetPreference("save" + selectedFile);
+                                data = BririlinPlugin.GetPreference("save" + selectedFile);
                             }
                             if (data == null || data.Length <= 0)
                             {

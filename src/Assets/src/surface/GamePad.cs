@@ -1,10 +1,10 @@
 using System;
 using java.lang;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.surface;
-using bririlin.common.cfg;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.surface;
+using kairo.common.cfg;
 using form;
 
 namespace surface {
@@ -249,7 +249,7 @@ namespace surface {
 		//コンストラクタ
 		GamePad () {
 			app_ = IApplication.GetCurrentApp ();
-			canvas_ = bririlin.unity.ui.Canvas.GetInstance ();
+			canvas_ = kairo.unity.ui.Canvas.GetInstance ();
 
 			effMan_ = TouchEffectManager.GetInstance ();
 
@@ -278,7 +278,7 @@ namespace surface {
 
 
 		//ロード
-		public static void  Load (bririlin.unity.util.JarInflater jar) {
+		public static void  Load (kairo.unity.util.JarInflater jar) {
 			try {
 				//テクスチャ
 				images_ = new Image[FILENAMES.Length];
@@ -797,7 +797,7 @@ namespace surface {
 					IApplication app = IApplication.GetCurrentApp();
 
 					//AD高さ
-					int AD_HEIGHT = canvas.GetHeight () - bririlin.unity.ad.AdMobView.GetAdHeight();
+					int AD_HEIGHT = canvas.GetHeight () - kairo.unity.ad.AdMobView.GetAdHeight();
 					float ty1 = app.GetScaleRatio (false);
 					int ty2 = (int)(240f * ty1 / 100);
 

@@ -1,7 +1,6 @@
 using ext.util;
 using java.io;
-using bririlin.unity.script;
-using bririlin.unity.util;
+using kairo.unity.util;
 using main;
 
 namespace data

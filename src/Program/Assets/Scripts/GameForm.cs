@@ -4,15 +4,13 @@ using game;
 using ext.util;
 using main;
 using cfg;
-using bririlin.unity;
-using bririlin.unity.ui;
-using bririlin.unity.math;
-using bririlin.unity.base_;
-using bririlin.unity.form;
-using bririlin.unity.graphics;
-using bririlin.unity.position;
-using bririlin.unity.surface;
-using bririlin.common.cfg;
+using kairo.unity;
+using kairo.unity.ui;
+using kairo.unity.math;
+using kairo.unity.form;
+using kairo.unity.graphics;
+using kairo.unity.surface;
+using kairo.common.cfg;
 
 namespace form
 {

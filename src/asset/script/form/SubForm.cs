@@ -1,10 +1,9 @@
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.common.cfg;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.common.cfg;
 using game;
 using data;
-using bririlin;
 using ext.util;
 using ext;
 using system;
@@ -12,7 +11,7 @@ using system.form;
 using system.panel;
 using main;
 using kfw;
-using bririlin.unity;
+using kairo.unity;
 
 namespace form
 {

@@ -1,19 +1,15 @@
-using Assets;
 using data;
-using draw;
 using ext.util;
 using game;
-using bririlin.unity;
-using bririlin.unity.draw;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.graphics;
-using bririlin.unity.math;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.graphics;
+using kairo.unity.math;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
-using page;
 using System;
 
 namespace form {

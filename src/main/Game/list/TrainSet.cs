@@ -1,4 +1,3 @@
-using java = global::java;
 using data;
 using kairo.unity;
 using kairo.unity.util;

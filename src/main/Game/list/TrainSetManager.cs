@@ -1,6 +1,5 @@
 using System.Linq;
 using data;
-using java = global::java;
 
 namespace game
 {

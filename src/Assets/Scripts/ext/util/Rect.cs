@@ -1,7 +1,7 @@
 namespace ext.util {
 
 	using Stream = java.io.OutputStream;
-	using StreamUtil = bririlin.unity.util.StreamUtil;
+	using StreamUtil = kairo.unity.util.StreamUtil;
 	using InputStream = java.io.InputStream;
 
 	public class Rect {

@@ -1,12 +1,12 @@
 namespace ext.util
 {
 
-	using Native = bririlin.unity.native.BririlinPlugin;
+	using Native = kairo.unity.native.BririlinPlugin;
 	using FormMgr = form.FormManager;
 	using GameView = surface.GameView;
-	using Language = bririlin.unity.util.Language;
-	using Log = bririlin.unity.util.Log;
-	using UICanvas = bririlin.unity.ui.Canvas;
+	using Language = kairo.unity.util.Language;
+	using Log = kairo.unity.util.Log;
+	using UICanvas = kairo.unity.ui.Canvas;
 	using GameObject = UnityEngine.GameObject;
 	using File = System.IO.File;
 	using MonoBehaviour = UnityEngine.MonoBehaviour;

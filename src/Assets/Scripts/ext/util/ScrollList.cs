@@ -1,14 +1,14 @@
 namespace ext.util
 {
 
-	using Graphics = bririlin.unity.ui.Graphics;
-	using TouchEvent = bririlin.unity.surface.TouchEvent;
-	using TouchOption = bririlin.unity.surface.TouchOption;
+	using Graphics = kairo.unity.ui.Graphics;
+	using TouchEvent = kairo.unity.surface.TouchEvent;
+	using TouchOption = kairo.unity.surface.TouchOption;
 	using GameView = surface.GameView;
-	using Canvas = bririlin.unity.ui.Canvas;
+	using Canvas = kairo.unity.ui.Canvas;
 	using JMath = java.lang.JMath;
 	using AppData = main.AppData;
-	using Graph = bririlin.unity.graph.Graph;
+	using Graph = kairo.unity.graph.Graph;
 
 	public class ScrollList
 	{

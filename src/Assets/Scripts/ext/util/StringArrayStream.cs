@@ -3,7 +3,7 @@ namespace ext.util
 	using JInteger = java.lang.JInteger;
 	using JLong = java.lang.JLong;
 	using JShort = java.lang.JShort;
-	using StringUtil = bririlin.unity.util.StringUtil;
+	using StringUtil = kairo.unity.util.StringUtil;
 
 	// 配列に格納された文字列スタック処理用クラス
 	public class StringArrayStream

@@ -3,7 +3,6 @@ using java.lang;
 using kairo.unity.ui;
 using kairo.unity.io;
 using system.friend;
-using system.friend.ui;
 using kairo.unity.form;
 using kairo.unity.surface;
 using kairo.unity.util;
@@ -126,7 +125,7 @@ namespace system.form
 			}else if(type_ == TYPE_FRIEND_LIST) {
 				th_ = new JThread(delegate() {
 					try {
-						kairo.unity.system.KairoBase kairo_ = kairo.unity.system.KairoBase.GetInstance();
+						kairo.unity.system.BririlinBase kairo_ = kairo.unity.system.BririlinBase.GetInstance();
 						kairo_.Save();
 						if(friendData_.previousUpdateMinute_.Get() != friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get()) {
 							friendData_.CgiRegistFriend(null, friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get());
@@ -149,7 +148,7 @@ namespace system.form
 			}else if(type_ == TYPE_SEARCH) {
 				text_ = string.Empty;
 			}else if(type_ == TYPE_ABOUT_FRIEND) {
-				string msg = KairoText.LT("全国に散らばるユーザーを<br>フレンドとして最大<0>人まで<br>登録できます。<br>フレンドの合計ﾌﾟﾚｲ時間に<br>よって起動時にボーナスが<br>入ります。IDを聞いて友達<br>に申請してみましょう。");
+				string msg = BririlinText.LT("全国に散らばるユーザーを<br>フレンドとして最大<0>人まで<br>登録できます。<br>フレンドの合計ﾌﾟﾚｲ時間に<br>よって起動時にボーナスが<br>入ります。IDを聞いて友達<br>に申請してみましょう。");
 				textLay_ = new TextLayout();
 				textLay_.SetSize(204, 128);
 				textLay_.SetColor(COLOR_BLACK);
@@ -200,8 +199,8 @@ namespace system.form
 									 string.Empty, null, null);
 						canvas_.UpdateSoftLabel();
 						try {
-							system.panel.InputPanel panel = new system.panel.InputPanel(KairoText.LT("ﾆｯｸﾈｰﾑ"), text_, 12, 2, null);
-							panel.SetItemName(KairoText.LT("ﾆｯｸﾈｰﾑ ").Trim());
+							system.panel.InputPanel panel = new system.panel.InputPanel(BririlinText.LT("ﾆｯｸﾈｰﾑ"), text_, 12, 2, null);
+							panel.SetItemName(BririlinText.LT("ﾆｯｸﾈｰﾑ ").Trim());
 							panel.Show(canvas_, delegate(string ret){
 								if(ret != null && StringEx.Length(ret) > 0) {
 									text_ = ret;
@@ -215,20 +214,20 @@ namespace system.form
 					}
 					if(select_ == 1) {
 						if(StringEx.Length(text_) == 0) {
-							return Push(SubForm.MakeDialog(KairoText.LT("ﾆｯｸﾈｰﾑを入力してください"), "了解", 0, "メッセージ"));
+							return Push(SubForm.MakeDialog(BririlinText.LT("ﾆｯｸﾈｰﾑを入力してください"), "了解", 0, "メッセージ"));
 						}
 						if(StringEx.Length(text_.Trim()) == 0) {
-							return Push(SubForm.MakeDialog(KairoText.LT("空白以外で入力してください"), "了解", 0, "メッセージ"));
+							return Push(SubForm.MakeDialog(BririlinText.LT("空白以外で入力してください"), "了解", 0, "メッセージ"));
 						}
 						if(!FriendData.IsEffectiveRegistName(text_)) {
-							return Push(SubForm.MakeDialog(KairoText.LT("利用できない文字があります"), "了解", 0, "メッセージ"));
+							return Push(SubForm.MakeDialog(BririlinText.LT("利用できない文字があります"), "了解", 0, "メッセージ"));
 						}
 						th_ = new JThread(delegate() {
 							try {
 								friendData_.CgiRegistFriend(text_, friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get());
 								friendData_.SetFriendName(text_);
 
-								kairo.unity.system.KairoBase kairo_ = kairo.unity.system.KairoBase.GetInstance();
+								kairo.unity.system.BririlinBase kairo_ = kairo.unity.system.BririlinBase.GetInstance();
 								kairo_.Save();
 								
 								bool exist = false;
@@ -272,8 +271,8 @@ namespace system.form
 									 string.Empty, null, null);
 						canvas_.UpdateSoftLabel();
 						try {
-							system.panel.InputPanel panel = new system.panel.InputPanel(KairoText.LT("ﾆｯｸﾈｰﾑ"), text_, 12, 2, null);
-							panel.SetItemName(KairoText.LT("ﾆｯｸﾈｰﾑ ").Trim());
+							system.panel.InputPanel panel = new system.panel.InputPanel(BririlinText.LT("ﾆｯｸﾈｰﾑ"), text_, 12, 2, null);
+							panel.SetItemName(BririlinText.LT("ﾆｯｸﾈｰﾑ ").Trim());
 							panel.Show(canvas_, delegate(string ret){
 								if(ret != null && StringEx.Length(ret) > 0) {
 									text_ = ret;
@@ -287,13 +286,13 @@ namespace system.form
 					}
 					if(select_ == 1) {
 						if(StringEx.Length(text_) == 0) {
-							return Push(SubForm.MakeDialog(KairoText.LT("ﾆｯｸﾈｰﾑを入力してください"), "了解", 0, "メッセージ"));
+							return Push(SubForm.MakeDialog(BririlinText.LT("ﾆｯｸﾈｰﾑを入力してください"), "了解", 0, "メッセージ"));
 						}
 						if(StringEx.Length(text_.Trim()) == 0) {
-							return Push(SubForm.MakeDialog(KairoText.LT("空白以外で入力してください"), "了解", 0, "メッセージ"));
+							return Push(SubForm.MakeDialog(BririlinText.LT("空白以外で入力してください"), "了解", 0, "メッセージ"));
 						}
 						if(!FriendData.IsEffectiveRegistName(text_)) {
-							return Push(SubForm.MakeDialog(KairoText.LT("利用できない文字があります"), "了解", 0, "メッセージ"));
+							return Push(SubForm.MakeDialog(BririlinText.LT("利用できない文字があります"), "了解", 0, "メッセージ"));
 						}
 						if(text_.Equals(SecureString.ToString(friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME]))) {
 							return Pop();
@@ -302,7 +301,7 @@ namespace system.form
 							try {
 								friendData_.CgiRegistFriend(text_, -1);
 								friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] = SecureString.ValueOf(text_);
-								kairo.unity.system.KairoBase kairo_ = kairo.unity.system.KairoBase.GetInstance();
+								kairo.unity.system.BririlinBase kairo_ = kairo.unity.system.BririlinBase.GetInstance();
 								kairo_.Save();
 								Pop();
 							}catch(System.Exception e) {
@@ -436,7 +435,7 @@ namespace system.form
 										 string.Empty, null, null);
 							canvas_.UpdateSoftLabel();
 							try {
-								system.panel.InputPanel panel = new system.panel.InputPanel(KairoText.LT("フレンドのID"), text_, 9, 0, KairoText.LT("フレンドのID ").Trim());
+								system.panel.InputPanel panel = new system.panel.InputPanel(BririlinText.LT("フレンドのID"), text_, 9, 0, BririlinText.LT("フレンドのID ").Trim());
 								panel.Show(canvas_, delegate(string ret){
 									if(ret != null && StringEx.Length(ret) > 0) {
 										text_ = ret;
@@ -452,7 +451,7 @@ namespace system.form
 							text2_ = text_;
 							text2_ = StringUtil.Replace(text2_, ",", string.Empty);
 							if(StringEx.Length(text2_) == 0) {
-								return Push(SubForm.MakeDialog(KairoText.LT("フレンドIDを入力してください"), "了解", 0, "メッセージ"));
+								return Push(SubForm.MakeDialog(BririlinText.LT("フレンドIDを入力してください"), "了解", 0, "メッセージ"));
 							}
 							th_ = new JThread(delegate() {
 								try {
@@ -714,7 +713,7 @@ namespace system.form
 							form_.value1_ = friendData_.GetPlayBonus();
 							friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF] = new SecureInt(0);
 							try {
-								kairo.unity.system.KairoBase kairo_ = kairo.unity.system.KairoBase.GetInstance();
+								kairo.unity.system.BririlinBase kairo_ = kairo.unity.system.BririlinBase.GetInstance();
 								kairo_.SaveAll();
 							}catch(System.Exception) { }
 							Push(form_);
@@ -739,7 +738,7 @@ namespace system.form
 					if(next) {
 						MyFriend myFriend = MyFriend.GetInstance();
 						myFriend.PlayBonus(value1_);
-						kairo.unity.system.KairoBase kairo_ = kairo.unity.system.KairoBase.GetInstance();
+						kairo.unity.system.BririlinBase kairo_ = kairo.unity.system.BririlinBase.GetInstance();
 						kairo_.SaveAll();
 						return Pop();
 					}
@@ -769,9 +768,9 @@ namespace system.form
 					}
 					if(pop) {
 						if(bonusGet) {
-							Push(SubForm.MakeTalkForm(0, KairoText.LT("おめでとうございます!<br>新しい<co=60,100,200>フレンド</co>が登録されボーナスが入りました!"), string.Empty));
-							Push(SubForm.MakeTalkForm(0, KairoText.LT("一緒にプレイしていれば今後もボーナスが入っていきますよ!"), string.Empty));
-							Push(SubForm.MakeTalkForm(0, KairoText.LT("ちなみに<co=255,0,0>アプリは削除しないで</co>下さいね。削除するとフレンドが全部消えて戻せなくなってしまいます。"), string.Empty));
+							Push(SubForm.MakeTalkForm(0, BririlinText.LT("おめでとうございます!<br>新しい<co=60,100,200>フレンド</co>が登録されボーナスが入りました!"), string.Empty));
+							Push(SubForm.MakeTalkForm(0, BririlinText.LT("一緒にプレイしていれば今後もボーナスが入っていきますよ!"), string.Empty));
+							Push(SubForm.MakeTalkForm(0, BririlinText.LT("ちなみに<co=255,0,0>アプリは削除しないで</co>下さいね。削除するとフレンドが全部消えて戻せなくなってしまいます。"), string.Empty));
 							for(int ii = 0; ii < friendData_.newFriendList_.Size(); ii++) {
 								FriendForm form_ = new FriendForm(TYPE_NEW_FRIEND_BONUS2);
 								form_.friend_ = (Friend)friendData_.newFriendList_.ElementAt(ii);
@@ -800,7 +799,7 @@ namespace system.form
 						myFriend.PlayBonus(friendData_.PLAY_NEW_FRIEND_BONUS);
 						friendData_.newFriendList_.RemoveElement(friend_);
 						try {
-							kairo.unity.system.KairoBase kairo_ = kairo.unity.system.KairoBase.GetInstance();
+							kairo.unity.system.BririlinBase kairo_ = kairo.unity.system.BririlinBase.GetInstance();
 							kairo_.SaveAll();
 						}catch(System.Exception e) {
 							if(kairo.common.cfg.Config.PRINT){ Log.Info(e); }
@@ -846,16 +845,16 @@ namespace system.form
 						   Graphics.GetColorOfRGB(204,206,241));
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(164,168,178));
-				g.DrawString(KairoText.LT("ゲームの前に"),
+				g.DrawString(BririlinText.LT("ゲームの前に"),
 							 (float)(120), (float)(y + 10), 2);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
-				g.DrawString(KairoText.LT("あなたのﾆｯｸﾈｰﾑを入力してね"),
+				g.DrawString(BririlinText.LT("あなたのﾆｯｸﾈｰﾑを入力してね"),
 							 (float)(120), (float)(y + 28), 2);
 				FillRect2(g, x + 24, y + 47, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
 				g.SetColor(166, 167, 179);
-				string str = KairoText.LT("ここをタッチ");
+				string str = BririlinText.LT("ここをタッチ");
 				if(text_ != null && StringEx.Length(text_) > 0) {
 					str = text_;
 				}
@@ -863,10 +862,10 @@ namespace system.form
 							 (float)(120), (float)(y + 53), 2);
 				GameView.AddTouch(g, 3, x + 24, y + 47, 171, 24, 131072, TouchOption.Create().Margin(5,5,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
-				g.DrawString(KairoText.LT("※あとで変更できます※"),
+				g.DrawString(BririlinText.LT("※あとで変更できます※"),
 							 (float)(120), (float)(y + 77), 2);
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
-				int[] pos = DrawCommand(g, KairoText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
+				int[] pos = DrawCommand(g, BririlinText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
 				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, (float)(x + 142), (float)(y + 109), resFriend_.img, 0);
 			}else if(type_ == TYPE_RENAME) {
@@ -879,13 +878,13 @@ namespace system.form
 						   Graphics.GetColorOfRGB(204,206,241));
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
-				g.DrawString(KairoText.LT("新しいﾆｯｸﾈｰﾑを入力してね"),
+				g.DrawString(BririlinText.LT("新しいﾆｯｸﾈｰﾑを入力してね"),
 							 (float)(120), (float)(y + 28), 2);
 				FillRect2(g, x + 24, y + 47, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
 				g.SetColor(166, 167, 179);
-				string str = KairoText.LT("ここをタッチ");
+				string str = BririlinText.LT("ここをタッチ");
 				if(text_ != null && StringEx.Length(text_) > 0) {
 					str = text_;
 				}
@@ -893,17 +892,17 @@ namespace system.form
 							 (float)(120), (float)(y + 53), 2);
 				GameView.AddTouch(g, 3, x + 24, y + 47, 171, 24, 131072, TouchOption.Create().Margin(5,5,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
-				g.DrawString(KairoText.LT("※あとで変更できます※"),
+				g.DrawString(BririlinText.LT("※あとで変更できます※"),
 							 (float)(120), (float)(y + 77), 2);
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
-				int[] pos = DrawCommand(g, KairoText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
+				int[] pos = DrawCommand(g, BririlinText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
 				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, (float)(x + 142), (float)(y + 109), resFriend_.img, 0);
 			}else if(type_ == TYPE_FRIEND_LIST) {
 				int w = 224;
 				int h = 224;
 				int page_max = (friendData_.FRIEND_MAX + FRIEND_LIST_MAX - 1) / FRIEND_LIST_MAX;
-				string title = KairoText.LT("<0>  <1>時間 <2>分", ((string)(friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t"))
+				string title = BririlinText.LT("<0>  <1>時間 <2>分", ((string)(friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t"))
 				                                                  + friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get() / 60
 				                                                  + "\t"
 				                                                  + friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get() % 60);
@@ -916,11 +915,11 @@ namespace system.form
 				int y = ret[WNDRET_BOX_TOP] + 5;
 				int x1 = ret[WNDRET_BOX_LEFT] + 6;
 				g.SetColor(COLOR_BLACK);
-				g.DrawString(LF("10,,+1"), KairoText.LT("前回起動時"), x1, y);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("前回起動時"), x1, y);
 				g.SetColor(COLOR_BLUE);
-				g.DrawString(LF("10,,+1"), KairoText.LT("累計"), ret[WNDRET_BOX_LEFT] + 91, y);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("累計"), ret[WNDRET_BOX_LEFT] + 91, y);
 				int minute = friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_PREVIOUS].Get();
-				g.DrawString(LF("10,,+1"), KairoText.LT("<0>時間<1>分", ((string)(minute / 60 + "\t"))
+				g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(minute / 60 + "\t"))
 				                                                  + (minute % 60))
 								, ret[WNDRET_BOX_RIGHT] - 5, y, 4);
 				int x2 = ret[WNDRET_BOX_LEFT] + 10;
@@ -959,27 +958,27 @@ namespace system.form
 									  Graphics.GetColorOfRGB(31,80,75),
 									  Graphics.GetColorOfRGB(255,255,255));
 							g.SetColor(COLOR_BLACK);
-							g.DrawString(LF("10,,+1"), KairoText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y3, 1);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y3, 1);
 							g.SetColor(COLOR_RED);
-							g.DrawString(LF("10,,+1"), KairoText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y3, 4);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y3, 4);
 						}else if(apply) {
 							FillRect2(g, ret[WNDRET_BOX_LEFT] + 3, y, 196, 32 ,
 									  Graphics.GetColorOfRGB(31,80,75),
 									  Graphics.GetColorOfRGB(255,255,255));
 							friend = (Friend)friendData_.applyList_.FirstElement();
 							g.SetColor(COLOR_BLACK);
-							g.DrawString(LF("10,,+1"), KairoText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y1, 1);
-							g.DrawString(LF("10,,+1"), KairoText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y1, 4);
-							g.DrawString(LF("10,,+1"), KairoText.LT("から申請があります。"), x2, y2, 1);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y1, 1);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y1, 4);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("から申請があります。"), x2, y2, 1);
 							if(friendData_.applyList_.Size() - 1 > 0) {
-								g.DrawString(LF("10,,+1"), KairoText.LT("他<0>件", friendData_.applyList_.Size() - 1), x4, y2, 4);
+								g.DrawString(LF("10,,+1"), BririlinText.LT("他<0>件", friendData_.applyList_.Size() - 1), x4, y2, 4);
 							}
 						}else{
 							FillRect2(g, ret[WNDRET_BOX_LEFT] + 3, y, 196, 32 ,
 									  Graphics.GetColorOfRGB(31,80,75),
 									  Graphics.GetColorOfRGB(89,167,153));
 							g.SetColor(COLOR_WHITE);
-							g.DrawString(LF("10,,+1"), KairoText.LT("フレンドを探す"), x3, y3, 2);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("フレンドを探す"), x3, y3, 2);
 						}
 						GameView.AddTouch(g, 3, ret[WNDRET_BOX_LEFT] + 3, y, 196, 32, 131072|ii, TouchOption.Create().Margin(5,5,0,0));
 					}
@@ -989,9 +988,9 @@ namespace system.form
 				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = GetBoxFooterY(ret[WNDRET_BOX_BOTTOM]);
-				int[] pos = DrawCommand(g, KairoText.LT("ﾌﾚﾝﾄﾞ説明"), x5, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 0, 10, select_ == FRIEND_LIST_MAX && select2_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("ﾌﾚﾝﾄﾞ説明"), x5, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 0, 10, select_ == FRIEND_LIST_MAX && select2_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072|FRIEND_LIST_MAX, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, KairoText.LT("IDを教える"), x6, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 1, 10, select_ == FRIEND_LIST_MAX && select2_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("IDを教える"), x6, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 1, 10, select_ == FRIEND_LIST_MAX && select2_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072|FRIEND_LIST_MAX+1, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_SEARCH) {
 				int x = 12;
@@ -1003,7 +1002,7 @@ namespace system.form
 						   Graphics.GetColorOfRGB(204,206,241));
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
-				g.DrawString(KairoText.LT("あなたのIDはこちら(ﾀｯﾁしてね)"),
+				g.DrawString(BririlinText.LT("あなたのIDはこちら(ﾀｯﾁしてね)"),
 							 (float)(120), (float)(y + 10), 2);
 				FillRect2(g, x + 24, y + 25, 171, 24 ,
 						   Graphics.GetColorOfRGB(106,106,106),
@@ -1026,13 +1025,13 @@ namespace system.form
 							 (float)(120), (float)(y + 32), 2);
 				GameView.AddTouch(g, 3, x + 24, y + 25, 171, 24, (Graphics.KEY_LEFT*1000)+1, TouchOption.Create().Margin(40,40,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
-				g.DrawString(KairoText.LT("検索はこちら"),
+				g.DrawString(BririlinText.LT("検索はこちら"),
 							 (float)(120), (float)(y + 56), 2);
 				FillRect2(g, x + 24, y + 71, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
 				g.SetColor(166, 167, 179);
-				string str = KairoText.LT("ここに入力");
+				string str = BririlinText.LT("ここに入力");
 				if(text_ != null && StringEx.Length(text_) > 0) {
 					str = text_;
 				}
@@ -1040,12 +1039,12 @@ namespace system.form
 							 (float)(120), (float)(y + 77), 2);
 				GameView.AddTouch(g, 3, x + 24, y + 71, 171, 24, 131072, TouchOption.Create().Margin(5,5,20,5));
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
-				int[] pos = DrawCommand(g, KairoText.LT("検索"), 120, y + height - 25, 2, true, 10, select_ == 1);
+				int[] pos = DrawCommand(g, BririlinText.LT("検索"), 120, y + height - 25, 2, true, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
 			}else if(type_ == TYPE_APPLY) {
 				int w = 212;
 				int h = 118;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
 				int y = ret[WNDRET_BOX_TOP] + 13;
 				int x = ret[WNDRET_BOX_LEFT] + 13;
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
@@ -1053,48 +1052,48 @@ namespace system.form
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_TOP] + 11;
-				string name = StringUtil.Replace(KairoText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
+				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(KairoText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
-				g.DrawString(KairoText.LT("承認まで時間がかかります"), 120, y,  2);
+				g.DrawString(BririlinText.LT("承認まで時間がかかります"), 120, y,  2);
 				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
 				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, KairoText.LT("申請する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("申請する"), x5, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, KairoText.LT("やめる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("やめる"), x6, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPLY_CONFIRM) {
 				int w = 232;
 				int h = 118;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("報告"), 4, 6, 7, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("報告"), 4, 6, 7, WNDFLAG_BOX);
 				g.SetColor(COLOR_BLACK);
 				int y = ret[WNDRET_BOX_TOP] + 11;
-				string name = KairoText.LT("<0>さん", SecureString.ToString(friend_.name_));
+				string name = BririlinText.LT("<0>さん", SecureString.ToString(friend_.name_));
 				g.DrawString(LF(",,+16"), name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				g.DrawString(LF(",,-16"), KairoText.LT("に申請しました。"), 120, y, 2);
+				g.DrawString(LF(",,-16"), BririlinText.LT("に申請しました。"), 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
-				g.DrawString(KairoText.LT("許可されるまでお待ちください"),
+				g.DrawString(BririlinText.LT("許可されるまでお待ちください"),
 							 120, y,  2);
 				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 8;
 				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 24;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, KairoText.LT("友達に知らせよう"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("友達に知らせよう"), x5, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, KairoText.LT("閉じる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("閉じる"), x6, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPROVE) {
 				int w = 212;
 				int h = 118;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
 				int y = ret[WNDRET_BOX_TOP] + 13;
 				int x = ret[WNDRET_BOX_LEFT] + 13;
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
@@ -1102,26 +1101,26 @@ namespace system.form
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_TOP] + 11;
-				string name = StringUtil.Replace(KairoText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
+				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(KairoText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
-				g.DrawString(KairoText.LT("反映まで時間がかかります"), 120, y,  2);
+				g.DrawString(BririlinText.LT("反映まで時間がかかります"), 120, y,  2);
 				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
 				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, KairoText.LT("承認する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("承認する"), x5, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, KairoText.LT("拒否する"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("拒否する"), x6, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPROVE2) {
 				int w = 212;
 				int h = 132;
-				string title = KairoText.LT("フレンドの承認");
+				string title = BririlinText.LT("フレンドの承認");
 				int[] ret = DrawWindow(g, w, h, title, 5, 6, 21, WNDFLAG_BOX);
 				res.seb[RESFRIEND_SEB_FOUNDATION].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 4, ret[WNDRET_BOX_TOP] + 6, res.img, 0);
 				int f = 30;
@@ -1144,14 +1143,14 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(Graphics.GetColorOfRGB(0, 128, 255));
-				g.DrawString(KairoText.LT("フレンド増加"), (float)(ret[WNDRET_BOX_LEFT] +124), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(BririlinText.LT("フレンド増加"), (float)(ret[WNDRET_BOX_LEFT] +124), (float)(ret[WNDRET_BOX_TOP]+19), 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
 				g.SetClip(0f, (float)y, 240f, (float)clipH);
-				string str = KairoText.LT("<co=0070FF><0>さん</co><br>を承認しました。");
+				string str = BririlinText.LT("<co=0070FF><0>さん</co><br>を承認しました。");
 				str = StringUtil.Replace(str, SecureString.ToString(friend_.name_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 102, y, 100, 30, COLOR_BLACK, 4, (Jp() ? 1 : 2));
 				g.ClearClip();
@@ -1160,12 +1159,12 @@ namespace system.form
 				}
 				g.SetColor(COLOR_BLACK);
 				y = GetBoxFooterY(ret[WNDRET_BOX_BOTTOM]);
-				g.DrawString(KairoText.LT("ｹﾞｰﾑを進めるとﾎﾞｰﾅｽがあるかも"), 120, y,  2);
+				g.DrawString(BririlinText.LT("ｹﾞｰﾑを進めるとﾎﾞｰﾅｽがあるかも"), 120, y,  2);
 				GameView.AddTouch(2);
 			}else if(type_ == TYPE_REFUSE) {
 				int w = 212;
 				int h = 118;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
 				int y = ret[WNDRET_BOX_TOP] + 13;
 				int x = ret[WNDRET_BOX_LEFT] + 13;
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
@@ -1173,32 +1172,32 @@ namespace system.form
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_TOP] + 11;
-				string name = StringUtil.Replace(KairoText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
+				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(KairoText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 
-				g.DrawString(KairoText.LT("※相手には通知されません※"), 120, y,  2);
+				g.DrawString(BririlinText.LT("※相手には通知されません※"), 120, y,  2);
 				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
 				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				string str = KairoText.LT("拒否する");
+				string str = BririlinText.LT("拒否する");
 				if(friend_.state_.Get() == 3) {
-					str = KairoText.LT("削除する");
+					str = BririlinText.LT("削除する");
 				}
 				int[] pos = DrawCommand(g, str, x5, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, KairoText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_REFUSE2) {
 				int w = 212;
 				int h = 118;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("確認"), 5, 6, 7, WNDFLAG_BOX);
 				int y = ret[WNDRET_BOX_TOP] + 13;
 				int x = ret[WNDRET_BOX_LEFT] + 13;
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
@@ -1212,19 +1211,19 @@ namespace system.form
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 
-				g.DrawString(KairoText.LT("※相手には通知されません※"), 120, y,  2);
+				g.DrawString(BririlinText.LT("※相手には通知されません※"), 120, y,  2);
 				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
 				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, KairoText.LT("削除する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("削除する"), x5, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, KairoText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_ERROR_MSG) {
 				int w = 212;
 				int h = 118;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("報告"), 5, 6, 7, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("報告"), 5, 6, 7, WNDFLAG_BOX);
 				int y = ret[WNDRET_BOX_TOP] + 13;
 				int x = ret[WNDRET_BOX_LEFT] + 13;
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, x, y, res.img, 0);
@@ -1244,13 +1243,13 @@ namespace system.form
 			}else if(type_ == TYPE_ABOUT_FRIEND) {
 				int w = 224;
 				int h = 173;
-				int[] ret = DrawWindow(g, w, h, KairoText.LT("フレンドについて"), 10,5,25, WNDFLAG_BOX);
+				int[] ret = DrawWindow(g, w, h, BririlinText.LT("フレンドについて"), 10,5,25, WNDFLAG_BOX);
 				textLay_.Draw(g, ret[WNDRET_BOX_LEFT], ret[WNDRET_BOX_TOP]);
 				
 		    	res.seb[RESFRIEND_SEB_TALK_ASSIST01R].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 17, ret[WNDRET_BOX_BOTTOM] - 5, res.img, loopCounter_ % res.seb[RESFRIEND_SEB_TALK_ASSIST01R].GetMaxFrame());
 		    	res.seb[RESFRIEND_SEB_TALK_ASSIST00D].DrawFrame(g, ret[WNDRET_BOX_RIGHT] - 17, ret[WNDRET_BOX_BOTTOM] - 5, res.img, loopCounter_ % res.seb[RESFRIEND_SEB_TALK_ASSIST00D].GetMaxFrame());
 				int y = GetBoxFooterY(ret[WNDRET_BOX_BOTTOM]);
-				DrawCommand(g, KairoText.LT("閉じる"), 120, y, 2, true, 10, true);
+				DrawCommand(g, BririlinText.LT("閉じる"), 120, y, 2, true, 10, true);
 				GameView.AddTouch(2, TouchOption.Create(2));
 			}else if(type_ == TYPE_PLAY_BONUS1) {
 				if(wifiOn) {
@@ -1305,7 +1304,7 @@ namespace system.form
 									, Graphics.GetColorOfRGB(255, 224, 72)
 									, Graphics.GetColorOfRGB(255, 250, 226));
 					g.SetColor(Graphics.GetColorOfRGB(0,0,0));
-					string str = KairoText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽ(<0>分毎)", JString.ValueOf(friendData_.PLAY_BONUS_INTERVAL_MINUTE));
+					string str = BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽ(<0>分毎)", JString.ValueOf(friendData_.PLAY_BONUS_INTERVAL_MINUTE));
 					g.DrawString(LF("10,,+1"), str, x1 + width2 / 2, y1 + 3, 2);
 				}
 												
@@ -1331,7 +1330,7 @@ namespace system.form
 					}
 					g.ClearClip();
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-					string str = KairoText.LT("ﾌﾚﾝﾄﾞから <co=254,233,1><0></co>時間<co=254,233,1><1></co>分 取得", ((string)(friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() / 60 + "\t")) + (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() % 60));
+					string str = BririlinText.LT("ﾌﾚﾝﾄﾞから <co=254,233,1><0></co>時間<co=254,233,1><1></co>分 取得", ((string)(friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() / 60 + "\t")) + (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() % 60));
 					TextLayout.Draw(LF("10,,+1"), g, str, x1 + width3/2, y1 + 5, COLOR_WHITE, 2);
 					res.DrawSeb(g, x1 + 59, y1 + 9 + 9, RESFRIEND_SEB_TICKET);
 					int value = friendData_.GetPlayBonus();
@@ -1339,14 +1338,14 @@ namespace system.form
 					res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x1 + 98, y1 + 11 + 9, res.img, 0);
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
 					if(friendData_.GetPlayBonus() >= friendData_.PLAY_BONUS_MAX) {
-						g.DrawString(LF("10,,+1"), KairoText.LT("(最大)"), x1 + 133, y1 + 12 + 9, 1);
+						g.DrawString(LF("10,,+1"), BririlinText.LT("(最大)"), x1 + 133, y1 + 12 + 9, 1);
 					}
 				}
 				if(frame_ >= PLAY_BONUS_END_FRAME) {
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-					int[] pos = DrawCommand(g, KairoText.LT("受け取る"), x1+67, y1 + 37, 2, select_ == 0, 10, select_ == 0);
+					int[] pos = DrawCommand(g, BririlinText.LT("受け取る"), x1+67, y1 + 37, 2, select_ == 0, 10, select_ == 0);
 					GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,10,15,15));
-					pos = DrawCommand(g, KairoText.LT("また次回"), x1+139, y1 + 37, 2, select_ == 1, 10, select_ == 1);
+					pos = DrawCommand(g, BririlinText.LT("また次回"), x1+139, y1 + 37, 2, select_ == 1, 10, select_ == 1);
 					GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(10,20,15,15));
 				}
 			}else if(type_ == TYPE_PLAY_BONUS2) {
@@ -1360,7 +1359,7 @@ namespace system.form
 					g.SetOrigin(x0, y0);
 					g.SetRenderMode();
 				}
-				string title = KairoText.LT("報告");
+				string title = BririlinText.LT("報告");
 				int option = WNDFLAG_BOX;
 				int[] ret = DrawWindow(g, 214, 118, title, 6, 4, 7, option);
 				res.seb[RESFRIEND_SEB_FOUNDATION].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 4, ret[WNDRET_BOX_TOP] + 6, res.img, 0);
@@ -1387,14 +1386,14 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(COLOR_AQUA);
-				g.DrawString(LF("10,,+1"), KairoText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
 				g.SetClip(0f, (float)y, 240f, (float)clipH);
-				string str = KairoText.LT("<co=0070FF>チケット<0>枚</co><br>入手できました。");
+				string str = BririlinText.LT("<co=0070FF>チケット<0>枚</co><br>入手できました。");
 				str = StringUtil.Replace(str, JString.ValueOf(value1_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 88, y, 120, 30, COLOR_BLACK, 4, 2);
 				
@@ -1456,7 +1455,7 @@ namespace system.form
 									, Graphics.GetColorOfRGB(255, 224, 72)
 									, Graphics.GetColorOfRGB(255, 250, 226));
 					g.SetColor(Graphics.GetColorOfRGB(0,0,0));
-					g.DrawString(KairoText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽ"), x1 + width2 / 2, y1 + 3, 2);
+					g.DrawString(BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽ"), x1 + width2 / 2, y1 + 3, 2);
 				}
 				if(frame_ >= DELAY2) {
 					int width3 = 204;
@@ -1480,7 +1479,7 @@ namespace system.form
 					}
 					g.ClearClip();
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-					string str = KairoText.LT("フレンドが<co=254,233,1><0>人</co>増えました!", JString.ValueOf(friendData_.newFriendList_.Size()));
+					string str = BririlinText.LT("フレンドが<co=254,233,1><0>人</co>増えました!", JString.ValueOf(friendData_.newFriendList_.Size()));
 					TextLayout.Draw(g, str, x1 + width3/2, y1 + 5, COLOR_WHITE, 2);
 					res.DrawSeb(g, x1 + 59, y1 + 9 + 9, RESFRIEND_SEB_TICKET);
 					int value = friendData_.PLAY_NEW_FRIEND_BONUS * friendData_.newFriendList_.Size();
@@ -1489,9 +1488,9 @@ namespace system.form
 				}
 				if(frame_ >= PLAY_BONUS_END_FRAME) {
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-					int[] pos = DrawCommand(g, KairoText.LT("受け取る"), x1+67, y1 + 37, 2, select_ == 0, 10, select_ == 0);
+					int[] pos = DrawCommand(g, BririlinText.LT("受け取る"), x1+67, y1 + 37, 2, select_ == 0, 10, select_ == 0);
 					GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,10,15,15));
-					pos = DrawCommand(g, KairoText.LT("また次回"), x1+139, y1 + 37, 2, select_ == 1, 10, select_ == 1);
+					pos = DrawCommand(g, BririlinText.LT("また次回"), x1+139, y1 + 37, 2, select_ == 1, 10, select_ == 1);
 					GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(10,20,15,15));
 				}
 			}else if(type_ == TYPE_NEW_FRIEND_BONUS2) {
@@ -1505,7 +1504,7 @@ namespace system.form
 					g.SetOrigin(x0, y0);
 					g.SetRenderMode();
 				}
-				string title = KairoText.LT("報告");
+				string title = BririlinText.LT("報告");
 				int option = WNDFLAG_BOX;
 				int[] ret = DrawWindow(g, 214, 118, title, 6, 4, 7, option);
 				res.seb[RESFRIEND_SEB_FOUNDATION].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 4, ret[WNDRET_BOX_TOP] + 6, res.img, 0);
@@ -1532,14 +1531,14 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(COLOR_AQUA);
-				g.DrawString(LF("10,,+1"), KairoText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
 				g.SetClip(0f, (float)y, 240f, (float)clipH);
-				string str = KairoText.LT("<co=0,128,255><0></co>さんが<br>ﾌﾚﾝﾄﾞになりました!");
+				string str = BririlinText.LT("<co=0,128,255><0></co>さんが<br>ﾌﾚﾝﾄﾞになりました!");
 				str = StringUtil.Replace(str, SecureString.ToString(friend_.name_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 88, y, 120, 30, COLOR_BLACK, 4, (Jp() ? 1 : 2));
 				
@@ -1813,7 +1812,7 @@ namespace system.form
 		}
 		public kairo.unity.form.FormBase MakeErrorDialog(string msg, string args) {
 			if(msg == null || StringEx.Length(msg) == 0){
-				msg = KairoText.LT("通信できませんでした。|設定を確認し時間を|おいて挑戦して下さい。&ﾌﾚﾝﾄﾞは<friend_max>人まで登録できます");
+				msg = BririlinText.LT("通信できませんでした。|設定を確認し時間を|おいて挑戦して下さい。&ﾌﾚﾝﾄﾞは<friend_max>人まで登録できます");
 			}
 			msg = StringUtil.Replace(msg, "<friend_max>", JString.ValueOf(friendData_.FRIEND_MAX));
 			if(args != null) {
@@ -1844,12 +1843,12 @@ namespace system.form
 			g.SetColor(92, 50, 104);
 			g.DrawRect(x, y, w - 2, h - 2);
 			g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-			string str = KairoText.LT("<0>さん", SecureString.ToString(friend.name_));
+			string str = BririlinText.LT("<0>さん", SecureString.ToString(friend.name_));
 			g.DrawString(str, (float)(center), (float)(y + 4), 2);
-			str = KairoText.LT("ﾌﾟﾚｲ <0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60));
+			str = BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60));
 			g.DrawString(str, (float)(center), (float)(y + 20), 2);
 			g.SetColor(Graphics.GetColorOfRGB(85, 50, 16));
-			g.DrawStringBold(KairoText.LT("申請してみる"), (float)(center), (float)(y + 37), Graphics.GetColorOfRGB(255, 246, 222), 2);
+			g.DrawStringBold(BririlinText.LT("申請してみる"), (float)(center), (float)(y + 37), Graphics.GetColorOfRGB(255, 246, 222), 2);
 			resFriend_.seb[RESFRIEND_SEB_STUDENT].DrawFrame(g, x + 4, y + 50, resFriend_.img, 2);
 			resFriend_.seb[RESFRIEND_SEB_STUDENT].DrawFrame(g, x + 129, y + 50, resFriend_.img, 1);
 			resFriend_.seb[RESFRIEND_SEB_TRIAL].DrawFrame(g, x + 42, y - 11, resFriend_.img, 0);

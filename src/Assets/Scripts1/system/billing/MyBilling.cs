@@ -1,7 +1,7 @@
-using bririlin.unity.net;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.common.cfg;
+using kairo.unity.net;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.common.cfg;
 using system.billing.ui;
 using form;
 using main;

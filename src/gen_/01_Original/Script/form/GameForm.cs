@@ -10,8 +10,6 @@ namespace form
 	using game;
 	using main;
 	using java.io;
-	using ext.spclass;
-	using kairo.common.file;
 	using kairo.unity.graphics;
 	using kairo.unity.ui;
 	using UnityEngine;

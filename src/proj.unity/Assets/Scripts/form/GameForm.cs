@@ -1,12 +1,9 @@
 namespace form {
     using System;
-    using kairo.entity;
     using kairo.common.cfg;
     using kairo.unity.form;
     using kairo.unity.graph;
     using kairo.unity.graphics;
-    using kairo.unity.manager;
-    using kairo.unity.res;
     using kairo.unity.surface;
     using kairo.unity.ui;
     using kairo.unity.util;
@@ -14,8 +11,6 @@ namespace form {
     using java;
     using game;
     using java.util;
-    using kairo.anim;
-    using kairo.datastore;
     using data;
     using ext.util;
     using surface;

@@ -3,27 +3,21 @@ namespace form
 	using ext.util;
 	using kairo.common;
 	using kairo.common.cfg;
-	using kairo.unity.audio;
 	using kairo.unity.form;
 	using kairo.unity.native;
 	using kairo.unity.net;
 	using kairo.unity.ui;
 	using kairo.unity.util;
 	using main;
-	using shop;
-	using Stores;
 	using surface;
 	using java.lang;
 	using java.util;
 	using System.Linq;
 	using system;
-	using system.analysis;
 	using system.billing;
 	using system.billing.ui;
 	using system.form;
 	using system.install;
-	using system.mail;
-	using system.usercheck;
 	using lobi;
 	using System;
 	using UnityEngine;
@@ -242,7 +236,7 @@ namespace form
 								if (num == 13)
 								{
 									this.apdat_.ExecEvent(TYPE_FACILITY_LIST, null, string.Empty);
-									if (KairoPlugin.IsInstalledApplication(kairo.unity.system.KairoClub.PACKAGE_NAME))
+									if (BririlinPlugin.IsInstalledApplication(kairo.unity.system.KairoClub.PACKAGE_NAME))
 									{
 										this.apdat_.DeleteSubMenuNew(num);
 									}
@@ -251,7 +245,7 @@ namespace form
 								if (num == 14)
 								{
 									this.apdat_.ExecEvent(69, null, string.Empty);
-									if (KairoPlugin.IsInstalledApplication(kairo.unity.system.KairoClub.PACKAGE_NAME))
+									if (BririlinPlugin.IsInstalledApplication(kairo.unity.system.KairoClub.PACKAGE_NAME))
 									{
 										this.apdat_.DeleteSubMenuNew(num);
 									}

@@ -1,7 +1,7 @@
-using bririlin.unity.util;
-using bririlin.unity.ui;
+using kairo.unity.util;
+using kairo.unity.ui;
 using java.io;
-using bririlin.unity.net;
+using kairo.unity.net;
 
 namespace system.billing.ui
 {

@@ -4,20 +4,19 @@ using System;
 using java.io;
 using java.util ;
 
-using bririlin.unity.io;
-using bririlin.unity.ui;
-using bririlin.unity.ad;
-using bririlin.unity.form;
-using bririlin.unity.util;
-using bririlin.unity.surface;
-using bririlin.common.cfg;
+using kairo.unity.io;
+using kairo.unity.ui;
+using kairo.unity.ad;
+using kairo.unity.form;
+using kairo.unity.util;
+using kairo.unity.surface;
+using kairo.common.cfg;
 
 using main;
 using form;
 using data;
 using game;
 
-using surface.form2d;
 public class SurfaceManager : SurfaceManagerBase
 {
 

@@ -7,9 +7,9 @@ using data;
 using form;
 using main;
 using java.util;
-using bririlin.unity.ui;
-using bririlin.unity.form;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.form;
+using kairo.unity.surface;
 
 public class TouchEffect
 {

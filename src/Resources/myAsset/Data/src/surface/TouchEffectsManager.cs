@@ -2,10 +2,10 @@ namespace surface
 {
 
 using System;
-using bririlin.common.cfg;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.surface;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.surface;
 
 public class TouchEffectManager
 {

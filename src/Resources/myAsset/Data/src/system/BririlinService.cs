@@ -3,10 +3,10 @@ namespace system
 
 using java.lang;
 using main;
-using bririlin.unity.io;
-using bririlin.unity.form;
-using bririlin.unity.system;
-using bririlin.unity.util;
+using kairo.unity.io;
+using kairo.unity.form;
+using kairo.unity.system;
+using kairo.unity.util;
 
 using global::form;
 
@@ -83,9 +83,9 @@ public class BririlinService : BririlinBase
                }
             }
 
-			string packageName = bririlin.unity.ui.IApplication.GetCurrentApp().GetPackageName();
+			string packageName = kairo.unity.ui.IApplication.GetCurrentApp().GetPackageName();
 			
-		 	bririlin.unity.ui.Canvas.OpenBrowser("market://details?id="+
+		 	kairo.unity.ui.Canvas.OpenBrowser("market://details?id="+
 			                                  packageName+ "&referrer=utm_source%3Dappli%26utm_medium%3Dhouse_ad%26utm_content%3D" + packageName + "_lite%26utm_campaign%3Dbanner");
 		    fmgr.RemoveAllForms();
                         
@@ -155,9 +155,9 @@ public class BririlinService : BririlinBase
                       }
                       catch (System.Exception e)
                       {
-                          if (bririlin.common.cfg.Config.PRINT)
+                          if (kairo.common.cfg.Config.PRINT)
                           {
-                             bririlin.unity.util.Log.Info(e);
+                             kairo.unity.util.Log.Info(e);
                           }
                           autoProvision_ = false;
                       }

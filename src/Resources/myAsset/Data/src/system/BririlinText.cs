@@ -1,7 +1,7 @@
 namespace system
 {
 
-using bririlin.unity.util;
+using kairo.unity.util;
 using java.lang;
 using java.util;
 

@@ -4,7 +4,6 @@ using java.lang;
 using java.util;
 using kairo.unity.core;
 using UnityEngine;
-using util;
 
 namespace game
 {

@@ -5,6 +5,8 @@ using UnityEngine;
 
 using java.io;
 
+namespace game
+{
 /// 決算種別(表情報)
 public enum BalanceRecordType
 {
@@ -12,14 +14,15 @@ public enum BalanceRecordType
 	MetaseriaRent,     //!< メタセリア賃料(収入)
 	Sales,             //!< 売上(収入)
 	Advertisement,     //!< 店広告(収入)
-	StaffSalary,       //!< 従業員給料(費用)
+	Staff,             //!< 従業員給料(費用)
 	TaxOffice,         //!< 税務署・固定資産税(費用)
 	Payoff,            //!< 未払費用(費用)
 	ProductPurchase,   //!< 商品仕入(費用)
 	Maintenance,       //!< 店メンテ料(費用)
 	DepositIncome,     //!< 預り金(収入)
 	DepositRefund,     //!< 預り金返済(支払)
-	InterestDecrease	       //!< 価値減少
+	InterestDecrease,	       //!< 価値減少
+	Construction       //!< 建設費(費用)
 };
 
 /// 決算期間(表)
@@ -29,11 +32,9 @@ public enum BalanceRecordPeriod
 	Daily,   //!< 1日、
 	Weekly,  //!< 1週間、従業員給料は週
 	Monthly, //!< 1か月、月額は1ヶ月ごとに支払う
-	Annual	 //!< 1年、
+	Yearly	 //!< 1年、
 };
 
-namespace game
-{
 	public class BalanceRecordManager
 	{
 		private static BalanceRecordManager instance_;

@@ -1,11 +1,8 @@
 using game;
-using game.data;
-using libLocal;
+using data;
 using System;
 using UnityEngine;
-using MonsterLove.StateMachine;
 using num = System.Double;
-using util;
 
 namespace game
 {

@@ -449,7 +449,7 @@ namespace form {
 			rect = apdat_.TransormTopView(pt[0], pt[1] + 30 + yOffset);
 			rw = rect[0] - rx;
 			rh = rect[1] - ry;
-			return KairoMath.CheckHitPointRect (tx, ty, rx, ry, rw, rh);
+			return BririlinMath.CheckHitPointRect (tx, ty, rx, ry, rw, rh);
 		}
 		
 		

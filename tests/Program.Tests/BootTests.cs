@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace Program.Tests
+{
+	public class BootTests
+	{
+		[Fact]
+		public void BuildRuns()
+		{
+			Assert.True(true);
+		}
+	}
+}

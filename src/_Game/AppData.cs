@@ -671,7 +671,7 @@ namespace main
 					break;
 				}
 			}
-			Human h = new Human(map, orgIndex, charaIndex);
+			Human h = new Human(map, apdat_.save_.ints[15], charaIndex);
 			map.allHumans_.Add(h);
 			return h;
 		}

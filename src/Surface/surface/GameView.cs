@@ -109,6 +109,7 @@ namespace surface
         public const int ID_ARROW_UD = 0x25;
         public const int ID_ARROW_UD_PRESS = 0x26;
         public const int ID_BUTTON = 0x27;
+        public const int TOUCH_BUTTON = ID_BUTTON;
         public const int ID_SCROLL_TOP = 0x28;
         public const int ID_SCROLL_BOTTOM = 0x29;
         public const int ID_BUTTON_PRESS = 0x2a;

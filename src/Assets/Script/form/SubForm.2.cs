@@ -208,9 +208,9 @@ namespace form{
                 SubForm dialog = dialog_;
                 dialog_ = null;
 
-                if (dialog.result_ == BririlinMessageBox.D_RESULT_OK) {
+                if (dialog.result_ == 0) {
                     int coin = dialog.value1_;
-                    if (apdat_.PayCost(coin, CURRENCY_MILK)) {
+                    if (apdat_.PayCost(coin, main.AppData.CostPayer.Coin)) {
                         OnPaidCost(false);
                     }
                     return Pop();
@@ -223,16 +223,16 @@ namespace form{
                 OnPaidCost(true);
                 return Pop();
             }
-            if(currency == CURRENCY_MILK){
+            if(currency == main.AppData.CostPayer.Coin){
                 return Pop();
             }
-            if(currency == CURRENCY_COIN){
+            if(currency == main.AppData.CostPayer.Money){
                 int coin = apdat_.GetMoneyProxyCoin(cost);
                 dialog_ = MakeDialog(LT("", coin), LT("", coin), 0, "メッセージ");
                 dialog_.value1_ = coin;
                 return Push(dialog_);
             }
-            if(currency == CURRENCY_POINT){
+            if(currency == main.AppData.CostPayer.Point){
                 int coin = apdat_.GetPointProxyCoin(cost);
                 dialog_ = MakeDialog(LT("", coin), LT("", coin), 0, "メッセージ");
                 dialog_.value1_ = coin;

@@ -234,5 +234,31 @@ namespace form
             return tmpStack_.Pop();
         }
 
+
+		private bool capturing_;
+
+		public bool IsCapturing() { return capturing_; }
+
+		/// <summary>form の下に next を積む(init なら初期化する)</summary>
+		public bool Push(FormBase form, FormBase next, bool init) {
+			int index = formStack_.IndexOf(form);
+			formStack_.InsertElementAt(next, index < 0 ? formStack_.Size() : index);
+			if (init) {
+				next.Init();
+			}
+			return true;
+		}
+
+		/// <summary>画面写真(代役では撮れないので空の一覧を渡す)</summary>
+		public void Capture(surface.GameView view, string[] tables, System.Action<string[]> captured, bool showTexts = false) {
+			capturing_ = true;
+			try {
+				if (captured != null) {
+					captured(new string[0]);
+				}
+			} finally {
+				capturing_ = false;
+			}
+		}
 	}
 }

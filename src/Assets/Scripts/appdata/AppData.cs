@@ -288,7 +288,7 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <returns>The money.</returns>
 	/// <param name="sub">Sub.</param>
 	public long SubMoney(long sub, bool records = true) {
-		sysSave_.lngs[9] = Clamp(sysSave_.lngs[9] + sub, long.MinValue, long.MaxValue);
+		sysSave_.lngs[9] = Clamp(sysSave_.lngs[9] - sub, long.MinValue, long.MaxValue);
 		if (records) {
 			game.BalanceRecordManager records_ = game.BalanceRecordManager.GetInstance();
 			records_.AddExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Construction, sub);
@@ -343,7 +343,7 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <returns>The point.</returns>
 	/// <param name="sub">Sub.</param>
 	public int SubPoint(int sub) {
-		sysSave_.ints[22] = Clamp(sysSave_.ints[22] + sub, 0, 9999);
+		sysSave_.ints[22] = Clamp(sysSave_.ints[22] - sub, 0, 9999);
 		var fm = FormManager.GetInstance();
 		if (fm.GetTopForm() != frmGame_) {
 			frmGame_.ResetOffscreen();
@@ -380,7 +380,7 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// </summary>
 	/// <returns>The coin.</returns>
 	public int SubCoin(int sub) {
-		sysSave_.ints[16] = Clamp(sysSave_.ints[16] + sub, 0, 9999);
+		sysSave_.ints[16] = Clamp(sysSave_.ints[16] - sub, 0, 9999);
 		var fm = FormManager.GetInstance();
 		if (fm.GetTopForm() != frmGame_) {
 			frmGame_.ResetOffscreen();
@@ -422,9 +422,9 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 			apdat_.ExecNotEnoughEvent(currency);
 			return false;
 		}
-		if (currency == 0) {SubPoint(-cost); return true;}
-		if (currency == 1) {SubMoney(-cost, false); return true;}
-		if (currency == 2) {SubCoin(-cost); return true;}
+		if (currency == 0) {SubPoint(cost); return true;}
+		if (currency == 1) {SubMoney(cost, false); return true;}
+		if (currency == 2) {SubCoin(cost); return true;}
 		return false;
 	}
 	
@@ -583,7 +583,7 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 			frmGame_.ResetOffscreen();
 			fm.DrawAllForms();
 		}
-		return save_.ints[16];
+		return sysSave_.ints[16];
 	}
 
 	/// <summary>
@@ -592,13 +592,13 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <returns>The ticket.</returns>
 	/// <param name="sub">Sub.</param>
 	public long SubTicket(int sub) {
-		save_.ints[16] = Clamp(save_.ints[16] + sub, 0, RESCOM_SEB_NUM18);
+		sysSave_.ints[16] = Clamp(sysSave_.ints[16] - sub, 0, RESCOM_SEB_NUM18);
 		var fm = FormManager.GetInstance();
 		if (fm.GetTopForm() != frmGame_) {
 			frmGame_.ResetOffscreen();
 			fm.DrawAllForms();
 		}
-		return save_.ints[16];
+		return sysSave_.ints[16];
 	}
 	/// <summary>
 	/// Draws the command.

@@ -69,7 +69,8 @@ namespace ext.util {
 			Delay,
 			SeasonEvent,
 			FindSeasonEvent,
-			PlayedMapNum
+			PlayedMapNum,
+			ResearchEndNum,	// 研究完了時に実行するイベントのID
 		}
 
 		public const int COMPARA_OVER_UP = 0;

@@ -1,0 +1,198 @@
+// 代役 (stand-in): kairo フレームワークの FormManagerBase。フォームのスタックを持ち、毎フレームの更新 (Execute) と描画 (OnDraw) を回す。
+// 更新: 入力の配信 → PreUpdate → 最前面のフォームの Update → Updated。
+// 描画: PreDraw → サーフェイス (GameView が Draw(g) を呼ぶ) → Drawn。フォームは下から順にすべて描く。
+using java.util;
+using kairo.unity.surface;
+using kairo.unity.ui;
+
+namespace kairo.unity.form
+{
+	public class FormManagerBase
+	{
+		protected Vector<FormBase> formStack_ = new Vector<FormBase>();
+		/** 今処理 (描画) しているフォーム */
+		protected FormBase currentForm_;
+		/** 次の描画で全フォームを描き直す要求 */
+		protected bool drawall_;
+		private bool pause_;
+
+		// ---- スタック ----
+		public FormBase GetTopForm()
+		{
+			if (formStack_.Size() == 0) {
+				return null;
+			}
+			return formStack_.LastElement();
+		}
+
+		public FormBase GetCurrentForm()
+		{
+			return currentForm_;
+		}
+
+		public FormBase GetForm(int index)
+		{
+			return formStack_.ElementAt(index);
+		}
+
+		public int GetFormsNum()
+		{
+			return formStack_.Size();
+		}
+
+		public int GetFormIndex(FormBase form)
+		{
+			return formStack_.IndexOf(form);
+		}
+
+		public bool Push(FormBase form)
+		{
+			formStack_.Add(form);
+			form.alive_ = true;
+			form.Init();
+			if (GetTopForm() == form) {
+				form.ApplySoftLabel();
+			}
+			return true;
+		}
+
+		/** 最前面を外す */
+		public bool Pop()
+		{
+			return Pop(GetTopForm());
+		}
+
+		/** form を外し (Finish が true のとき)、最前面に戻ったフォームを Resume する */
+		public bool Pop(FormBase form)
+		{
+			if (form == null || !formStack_.Contains(form)) {
+				return false;
+			}
+			bool top = GetTopForm() == form;
+			if (!form.Finish()) {
+				return false;
+			}
+			formStack_.Remove(form);
+			form.alive_ = false;
+			if (top && GetTopForm() != null) {
+				GetTopForm().Resume();
+			}
+			return true;
+		}
+
+		/** スタックを空にしてから form だけを積む */
+		public bool ChangeCurrentForm(FormBase form)
+		{
+			RemoveAllForms();
+			return Push(form);
+		}
+
+		public bool RemoveAllForms()
+		{
+			while (formStack_.Size() > 0) {
+				FormBase form = formStack_.LastElement();
+				form.Finish();
+				formStack_.Remove(form);
+				form.alive_ = false;
+			}
+			currentForm_ = null;
+			return true;
+		}
+
+		public void SetPause(bool pause)
+		{
+			pause_ = pause;
+		}
+
+		public bool IsPause()
+		{
+			return pause_;
+		}
+
+		/** 次の描画で全フォームを描き直す */
+		public void DrawAllForms()
+		{
+			drawall_ = true;
+		}
+
+		// ---- 更新 ----
+		/** 1 フレームの更新 */
+		public void Execute()
+		{
+			Canvas.GetInstance().ProcessInput();
+			PreUpdate();
+			FormBase top = GetTopForm();
+			if (top != null) {
+				currentForm_ = top;
+				try {
+					top.Update();
+				} finally {
+					currentForm_ = null;
+				}
+			}
+			Updated();
+		}
+
+		protected virtual void PreUpdate()
+		{
+		}
+
+		protected virtual void Updated()
+		{
+		}
+
+		/** アプリの復帰 */
+		public virtual void Resume()
+		{
+			FormBase top = GetTopForm();
+			if (top != null) {
+				top.Resume();
+			}
+		}
+
+		// ---- 描画 ----
+		/** 1 フレームの描画 */
+		public void OnDraw()
+		{
+			Canvas canvas = Canvas.GetInstance();
+			Graphics g = canvas.GetGraphics();
+			Graphics.ClearDrawnStrings();
+			PreDraw();
+			try {
+				canvas.DrawBackground(g);
+				Offscreen.RenderAll();
+				SurfaceManagerBase sm = canvas.GetSurfaceManager();
+				if (sm != null) {
+					sm.Draw(g);
+				} else {
+					Draw(g);
+				}
+			} finally {
+				drawall_ = false;
+			}
+			Drawn();
+		}
+
+		/** スタックのフォームを下から順に描く */
+		public void Draw(Graphics g)
+		{
+			FormBase[] forms = formStack_.ToArray();
+			try {
+				foreach (FormBase form in forms) {
+					currentForm_ = form;
+					form.Draw(g);
+				}
+			} finally {
+				currentForm_ = null;
+			}
+		}
+
+		protected virtual void PreDraw()
+		{
+		}
+
+		protected virtual void Drawn()
+		{
+		}
+	}
+}

@@ -1,0 +1,83 @@
+// 代役 (stand-in): kairo フレームワークの TouchOption。タッチコンポーネントの付加情報 (フラグ, 拡張パラメータ, 判定マージン, キー, ドラッグ設定)。
+// flag の意味は呼び出し側 (GameView) が決める (16 マーカー, 32 画面外可, 64 作らない, 128 枠, 256 点滅, 512 余白, 2048 押下表示 …)。
+// ここで使うのは 2 (無効: 表示のみで当たり判定しない) と 8 (押下中の判定に含めない)。
+namespace kairo.unity.surface
+{
+	public class TouchOption
+	{
+		public int flag;
+		public int[] args;
+		public int[] margin;
+		public int[] keys;
+		public int[] extendValues;
+		public int collisionBits;
+		/** セル単位ドラッグの範囲 {x, y, w, h, 横のセル数, 縦のセル数, ...} */
+		public int[] dragCell;
+		/** 縦ドラッグの 1 セルあたりの高さ */
+		public float dragGridH;
+		/** 自由ドラッグの方向 (1: 動かせる) */
+		internal int dragX_;
+		internal int dragY_;
+
+		public static TouchOption Create()
+		{
+			return new TouchOption();
+		}
+
+		public static TouchOption Create(int flag)
+		{
+			TouchOption opt = new TouchOption();
+			opt.flag = flag;
+			return opt;
+		}
+
+		public static TouchOption Create(int[] args)
+		{
+			TouchOption opt = new TouchOption();
+			opt.args = args;
+			return opt;
+		}
+
+		/** 自由ドラッグ (dx, dy を通知)。dragX, dragY: その方向へ動かせるなら 1 */
+		public static TouchOption Drag(int dragX, int dragY)
+		{
+			TouchOption opt = new TouchOption();
+			opt.dragX_ = dragX;
+			opt.dragY_ = dragY;
+			return opt;
+		}
+
+		/** セル単位ドラッグ: (x, y, w, h) の範囲を cells 個に分けた位置を dx (w>0) / dy (h>0) で通知 */
+		public static TouchOption Drag(int x, int y, int w, int h, int cells)
+		{
+			TouchOption opt = new TouchOption();
+			opt.dragCell = new int[] { x, y, w, h, w > 0 ? cells : 0, h > 0 ? cells : 0 };
+			return opt;
+		}
+
+		public TouchOption Flag(int flag)
+		{
+			this.flag = flag;
+			return this;
+		}
+
+		/** 判定の拡張 (上, 下, 右, 左) */
+		public TouchOption Margin(int top, int bottom, int right, int left)
+		{
+			margin = new int[] { left, right, top, bottom };
+			return this;
+		}
+
+		public TouchOption Keys(params int[] keys)
+		{
+			this.keys = keys;
+			return this;
+		}
+
+		public TouchOption ExtendValues(params int[] values)
+		{
+			extendValues = values;
+			return this;
+		}
+	}
+}

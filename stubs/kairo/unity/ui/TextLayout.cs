@@ -1,0 +1,271 @@
+// 代役 (stand-in): kairo フレームワークの TextLayout。固定字幅 (Font) で文字列を箱の幅で折り返し、
+// 一文字ずつ現れる表示 (速さ: 100 フレームあたりの文字数) を進める。描いた行は Graphics が記録する。
+// "<pic=名前>" は AddPictograph で登録した絵文字 1 文字分として扱う。
+using System.Collections.Generic;
+
+namespace kairo.unity.ui
+{
+	public class TextLayout
+	{
+		private static Dictionary<string, object[]> pictographs_ = new Dictionary<string, object[]>();
+		private static bool renderRectVisible_;
+
+		private string text_ = "";
+		private float width_ = -1;
+		private float height_ = -1;
+		private int anchor_ = Graphics.LEFT | Graphics.TOP;
+		private int color_;
+		private int fontSize_ = Font.DEFAULT_SIZE;
+		private int lineSpace_;
+		private int speed_ = 200;
+		private float graphicsScale_ = 100f;
+		/** 表示済みの文字数 (100 倍) */
+		private int shown_;
+		private List<string> lines_ = new List<string>();
+		private int length_;
+
+		public TextLayout()
+		{
+		}
+
+		public TextLayout(bool autoBreak, bool pictograph)
+		{
+		}
+
+		/** 絵文字を登録する: key は "<pic=key>" の名前 */
+		public static void AddPictograph(string key, Seb seb, int frame, int layer, int offsetX, int offsetY, int spacing)
+		{
+			pictographs_[key] = new object[] { seb, frame, layer, offsetX, offsetY, spacing };
+		}
+
+		public static bool GetRenderRectVisible()
+		{
+			return renderRectVisible_;
+		}
+
+		public static void SetRenderRectVisible(bool visible)
+		{
+			renderRectVisible_ = visible;
+		}
+
+		// ---- 設定 ----
+		public void SetText(string text)
+		{
+			text_ = text == null ? "" : text;
+			shown_ = 0;
+			Layout();
+		}
+
+		public string GetText()
+		{
+			return text_;
+		}
+
+		public void SetSize(float width, float height)
+		{
+			width_ = width;
+			height_ = height;
+			Layout();
+		}
+
+		public void SetAnchor(int anchor)
+		{
+			anchor_ = anchor;
+		}
+
+		public void SetColor(int color)
+		{
+			color_ = color;
+		}
+
+		public void SetFontSize(int size)
+		{
+			fontSize_ = size;
+			Layout();
+		}
+
+		public void SetLineSpace(int space)
+		{
+			lineSpace_ = space;
+		}
+
+		public void SetSpeed(int speed)
+		{
+			speed_ = speed;
+		}
+
+		public int GetSpeed()
+		{
+			return speed_;
+		}
+
+		public void SetGraphicsScale(float scale)
+		{
+			graphicsScale_ = scale;
+		}
+
+		/** 折り返した全体の高さ */
+		public int GetHeight()
+		{
+			return lines_.Count * (fontSize_ + lineSpace_) - (lines_.Count > 0 ? lineSpace_ : 0);
+		}
+
+		// ---- 表示の進み ----
+		public void Frame()
+		{
+			if (shown_ < length_ * 100) {
+				shown_ += speed_;
+			}
+		}
+
+		/** 全部表示し終えたか */
+		public bool IsEnd()
+		{
+			return shown_ >= length_ * 100;
+		}
+
+		/** すぐ全部表示する */
+		public void Flush()
+		{
+			shown_ = length_ * 100;
+		}
+
+		/** 表示を最初からにする */
+		public void Reset()
+		{
+			shown_ = 0;
+		}
+
+		// ---- 描画 ----
+		public void Draw(Graphics g, float x, float y)
+		{
+			DrawLines(g, lines_, x, y, width_, height_, color_, fontSize_, lineSpace_, anchor_, shown_ / 100);
+		}
+
+		/** 箱 (w, h) の中に折り返して一度に描く。w が負なら折り返さない */
+		public static void Draw(Graphics g, string str, float x, float y, float w, float h, int color, int lineSpace, int anchor)
+		{
+			int size = g.GetFont().GetSize();
+			List<string> lines = Break(str, w, size);
+			DrawLines(g, lines, x, y, w, h, color, size, lineSpace, anchor, int.MaxValue);
+		}
+
+		/** 点 (x, y) にアンカーを合わせて描く */
+		public static void Draw(Graphics g, string str, float x, float y, int color, int anchor)
+		{
+			Draw(g, str, x, y, -1, -1, color, 0, anchor);
+		}
+
+		private static void DrawLines(Graphics g, List<string> lines, float x, float y, float w, float h, int color, int size, int lineSpace, int anchor, int chars)
+		{
+			Font font = new Font();
+			font.SetSize(size);
+			int total = lines.Count * (size + lineSpace) - (lines.Count > 0 ? lineSpace : 0);
+			float top = y;
+			if (h >= 0) {
+				if ((anchor & Graphics.VCENTER) != 0) {
+					top = y + (h - total) / 2;
+				} else if ((anchor & Graphics.BOTTOM) != 0) {
+					top = y + h - total;
+				}
+			} else if ((anchor & Graphics.VCENTER) != 0) {
+				top = y - total / 2;
+			} else if ((anchor & Graphics.BOTTOM) != 0) {
+				top = y - total;
+			}
+			int old = g.GetColor();
+			g.SetColor(color);
+			g.PushFont(size);
+			for (int i = 0; i < lines.Count && chars > 0; i++) {
+				string line = lines[i];
+				if (CharCount(line) > chars) {
+					line = Cut(line, chars);
+				}
+				chars -= CharCount(lines[i]);
+				float lw = font.StringWidthF(lines[i]);
+				float left = x;
+				if (w >= 0) {
+					if ((anchor & Graphics.HCENTER) != 0) {
+						left = x + (w - lw) / 2;
+					} else if ((anchor & Graphics.RIGHT) != 0) {
+						left = x + w - lw;
+					}
+				} else if ((anchor & Graphics.HCENTER) != 0) {
+					left = x - lw / 2;
+				} else if ((anchor & Graphics.RIGHT) != 0) {
+					left = x - lw;
+				}
+				g.DrawString(line, left, top + i * (size + lineSpace));
+			}
+			g.PopFont();
+			g.SetColor(old);
+		}
+
+		private void Layout()
+		{
+			lines_ = Break(text_, width_, fontSize_);
+			length_ = 0;
+			foreach (string l in lines_) {
+				length_ += CharCount(l);
+			}
+		}
+
+		/** 改行と箱の幅で行に分ける (絵文字は 1 文字分) */
+		private static List<string> Break(string text, float width, int size)
+		{
+			Font font = new Font();
+			font.SetSize(size);
+			List<string> lines = new List<string>();
+			foreach (string para in (text == null ? "" : text).Replace("<br>", "\n").Split('\n')) {
+				System.Text.StringBuilder line = new System.Text.StringBuilder();
+				float w = 0;
+				int i = 0;
+				while (i < para.Length) {
+					string unit = Unit(para, i);
+					float uw = unit.Length > 1 ? size : font.CharWidth(unit[0]);
+					if (width >= 0 && w + uw > width && line.Length > 0) {
+						lines.Add(line.ToString());
+						line.Clear();
+						w = 0;
+					}
+					line.Append(unit);
+					w += uw;
+					i += unit.Length;
+				}
+				lines.Add(line.ToString());
+			}
+			return lines;
+		}
+
+		/** i から始まる 1 文字 (絵文字のタグはまとめて 1 つ) */
+		private static string Unit(string s, int i)
+		{
+			if (s[i] == '<' && string.CompareOrdinal(s, i, "<pic=", 0, 5) == 0) {
+				int end = s.IndexOf('>', i);
+				if (end > 0) {
+					return s.Substring(i, end - i + 1);
+				}
+			}
+			return s.Substring(i, 1);
+		}
+
+		private static int CharCount(string s)
+		{
+			int n = 0;
+			for (int i = 0; i < s.Length; i += Unit(s, i).Length) {
+				n++;
+			}
+			return n;
+		}
+
+		private static string Cut(string s, int chars)
+		{
+			int i = 0;
+			while (i < s.Length && chars > 0) {
+				i += Unit(s, i).Length;
+				chars--;
+			}
+			return s.Substring(0, i);
+		}
+	}
+}

@@ -269,7 +269,7 @@ namespace form
 
 		private SubForm MakeInvestUnlockDialog(ResearchData research)
 		{
-			return this.MakeDialog("ロックを解除しますか?", "[c" + research.unlockCost_ + "]" + MyFormBase.LT("解除"), 0, "メッセージ");
+			return MakeDialog("ロックを解除しますか?", "[c" + research.unlockCost_ + "]" + MyFormBase.LT("解除"), 0, "メッセージ");
 		}
 
 		private void UnlockResearch()
@@ -294,7 +294,7 @@ namespace form
 				this.scrollList_.SetElementsNum(this.ary2_.Size());
 				this.scrollList_.SetElementsMaxNum(this.ary2_.Size());
 				this.scrollList_.ResetScroll();
-				base.Push(this.CreateMessageBox(MyFormBase.LT("#<0> <1> ロック解除!\n研究できるようになりました", researchData.number_ + "\t" + researchData.name_)));
+				base.Push(CreateMessageBox(MyFormBase.LT("#<0> <1> ロック解除!\n研究できるようになりました", researchData.number_ + "\t" + researchData.name_)));
 			}
 			else
 			{
@@ -463,7 +463,7 @@ namespace form
 						}
 					}
 					int num5 = this.apdat_.save_.ints[18];
-					this.apdat_.Push(this.CreateTownDevelopComplete(num2, num3, num4, num5));
+					this.apdat_.Push(CreateTownDevelopComplete(num2, num3, num4, num5));
 					int num6 = researchData_.bonusValues_[2];
 					if (num6 != -1)
 					{
@@ -477,7 +477,7 @@ namespace form
 					this.apdat_.AddRoutePoint(num4);
 					if (num != -1)
 					{
-						this.apdat_.Push(this.MakeGetEvent(5, num, 1, false));
+						this.apdat_.Push(MakeGetEvent(5, num, 1, false));
 					}
 				}
 				MailManager.RemoveMail(mail);
@@ -666,7 +666,7 @@ namespace form
 
 		private void DrawTargetCustomerAutoSelectButton(kairo.unity.ui.Graphics g, int x, int y)
 		{
-			this.DrawButtonBase(g, x, y, 94);
+			DrawButtonBase(g, x, y, 94);
 			this.apdat_.resCom_.DrawSeb(g, (float)(x + 3), (float)(y + 5), TYPE_MAP_LOAD);
 			this.apdat_.DrawNumImage(g, 5L, 26, x + 21, y + 11, 4, false, SHOP_SELECT_MENU_SIZE);
 			g.SetColor(AppData.ColorBlack);

@@ -449,7 +449,7 @@ namespace game
 							addX, 10,  //回転軸補正x, y
 							0, fukidashi.imageId_ * 10, //graph pos x, y
 							addX, 10,  //描画幅x, y
-							0xff, -1); // alpha
+							0, 0xff, -1); // alpha
 				} else {
 					// SEB版吹き出し描画
 					int frame = fukidashi.frame_;

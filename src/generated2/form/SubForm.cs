@@ -475,7 +475,7 @@ namespace form
             py1_ = 114;
             if (value3_ > 0)
             {
-                DrawMapLevelUpBonusBox(g, MyFormBase.LT("", value3_), px1_, py1_);
+                DrawMapLevelUpBonusBox(g, MyFormBase.LT("", value3_), px1_, py1_, false);
                 py1_ += 24;
             }
             DrawMapLevelUpBonusBox(g, MyFormBase.LT("", 5), px1_, py1_, true);

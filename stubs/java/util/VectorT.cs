@@ -5,18 +5,19 @@ using System.Collections.Generic;
 
 namespace java.util {
 	public class Vector<T> : IEnumerable<T> {
-		private List<T> list_;
+		// 要素は object として持つ (呼び出し側は List を List<object> として並べ替える)
+		private List<object> list_;
 
 		public Vector() {
-			list_ = new List<T>();
+			list_ = new List<object>();
 		}
 
 		public Vector(int initialCapacity) {
-			list_ = new List<T>(initialCapacity);
+			list_ = new List<object>(initialCapacity);
 		}
 
 		// 中身の List (並べ替えなどに直接使われる)
-		public List<T> List {
+		public List<object> List {
 			get { return list_; }
 		}
 
@@ -41,7 +42,7 @@ namespace java.util {
 		}
 
 		public T ElementAt(int index) {
-			lock (list_) { return list_[index]; }
+			lock (list_) { return (T)list_[index]; }
 		}
 
 		public void SetElementAt(T e, int index) {
@@ -49,11 +50,11 @@ namespace java.util {
 		}
 
 		public T FirstElement() {
-			lock (list_) { return list_[0]; }
+			lock (list_) { return (T)list_[0]; }
 		}
 
 		public T LastElement() {
-			lock (list_) { return list_[list_.Count - 1]; }
+			lock (list_) { return (T)list_[list_.Count - 1]; }
 		}
 
 		public bool Contains(T e) {
@@ -87,15 +88,17 @@ namespace java.util {
 		}
 
 		public void CopyInto(T[] anArray) {
-			lock (list_) { list_.CopyTo(anArray); }
+			lock (list_) { for (int i = 0; i < list_.Count; i++) { anArray[i] = (T)list_[i]; } }
 		}
 
 		public T[] ToArray() {
-			lock (list_) { return list_.ToArray(); }
+			lock (list_) { T[] ary = new T[list_.Count]; CopyInto(ary); return ary; }
 		}
 
 		public IEnumerator<T> GetEnumerator() {
-			return list_.GetEnumerator();
+			foreach (object e in list_) {
+				yield return (T)e;
+			}
 		}
 
 		IEnumerator IEnumerable.GetEnumerator() {

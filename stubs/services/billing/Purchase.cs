@@ -14,10 +14,6 @@ public class Purchase {
 	public string GetOrderId() {
 		return orderId_;
 	}
-
-	public string GetProductId() {
-		return productId_;
-	}
 }
 
 }

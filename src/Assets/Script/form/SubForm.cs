@@ -447,7 +447,7 @@ namespace form
 						new int[] {
 										Color(189, 189, 189, 255), Color(231, 231, 231, 255)
 									});
-			DrawCarParams(g, x3 + 2, y3 + 3, cm);
+			DrawCarParams(g, x3 + 2, y3 + 3, cm, 0);
 
 			//================================
 			// 右の選択肢【決定】

@@ -700,7 +700,7 @@ namespace form
                 }
                 if (select_ == 5) {
                     this.apdat_.ExecEvent(97);
-                    dialog_ = this.MakeDialog(LT("<0>を\n解雇しますか?", this.researcher_.GetCharacter().name_), ButtonHaiIIe, 0, "確認");
+                    dialog_ = MakeDialog(LT("<0>を\n解雇しますか?", this.researcher_.GetCharacter().name_), ButtonHaiIIe, 0, "確認");
                     dialog_.dialogId_ = 93;
                     return Push(dialog_);
                 }

@@ -109,9 +109,9 @@ namespace form {
                 apdat_.imgOffScreen_.Dispose();
                 apdat_.imgOffScreen_ = null;
             }
-            if (this.offscreen_ != null) {
-                this.offscreen_.Dispose();
-                this.offscreen_ = null;
+            if (offscreen_ != null) {
+                offscreen_.Dispose();
+                offscreen_ = null;
             }
         }
 

@@ -51,6 +51,10 @@ namespace form
 		public SubForm dialog_;
 		/// <summary>フォームの結果(ダイアログの選択など)</summary>
 		public int result_;
+		/// <summary>Push(form, method) の呼び返し</summary>
+		public delegate void PopMethod(int result);
+		private FormBase pushedForm_;
+		private PopMethod popMethod_;
 
 		public MyFormBase(int id) : base(id)
 		{
@@ -62,41 +66,19 @@ namespace form
 		}
 
 		//-----------------------------------------------------------------
-		// 上書きするもの
+		// 上書きするもの (Init/Update/Draw/Finish/CheckMainWindow/OnTouchEvent は FormBase の既定のまま)
 		//-----------------------------------------------------------------
-		public override bool Init()
-		{
-			return true;
-		}
-
-		public override bool Update()
-		{
-			return true;
-		}
-
-		public override void Draw(Graphics g)
-		{
-		}
-
+		/// <summary>積んだフォームが閉じていれば、その結果で呼び返す</summary>
 		public override bool Resume()
 		{
+			if (popMethod_ != null && !pushedForm_.IsAlive())
+			{
+				PopMethod method = popMethod_;
+				popMethod_ = null;
+				MyFormBase pushed = pushedForm_ as MyFormBase;
+				method(pushed == null ? 0 : pushed.result_);
+			}
 			return base.Resume();
-		}
-
-		public override bool Finish()
-		{
-			return true;
-		}
-
-		public override bool CheckMainWindow()
-		{
-			return false;
-		}
-
-		/// <summary>false を返すと GameView はその触れ方を処理しない</summary>
-		public virtual bool OnTouchEvent(TouchEvent e)
-		{
-			return true;
 		}
 
 		/// <summary>既定: 種類 0x10000 は「キー n をクリック」</summary>
@@ -133,16 +115,30 @@ namespace form
 			return Push(dialog_);
 		}
 
-		/// <summary>自分を閉じる(result_ はそのまま)</summary>
-		public bool Pop()
-		{
-			return formMan_.Pop(this);
-		}
-
+		/// <summary>結果を付けて自分を閉じる</summary>
 		public bool Pop(int result)
 		{
 			result_ = result;
 			return Pop();
+		}
+
+		/// <summary>form を積み、閉じたときに結果で method を呼ぶ</summary>
+		public bool Push(FormBase form, PopMethod method)
+		{
+			pushedForm_ = form;
+			popMethod_ = method;
+			return Push(form);
+		}
+
+		/// <summary>ソフトキーを softLabels_ の番号で付ける(-1 はなし)</summary>
+		public void SetSoftLabel(int left, int right, int left2 = -1, int right2 = -1)
+		{
+			SetSoftLabel(SoftLabel(left), SoftLabel(right), SoftLabel(left2), SoftLabel(right2));
+		}
+
+		private static string SoftLabel(int index)
+		{
+			return index < 0 ? null : AppData.softLabels_[index];
 		}
 
 		public SubForm MakeDialog(string text, string buttons, int defaultSelect, string title)
@@ -218,6 +214,11 @@ namespace form
 				s = "0" + s;
 			}
 			return s;
+		}
+
+		public static int Color(int r, int g, int b)
+		{
+			return Graphics.GetColorOfRGB(r, g, b);
 		}
 
 		public static int Color(int r, int g, int b, int a)

@@ -215,6 +215,9 @@ public partial class SubForm : MyFormBase, JRunnable{
 		"フロアを広げて\n施設を建てられる場所を増やします",
 	};
 	public static readonly string[] FACILITY_LIST_TITLES = {"施設一覧", "施設の相性"};
+	public const string BUILD_DEVELOP_START_MESSAGE = "施設の研究を開始しました！";
+	public const string TRAIN_DEVELOP_START_MESSAGE = "車両の開発を開始しました！";
+	public const string TOWN_DEVELOP_START_MESSAGE = "街の開発を開始しました！";
 	public static readonly string INVEST_CHECK_TIMING_TEXT = "研究の結果は\n毎月はじめに届きます";
 	public static readonly string[] PERIOD_NAMES = {"今日", "今日", "今月", "今年"};
 	public static readonly string[] BALANCE_RECORD_NAMES = {
@@ -330,7 +333,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public string[][][] textTables_;
 	public TextLayout textLay_;
 	public ScrollList scrollList_;
-	public Offscreen offscreen_;
+	public Image offscreen_;
 
 	// ダイアログ
 	public int dialogId_;
@@ -423,6 +426,14 @@ public partial class SubForm : MyFormBase, JRunnable{
 	//-------------------------------------------------------------------------
 	public bool CheckUsable(){
 		return FormManager.GetInstance().GetFormIndex(this) >= 0;
+	}
+
+	/// <summary>指定の種類のサブフォームが一番上になるまで、上のサブフォームを閉じる</summary>
+	private void BackTo(int type){
+		FormManager formMan = FormManager.GetInstance();
+		for(SubForm top = formMan.GetTopForm() as SubForm; top != null && top.type_ != type; top = formMan.GetTopForm() as SubForm){
+			formMan.Pop(top);
+		}
 	}
 
 	/// <summary>タッチ値 (種類 | 値)</summary>

@@ -492,6 +492,8 @@ public partial class AppData {
 			save_.ints[SAVEI_GAME_MODE] = firstGame ? DEF_GAMEMODE_SHINKIGIZI : 0;
 			save_.ints[SAVEI_POP] = md.population_;
 			save_.strs[SAVES_NAME] = md.stationName_;
+			save_.ints[SAVEI_MONTH] = 3;		// 4月から
+			save_.ints[9] = GetSeason();
 			map_ = new Map();
 			map_.Create(md);
 			sysSave_.ints[SYSSAVEI_TUTORIAL] = firstGame ? 1 : 0;
@@ -578,11 +580,14 @@ public partial class AppData {
 		DrawHorizontalMeter(g, resCom2_, sebId, x, y, rate);
 	}
 
-	/// <summary>横メーター: フレーム0 = 枠, フレーム1 = 中身(rate% の幅だけ描く)</summary>
+	/// <summary>横メーター: 最後のフレーム = 中身(rate% の幅だけ描く), それより前のフレーム0 = 枠</summary>
 	public void DrawHorizontalMeter(Graphics g, ResourceManager res, int sebId, int x, int y, int rate) {
 		rate = Clamp(rate, 0, 100);
-		res.DrawSeb(g, x, y, sebId, 0);
-		foreach (int[] sp in res.seb[sebId].GetSprites(1)) {
+		int bar = res.seb[sebId].GetMaxFrame() - 1;
+		if (bar > 0) {
+			res.DrawSeb(g, x, y, sebId, 0);
+		}
+		foreach (int[] sp in res.seb[sebId].GetSprites(bar)) {
 			if (sp[1] < 0) continue;
 			g.DrawImage(res.img[sp[1]], x + sp[6], y + sp[7], sp[2], sp[3], sp[4] * rate / 100, sp[5]);
 		}
@@ -600,6 +605,10 @@ public partial class AppData {
 	}
 
 	public static int ClampMin(int value, int min) {
+		return value < min ? min : value;
+	}
+
+	public static float ClampMin(float value, float min) {
 		return value < min ? min : value;
 	}
 

@@ -149,6 +149,10 @@ namespace game {
 			if (platform == null) {
 				return;
 			}
+			if (map.allHumans_.Size() >= Human.NUM_MAX * 2 && flag == 0) {
+				// 人が多すぎるときは姿を出さない
+				return;
+			}
 			Human human = charaIndex == -1 ? apdat_.CreateHuman(map) : apdat_.CreateHuman(map, charaIndex);
 			if (human == null) {
 				return;

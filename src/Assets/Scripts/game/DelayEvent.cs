@@ -1,7 +1,7 @@
 using java.io;
 using kairo.unity.util;
 
-namespace main {
+namespace game {
 	/// <summary>
 	/// ディレイイベント。スクリプトの Delay 命令で止めた続きを、wait_ フレーム後に GameForm が実行する。
 	/// </summary>

@@ -133,6 +133,11 @@ namespace game
 			switch (state_)
 			{
 			case STATE_STOP:
+				// もう止まれない階の呼び出しは捨てる
+				while (!requests_.IsEmpty() && !Serves(requests_.FirstElement()))
+				{
+					requests_.RemoveElementAt(0);
+				}
 				if (requests_.IsEmpty())
 				{
 					break;

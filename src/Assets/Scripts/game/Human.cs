@@ -127,6 +127,9 @@ namespace game {
 			map_ = map;
 			id_ = id;
 			characterIndex_ = charaIndex;
+			if (GetCharacter().generation_ == Character.GENERATION_SPECIAL) {
+				flag_ |= FLAG_VIP;
+			}
 			int draw = apdat_.sysSave_.ints[33];
 			int limit = draw == 0 ? 100 : (draw == 1 ? 50 : 30);
 			if (!Lib.Hits(limit)) {
@@ -430,6 +433,7 @@ namespace game {
 
 		/// (floor, pos) までの移動コマンドを積む
 		private bool PlanRoute(int floor, int[] pos) {
+			pos = new int[] { pos[0], pos[1] };
 			Vector<MapChip[]> links = SearchFloorLinks(floor);
 			if (links == null) {
 				return false;
@@ -500,12 +504,16 @@ namespace game {
 				}
 				return;
 			}
+			if (queueType_ == 2 && queueing_) {
+				// 施設の列（歩きの状態のまま並ぶ：ホームで待つ人と区別する）
+				waitFrame_++;
+				WaitFacility();
+				return;
+			}
 			if (state_ == HumanState.WAIT) {
 				waitFrame_++;
 				if (queueType_ == 1) {
 					WaitTrain();
-				} else if (queueType_ == 2) {
-					WaitFacility();
 				}
 				return;
 			}
@@ -544,11 +552,11 @@ namespace game {
 				GoToNextFacility(map_.GetMapChip(floor_, x_, y_));
 				return;
 			}
-			if (b.IsFull() || !commands_.IsEmpty()) {
+			if (b.IsFull() || (!commands_.IsEmpty() && commands_.ElementAt(0)[0] == CMD_MOVE)) {
 				return;
 			}
 			foreach (Human h in map_.allHumans_) {
-				if (h != this && h.queueType_ == 2 && h.target_ == b && h.queueIndex_ < queueIndex_) {
+				if (h != this && h.queueing_ && h.queueType_ == 2 && h.target_ == b && h.queueIndex_ < queueIndex_) {
 					return;
 				}
 			}
@@ -572,7 +580,6 @@ namespace game {
 				queueIndex_ = apdat_.GetLastQueueIndex(map_, c.floor_, c.xi_, c.yi_, 2, this) + 1;
 				int[] pos = (int[])apdat_.GetOrderPosition(map_, c.floor_, c.xi_, c.yi_, dir_, queueIndex_, this).Clone();
 				commands_.InsertElementAt(new int[] { CMD_MOVE, pos[0], pos[1], 0 }, 0);
-				state_ = HumanState.WAIT;
 				queueing_ = true;
 				waitFrame_ = 0;
 				if (Lib.Hits(30)) FukidashiSystem.GetInstance().CreateFukidashi(Fukidashi.ID_NARABOU, this);
@@ -635,6 +642,10 @@ namespace game {
 			if (state_ != HumanState.USE_FACILITY) {
 				for (int loop = 0; loop < 16 && !commands_.IsEmpty() && !moved; loop++) {
 					int[] cmd = commands_.ElementAt(0);
+					if (queueing_ && queueType_ == 2 && cmd[0] != CMD_MOVE) {
+						// 施設の列では並ぶ位置まで歩くだけ
+						break;
+					}
 					switch (cmd[0]) {
 					case CMD_MOVE:
 						if (Move(cmd[1], cmd[2])) {

@@ -148,7 +148,8 @@ namespace game
 			}
 			entranceLevel_ = 0;
 			UpdateEntrances();
-			ground.openedAreasNum_ = 1;
+			// エリア 0 は最初のホーム、次はエリア 1 を追加できる
+			ground.openedAreasNum_ = 2;
 			// 最初のホーム
 			Rect first = MapLayout.GetAreaRect(0);
 			expandableAreas_.Remove(SearchExpandableArea(0, groundFloorIndex_));
@@ -457,13 +458,13 @@ namespace game
 		//===================================================
 
 		/// <summary>
-		/// (xi, yi) を右下にしてチップを置く。建物 (FLAG_BUILDING) なら Building を作り、
-		/// そうでなければ地面のチップとして置く。skip なら工事を飛ばす。
+		/// (xi, yi) を右下にしてチップを置く。地面の種類（地面・線路・ホーム・床・絨毯・延長・通路）は
+		/// チップとして置き、それ以外は Building を作る。skip なら工事を飛ばす。
 		/// </summary>
 		public void Build(int modelId, int floor, int xi, int yi, bool skip, int dir, bool replace, bool update)
 		{
 			ChipModel model = apdat_.chipModels_[modelId];
-			if (!model.Check(ChipModel.FLAG_BUILDING))
+			if (IsGroundType(model.type_))
 			{
 				MapChip chip = GetMapChipAt(floor, xi, yi);
 				if (chip == null)
@@ -508,12 +509,28 @@ namespace game
 			}
 			if (model.type_ == ChipModel.TYPE_ELEVATOR)
 			{
-				building.elevator_ = GetElevator(floor, building.mapchip_.xi_, building.mapchip_.yi_);
+				// 上下の階のエレベーターとつなぐ
+				MapChip p = building.mapchip_;
+				building.elevator_ = GetElevator(floor, p.xi_, p.yi_);
+				RegisterStair(building);
+				MapChip below = GetMapChipAt(floor - 1, p.xi_, p.yi_);
+				if (below != null && below.building_ != null && below.building_.model_.type_ == ChipModel.TYPE_ELEVATOR)
+				{
+					RegisterStair(below.building_);
+				}
 			}
 			if (update)
 			{
 				Refresh();
 			}
+		}
+
+		/// 建物にならない（チップとして置く）種類か
+		private static bool IsGroundType(int type)
+		{
+			return type == ChipModel.TYPE_GROUND || type == ChipModel.TYPE_RAIL || type == ChipModel.TYPE_PLATFORM
+				|| type == ChipModel.TYPE_FLOOR || type == ChipModel.TYPE_CARPET || type == ChipModel.TYPE_EXTENTION
+				|| type == ChipModel.TYPE_SIDEWALK;
 		}
 
 		private MapChip[][] GetChipsInRect(int floor, int left, int top, int width, int height)
@@ -838,11 +855,7 @@ namespace game
 		private void AddToLists(Building building)
 		{
 			int type = building.model_.type_;
-			if (type == ChipModel.TYPE_FACILITY)
-			{
-				facilities_.Add(building);
-			}
-			else if (type == ChipModel.TYPE_TICKET_MACHINE)
+			if (type == ChipModel.TYPE_TICKET_MACHINE)
 			{
 				ticketMachines_.Add(building);
 			}
@@ -856,6 +869,11 @@ namespace game
 				{
 					enterWickets_.Add(building);
 				}
+			}
+			else if (type != ChipModel.TYPE_STAIR && type != ChipModel.TYPE_ELEVATOR && type != ChipModel.TYPE_HELP_STAIR)
+			{
+				// 設備・お店・看板など
+				facilities_.Add(building);
 			}
 		}
 
@@ -1111,6 +1129,7 @@ namespace game
 			return best;
 		}
 
+		/// あといくつホームを追加できるか（工事中のものも数える）
 		public int GetAddablePlatformNum()
 		{
 			int num = MapLayout.PLATFORM_MAX - platforms_.Size();
@@ -1121,7 +1140,7 @@ namespace game
 					num--;
 				}
 			}
-			return JMax(0, JMin(num, GetAddableAreaNum()));
+			return JMax(0, num);
 		}
 
 		private bool CanExpand(ExpandableArea area, int dir)

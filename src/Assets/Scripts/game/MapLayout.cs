@@ -7,7 +7,7 @@ namespace game
 	/// </summary>
 	public static class MapLayout
 	{
-		/// フロア数の最大（B2F..4F）
+		/// フロア数の最大（B2F..5F）
 		public const int FLOOR_MAX = 7;
 
 		/// マップの横幅（チップ数）

@@ -868,7 +868,7 @@ namespace surface {
 					//ウェブボタン
 					if (isWeb) {
 						AddTouch (g, 5, py, ID_WEB, 2097152, true);
-						AddTouch (g, 243, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length() > 0));
+						AddTouch (g, 243, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length > 0));
 
 						if (Language.Japanese ()) {
 							DrawImage (g, 15, 48, TEX_COPYLIGHT);
@@ -878,8 +878,8 @@ namespace surface {
 					}
 					//通常
 					else {
-						AddTouch (g, 5, py, ID_SOFT1, 2097152, (canvas_.GetSoftLabelL ().Length() > 0));
-						AddTouch (g, 243, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length() > 0));
+						AddTouch (g, 5, py, ID_SOFT1, 2097152, (canvas_.GetSoftLabelL ().Length > 0));
+						AddTouch (g, 243, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length > 0));
 					}
 
 					//オプション
@@ -1008,7 +1008,7 @@ namespace surface {
 					//ウェブボタン
 					if (isWeb) {
 						AddTouch (g, lx, py, ID_WEB, 2097152, true);
-						AddTouch (g, rx, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length() > 0));
+						AddTouch (g, rx, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length > 0));
 
 						if (Language.Japanese ()) {
 							DrawImage (g, lx + 10, py-20, TEX_COPYLIGHT);
@@ -1018,8 +1018,8 @@ namespace surface {
 					}
 					//通常
 					else {
-						AddTouch (g, lx, py, ID_SOFT1, 2097152, (canvas_.GetSoftLabelL ().Length() > 0));
-						AddTouch (g, rx, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length() > 0));
+						AddTouch (g, lx, py, ID_SOFT1, 2097152, (canvas_.GetSoftLabelL ().Length > 0));
+						AddTouch (g, rx, py, ID_SOFT2, 4194304, (canvas_.GetSoftLabelR ().Length > 0));
 					}
 
 					//デバッグ

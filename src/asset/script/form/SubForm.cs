@@ -27,7 +27,7 @@ namespace form
 				if (subForm.result_ == 0)
 				{
 					int num = this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_;
-					return base.Push(this.CreateExpand(num, 0, true));
+					return base.Push(CreateExpand(num, 0, true));
 				}
 			}
 			if (this.canvas_.CheckKeyPulse(1048576))
@@ -39,7 +39,7 @@ namespace form
 					if (floorState == 1)
 					{
 						string msg = form.MyFormBase.MakeFloorStr2(num2);
-						this.dialog_ = this.MakeDialog(1, form.MyFormBase.LT("", msg) + "\n" + form.MyFormBase.LT("費用") + " <pic=money>" + form.MyFormBase.YEN("万", ((long)this.apdat_.map_.GetAddFloorCost())), "決定", 0, "確認", null);
+						this.dialog_ = MakeDialog(1, form.MyFormBase.LT("", msg) + "\n" + form.MyFormBase.LT("費用") + " <pic=money>" + form.MyFormBase.YEN("万", ((long)this.apdat_.map_.GetAddFloorCost())), "決定", 0, "確認", null);
 						return base.Push(this.dialog_);
 					}
 				}
@@ -269,13 +269,13 @@ namespace form
 						this.apdat_.PayCost(item.GetPrice(), 0, delegate(bool paid)
 						{
 							item.AddStock(1);
-							this.apdat_.Push(this.CreateItemBuy(item));
+							this.apdat_.Push(CreateItemBuy(item));
 							this.apdat_.ExecEvent(112, null, string.Empty, -1);
 						});
 					}
 					else
 					{
-						return base.Push(this.CreateItemBuyNumSelect(item));
+						return base.Push(CreateItemBuyNumSelect(item));
 					}
 				}
 			}
@@ -350,7 +350,7 @@ namespace form
 			int num17 = 10;
 			int num18 = 10;
 			TouchOption option = TouchOption.Create().Margin(num15, num16, num17, num18);
-			this.DrawButton(g, "買う", 70, num14, 96, 5, 65556, option);
+			DrawButton(g, "買う", 70, num14, 96, 5, 65556, option);
 		}
 
 		private void InitCoinShop()
@@ -439,7 +439,7 @@ namespace form
 				this.apdat_.sysSave_.ints[20] = 0;
 				this.apdat_.sysSave_.ints[34] = 0;
 				this.apdat_.sysSave_.lngs[6] = this.apdat_.GetPlayTime();
-				base.Push(this.MakeGetEvent(1, -1, this.item_.num_, false));
+				base.Push(MakeGetEvent(1, -1, this.item_.num_, false));
 				this.item_ = null;
 				return true;
 			}
@@ -457,7 +457,7 @@ namespace form
 				{
 					if (itemData.type_ == 14)
 					{
-						return base.Push(this.MakeGetEvent(1, -1, itemData.num_, true));
+						return base.Push(MakeGetEvent(1, -1, itemData.num_, true));
 					}
 				}
 			}
@@ -475,7 +475,7 @@ namespace form
 				{
 					if (itemData2.type_ == 17)
 					{
-						return base.Push(this.MakeGetEvent(1, -1, itemData2.num_, true));
+						return base.Push(MakeGetEvent(1, -1, itemData2.num_, true));
 					}
 				}
 			}
@@ -492,7 +492,7 @@ namespace form
 						this.apdat_.AddCoin(itemData3.num_);
 						this.apdat_.sysSave_.ints[40] += itemData3.num_;
 						string msg = form.MyFormBase.LT("<0> を購入した", itemData3.name_) + "\n" + form.MyFormBase.LT("現在 <0>枚", form.MyFormBase.Comma(this.apdat_.sysSave_.ints[16]));
-						this.apdat_.Push(this.CreateMessageBox(msg));
+						this.apdat_.Push(CreateMessageBox(msg));
 						this.apdat_.ExecEvent(113, null, string.Empty, -1);
 						return true;
 					}
@@ -513,7 +513,7 @@ namespace form
 							return true;
 						}
 						this.item_ = itemData3;
-						this.dialog_ = this.MakeDialog("ｹﾞｰﾑﾌﾟﾚｲ24時間\n広告を表示しますか？", "いいえ\tはい", 0, "確認");
+						this.dialog_ = MakeDialog("ｹﾞｰﾑﾌﾟﾚｲ24時間\n広告を表示しますか？", "いいえ\tはい", 0, "確認");
 						this.dialog_.dialogId_ = 87;
 						return base.Push(this.dialog_);
 					}
@@ -695,7 +695,7 @@ namespace form
 					itemData.SubStock(1);
 					this.UpdateBuildInfoEquipmentParamStrs();
 					this.apdat_.ExecEvent(107, null, string.Empty, -1);
-					return base.Push(this.CreateItemEquip(itemData, this.building_, oldValues, attributeValue));
+					return base.Push(CreateItemEquip(itemData, this.building_, oldValues, attributeValue));
 				}
 			}
 			if (this.chipModel_.Check(16))
@@ -735,7 +735,7 @@ namespace form
 						if (num2 == -1)
 						{
 							this.item_ = null;
-							this.dialog_ = this.CreateItemBox(1);
+							this.dialog_ = CreateItemBox(1);
 							base.SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[3], null, null);
 							return base.Push(this.dialog_);
 						}

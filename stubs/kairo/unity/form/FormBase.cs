@@ -1,6 +1,6 @@
 // 代役 (stand-in): kairo フレームワークの FormBase。FormManagerBase のスタックに積まれる画面 (フォーム) の土台。
 // Init (積まれた時), Update (最前面のときに毎フレーム), Draw (毎フレーム, 下から順に), Resume (上が外れて最前面に戻った時),
-// Finish (外される時。false なら外さない)。タッチの値 (TouchValueAccessor), 先に受けるタッチ (OnTouchEvent), ソフトキーのラベルを持つ。
+// Finish (外される時。false なら外さない)。Active は最前面 (更新を受ける) か。タッチの値 (TouchValueAccessor), 先に受けるタッチ (OnTouchEvent), ソフトキーのラベルを持つ。
 using kairo.unity.surface;
 using kairo.unity.ui;
 
@@ -68,8 +68,8 @@ namespace kairo.unity.form
 			return fm != null && fm.Pop(this);
 		}
 
-		/** 最前面のフォームか */
-		private bool IsTop()
+		/** 最前面 (更新され操作を受ける) フォームか */
+		public bool Active()
 		{
 			IApplication app = IApplication.GetCurrentApp();
 			FormManagerBase fm = app == null ? null : app.GetFormManager();
@@ -92,13 +92,13 @@ namespace kairo.unity.form
 		}
 
 		/** ソフトキーのラベル (左, 右, 左2, 右2)。最前面ならキャンバスにも出す */
-		public void SetSoftLabel(string left, string right, string left2, string right2)
+		public void SetSoftLabel(string left, string right, string left2 = null, string right2 = null)
 		{
 			softLabels_[0] = left;
 			softLabels_[1] = right;
 			softLabels_[2] = left2;
 			softLabels_[3] = right2;
-			if (IsTop()) {
+			if (Active()) {
 				ApplySoftLabel();
 			}
 		}

@@ -22,6 +22,12 @@ namespace kairo.unity.graph
 			return start + (int)((end - start) * r);
 		}
 
+		/** 直線の補間 */
+		public static int Easing(int start, int end, int maxFrame, int frame)
+		{
+			return Easing(start, end, maxFrame, frame, 0);
+		}
+
 		public static float Easing(float start, float end, float maxFrame, float frame, float rate)
 		{
 			if (maxFrame <= 0 || frame >= maxFrame) {

@@ -30,6 +30,8 @@ namespace kairo.unity.surface
 
 		// 押下中のタッチ
 		private bool touching_;
+		/** このフレームに押した (押し続けの通知は次のフレームから) */
+		private bool justDown_;
 		private bool moved_;
 		private int downX_;
 		private int downY_;
@@ -175,6 +177,17 @@ namespace kairo.unity.surface
 			return components_[index];
 		}
 
+		/** id と value が同じコンポーネント (無ければ null) */
+		public TouchComponent GetComponent(int id, int value)
+		{
+			foreach (TouchComponent c in components_) {
+				if (c.id == id && c.value == value) {
+					return c;
+				}
+			}
+			return null;
+		}
+
 		public TouchComponent GetComponentId(int id)
 		{
 			foreach (TouchComponent c in components_) {
@@ -269,6 +282,7 @@ namespace kairo.unity.surface
 			switch (evt.GetAction()) {
 				case MotionEvent.ACTION_DOWN:
 					touching_ = true;
+					justDown_ = true;
 					moved_ = false;
 					downX_ = dragX_ = x;
 					downY_ = dragY_ = y;
@@ -345,7 +359,8 @@ namespace kairo.unity.surface
 		/** 押し続けの通知 (毎フレーム) */
 		internal void Repeat()
 		{
-			if (!touching_) {
+			if (!touching_ || justDown_) {
+				justDown_ = false;
 				return;
 			}
 			events_.Clear();

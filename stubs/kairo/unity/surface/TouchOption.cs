@@ -47,11 +47,11 @@ namespace kairo.unity.surface
 			return opt;
 		}
 
-		/** セル単位ドラッグ: (x, y, w, h) の範囲を cells 個に分けた位置を dx (w>0) / dy (h>0) で通知 */
-		public static TouchOption Drag(int x, int y, int w, int h, int cells)
+		/** セル単位ドラッグ: (x, y, w, h) の範囲を横 cellsX 個, 縦 cellsY 個に分けた位置を dx, dy で通知 */
+		public static TouchOption Drag(int x, int y, int w, int h, int cellsX, int cellsY = 0)
 		{
 			TouchOption opt = new TouchOption();
-			opt.dragCell = new int[] { x, y, w, h, w > 0 ? cells : 0, h > 0 ? cells : 0 };
+			opt.dragCell = new int[] { x, y, w, h, cellsX, cellsY };
 			return opt;
 		}
 

@@ -16,6 +16,9 @@ namespace kairo.unity.ui
 		public const int DOWN_PRESSED = 1 << 19;
 		public const int SELECT_PRESSED = 1 << 20;
 
+		/** アプリ側のサーフェイス構成の型 */
+		private const string SURFACE_MANAGER_TYPE = "surface.SurfaceManager";
+
 		private static Canvas instance_;
 
 		private int width_ = 240;
@@ -88,10 +91,20 @@ namespace kairo.unity.ui
 			g.FillRect(0, 0, width_, height_);
 		}
 
-		/** 表示するアプリを決める */
+		/**
+		 * 表示するアプリを決める。サーフェイスがまだ無ければ、アプリ側のサーフェイス構成
+		 * (アプリのアセンブリの surface.SurfaceManager.Setup: ゲーム画面とゲームパッドを並べてここに登録する) を呼ぶ。
+		 */
 		public void SetDisplayCurrent(IApplication app)
 		{
 			display_ = app;
+			if (surfaceManager_ == null) {
+				System.Type type = app.GetType().Assembly.GetType(SURFACE_MANAGER_TYPE);
+				System.Reflection.MethodInfo setup = type == null ? null : type.GetMethod("Setup", System.Type.EmptyTypes);
+				if (setup != null && setup.IsStatic) {
+					setup.Invoke(null, null);
+				}
+			}
 		}
 
 		public void SetSurfaceManager(SurfaceManagerBase manager)

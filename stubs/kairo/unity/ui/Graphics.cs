@@ -176,7 +176,7 @@ namespace kairo.unity.ui
 		}
 
 		/** 今のクリップと重なる部分に絞る */
-		public void ClipRect(float x, float y, float w, float h, bool intersect)
+		public void ClipRect(float x, float y, float w, float h, bool intersect = true)
 		{
 			int[] r = new int[] { originX_ + (int)x, originY_ + (int)y, (int)w, (int)h };
 			if (intersect && clip_ != null) {
@@ -490,13 +490,18 @@ namespace kairo.unity.ui
 			DrawString(layout, str, x, y, anchor);
 		}
 
+		public void DrawStringBold(string layout, string str, float x, float y, int borderColor)
+		{
+			DrawString(layout, str, x, y);
+		}
+
 		public void DrawStringBold(string layout, string str, float x, float y, int borderColor, int anchor)
 		{
 			DrawString(layout, str, x, y, anchor);
 		}
 
 		/** "大きさ, ずれx, ずれy" → {大きさ (無ければ 0), x, y} */
-		private static int[] ParseLayout(string layout)
+		internal static int[] ParseLayout(string layout)
 		{
 			int[] r = new int[3];
 			if (string.IsNullOrEmpty(layout)) {

@@ -1,6 +1,6 @@
 // 代役 (stand-in): kairo フレームワークの TextLayout。固定字幅 (Font) で文字列を箱の幅で折り返し、
 // 一文字ずつ現れる表示 (速さ: 100 フレームあたりの文字数) を進める。描いた行は Graphics が記録する。
-// "<pic=名前>" は AddPictograph で登録した絵文字 1 文字分として扱う。
+// "<pic=名前>" は AddPictograph で登録した絵文字 1 文字分として扱う。色の指定 "<co=r,g,b>" 〜 "</co>" は取り除く (色は描かない)。
 using System.Collections.Generic;
 
 namespace kairo.unity.ui
@@ -142,6 +142,24 @@ namespace kairo.unity.ui
 			DrawLines(g, lines_, x, y, width_, height_, color_, fontSize_, lineSpace_, anchor_, shown_ / 100);
 		}
 
+		/** scroll ピクセル下から (箱の高さの分だけ) 描く: ページ送り */
+		public void Draw(Graphics g, float x, float y, int scroll)
+		{
+			int lineH = fontSize_ + lineSpace_;
+			int first = lineH > 0 ? scroll / lineH : 0;
+			int count = height_ >= 0 && lineH > 0 ? System.Math.Max(1, ((int)height_ + lineSpace_) / lineH) : lines_.Count;
+			List<string> page = new List<string>();
+			int skipped = 0;
+			for (int i = 0; i < lines_.Count; i++) {
+				if (i < first) {
+					skipped += CharCount(lines_[i]);
+				} else if (i < first + count) {
+					page.Add(lines_[i]);
+				}
+			}
+			DrawLines(g, page, x, y, width_, -1, color_, fontSize_, lineSpace_, anchor_ & ~(Graphics.VCENTER | Graphics.BOTTOM), shown_ / 100 - skipped);
+		}
+
 		/** 箱 (w, h) の中に折り返して一度に描く。w が負なら折り返さない */
 		public static void Draw(Graphics g, string str, float x, float y, float w, float h, int color, int lineSpace, int anchor)
 		{
@@ -154,6 +172,19 @@ namespace kairo.unity.ui
 		public static void Draw(Graphics g, string str, float x, float y, int color, int anchor)
 		{
 			Draw(g, str, x, y, -1, -1, color, 0, anchor);
+		}
+
+		/** layout ("大きさ, ずれx, ずれy", Graphics.DrawString と同じ) を付けて点に描く */
+		public static void Draw(string layout, Graphics g, string str, float x, float y, int color, int anchor)
+		{
+			int[] l = Graphics.ParseLayout(layout);
+			if (l[0] > 0) {
+				g.PushFont(l[0]);
+			}
+			Draw(g, str, x + l[1], y + l[2], color, anchor);
+			if (l[0] > 0) {
+				g.PopFont();
+			}
 		}
 
 		private static void DrawLines(Graphics g, List<string> lines, float x, float y, float w, float h, int color, int size, int lineSpace, int anchor, int chars)
@@ -216,7 +247,8 @@ namespace kairo.unity.ui
 			Font font = new Font();
 			font.SetSize(size);
 			List<string> lines = new List<string>();
-			foreach (string para in (text == null ? "" : text).Replace("<br>", "\n").Split('\n')) {
+			string plain = System.Text.RegularExpressions.Regex.Replace(text == null ? "" : text, "<co=[^>]*>|</co>", "");
+			foreach (string para in plain.Replace("<br>", "\n").Split('\n')) {
 				System.Text.StringBuilder line = new System.Text.StringBuilder();
 				float w = 0;
 				int i = 0;

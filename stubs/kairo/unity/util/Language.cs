@@ -50,8 +50,9 @@ public static class Language {
 	}
 
 	// 表の 1 列目が text の行の、現在の言語の列。無ければ text のまま
+	// (日本語は表の 1 列目そのものなので引かない)
 	private static string Translate(string[][] table, string text) {
-		if (table == null || text == null) {
+		if (language_ == JAPANESE || table == null || text == null) {
 			return text;
 		}
 		foreach (string[] row in table) {

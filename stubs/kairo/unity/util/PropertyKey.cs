@@ -1,29 +1,28 @@
 // 代役 (stand-in): kairo フレームワークの PropertyKey (セーブの ints の添字の名前)。
-// save_.ints の添字と sysSave_.ints の添字 (COIN, ACTIVE_GAME_SPEED, *_FOUND の一部) が混ざっている。
-// 値はゲームのコードが数字で書いている添字に合わせた (月 10, 時刻 13, 人口 18, タウンレベル 22, コイン 16, 高速 23)。
-// 残りは数字で使われていない添字を割り当てた。
+// save_.ints の添字と sysSave_.ints の添字が混ざっている。値はゲームのコード (数字で書いた添字、
+// main.AppData の SAVEI_* / SYSSAVEI_* 等の定数) に合わせ、どこにも無いものには空いている添字を割り当てた。
 namespace kairo.unity.util {
 
 public enum PropertyKey {
 	// save_.ints
 	MONTH = 10,
-	TIME = 13,
+	TIME = 13,				// 時刻(秒)
 	POPULATION = 18,
 	TOWN_LEVEL = 22,
 	RIDE_NUM = 30,
-	CHARA_FOUND = 31,
+	TOTAL_EXIT_NUM = 31,
 	ITEM_FOUND = 32,
-	MAP_FOUND = 34,
-	ROUTE_FOUND = 36,
-	TOTAL_EXIT_NUM = 39,
-	NARROW_NUM = 40,
-	TOTAL_CUSTOMER = 41,
+	CHARA_FOUND = 33,		// AppData.FOUND_CHARACTER_NUM
+	MAP_FOUND = 36,
+	ROUTE_FOUND = 40,
+	NARROW_NUM = 41,
+	TOTAL_CUSTOMER = 42,
 	// sysSave_.ints
 	COIN = 16,
-	ACTIVE_GAME_SPEED = 23,
+	ACTIVE_GAME_SPEED = 23,	// 高速モードの切り替え
+	RESEARCHER_FOUND = 24,	// AppData.FOUND_RESEARCHER
+	BUILDING_FOUND = 25,	// AppData.FOUND_EXISTENCE
 	TRAIN_FOUND = 26,
-	RESEARCHER_FOUND = 27,
-	BUILDING_FOUND = 30,
 }
 
 }

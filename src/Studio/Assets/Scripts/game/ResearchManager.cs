@@ -94,15 +94,15 @@ namespace game
 		public void Init()
 		{
 			lockedResearchList_ = Lib.CreateVectorArray<ResearchData>(
-				ResearchData.TYPE_ON_MAIN + 1);
+				ResearchData.TYPE_TOWN + 1);
 			unlockedResearchList_ = Lib.CreateVectorArray<ResearchData>(
-				ResearchData.TYPE_ON_MAIN + 1);
+				ResearchData.TYPE_TOWN + 1);
 			researcherSlots_ = Lib.CreateArray<Researcher>(
-				MAX_RESEARCHER_SLOT, null);
+				MAX_RESEARCHER_SLOT, (Researcher)null);
 			skillValues_ = new int[SkillData.TYPE_MAX];
 			delayDownRate_ = 0;
 			researchSpeedRates_ = Lib.CreateIntArray(
-				ResearchData.TYPE_ON_MAIN + 1, 100);
+				ResearchData.TYPE_TOWN + 1, 100);
 			AssignResearchNumbers();
 		}
 
@@ -114,7 +114,7 @@ namespace game
 		public int UpdateResearchList(bool checkTerms)
 		{
 			// 初期化
-			for (int i = 0; i < ResearchData.TYPE_ON_MAIN + 1; i++)
+			for (int i = 0; i < ResearchData.TYPE_TOWN + 1; i++)
 			{
 				lockedResearchList_[i].RemoveAllElements();
 				unlockedResearchList_[i].RemoveAllElements();
@@ -124,29 +124,29 @@ namespace game
 			foreach (ResearchData data in apdat_.researchData_)
 			{
 				// 終了済み
-				if (data.Check(ResearchData.ResearchState.END)) continue;
+				if (data.Check(ResearchData.FLAG_NO_ENTRY)) continue;
 
 				// 進行中、完了
-				if (data.state_ == ResearchData.ResearchState.PROGRESSING
-					|| data.state_ == ResearchData.ResearchState.PROGRESS_END)
+				if (data.state_ == ResearchData.STATE_RUNNING
+					|| data.state_ == ResearchData.STATE_DONE)
 					continue;
 
 				// 車両構成及び路線建設研究の開放対象外となる研究
-				if (data.type_ == ResearchData.TYPE_BUILD)
+				if (data.type_ == ResearchData.TYPE_BUILDING)
 				{
 					int dataId = data.dataId_;
 					ChipModel chip = apdat_.chipModels_[dataId];
-					if (chip.state_ == ChipModel.STATE_FREQUENCY_CUT &&
+					if (chip.state_ == ChipModel.STATE_FINDED &&
 					    chip.IsInifinity()) continue;
 				}
 
-				bool isUnlock = data.state_ == ResearchData.ResearchState.LOCKED
+				bool isUnlock = data.state_ == ResearchData.STATE_UNFINDED
 					&& checkTerms && CheckTerm(data);
 				if (isUnlock) newEmployCount++;
-				if (data.state_ == ResearchData.ResearchState.UNLOCKED || isUnlock)
+				if (data.state_ == ResearchData.STATE_FINDED || isUnlock)
 				{
 					unlockedResearchList_[data.type_].Add(data);
-					data.ChangeState(ResearchData.ResearchState.UNLOCKED);
+					data.ChangeState(ResearchData.STATE_FINDED);
 				}
 				else
 				{
@@ -162,7 +162,7 @@ namespace game
 		/// <param name="research">開放する研究</param>
 		public void UnlockResearch(ResearchData research)
 		{
-			research.ChangeState(ResearchData.ResearchState.UNLOCKED);
+			research.ChangeState(ResearchData.STATE_FINDED);
 			lockedResearchList_[research.type_].Remove(research);
 			Vector<ResearchData> list = unlockedResearchList_[research.type_];
 			
@@ -189,12 +189,12 @@ namespace game
 		{
 			Vector<ResearchData>[] orderedResearchList = 
 				Lib.CreateVectorArray<ResearchData>(
-				ResearchData.TYPE_ON_MAIN + 1);
-			for (int i = 0; i < ResearchData.TYPE_ON_MAIN + 1; i++)
+				ResearchData.TYPE_TOWN + 1);
+			for (int i = 0; i < ResearchData.TYPE_TOWN + 1; i++)
 			{
 				foreach (ResearchData data in apdat_.researchData_)
 				{
-					if (data.Check(ResearchData.ResearchState.END)) continue;
+					if (data.Check(ResearchData.FLAG_NO_ENTRY)) continue;
 					if (data.type_ == i) orderedResearchList[i].Add(data);
 				}
 			}
@@ -442,7 +442,7 @@ namespace game
 			if (researcherSlots_[index] != null) return;
 
 			Researcher researcher = new Researcher(characterIndex);
-			researcher.GetCharacter().state_ = Character.HIRED;
+			researcher.GetCharacter().state_ = Character.STATE_DEBUT;
 			researcherSlots_[index] = researcher;
 			UpdateSkillValues();
 		}
@@ -470,7 +470,7 @@ namespace game
 
 			Researcher researcher = researcherSlots_[index];
 			Character addResearcher = researcher.GetCharacter();
-			addResearcher.state_ = Character.EMPLOYED;
+			addResearcher.state_ = Character.STATE_EMPLOY;
 			addResearcher.newEmploy_ = true;
 			researcherSlots_[index] = null;
 			UpdateSkillValues();
@@ -489,7 +489,7 @@ namespace game
 
 			researcher.StartResearch(researchDataId);
 			ResearchData research = apdat_.researchData_[researchDataId];
-			research.state_ = ResearchData.ResearchState.PROGRESSING;
+			research.state_ = ResearchData.STATE_RUNNING;
 			unlockedResearchList_[research.type_].Remove(research);
 		}
 
@@ -531,8 +531,8 @@ namespace game
 		{
 			researcher.CompleteResearch();
 			ResearchData research = researcher.GetResearch();
-			research.state_ = ResearchData.ResearchState.PROGRESS_END;
-			MailManager.RemoveResearchMail(MailData.TYPE_ON_RESEARCH, researcher);
+			research.state_ = ResearchData.STATE_DONE;
+			MailManager.RemoveResearchMail(MailData.CategoryResearchReport, researcher);
 			AddCompleteMailPopup(researcher);
 			apdat_.ExecEvent((int)Script.Type.ResearchEndNum);
 		}
@@ -593,13 +593,13 @@ namespace game
 		{
 			switch (research.type_)
 			{
-				case ResearchData.TYPE_BUILD:
+				case ResearchData.TYPE_BUILDING:
 					ChipModel chip = apdat_.chipModels_[research.dataId_];
 					return chip.name_;
 				case ResearchData.TYPE_CAR:
 					CarModel car = apdat_.carModels_[research.dataId_];
 					return car.name_;
-				case ResearchData.TYPE_ON_MAIN:
+				case ResearchData.TYPE_TOWN:
 					return research.results_[0];
 				default:
 					return string.Empty;
@@ -901,7 +901,7 @@ namespace game
 			{
 				if (data == null) continue;
 				if (type != -1 && data.attribute_ != type) continue;
-				if (target == ChipModel.SKILL_PARAMS_TURNOVER)
+				if (target == ChipModel.PARAM_TURNOVER)
 				{
 					data.skillTurnover_ = value;
 				}

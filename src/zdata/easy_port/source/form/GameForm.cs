@@ -159,7 +159,7 @@ public partial class GameForm : MyFormBase
             int type_ = arg.type_;
             if (type_ == 6 || type_ == 8)
             {
-                DrawUpperFloorBackChips(GetCursorChip(on_pos: true), viewMapChips_);
+                DrawUpperFloorBackChips(GetCursorChip(ignoreViewFlag: true), viewMapChips_);
             }
         }
         num10 = viewMapChips_.Size();
@@ -169,10 +169,10 @@ public partial class GameForm : MyFormBase
             int num15 = num + mapChip3.drawX_;
             int num16 = num2 + mapChip3.drawY_;
             int alpha_ = 255;
-            global::data.ChipModel model2 = mapChip3.GetModel(charic: false);
+            global::data.ChipModel model2 = mapChip3.GetModel(building: false);
             bool flag = map.IsUnderground(mapChip3.floor_);
             int num17 = -1;
-            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsBuildPossibleOn(mapChip3, buildNo_, null, -1, realtime: false) || (state_ == 0 && mapChip3.CheckView(2)))
+            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsBuildPossibleOn(mapChip3, buildNo_, null, -1, isUpperFloor: false) || (state_ == 0 && mapChip3.CheckView(2)))
             {
                 alpha_ = 128;
             }
@@ -197,7 +197,7 @@ public partial class GameForm : MyFormBase
             {
                 int floor_2 = mapChip3.floor_;
                 int num18 = model2.seb_;
-                int num19 = mapChip3.GetFrame(charic: false);
+                int num19 = mapChip3.GetFrame(building: false);
                 bool flag3 = true;
                 bool flag4 = state_ == 5 && mapChip3.CheckView(1) && ((expandMode_ == 1 && model2.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (model2.id_ == apdat_.hideChip_ || model2.id_ == 54 || model2.id_ == 59)));
                 if (flag4)
@@ -259,7 +259,7 @@ public partial class GameForm : MyFormBase
                         {
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, num20, 0, num15, num16, 0, 255, num17);
                         }
-                        else if (mapChipAt2.GetModelId(charic: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
                         {
                             int num21 = mapChip3.depth_;
                             if (mapChip3.CheckChild())
@@ -285,7 +285,7 @@ public partial class GameForm : MyFormBase
                             }
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, num20, num22, num15, num16, 0, 255, num17);
                         }
-                        else if (mapChipAt2.GetModelId(charic: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
                         {
                             int num24;
                             if (mapChipAt2.GetParent().yi_ == mapChip3.yi_)
@@ -308,7 +308,7 @@ public partial class GameForm : MyFormBase
                             }
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num25 + 999, num20, 2, num15, num16, 0, 255, num17);
                         }
-                        else if (mapChipAt2.GetModelId(charic: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
                         {
                             int num26 = mapChip3.depth_;
                             if (mapChip3.CheckChild())
@@ -339,7 +339,7 @@ public partial class GameForm : MyFormBase
                             }
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num27 + 999, num20, num28, num15, num16, 0, 255, num17);
                         }
-                        else if (mapChipAt2.GetModelId(charic: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
                         {
                             int num29 = mapChip3.depth_;
                             if (mapChip3.CheckChild())
@@ -389,16 +389,16 @@ public partial class GameForm : MyFormBase
                         global::game.MapChip neighborChip2 = map.GetNeighborChip(mapChip3, 1);
                         global::game.MapChip neighborChip3 = map.GetNeighborChip(mapChip3, 2);
                         global::game.MapChip neighborChip4 = map.GetNeighborChip(mapChip3, 3);
-                        if (neighborChip == null || (!neighborChip.GetModel(charic: false).Check(32) && neighborChip.GetModelType(charic: false) != 7))
+                        if (neighborChip == null || (!neighborChip.GetModel(building: false).Check(32) && neighborChip.GetModelType(building: false) != 7))
                         {
                             int num32 = 0;
-                            if (!neighborChip2.GetModel(charic: false).Check(32))
+                            if (!neighborChip2.GetModel(building: false).Check(32))
                             {
                                 num32 = 4;
                             }
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, id, num32, num15, num16);
                         }
-                        if (neighborChip2 == null || !neighborChip2.GetModel(charic: false).Check(32))
+                        if (neighborChip2 == null || !neighborChip2.GetModel(building: false).Check(32))
                         {
                             int num33 = mapChip3.depth_;
                             if (mapChip3.CheckChild())
@@ -407,7 +407,7 @@ public partial class GameForm : MyFormBase
                             }
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num33 + 998, id, 1, num15, num16);
                         }
-                        if (neighborChip3 == null || (!neighborChip3.GetModel(charic: false).Check(32) && neighborChip3.GetModelType(charic: false) != 7))
+                        if (neighborChip3 == null || (!neighborChip3.GetModel(building: false).Check(32) && neighborChip3.GetModelType(building: false) != 7))
                         {
                             int num34 = mapChip3.depth_;
                             if (mapChip3.CheckChild())
@@ -415,13 +415,13 @@ public partial class GameForm : MyFormBase
                                 num34 = mapChip3.GetParent().depth_;
                             }
                             int num35 = 2;
-                            if (!neighborChip4.GetModel(charic: false).Check(32))
+                            if (!neighborChip4.GetModel(building: false).Check(32))
                             {
                                 num35 = 6;
                             }
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num34 + 997, id, num35, num15, num16);
                         }
-                        if (neighborChip4 == null || !neighborChip4.GetModel(charic: false).Check(32))
+                        if (neighborChip4 == null || !neighborChip4.GetModel(building: false).Check(32))
                         {
                             apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 2, id, 3, num15, num16);
                         }
@@ -435,7 +435,7 @@ public partial class GameForm : MyFormBase
             global::data.ChipModel chipModel = mapChip3.GetModel();
             if (isFrontCut_ && (state_ == 1 || state_ == 2 || state_ == 7 || state_ == 3))
             {
-                global::game.MapChip cursorChip = GetCursorChip(on_pos: true);
+                global::game.MapChip cursorChip = GetCursorChip(ignoreViewFlag: true);
                 if (cursorChip != null)
                 {
                     global::game.MapChip mapChip4 = mapChip3.building_.mapchips_[0][0];
@@ -632,7 +632,7 @@ public partial class GameForm : MyFormBase
             int num = y - 36 - 18 * (building.model_.sizeHeight_ - 1);
             if (building.applyFrame_ >= 0)
             {
-                apdat_.InsertZSortGauge(0, 9, chip.depth_ + 2, 38, x2 + 21, num + 10, building.GetWantedProgressRate(), front: true);
+                apdat_.InsertZSortGauge(0, 9, chip.depth_ + 2, 38, x2 + 21, num + 10, building.GetWantedProgressRate(), horizontal: true);
             }
             if (building.GetAppliedNum() > 0)
             {

@@ -37,7 +37,7 @@ namespace form
 				{
 					if (subForm.result_ == 0)
 					{
-						this.dialog_ = this.MakeDialog(1, "ゲームを再起動するまで\n高速モードをレンタルします。\n※ｹﾞｰﾑ中断で効果が切れます。", MyFormBase.LT("[c<0>]レンタル", (long)this.apdat_.GetHighspeedModeRentalPrice()), 0, "確認", null);
+						this.dialog_ = MakeDialog(1, "ゲームを再起動するまで\n高速モードをレンタルします。\n※ｹﾞｰﾑ中断で効果が切れます。", MyFormBase.LT("[c<0>]レンタル", (long)this.apdat_.GetHighspeedModeRentalPrice()), 0, "確認", null);
 						this.dialog_.dialogId_ = DLGID_HIGHSPEED_MODE_RENTAL;
 						this.dialog_.fontSize_ = 10;
 						return base.Push(this.dialog_);
@@ -56,7 +56,7 @@ namespace form
 						}
 						if (Config.APPLI_TYPE == 3)
 						{
-							this.dialog_ = this.MakeDialog("高速モードを購入しますか?", ButtonHaiIIe, 0, "メッセージ");
+							this.dialog_ = MakeDialog("高速モードを購入しますか?", ButtonHaiIIe, 0, "メッセージ");
 							this.dialog_.dialogId_ = DLGID_IOS_HIGHSPEED_MODE_BUY;
 							target = this.dialog_;
 						}
@@ -297,7 +297,7 @@ namespace form
 									}
 									if (num == 23)
 									{
-										this.dialog_ = this.MakeDialog("ゲームを終了します", ButtonHaiIIe, 0, "メッセージ");
+										this.dialog_ = MakeDialog("ゲームを終了します", ButtonHaiIIe, 0, "メッセージ");
 										this.dialog_.dialogId_ = DLGID_EXIT;
 										return base.Push(this.dialog_);
 									}
@@ -817,7 +817,7 @@ namespace form
 				{
 					if (this.select_ == 1)
 					{
-						this.dialog_ = this.MakeDialog(MyFormBase.LT("フロアを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)map.GetAddAreaCost()), "決定", 0, "確認");
+						this.dialog_ = MakeDialog(MyFormBase.LT("フロアを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)map.GetAddAreaCost()), "決定", 0, "確認");
 						return base.Push(this.dialog_);
 					}
 				}

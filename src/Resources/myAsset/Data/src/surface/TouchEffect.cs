@@ -6,6 +6,7 @@ using game;
 using data;
 using form;
 using main;
+using java.lang;
 using java.util;
 using kairo.unity.ui;
 using kairo.unity.form;

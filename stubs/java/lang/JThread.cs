@@ -24,6 +24,10 @@ namespace java.lang {
 		}
 
 		public static void Sleep(long millis) {
+			if (JSystem.AdvanceVirtualClock(millis)) {
+				System.Threading.Thread.Sleep(0);
+				return;
+			}
 			System.Threading.Thread.Sleep((int)millis);
 		}
 

@@ -643,7 +643,7 @@ namespace form{
                             break;
                         }
                         dialog_ = MakeDialog(
-                                          BririlinMessageBox.LABEL_RENTAL
+                                          7 // 高速モードのレンタル (DialogHighSpeedModeRender)
                                         , string.Empty
                                         , LT("[c<0>]レンタル", apdat_.GetHighspeedModeRentalPrice()) + "\t" + btnText
                                         , 0

@@ -118,7 +118,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 		}
 		data[0] = new int[]{0, 0, 0, 3};	// 会話
 		data[1] = new int[]{0, 0, 0, 1};	// ダイアログ
-		data[3] = new int[]{0, 0, 0, 1};	// イベント
+		data[3] = new int[]{0, 0, 0, 0};	// イベント
 		data[6] = new int[]{0, 0, 0, 1};	// セーブ
 		data[8] = new int[]{0, 0, 0, 1};	// 待ち
 		data[TYPE_CAMERA_MOVE] = new int[]{0, 0, 0, 0};
@@ -153,51 +153,84 @@ public partial class SubForm : MyFormBase, JRunnable{
 		"研究", "編成", "路線", "ターゲット",
 		"アイテム", "ショップ", "おすすめ", "ロビー",
 		"お客さま", "車両図鑑", "収支", "セーブ", "設定", "説明書",
-		"ハイスコア", "サイト", "終了", "ミッション", "施設一覧",
+		"ハイスコア", "タイトルへ", "終了", "ミッション", "施設一覧",
 	};
 
-	/// <summary>[メニューID] = 初期状態 (0:最初から開放 1:イベントで開放)</summary>
+	/// <summary>[メニューID] = 初期状態 (0:最初から開放 1:あとで開放; 外部アプリ・外部サービスの入口だけ閉じておく)</summary>
 	public static readonly int[] MENU_STATES = {
 		0, 0, 0, 0,
-		0, 1, 1,
-		1, 0, 0, 1,
-		1, 1, 1, 1,
-		0, 1, 0, 0, 0, 0,
-		1, 0, 0, 1, 1,
+		0, 0, 0,
+		0, 0, 0, 0,
+		0, 0, 1, 1,
+		0, 0, 0, 0, 0, 0,
+		0, 0, 0, 0, 0,
 	};
 
+	//-------------------------------------------------------------------------
+	// 設定画面: 項目ごとのタッチ値の種類で読み書きする (共通の基底から呼ぶ)
+	//-------------------------------------------------------------------------
 	public static readonly string[] CONFIG_NAMES = {
-		"BGM音量", "効果音音量", "ボタン音", "ふきだし", "時間帯の色",
-		"フロアボタン", "ズーム", "スクロール速度", "お客さまの表示",
-		"通知", "バイブ", "高速モード", "画面の明るさ", "データ引継ぎ",
+		"BGM", "効果音", "高速モード", "ふきだし", "フロアボタン",
+		"お客さまの表示", "描画モード", "ゲームパッド", "時間帯の色",
+		"読み込み表示", "通知", "バイブ", "操作音", "画面の向き",
 	};
-	/// <summary>[項目] = タッチ値の種類 (GetTouchValue / SetTouchValue)</summary>
+	/// <summary>[項目] = タッチ値の種類 (画面の向き 0x60000 はゲーム開始時にも読み直す)</summary>
 	public static readonly int[] CONFIG_VALUES = {
-		0x00300000, 0x00310000, 0x00320000, 0x00330000, 0x00340000,
-		0x00350000, 0x00360000, 0x00370000, 0x00380000,
-		0x00390000, 0x003a0000, 0x003b0000, 0x003c0000, 0x003d0000,
+		0x00030000, 0x00050000, 0x00070000, 0x00080000, 0x00090000,
+		0x000a0000, 0x000b0000, 0x000d0000, 0x000f0000,
+		0x00110000, 0x00120000, 0x00130000, 0x00140000, 0x00060000,
 	};
 	public static readonly string[][] CONFIG_VALUE_NAMES = {
 		new string[]{"0", "1", "2", "3", "4", "5"},
 		new string[]{"0", "1", "2", "3", "4", "5"},
 		new string[]{"OFF", "ON"},
 		new string[]{"OFF", "ON"},
-		new string[]{"OFF", "ON"},
 		new string[]{"小", "大"},
-		new string[]{"小", "中", "大"},
-		new string[]{"遅い", "普通", "速い"},
-		new string[]{"少ない", "普通", "多い"},
+		new string[]{"多い", "普通", "少ない"},
+		new string[]{"標準", "軽量"},
+		new string[]{"表示", "なし"},
+		new string[]{"OFF", "ON"},
+		new string[]{"あり", "なし"},
 		new string[]{"OFF", "ON"},
 		new string[]{"OFF", "ON"},
 		new string[]{"OFF", "ON"},
-		new string[]{"暗い", "普通", "明るい"},
-		new string[]{"実行"},
+		new string[]{"自動", "固定"},
 	};
-	public static readonly int[] CONFIG_VALUE_MAX = {6, 6, 2, 2, 2, 2, 3, 3, 3, 2, 2, 2, 3, 1};
-	/// <summary>[項目] = 表示を逆順にするか (ON/OFF を右に ON で並べる)</summary>
+	public static readonly int[] CONFIG_VALUE_MAX = {6, 6, 2, 2, 2, 3, 2, 2, 2, 2, 2, 2, 2, 2};
+	/// <summary>[項目] = 保存値 0 を右 (ON) に出すか</summary>
 	public static readonly bool[] CONFIG_VALUE_REVERSE = {
-		false, false, true, true, true, false, false, false, false, true, true, true, false, false,
+		false, false, false, true, true, false, false, false, false, false, false, false, false, false,
 	};
+	/// <summary>[項目] = 値をしまう sysSave_.ints の番号</summary>
+	private static readonly int[] CONFIG_SAVE_INDEX = {3, 4, 23, 30, 29, 33, 35, 11, 9, 32, 26, 27, 28, 8};
+
+	private static int GetConfigIndex(int type){
+		return System.Array.IndexOf(CONFIG_VALUES, type & -65536);
+	}
+
+	/// <summary>設定項目のタッチ値なら value に読み出して true (画面の向きは -1:自動)</summary>
+	public static bool GetConfigTouchValue(int type, out int value){
+		int index = GetConfigIndex(type);
+		value = index < 0 ? 0 : AppData.GetInstance().sysSave_.ints[CONFIG_SAVE_INDEX[index]];
+		return index >= 0;
+	}
+
+	/// <summary>設定項目のタッチ値なら書き込んで反映し true</summary>
+	public static bool SetConfigTouchValue(int type, int value){
+		int index = GetConfigIndex(type);
+		if(index < 0){ return false; }
+		AppData apdat = AppData.GetInstance();
+		apdat.sysSave_.ints[CONFIG_SAVE_INDEX[index]] = value;
+		if(index == 0 || index == 1){
+			SoundPlayer.GetInstance().SetVolume(index, value * 51);
+			SoundPlayer.GetInstance().SetMute(index, value == 0);
+		}else if(index == 5){
+			apdat.ChangeHumanDrawCut();
+		}else if(index == 13 && value != -1){
+			IApplication.GetCurrentApp().SetOrientation(value);
+		}
+		return true;
+	}
 
 	public static readonly string[] ADD_FLOOR_TITLES = {"フロア追加", "フロア選択"};
 	/// <summary>[フロアの状態] = 枠の色</summary>
@@ -518,7 +551,9 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	private void InitEventNewCustomer(){
 		frame_ = 0;
-		chara_ = apdat_.characters_[array1_[0]];
+		if(array1_ != null && array1_.Length > 0){
+			chara_ = apdat_.characters_[array1_[0]];
+		}
 	}
 
 	private void InitEventPresent(){
@@ -530,7 +565,9 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	private void InitEventRemovalRequest(){
 		frame_ = 0;
-		chara_ = apdat_.characters_[array1_[0]];
+		if(array1_ != null && array1_.Length > 0){
+			chara_ = apdat_.characters_[array1_[0]];
+		}
 		selectButtons_ = StringUtil.Split(ButtonHaiIIe, "\t");
 		select_ = 0;
 	}
@@ -615,7 +652,9 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	private void DrawEventNewCustomer(Graphics g, int x, int y){
 		resEvent_.DrawSeb(g, x + 115, y + 9, 4);
-		apdat_.DrawHuman(g, x + 115, y + 100, 1, loopCounter_, chara_, 200);
+		if(chara_ != null){
+			apdat_.DrawHuman(g, x + 115, y + 100, 1, loopCounter_, chara_, 200);
+		}
 		apdat_.DrawFukidashi(g, "新発見", AppData.ColorBlack,
 			x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
 	}
@@ -629,8 +668,9 @@ public partial class SubForm : MyFormBase, JRunnable{
 	}
 
 	private void DrawEventRemovalRequest(Graphics g, int x, int y){
-		DrawWindow(g, eventTitle_, winFlag_);
-		apdat_.DrawHuman(g, x + 60, y + 110, 1, loopCounter_, chara_, 200);
+		if(chara_ != null){
+			apdat_.DrawHuman(g, x + 60, y + 110, 1, loopCounter_, chara_, 200);
+		}
 		g.SetColor(AppData.ColorBlack);
 		Lib.DrawString2(g, eventText_, x + 150, y + 40, 140, 16, 18, HCENTER);
 		int top = y + 150;

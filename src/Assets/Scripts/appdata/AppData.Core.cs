@@ -260,10 +260,11 @@ public partial class AppData {
 
 	/// <summary>季節ごとのマップチップ素材のレコード番号(春夏秋冬)</summary>
 	public static readonly int[] SEASON_CHIPS = { 20, 21, 22, 23 };
-	/// <summary>リソース名 [1][0]=データ [1][1]=画像 [1][2]=サウンド</summary>
+	/// <summary>リソース名 [1][n]=レコードストア 1 のレコード n</summary>
 	public static readonly string[][] RSFILENAMESS = {
 		new string[] { "data", "image", "sound" },
-		new string[] { "data.dat", "image.dat", "sound.dat" },
+		new string[] { "0.dat", "1.dat", "sound.dat", "3.dat", "4.dat", "5.dat", "6.dat", "7.dat", "8.dat", "9.dat", "10.dat", "11.dat",
+			"12.dat", "13.dat", "14.dat", "15.dat", "16.dat", "17.dat", "18.dat", "19.dat", "20.dat", "21.dat", "22.dat", "23.dat" },
 	};
 
 	//-----------------------------------------------------------------

@@ -103,6 +103,11 @@ namespace kairo.unity.form
 			}
 		}
 
+		public string GetLeftSoftLabel()
+		{
+			return softLabels_[0];
+		}
+
 		internal void ApplySoftLabel()
 		{
 			Canvas.GetInstance().SetSoftLabel(softLabels_[0], softLabels_[1], softLabels_[2], softLabels_[3]);

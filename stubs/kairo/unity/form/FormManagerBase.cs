@@ -157,6 +157,7 @@ namespace kairo.unity.form
 			Canvas canvas = Canvas.GetInstance();
 			Graphics g = canvas.GetGraphics();
 			Graphics.ClearDrawnStrings();
+			g.ResetState();
 			PreDraw();
 			try {
 				canvas.DrawBackground(g);

@@ -374,7 +374,7 @@ namespace kairo.unity.surface
 		{
 			List<TouchComponent> hits = new List<TouchComponent>();
 			foreach (TouchComponent c in components_) {
-				if (c.Contains(x, y) && !c.Check(2)) {
+				if (c.Contains(x, y)) {
 					hits.Add(c);
 				}
 			}
@@ -402,13 +402,6 @@ namespace kairo.unity.surface
 		private static int Clamp(int v, int min, int max)
 		{
 			return v < min ? min : (v > max ? max : v);
-		}
-
-		// ---- プレイヤー用 ----
-		/** このフレームに登録されたタッチ領域 */
-		public List<TouchComponent> GetComponents()
-		{
-			return components_;
 		}
 	}
 }

@@ -58,6 +58,7 @@ namespace kairo.unity.surface
 		{
 			CheckScreenRotation();
 			foreach (SurfaceBase s in surfaceList_.ToArray()) {
+				g.ResetState();
 				s.BeginTouchRegist(g);
 				try {
 					s.Draw(g);
@@ -65,6 +66,7 @@ namespace kairo.unity.surface
 					s.EndTouchRegist(g);
 				}
 			}
+			g.ResetState();
 			DrawComponents(g);
 		}
 

@@ -1,6 +1,5 @@
 // 代役 (stand-in): kairo フレームワークの TouchOption。タッチコンポーネントの付加情報 (フラグ, 拡張パラメータ, 判定マージン, キー, ドラッグ設定)。
 // flag の意味は呼び出し側 (GameView) が決める (16 マーカー, 32 画面外可, 64 作らない, 128 枠, 256 点滅, 512 余白, 2048 押下表示 …)。
-// ここで使うのは 2 (無効: 表示のみで当たり判定しない) と 8 (押下中の判定に含めない)。
 namespace kairo.unity.surface
 {
 	public class TouchOption

@@ -77,6 +77,21 @@ namespace kairo.unity.ui
 			drawn_.Clear();
 		}
 
+		/** 描き始めの状態に戻す (フレームとサーフェイスごと) */
+		internal void ResetState()
+		{
+			originX_ = 0;
+			originY_ = 0;
+			originStack_.Clear();
+			clip_ = null;
+			clipStack_.Clear();
+			scale_ = 100f;
+			renderRect_ = new int[4];
+			SetRenderMode();
+			renderModeStack_.Clear();
+			flipMode_ = 0;
+		}
+
 		internal void SetRecording(bool recording)
 		{
 			recording_ = recording;

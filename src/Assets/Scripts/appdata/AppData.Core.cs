@@ -35,7 +35,6 @@ public partial class AppData {
 		formMan_ = FormManager.GetInstance();
 		canvas_ = Canvas.GetInstance();
 		InitSystemSaveData();
-		save_ = new Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
 		game_ = new Game();
 		delayEvents_ = new Vector<DelayEvent>();
 		customerLevelUpPopupBuffer_ = new Vector<int[]>();
@@ -454,7 +453,6 @@ public partial class AppData {
 	//-----------------------------------------------------------------
 	/// <summary>ゲームデータを初期化する(ロード・ニューゲームの前)</summary>
 	public void InitGameData() {
-		save_ = new Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
 		game_ = new Game();
 		delayEvents_ = new Vector<DelayEvent>();
 		eventParam_ = -1;
@@ -485,6 +483,7 @@ public partial class AppData {
 			sysSave_.ints[SYSSAVEI_CURRENT_SAVE] = mapDataId;
 			AllInit();
 			InitGameData();
+			save_ = new Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
 			// 全駅共通データ(図鑑など)を引き継ぐ
 			if (sysSave_.bins[SYSSAVEB_CHARACTER_DATA].Length > 0) {
 				LoadShareData();

@@ -2,7 +2,7 @@
 // 中断, 再開, 終了) を回し、タッチとキーをフレームワークに渡し、画面を文字で見せる。
 // 使い方: dotnet run --project stubs/Player -- [台本ファイル] [--server]
 //   台本が無ければゲームの速さで遊び、標準入力からコマンドを読む。台本のフレームは壁時計を待たない。
-//   コマンド: frames N / tap X Y / drag X1 Y1 X2 Y2 / key NAME / text 文字 / answer N / screen / suspend / resume / quit
+//   コマンド: frames N / until 文字列 [N] / tap X Y / drag X1 Y1 X2 Y2 / key NAME / text 文字 / answer N / screen / suspend / resume / quit
 //   設定: KAIRO_SAVE_DIR (セーブの置き場), --server または KAIRO_SERVER=1 (ゲームのサーバーの代役をこの機械で立てる)
 using System;
 using System.Collections.Generic;
@@ -102,6 +102,15 @@ namespace player
 			case "frames":
 				for (int i = int.Parse(w[1]); i > 0 && !app_.IsTerminated(); i--) {
 					Frame();
+				}
+				break;
+			case "until":
+				// 文字列 w[1] が画面に出るまでフレームを回す (長くて w[2] フレーム)
+				for (int i = w.Length > 2 ? int.Parse(w[2]) : 3000; i > 0 && !app_.IsTerminated(); i--) {
+					Frame();
+					if (Graphics.GetDrawnStrings().Any(s => s.text.Contains(w[1]))) {
+						break;
+					}
 				}
 				break;
 			case "tap":

@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Program.Tests
+{
+	/// プレイヤー (stubs/Player) を別のプロセスで台本つきで動かし、画面 (標準出力) を返す。
+	/// ゲームはシングルトンでできているので、遊ぶごとにプロセスを分ける。
+	public static class PlayerRun
+	{
+		/// 起動してタイトルが出るまで
+		public const string BOOT = "until スタート\n";
+		/// タイトルから新しい駅 (みどり駅) を始めてゲーム画面まで
+		public const string NEW_GAME = BOOT + "tap 100 212\nuntil 決定\ntap 110 250\nuntil はじめる\ntap 60 150\nframes 5\ntap 60 150\nuntil メニュー\n";
+
+		/// 新しいセーブフォルダ
+		public static string NewSaveDir()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "kairo-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		public static string Run(string script, string saveDir = null)
+		{
+			string scriptFile = Path.GetTempFileName();
+			File.WriteAllText(scriptFile, script + "\nquit\n");
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"");
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			info.Environment["KAIRO_SAVE_DIR"] = saveDir ?? NewSaveDir();
+			info.Environment.Remove("KAIRO_SERVER_URL");
+			using (Process p = Process.Start(info)) {
+				System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
+				string output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return output + err.Result;
+			}
+		}
+	}
+}

@@ -64,6 +64,10 @@ namespace kairo.unity.ui
 		public void RunUpdate()
 		{
 			OnUpdate();
+			// フォームが無くなったらアプリを終える (タイトルの「終了」は RemoveAllForms する)
+			if (GetFormManager() != null && GetFormManager().GetFormsNum() == 0) {
+				Terminate();
+			}
 		}
 
 		/** 1 フレームの描画 (描いた文字列は Graphics.GetDrawnStrings, タッチ領域は Canvas.GetTouchAreas で読める) */

@@ -1,4 +1,5 @@
 // 代役 (stand-in): kairo フレームワークの Image。画素は持たない空の画像で、大きさ (PNG ならヘッダの幅と高さ) と名前だけを持つ。
+// 数字などの文字画像は、表す文字列 (text) も持つ (Graphics はそれを描いた文字列として記録する)。
 namespace kairo.unity.ui
 {
 	public class Image
@@ -23,14 +24,16 @@ namespace kairo.unity.ui
 		private int width_;
 		private int height_;
 		private string name_;
+		private string text_;
 		private bool disposed_;
 		private bool used_ = true;
 
-		internal Image(int width, int height, string name)
+		internal Image(int width, int height, string name, string text = null)
 		{
 			width_ = width;
 			height_ = height;
 			name_ = name;
+			text_ = text;
 		}
 
 		public static Image CreateImage(int width, int height, Format format)
@@ -79,6 +82,12 @@ namespace kairo.unity.ui
 		public string GetName()
 		{
 			return name_;
+		}
+
+		/** 表す文字列 (文字画像でなければ null) */
+		internal string GetText()
+		{
+			return text_;
 		}
 
 		internal void Use()

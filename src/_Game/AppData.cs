@@ -201,7 +201,7 @@ namespace main
 
 		public bool PopAllSubForms()
 		{
-			for (int i = 0; i < formMan_.GetFormsNum(); i++)
+			for (int i = formMan_.GetFormsNum() - 1; i >= 0; i--)
 			{
 				FormBase form = formMan_.GetForm(i);
 				if (form.GetId() == 4)

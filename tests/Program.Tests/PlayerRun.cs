@@ -21,11 +21,23 @@ namespace Program.Tests
 			return dir;
 		}
 
-		public static string Run(string script, string saveDir = null)
+		/// プレイヤーとそのデータの写し (データを変えて試すため)。写した先のフォルダを返す
+		public static string CopyPlayer()
+		{
+			string dir = NewSaveDir();
+			foreach (string f in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories)) {
+				string to = Path.Combine(dir, Path.GetRelativePath(AppContext.BaseDirectory, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			return dir;
+		}
+
+		public static string Run(string script, string saveDir = null, string playerDir = null)
 		{
 			string scriptFile = Path.GetTempFileName();
 			File.WriteAllText(scriptFile, script + "\nquit\n");
-			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"");
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(playerDir ?? AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"");
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
 			info.Environment["KAIRO_SAVE_DIR"] = saveDir ?? NewSaveDir();

@@ -13,6 +13,7 @@ namespace Program.Tests
 			Assert.Contains("スタート", screens[1]);
 			Assert.Contains("メニュー", screens[2]);
 			Assert.Contains("[touch 19]", screens[2]);	// GameForm のカメラ
+			Assert.Contains(") 1,000万", screens[2]);	// 上の帯の所持金 (数字の画像)
 			Assert.DoesNotContain("エラーが発生しました", output);
 		}
 	}

@@ -32,6 +32,7 @@ public partial class AppData {
 		// フォームやデータのコンストラクタが GetInstance() を呼ぶので先に登録する
 		instance_ = this;
 		apdat_ = this;
+		Lib.Setup(this);
 		formMan_ = FormManager.GetInstance();
 		canvas_ = Canvas.GetInstance();
 		InitSystemSaveData();
@@ -334,7 +335,7 @@ public partial class AppData {
 	/// <summary>通貨アイコン(resCom_ の seb): ポイント, お金, コイン</summary>
 	public static readonly int[] CURRENCY_ICONS = { 50, 34, 55 };
 	/// <summary>足りない時のイベント(通貨ごと)</summary>
-	public readonly int[] NOT_ENOUGH_EVENTS = { 2, 3, 4 };
+	public readonly int[] NOT_ENOUGH_EVENTS = { 4, 5, 8 };
 	/// <summary>季節ボーナスの報酬種類(0 お金 1 ポイント 2 コイン)</summary>
 	public readonly int[] REWARD_SEASON_BONUS_TYPES = { 0, 1, 2, 0 };
 
@@ -483,6 +484,7 @@ public partial class AppData {
 			sysSave_.ints[SYSSAVEI_CURRENT_SAVE] = mapDataId;
 			AllInit();
 			InitGameData();
+			InitMenuState();
 			save_ = new Property(defSaveP_, defSaveI_, defSaveL_, defSaveS_, defSaveB_);
 			// 全駅共通データ(図鑑など)を引き継ぐ
 			if (sysSave_.bins[SYSSAVEB_CHARACTER_DATA].Length > 0) {
@@ -497,6 +499,7 @@ public partial class AppData {
 			map_ = new Map();
 			map_.Create(md);
 			sysSave_.ints[SYSSAVEI_TUTORIAL] = firstGame ? 1 : 0;
+			InitMenuState();
 			sysSave_.lngs[SYSSAVEL_PLAY_START_TIME] = GetTimeMillis();
 			ChangeResolution();
 			ChangeHumanDrawCut();

@@ -1,7 +1,9 @@
 // 代役 (stand-in): kairo フレームワークの Graphics。描画はせず (ラスタライズしない)、呼び出し側が読み返す状態
 // (原点のスタック, クリップ, 色, フォントのスタック, 拡大率, 描画モード, シャープネス) を保ち、
 // そのフレームに描いた文字列を位置 (キャンバスのピクセル座標, 左上) とともに記録する。
+// 文字を表す画像 (Image.GetText, 数字の画像など) も文字列として記録し、同じ行に隣り合って描いたものは 1 つの文字列にまとめる。
 using System.Collections.Generic;
+using System.Linq;
 using kairo.unity.graphics;
 
 namespace kairo.unity.ui
@@ -34,6 +36,9 @@ namespace kairo.unity.ui
 			public string text;
 			public int x;
 			public int y;
+			/** 文字画像の列なら各文字 (x, 文字) を x の順に、と右端 (普通の文字列は null) */
+			internal List<(int x, string text)> glyphs;
+			internal int right;
 		}
 
 		private static List<DrawnString> drawn_ = new List<DrawnString>();
@@ -429,14 +434,40 @@ namespace kairo.unity.ui
 
 		public void DrawImage(Image img, float x, float y)
 		{
+			RecordGlyph(img, x, y, img.GetWidth(), img.GetHeight());
 		}
 
 		public void DrawImage(Image img, float x, float y, int u, int v, int w, int h)
 		{
+			RecordGlyph(img, x, y, w, h);
 		}
 
 		public void DrawScaledImage(Image img, float x, float y, float w, float h, int u, int v, int sw, int sh)
 		{
+			RecordGlyph(img, x, y, w, h);
+		}
+
+		/** 文字画像なら、同じ行 (y の差が高さの半分まで) で左右 1 ピクセル以内に隣り合う文字画像の列へ x の順に加える (無ければ新しい列) */
+		private void RecordGlyph(Image img, float x, float y, float w, float h)
+		{
+			if (img == null || img.GetText() == null || !recording_) {
+				return;
+			}
+			int gx = renderRect_[0] + (int)((originX_ + x) * scale_ / 100f);
+			int gy = renderRect_[1] + (int)((originY_ + y) * scale_ / 100f);
+			int gr = gx + (int)(w * scale_ / 100f);
+			int hh = (int)(h * scale_ / 200f);
+			int i = drawn_.FindLastIndex(d => d.glyphs != null && System.Math.Abs(d.y - gy) <= hh && gx <= d.right + 1 && gr >= d.x - 1);
+			DrawnString s = i >= 0 ? drawn_[i] : new DrawnString { x = gx, y = gy, right = gr, glyphs = new List<(int x, string text)>() };
+			s.glyphs.Insert(s.glyphs.FindLastIndex(c => c.x <= gx) + 1, (gx, img.GetText()));
+			s.x = System.Math.Min(s.x, gx);
+			s.right = System.Math.Max(s.right, gr);
+			s.text = string.Concat(s.glyphs.Select(c => c.text));
+			if (i >= 0) {
+				drawn_[i] = s;
+			} else {
+				drawn_.Add(s);
+			}
 		}
 
 		// ---- 文字列 (記録する) ----

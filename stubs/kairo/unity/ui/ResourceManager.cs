@@ -1,10 +1,12 @@
 // 代役 (stand-in): kairo フレームワークの ResourceManager。素材パック (画像, スプライトシート, 音) を読み、空の代わりの素材を並べる。
 // パックは UTF-8 のテキストで 1 行 1 項目 (# で始まる行と空行は読み飛ばす):
-//   img <w> <h>                    その大きさの空の画像を img[] に足す
+//   img <w> <h> [<text>]           その大きさの空の画像を img[] に足す。text があれば文字 text を表す画像 (描くと文字列として記録される)
 //   seb                            新しい Seb を seb[] に足す
 //   frame                          今の Seb に新しいフレームを足す
 //   sp <i0> <i1> ...               今のフレームにスプライト (int[]: 列は Seb.cs の先頭) を 1 つ足す
 //   sebs <count> <frames> <w> <h>  count 個の Seb を足す。各フレームは img 0 の (0,0) から w x h を中心に描くスプライト 1 つ
+//   glyphs <w> <h> <chars>         文字画像の Seb (数字など) を 1 つ足す。chars の i 文字目がフレーム i で、その文字を表す w x h の画像
+//                                  (img[] の末尾に足す) を左上 (0,0) から描くスプライト 1 つ。'_' は文字を表さない空のフレーム
 //   snd <name>                     音を sound[] に足す
 using System.Collections.Generic;
 using kairo.unity.io;
@@ -50,9 +52,7 @@ namespace kairo.unity.ui
 				string[] f = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
 				switch (f[0]) {
 					case "img":
-						Image image = new Image(int.Parse(f[1]), int.Parse(f[2]), "img" + imgs.Count);
-						imgs.Add(image);
-						ImageAtlasManager.GetInstance().Add(image, image.GetName());
+						AddImage(imgs, int.Parse(f[1]), int.Parse(f[2]), f.Length > 3 ? f[3] : null);
 						break;
 					case "seb":
 						EndFrame(cur, frame);
@@ -87,6 +87,19 @@ namespace kairo.unity.ui
 							sebs.Add(s);
 						}
 						break;
+					case "glyphs":
+						EndFrame(cur, frame);
+						frame = null;
+						cur = null;
+						Seb g = new Seb(this);
+						int gw = int.Parse(f[1]);
+						int gh = int.Parse(f[2]);
+						foreach (char c in f[3]) {
+							g.AddFrame(new int[][] { new int[] { 0, imgs.Count, 0, 0, gw, gh, 0, 0, 0 } });
+							AddImage(imgs, gw, gh, c == '_' ? null : c.ToString());
+						}
+						sebs.Add(g);
+						break;
 					case "snd":
 						sounds.Add(new SoundBase(f.Length > 1 ? f[1] : "snd" + sounds.Count));
 						break;
@@ -96,6 +109,13 @@ namespace kairo.unity.ui
 			img = imgs.ToArray();
 			seb = sebs.ToArray();
 			sound = sounds.ToArray();
+		}
+
+		private static void AddImage(List<Image> imgs, int w, int h, string text)
+		{
+			Image image = new Image(w, h, "img" + imgs.Count, text);
+			imgs.Add(image);
+			ImageAtlasManager.GetInstance().Add(image, image.GetName());
 		}
 
 		private static void EndFrame(Seb cur, List<int[]> frame)

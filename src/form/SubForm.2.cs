@@ -463,6 +463,8 @@ namespace form
 						}
 					}
 					int num5 = this.apdat_.save_.ints[18];
+					this.apdat_.AddPopulation(num3, false);
+					this.apdat_.AddRoutePoint(num4);
 					this.apdat_.Push(CreateTownDevelopComplete(num2, num3, num4, num5));
 					int num6 = researchData_.bonusValues_[2];
 					if (num6 != -1)
@@ -473,8 +475,6 @@ namespace form
 							num6
 						}, string.Empty, -1);
 					}
-					this.apdat_.AddPopulation(num3, false);
-					this.apdat_.AddRoutePoint(num4);
 					if (num != -1)
 					{
 						this.apdat_.Push(MakeGetEvent(5, num, 1, false));

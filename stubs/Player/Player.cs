@@ -2,7 +2,7 @@
 // 中断, 再開, 終了) を回し、タッチとキーをフレームワークに渡し、画面を文字で見せる。
 // 使い方: dotnet run --project stubs/Player -- [台本ファイル] [--server]
 //   台本が無ければゲームの速さで遊び、標準入力からコマンドを読む。台本のフレームは壁時計を待たない。
-//   コマンド: frames N / until 文字列 [N] / tap X Y / drag X1 Y1 X2 Y2 / key NAME / text 文字 / answer N / screen / suspend / resume / quit
+//   コマンド: frames N / until 文字列 [N] / tap X Y / hold X Y N / drag X1 Y1 X2 Y2 / key NAME / text 文字 / answer N / screen / suspend / resume / quit
 //   設定: KAIRO_SAVE_DIR (セーブの置き場), --server または KAIRO_SERVER=1 (ゲームのサーバーの代役をこの機械で立てる)
 using System;
 using System.Collections.Generic;
@@ -116,6 +116,15 @@ namespace player
 			case "tap":
 				Canvas.Touch(0, int.Parse(w[1]), int.Parse(w[2]));
 				Frame();
+				Canvas.Touch(1, int.Parse(w[1]), int.Parse(w[2]));
+				Frame();
+				break;
+			case "hold":
+				// 押したまま N フレーム
+				Canvas.Touch(0, int.Parse(w[1]), int.Parse(w[2]));
+				for (int i = int.Parse(w[3]); i > 0; i--) {
+					Frame();
+				}
 				Canvas.Touch(1, int.Parse(w[1]), int.Parse(w[2]));
 				Frame();
 				break;

@@ -10,7 +10,7 @@
 //       &load=<コード>.bin&size=1                  → 預かったデータの長さ (save.bin は最後に預かったもの)
 //       &load=<コード>.bin&pos=P&len=L             → その部分のバイト列
 //       &delete=<コード>.bin                       → 消す。「OK\n」
-//       無いコード                                  → 「NG\n404\nデータがありません\n」
+//       無いコード                                  → 「NG\n-200\nデータがありません\n」 (SpForm が -200 を「該当なし」と読む)
 //   /kairo/purchase.php + POST (1 行 1 件「商品ID<TAB>注文ID<TAB>時刻」) → 購入を登録。「<登録した件数>\n」
 //   /kairo/gift.php?code=<コード>               → 登録された購入の注文ID をコードにすると、その購入をもう一度届ける
 //                                                 (1 回だけ)。応答は 1 行 1 件の商品ID。無ければ空。
@@ -147,7 +147,7 @@ public class GameServer {
 			uploadsById_.TryGetValue(id, out found);
 		}
 		if (found == null) {
-			return Text("NG\n404\nデータがありません\n");
+			return Text("NG\n-200\nデータがありません\n");
 		}
 		if (delete != null) {
 			uploadsById_.Remove(found.id_);

@@ -10,8 +10,9 @@ namespace Program.Tests
 	{
 		/// 起動してタイトルが出るまで
 		public const string BOOT = "until スタート\n";
-		/// タイトルから新しい駅 (みどり駅) を始めてゲーム画面まで
-		public const string NEW_GAME = BOOT + "tap 100 212\nuntil 決定\ntap 110 250\nuntil はじめる\ntap 60 150\nframes 5\ntap 60 150\nuntil メニュー\n";
+		/// タイトルから新しい駅 (みどり駅) を始めてゲーム画面まで (始まりのイベント: 会話 2 ページと「オープン」を閉じる)
+		public const string NEW_GAME = BOOT + "tap 100 212\nuntil 決定\ntap 110 250\nuntil はじめる\ntap 60 150\nframes 5\ntap 60 150\nuntil 駅長助手\n"
+			+ "frames 10\ntap 120 160\nframes 10\ntap 120 160\nframes 10\ntap 120 160\nuntil メニュー\n";
 
 		/// 新しいセーブフォルダ
 		public static string NewSaveDir()
@@ -33,11 +34,11 @@ namespace Program.Tests
 			return dir;
 		}
 
-		public static string Run(string script, string saveDir = null, string playerDir = null)
+		public static string Run(string script, string saveDir = null, string playerDir = null, bool server = false)
 		{
 			string scriptFile = Path.GetTempFileName();
 			File.WriteAllText(scriptFile, script + "\nquit\n");
-			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(playerDir ?? AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"");
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(playerDir ?? AppContext.BaseDirectory, "Player.dll") + "\" \"" + scriptFile + "\"" + (server ? " --server" : ""));
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
 			info.Environment["KAIRO_SAVE_DIR"] = saveDir ?? NewSaveDir();

@@ -626,6 +626,10 @@ namespace form
 			for (int i = 0; i < menus.Length; i++) {
 				subMenus_[i] = menus[i];
 			}
+			if (scrollList_ != null) {	// タブを替えたら一覧の数も替える
+				scrollList_.SetElementsNum(subMenus_.Length);
+				scrollList_.SetElementsMaxNum(subMenus_.Length);
+			}
 		}
 
 		private void AddMenu(ref int[] menus, int menuId)

@@ -310,9 +310,9 @@ namespace form
             g.PushFont(text.TextMan.ID.M);
             g.SetColor(main.AppData.ColorBlack);
             g.DrawString(MyFormBase.LF(", -20"), "発見", 66f, 227f);
-            g.DrawString(MyFormBase.LT(", +: ", value1_), 93f, 227f);
+            g.DrawString(MyFormBase.LT(":<0>", value1_), 93f, 227f);
             g.DrawString("運行", 121f, 227f);
-            g.DrawString(MyFormBase.LF(", +40"), MyFormBase.LT(", +: ", value2_), 148f, 227f);
+            g.DrawString(MyFormBase.LF(", +40"), MyFormBase.LT(":<0>", value2_), 148f, 227f);
             g.PopFont();
         }
 

@@ -4,6 +4,8 @@ namespace java.lang {
 		private System.Threading.Thread thread_;
 		// 動いている (Sleep していない) スレッドの数。仮想時計のとき、プレイヤーはこれが 0 になるのを待ってから次のフレームへ進む
 		private static int running_;
+		// 仮想時計で眠っているスレッド {起きる時刻, 起こされたら 1}
+		private static readonly System.Collections.Generic.List<long[]> sleepers_ = new System.Collections.Generic.List<long[]>();
 
 		public JThread(JRunnable target) : this(target.Run) {
 		}
@@ -16,7 +18,9 @@ namespace java.lang {
 				} catch (System.Exception e) {
 					System.Console.Error.WriteLine("Exception in thread: " + e);
 				} finally {
-					System.Threading.Interlocked.Decrement(ref running_);
+					lock (sleepers_) {
+						running_--;
+					}
 				}
 			});
 			// プレイヤーの終了をこのスレッドが止めないように
@@ -24,7 +28,9 @@ namespace java.lang {
 		}
 
 		public void Start() {
-			System.Threading.Interlocked.Increment(ref running_);
+			lock (sleepers_) {
+				running_++;
+			}
 			thread_.Start();
 		}
 
@@ -34,17 +40,29 @@ namespace java.lang {
 			} else if (System.Environment.CurrentManagedThreadId == JSystem.playerThreadId_) {
 				JSystem.AdvanceVirtualClock(millis);
 			} else {
-				long wake = JSystem.CurrentTimeMillis() + (millis < 1 ? 1 : millis);
-				System.Threading.Interlocked.Decrement(ref running_);
-				while (JSystem.CurrentTimeMillis() < wake) {
-					System.Threading.Thread.Sleep(1);
+				// 起こすのはプレイヤーのスレッド (WaitOthers) で、時刻が来たフレームの終わりに起こす
+				long[] sleeper = { JSystem.CurrentTimeMillis() + (millis < 1 ? 1 : millis), 0 };
+				lock (sleepers_) {
+					sleepers_.Add(sleeper);
+					running_--;
+					while (sleeper[1] == 0) {
+						System.Threading.Monitor.Wait(sleepers_);
+					}
 				}
-				System.Threading.Interlocked.Increment(ref running_);
 			}
 		}
 
-		// プレイヤー用 (仮想時計): ほかのスレッドが Sleep に入るか終わるまで待つ (長くて 10 秒)
+		// プレイヤー用 (仮想時計): 時刻の来たスレッドを起こし、ほかのスレッドが Sleep に入るか終わるまで待つ (長くて 10 秒)
 		public static void WaitOthers() {
+			lock (sleepers_) {
+				long now = JSystem.CurrentTimeMillis();
+				foreach (long[] sleeper in sleepers_.FindAll(e => e[0] <= now)) {
+					sleeper[1] = 1;
+					running_++;
+					sleepers_.Remove(sleeper);
+				}
+				System.Threading.Monitor.PulseAll(sleepers_);
+			}
 			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 			while (System.Threading.Volatile.Read(ref running_) > 0 && watch.ElapsedMilliseconds < 10000) {
 				System.Threading.Thread.Sleep(0);

@@ -266,7 +266,6 @@ namespace form
 
         private bool Build(MapChip sel, int currency)
 		{
-System.Console.WriteLine("DBGB "+(sel==null?"null":sel.floor_+","+sel.xi_+","+sel.yi_+" id="+sel.GetModelId(false))+" cur="+apdat_.save_.ints[1]+","+apdat_.save_.ints[2]+" g="+apdat_.map_.GetGroundFloorIndex());
 			if (sel == null) return false;
 
 			data.ChipModel model = apdat_.chipModels_[buildNo_];

@@ -33,8 +33,8 @@ namespace form
 		public const int WNDRET_BOTTOM = 3;
 		public const int WNDRET_BOX_LEFT = 4;
 		public const int WNDRET_BOX_TOP = 5;
-		public const int WNDRET_BOX_RIGHT = 6;
-		public const int WNDRET_BOX_BOTTOM = 7;
+		public const int WNDRET_BOX_RIGHT = 7;	// 設定画面の定数の枠 {.., 24, 212, 104, 10} で 212 が右端
+		public const int WNDRET_BOX_BOTTOM = 6;
 		public const int WNDRET_BOX_WIDTH = 8;
 		public const int WNDRET_BOX_END = 9;
 
@@ -81,18 +81,22 @@ namespace form
 			return base.Resume();
 		}
 
-		/// <summary>既定: 種類 0x10000 は「キー n をクリック」</summary>
+		/// <summary>既定: 種類 0x10000 は「キー n をクリック」, 設定項目の種類はその設定</summary>
 		public override void SetTouchValue(int type, int value)
 		{
 			if (type == TOUCH_TYPE_KEY_CLICK)
 			{
 				canvas_.KeyClick(1 << value);
 			}
+			else
+			{
+				SubForm.SetConfigTouchValue(type, value);	// 設定画面の項目
+			}
 		}
 
 		public override int GetTouchValue(int type, int index)
 		{
-			return -1;
+			return SubForm.GetConfigTouchValue(type, out int value) ? value : -1;
 		}
 
 		//-----------------------------------------------------------------
@@ -100,6 +104,12 @@ namespace form
 		//-----------------------------------------------------------------
 		public bool Push(FormBase form)
 		{
+			// 最前面でないフォームが積むときは自分のすぐ上に積む (年度末: 年間報告書 → ランキング → 駅選択の順に出る)
+			int index = formMan_.GetFormIndex(this);
+			if (index >= 0 && index < formMan_.GetFormsNum() - 1 && formMan_.GetFormIndex(form) < 0)
+			{
+				return formMan_.Push(formMan_.GetForm(index + 1), form, true);
+			}
 			return formMan_.Push(form);
 		}
 

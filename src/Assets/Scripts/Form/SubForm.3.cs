@@ -207,7 +207,7 @@ namespace form
 			g.SetColor(52, 133, 255);
 			g.DrawString("最大乗客数", x + 60 + (Jp()?0:5), y);
 			g.SetColor(main.AppData.ColorBlack);
-			g.DrawString(LT("", (long) maxCapacity), x + 60 + 80, y, 4);
+			g.DrawString(LT("<0>人", (long) maxCapacity), x + 60 + 80, y, 4);
 			g.SetColor(52, 133, 255);
 			g.DrawString("相性", x, y + 12);
 			int ax = x + 22;

@@ -98,12 +98,13 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public const int FONT_10 = 10;
 	public const int FONT_12 = 12;
 	/// <summary>タッチ部品ID: メインメニュー</summary>
-	public const int TC_HMENU = 9;
+	public const int TC_HMENU = 3;
 	public const int TE_DOWN = TouchEvent.DOWN;
 	public const int TE_MOVE = TouchEvent.MOVE;
 	public const int TE_UP = TouchEvent.UP;
 
-	public const string ButtonHaiIIe = "はい\tいいえ";
+	/// <summary>呼び手はみな result_ == 1 を「はい」とする</summary>
+	public const string ButtonHaiIIe = "いいえ\tはい";
 
 	//-------------------------------------------------------------------------
 	// 表
@@ -121,6 +122,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 		data[3] = new int[]{0, 0, 0, 0};	// イベント
 		data[6] = new int[]{0, 0, 0, 1};	// セーブ
 		data[8] = new int[]{0, 0, 0, 1};	// 待ち
+		data[17] = new int[]{11, 3, 0, 0};	// コインショップ (左: サイト。長押しでショップコード)
+		data[TYPE_TARGET_CUSTOMER_SELECT] = new int[]{18, 3, 0, 0};	// ターゲット (左: 削除)
 		data[TYPE_CAMERA_MOVE] = new int[]{0, 0, 0, 0};
 		data[TYPE_ITEM_BUY] = new int[]{0, 0, 0, 1};
 		data[TYPE_ITEM_EQUIP] = new int[]{0, 0, 0, 1};
@@ -130,6 +133,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 		data[TYPE_PAY_COST] = new int[]{0, 0, 0, 1};
 		data[TYPE_BACKGROUND_LOAD] = new int[]{0, 0, 0, 1};
 		data[TYPE_ENTRANCE_LOAD] = new int[]{0, 0, 0, 1};
+		data[44] = new int[]{0, 21, 0, 0};	// 全国ランキング (右: 次。押すとボーナスか駅選択へ)
+		data[24] = new int[]{0, 20, 0, 0};	// 編成 (右: 中止。変更せずに戻るか聞く)
 		return data;
 	}
 

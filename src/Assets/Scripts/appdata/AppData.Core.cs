@@ -187,6 +187,11 @@ public partial class AppData {
 		ints[3] = 3;		// BGM 音量
 		ints[4] = 3;		// SE 音量
 		ints[5] = 30;		// 登録までの起動回数
+		ints[18] = 1;		// レビュー未
+		ints[19] = 1;		// レビューのコイン未受け取り
+		ints[20] = 1;		// 広告なし
+		ints[37] = 1;		// フォロー未
+		ints[38] = 1;		// フォローのコイン未受け取り
 		ints[39] = 1;		// 高速モード未購入
 		ints[SYSSAVEI_GAME_VER] = -1;
 		ints[SYSSAVEI_SAVE_DATA_VERSION] = 1;
@@ -418,7 +423,7 @@ public partial class AppData {
 	/// <summary>ソフトキーのラベル(softkey.txt で各言語に置換される)</summary>
 	public static readonly string[] softLabels_ = {
 		"", "はい", "終了", "戻る", "いいえ", "決定", "購入", "セーブ",
-		"メニュー", "次へ", "前へ", "サイト", "ランキング", "送信", "設定", "再送",
+		"メニュー", "次へ", "前へ", "ｻｲﾄ", "ランキング", "送信", "設定", "再送",
 		"フレンド", "回転", "撤去", "切替", "中止", "次", "完了", "ショップコード",
 		"閉じる",
 	};
@@ -499,7 +504,6 @@ public partial class AppData {
 			map_ = new Map();
 			map_.Create(md);
 			sysSave_.ints[SYSSAVEI_TUTORIAL] = firstGame ? 1 : 0;
-			InitMenuState();
 			sysSave_.lngs[SYSSAVEL_PLAY_START_TIME] = GetTimeMillis();
 			ChangeResolution();
 			ChangeHumanDrawCut();

@@ -25,6 +25,8 @@ namespace game {
 		public const int APPLY_MAX = 3;
 		/// 報酬を得たときの表示フレーム
 		public const int REWARD_VALUE_FRAME = 15;
+		/// プレゼントが置かれるまでの利用回数
+		public const int PRESENT_USE_COUNT = 10;
 
 		private static AppData apdat_;
 
@@ -468,6 +470,15 @@ namespace game {
 				AddReward(1);
 			}
 			model_.Visit(human);
+			// 何度か使われると、お客さまが報酬ランクのアイテムをプレゼントに置いていく (タップで受け取る)
+			if (present_ == -1 && model_.rewardItemRank_ > 0 && ++model_.itemChanceCount_ >= PRESENT_USE_COUNT) {
+				model_.itemChanceCount_ = 0;
+				Vector<ItemData> items = new Vector<ItemData>();
+				foreach (ItemData item in apdat_.itemData_) {
+					if (item != null && item.rank_ == model_.rewardItemRank_) items.Add(item);
+				}
+				if (!items.IsEmpty()) present_ = Lib.RandomElement(items).id_;
+			}
 			return pay;
 		}
 

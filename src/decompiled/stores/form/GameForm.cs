@@ -558,7 +558,6 @@ namespace form {
                 if (platform.Route != -1) {
                     continue;
                 }
-System.Console.WriteLine("DBGTRAINS "+platform.floor_+" "+visibleFloor_[platform.floor_]+" "+map.GetAreaCenter(platform.floor_, new ext.util.Rect(platform.xi_, platform.yi_, platform.width_, platform.height_))[0]+","+map.GetAreaCenter(platform.floor_, new ext.util.Rect(platform.xi_, platform.yi_, platform.width_, platform.height_))[1]+" off "+offX+","+offY+" view "+VIEW_W+"x"+VIEW_H);
 
                 if (!visibleFloor_[platform.floor_]) {
                     continue;

@@ -47,6 +47,10 @@ namespace kairo.unity.form
 
 		public bool Push(FormBase form)
 		{
+			// 積んだフォームをもう一度積む呼び方がある (ExecuteScript が積んだ結果を GameForm も積む): 二重には積まない
+			if (formStack_.Contains(form)) {
+				return true;
+			}
 			formStack_.Add(form);
 			form.alive_ = true;
 			form.Init();

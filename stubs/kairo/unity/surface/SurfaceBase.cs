@@ -378,6 +378,10 @@ namespace kairo.unity.surface
 					hits.Add(c);
 				}
 			}
+			// flag 1024 (GameView が ID_DLGCMD「どこでもタップ」に付ける) は、ほかの部品に当たらないときだけ
+			if (hits.Exists(c => !c.Check(1024))) {
+				hits.RemoveAll(c => c.Check(1024));
+			}
 			return hits;
 		}
 

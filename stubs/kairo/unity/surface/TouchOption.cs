@@ -60,8 +60,8 @@ namespace kairo.unity.surface
 			return this;
 		}
 
-		/** 判定の拡張 (上, 下, 右, 左) */
-		public TouchOption Margin(int top, int bottom, int right, int left)
+		/** 判定の拡張 (左, 右, 上, 下: 呼び手は左端の矢印に Margin(30, 10, ..), 右端の矢印に Margin(10, 20, ..) を付ける) */
+		public TouchOption Margin(int left, int right, int top, int bottom)
 		{
 			margin = new int[] { left, right, top, bottom };
 			return this;

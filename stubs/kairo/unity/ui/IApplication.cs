@@ -63,6 +63,9 @@ namespace kairo.unity.ui
 		/** 1 フレームの更新 */
 		public void RunUpdate()
 		{
+			if (terminated_) {
+				return;
+			}
 			OnUpdate();
 			// フォームが無くなったらアプリを終える (タイトルの「終了」は RemoveAllForms する)
 			if (GetFormManager() != null && GetFormManager().GetFormsNum() == 0) {

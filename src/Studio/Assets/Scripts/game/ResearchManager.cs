@@ -442,7 +442,7 @@ namespace game
 			if (researcherSlots_[index] != null) return;
 
 			Researcher researcher = new Researcher(characterIndex);
-			researcher.GetCharacter().state_ = Character.STATE_DEBUT;
+			researcher.GetCharacter().state_ = Character.STATE_EMPLOY;
 			researcherSlots_[index] = researcher;
 			UpdateSkillValues();
 		}
@@ -470,7 +470,7 @@ namespace game
 
 			Researcher researcher = researcherSlots_[index];
 			Character addResearcher = researcher.GetCharacter();
-			addResearcher.state_ = Character.STATE_EMPLOY;
+			addResearcher.state_ = Character.STATE_DEBUT;
 			addResearcher.newEmploy_ = true;
 			researcherSlots_[index] = null;
 			UpdateSkillValues();

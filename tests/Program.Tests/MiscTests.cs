@@ -1,0 +1,101 @@
+using Xunit;
+
+namespace Program.Tests
+{
+	/// チュートリアルとイベント, ハイスコアと Lobi, 他のアプリ・サーバ, サポート, デバッグメニュー, 画面写真
+	public class MiscTests
+	{
+		/// メインメニューの「ショップ」タブ
+		private const string SHOP_TAB = "key soft2\nframes 10\ntap 8 139\nframes 5\n";
+		/// タイトルで GamePad のサイトボタンを 5 秒以上押す → サポート (SpForm)
+		private const string SUPPORT = "hold 20 330 110\nframes 5\n";
+
+		private static string[] Screens(string output)
+		{
+			Assert.DoesNotContain("エラーが発生しました", output);
+			return output.Split("---- screen ----");
+		}
+
+		[Fact]
+		public void FirstGameOpensWithTalkAndEventThenBuildTutorialOnlyOnce()
+		{
+			string save = PlayerRun.NewSaveDir();
+			string newGame = PlayerRun.NEW_GAME.Replace("until 駅長助手\nframes 10\n", "until 駅長助手\nframes 10\nscreen\n").Replace("tap 120 160\nuntil", "screen\ntap 120 160\nuntil");
+			string[] s = Screens(PlayerRun.Run(newGame + "screen\nkey soft1\nuntil ゲームセーブ完了 100\n", save));
+			Assert.Contains("みどり町へようこそ", s[1]);
+			Assert.Contains("みどり町に駅がオープンしました", s[2]);
+			Assert.Contains("メニューから「建設」で改札を建てよう", s[3]);
+			Assert.Contains("おすすめ", Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\n"))[1]);	// 開いたメニュー
+			// セーブして続きから: 始まりのイベントは 1 回だけ
+			s = Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー 300\nframes 20\nscreen\n", save));
+			Assert.DoesNotContain("ようこそ", s[1]);
+			Assert.Contains("改札を建てよう", s[1]);
+		}
+
+		[Fact]
+		public void HighScoreSavesThenOpensLobiRankingAndLobiChatIsNotAvailable()
+		{
+			string output = PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 204\nframes 5\nscreen\ntap 60 210\nframes 10\nscreen\n"
+				+ "tap 120 160\nframes 5\ntap 160 210\nframes 3\ntap 160 210\nframes 5\ntap 35 166\nframes 5\nscreen\n");
+			string[] s = Screens(output);
+			Assert.Contains("年間スコア", s[1]);
+			Assert.Contains("0pt", s[1]);
+			Assert.Contains("ゲームセーブ完了", s[2]);
+			Assert.Contains("Lobi is not available (1, 0)", output);	// ランキング (スコアはハイスコア)
+			Assert.Contains("Lobi is not available (0, 0)", output);	// ロビー (チャット)
+			Assert.Contains("ハイスコア", s[3]);	// 閉じてメニューへ
+		}
+
+		[Fact]
+		public void OtherAppsOpenWithAndWithoutServer()
+		{
+			const string script = SHOP_TAB + "tap 35 128\nframes 5\nscreen\nkey select\nframes 5\nscreen\n";
+			foreach (bool server in new[] { false, true }) {
+				string output = PlayerRun.Run(PlayerRun.NEW_GAME + script, null, null, server);
+				string[] s = Screens(output);
+				Assert.Contains("紹介できるアプリはありません", s[1]);
+				Assert.Contains("おすすめ", s[2]);
+				Assert.Equal(!server, output.Contains("server login failed"));
+				Assert.DoesNotContain("ﾊﾞｰｼﾞｮﾝｱｯﾌﾟ", output);	// 最新版なので更新へ進まない
+			}
+		}
+
+		[Fact]
+		public void SupportUploadsAllDataAndDownloadsItBackByCodeOnce()
+		{
+			string output = PlayerRun.Run(PlayerRun.BOOT + "frames 30\n" + SUPPORT + "screen\ntap 100 150\nframes 3\ntap 60 195\nuntil ｻｲﾄ 600\n"
+				+ "frames 30\n" + SUPPORT + "text 1\nanswer 1\ntap 100 169\nuntil ｻｲﾄ 600\n"
+				+ SUPPORT + "text 1\ntap 100 169\nframes 3\ntap 100 169\nframes 300\n", null, null, true);
+			Assert.Contains("全てのﾃﾞｰﾀを送信", Screens(output)[1]);
+			Assert.Contains("送信を完了しました", output);
+			Assert.Contains("システムデータも上書きしますか", output);
+			Assert.Contains("受信完了しました", output);
+			Assert.Contains("該当するデータが存在しません", output);	// 受け取ったコードは消えている
+		}
+
+		[Fact]
+		public void SupportSendOfflineOffersRetry()
+		{
+			string output = PlayerRun.Run(PlayerRun.BOOT + "frames 30\n" + SUPPORT + "tap 100 150\nframes 3\ntap 60 195\nuntil リトライ 600\nscreen\n");
+			Assert.Contains("リトライしますか", output.Split("---- screen ----")[1]);
+			Assert.DoesNotContain("[dialog] ｴﾗｰ", output);
+		}
+
+		[Fact]
+		public void DebugMenuStaysClosedInRelease()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "key 1\nframes 5\nscreen\n"));
+			Assert.Contains("メニュー", s[1]);
+			Assert.DoesNotContain("全発見", s[1]);
+		}
+
+		[Fact]
+		public void ScreenshotModeCapturesAndReturnsToStation()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\ntap 170 110\nframes 3\ntap 170 110\nframes 10\n"
+				+ "tap 50 95\nframes 3\ntap 50 95\nframes 10\nscreen\nkey select\nframes 10\nkey soft2\nframes 5\nscreen\n"));
+			Assert.Contains("撮影", s[1]);
+			Assert.Contains("メニュー", s[2]);
+		}
+	}
+}

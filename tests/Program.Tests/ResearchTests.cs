@@ -1,0 +1,160 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Program.Tests
+{
+	/// 研究員, 研究 (車両・施設・街), メール, お客さん (一覧・情報・ターゲット)
+	public class ResearchTests
+	{
+		/// 新しい駅を始め、最初の会話を閉じる
+		private const string START = PlayerRun.NEW_GAME + "frames 40\n"
+			+ "tap 120 160\nframes 10\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
+			+ "tap 120 160\nframes 10\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n";
+		/// 15:00 (研究の一覧が更新される) まで待つ
+		private const string WAIT_15 = "until 15: 8000\nframes 40\n";
+		/// メニュー → 経営 → 研究
+		private const string OPEN_RESEARCH = "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\n";
+		/// 空きの枠 0 に研究員アキラ (月給 10万, 獲得 30万) を雇い、会話を閉じる
+		private const string HIRE = "tap 100 110\nframes 20\ntap 110 250\nframes 10\ntap 110 250\nframes 20\n";
+		/// 枠 0 の研究員の指示画面 (1 回目は「採用しました」を消す)
+		private const string OPEN_MENU = "tap 100 110\nframes 10\ntap 100 110\nframes 10\n";
+		/// 研究を始めたお知らせを閉じてゲーム画面に戻り、月末の報告を閉じる
+		private const string CLOSE_AND_PASS_MONTH = "tap 120 160\nframes 10\nkey soft2\nframes 5\nkey soft2\nframes 5\n"
+			+ "until みどり町 9000\n"
+			+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\ntap 120 160\nframes 20\n"
+			+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\ntap 120 160\nframes 20\n";
+		/// 研究の完了 (遅れても) を待ち、メールボックス → 先頭のメール → 読み終える
+		private const string CLAIM_MAIL = "until 研究が 9000\nframes 2500\n"
+			+ "tap 10 30\nframes 10\nscreen\ntap 100 95\nframes 10\nscreen\ntap 60 245\nframes 20\nscreen\n";
+
+		private static string[] Screens(string script)
+		{
+			string output = PlayerRun.Run(script);
+			Assert.DoesNotContain("エラーが発生しました", output);
+			return output.Split("---- screen ----");
+		}
+
+		private static int Count(string text, string word)
+		{
+			return Regex.Matches(text, Regex.Escape(word)).Count;
+		}
+
+		[Fact]
+		public void HireResearcher_PaysRecruitCostAndAddsSalary()
+		{
+			string[] s = Screens(START + OPEN_RESEARCH + "tap 100 110\nframes 20\nscreen\ntap 110 250\nframes 10\nscreen\n");
+			Assert.Contains("研究員アキラ", s[1]);
+			Assert.Contains("獲得", s[1]);
+			Assert.Contains("研究員アキラさんを採用しました", s[2]);
+			Assert.Contains("970万", s[2]);						// 1,000万 - 獲得 30万
+			Assert.Contains("<pic=money>10万", s[2]);			// 合計月給
+		}
+
+		[Fact]
+		public void ReplacedResearcherCanBeRecruitedAgain()
+		{
+			// アキラを雇い, 入れ替えでミドリ (獲得 40万, 月給 12万) に替え, もう一度「入れ替える」
+			string[] s = Screens(START + OPEN_RESEARCH + HIRE + OPEN_MENU
+				+ "tap 60 250\nframes 5\ntap 60 250\nframes 20\nscreen\n"
+				+ "tap 120 160\nframes 10\n" + OPEN_MENU + "tap 60 250\nframes 20\nscreen\n");
+			Assert.Contains("研究員ミドリさんを採用しました", s[1]);
+			Assert.Contains("930万", s[1]);
+			Assert.Contains("<pic=money>12万", s[1]);
+			Assert.Contains("研究員アキラ", s[2]);				// 外れた研究員がまた募集に出る
+			Assert.Contains("獲得", s[2]);
+		}
+
+		[Fact]
+		public void MoreResearcherSlotsNeedCoins()
+		{
+			string[] s = Screens(START + OPEN_RESEARCH + "tap 120 160\nframes 10\nscreen\ntap 120 190\nframes 20\nscreen\n");
+			Assert.Contains("研究員枠を増やしますか？", s[1]);
+			Assert.Contains("コインが足りません", s[2]);
+		}
+
+		[Fact]
+		public void CarResearch_RunsPaysSalaryAndIsClaimedFromMail_TownFinishesWithCoins()
+		{
+			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
+				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 110 250\nframes 10\ntap 60 190\nframes 10\nscreen\n"
+				+ CLOSE_AND_PASS_MONTH + CLAIM_MAIL
+				// 月末にもらったコイン 5 枚で、街の開発を「すぐ完成」
+				+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\nkey soft2\nframes 10\n" + OPEN_RESEARCH
+				+ "tap 100 110\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
+			Assert.Contains("車両の開発を開始しました", s[1]);
+			Assert.Contains("770万", s[1]);						// 970万 - 200万
+			Assert.Contains("メール 1通", s[2]);
+			Assert.Contains("760万", s[2]);						// 月末に月給 10万
+			Assert.True(s[3].Contains("研究が完了しました") || s[3].Contains("研究が大成功しました"));
+			Assert.Contains("もぐら地下鉄が使えるようになりました", s[4]);
+			Assert.Contains("メール 0通", s[4]);
+			Assert.Contains("街の開発を開始しました", s[5]);
+			Assert.Contains("460万", s[5]);						// 760万 - 300万
+			Assert.Contains("何をしましょう", s[5]);				// もう研究中ではない
+		}
+
+		[Fact]
+		public void TownResearch_AddsPopulationAndRoutePoints_ThenNewsMail()
+		{
+			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
+				+ "tap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 110 250\nframes 10\ntap 60 190\nframes 20\nscreen\n"
+				+ CLOSE_AND_PASS_MONTH + CLOSE_AND_PASS_MONTH.Substring(CLOSE_AND_PASS_MONTH.IndexOf("until"))
+				+ "until 季節イベント 6000\ntap 20 280\nframes 10\n" + CLAIM_MAIL
+				// 人口 1,500 でニュースのメール (event 150) → 読んで削除
+				+ "tap 120 160\nframes 50\ntap 120 160\nframes 50\ntap 120 160\nframes 50\nkey soft2\nframes 10\n"
+				+ "until ニュースが届きました 3000\nframes 200\ntap 10 30\nframes 10\ntap 100 95\nframes 20\nscreen\n"
+				+ "tap 60 280\nframes 10\ntap 180 190\nframes 20\nscreen\n");
+			Assert.Contains("街の開発を開始しました", s[1]);
+			Assert.Contains("670万", s[1]);						// 970万 - 300万
+			Assert.Contains("地下鉄はなの線が見つかりました", s[4]);
+			Assert.Contains("1,500人", s[4]);					// 人口 1,000 → 1,500
+			Assert.Matches(@"\) 0\n[^\n]*→\n[^\n]*\) 100", s[4]);	// 路線Pt 0 → 100
+			Assert.Contains("はこにわ通信", s[5]);
+			Assert.Contains("みどり町の人口が増えています。", s[5]);
+			Assert.Contains("メール 0通", s[6]);
+		}
+
+		[Fact]
+		public void ResearchRefusedWithoutPointsOrCoins()
+		{
+			// 施設の投資 (ポイント 20) を決定, 車両の開発を「すぐ完成」(コイン 5)
+			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
+				+ "tap 160 100\nframes 5\ntap 160 100\nframes 10\ntap 60 190\nframes 20\nscreen\n"
+				+ "tap 120 160\nframes 10\nkey soft2\nframes 10\n"
+				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
+			Assert.Contains("ポイントが足りません", s[1]);
+			Assert.Contains("コインが足りません", s[2]);
+			Assert.Contains("970万", s[2]);						// 何も払っていない
+			Assert.DoesNotContain("実施中", s[2]);
+		}
+
+		[Fact]
+		public void CustomerListAndInfo()
+		{
+			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\nscreen\nkey select\nframes 20\nscreen\n");
+			Assert.Contains("客一覧 1/4", s[1]);
+			Assert.Contains("学生くん", s[1]);
+			Assert.Contains("学生さん", s[1]);
+			Assert.Contains("お客さん情報", s[2]);
+			Assert.Contains("学生くんの予定", s[2]);
+			Assert.Contains("グルメ", s[2]);					// 好み
+		}
+
+		[Fact]
+		public void TargetCustomers_RemoveAndSet()
+		{
+			// 枠 0 を撤去し, 空いた枠で客一覧から学生くんを選び直す; 既にターゲットの学生さんは選べない
+			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 166\nframes 20\nscreen\n"
+				+ "key soft1\nframes 10\nscreen\n"
+				+ "key select\nframes 10\nkey select\nframes 10\nscreen\n"
+				+ "tap 60 180\nframes 10\nkey select\nframes 10\nscreen\n");
+			Assert.Contains("動向調査ターゲット", s[1]);
+			Assert.Equal(4, Count(s[1], "未設定"));				// 学生くん, 学生さん + 空き 4
+			Assert.Equal(5, Count(s[2], "未設定"));
+			Assert.Equal(4, Count(s[3], "未設定"));
+			Assert.DoesNotContain("客一覧", s[3]);
+			Assert.Contains("客一覧", s[4]);					// ターゲット済みの学生くんでは閉じない
+		}
+	}
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Program.Tests
+{
+	/// 季節イベント, アイテムショップ, コインショップ, 今日のミッション
+	public class ShopTests
+	{
+		/// メインメニューの「ショップ」タブ (下を 2 回)
+		private const string SHOP_TAB = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\n";
+		/// ショップタブの「ショップ」→ ショップ選択
+		private const string SHOP_SELECT = SHOP_TAB + "tap 30 88\nframes 3\n";
+		private const string ITEM_SHOP = SHOP_SELECT + "tap 50 100\nframes 5\n";
+		private const string COIN_SHOP = SHOP_SELECT + "tap 170 100\nframes 10\n";
+
+		/// 会話やイベントの窓を閉じる
+		private static readonly string CLOSE = string.Concat(Enumerable.Repeat("key select\nframes 10\n", 8));
+		/// 新しい駅で 1番線の「路線を選ぶ」札をタップし, みどり線をつなぐ (TrainTests と同じ)
+		private static readonly string ROUTE = PlayerRun.NEW_GAME + CLOSE
+			+ "drag 120 160 120 60\ndrag 120 160 120 60\ndrag 120 160 20 160\ndrag 120 160 20 160\nframes 5\n"
+			+ "tap 130 120\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE;
+
+		/// 6 月 12:00 の季節イベント選択まで (会話や月末の報告はタップで閉じる)
+		private static string UntilSeasonEvent(string start = PlayerRun.NEW_GAME)
+		{
+			StringBuilder s = new StringBuilder(start);
+			for (int i = 0; i < 40; i++) {
+				s.Append("until 季節イベント 500\ntap 230 200\n");
+			}
+			return s.Append("until 季節イベント 500\n").ToString();
+		}
+
+		private static string[] Screens(string output)
+		{
+			Assert.DoesNotContain("エラーが発生しました", output);
+			return output.Split("---- screen ----");
+		}
+
+		[Fact]
+		public void SeasonEventIsPaidInJuneAndItsGroupArrivesByTrainInJuly()
+		{
+			// 1番線にみどり線をつなぎ (列車が走る), 6 月に夏祭りを選んで決定 (町レベル 2 で 82 万), 7 月の列車で団体が降りる
+			string[] s = Screens(PlayerRun.Run(UntilSeasonEvent(ROUTE) + "screen\ntap 100 145\nframes 2\ntap 125 280\nframes 5\nscreen\n"
+				+ "frames 45\ntap 230 200\nuntil 団体客 20000\nframes 40\nscreen\n"));
+			Assert.Contains("季節イベント", s[1]);
+			Assert.Contains("夏祭り", s[1]);
+			Assert.Contains("7月", s[1]);
+			Assert.DoesNotContain("お花見", s[1]);
+			Assert.Contains("1,000万", s[1]);
+			Assert.DoesNotContain("季節イベント", s[2]);
+			Assert.Contains("918万", s[2]);
+			Assert.Contains("夏祭り開催のおかげで", s[3]);
+			Assert.Contains("団体客が5人ご乗車！", s[3]);
+			Assert.Contains(" 7:", s[3]);
+		}
+
+		[Fact]
+		public void ItemShopSellsForPointsAtTheSummerSale()
+		{
+			// 季節イベントはスキップ (無料), オーナーの 10 ポイントで宣伝チラシ (夏は半額 5) を 2 つ買う
+			string[] s = Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 20 280\nframes 45\n" + ITEM_SHOP
+				+ "screen\ntap 150 70\nframes 2\ntap 150 70\nframes 10\nkey down\nframes 3\nscreen\ntap 120 220\nframes 10\nscreen\n"));
+			Assert.Contains("アイテムショップ", s[1]);
+			Assert.Contains("夏の 50%OFF セール中!", s[1]);
+			Assert.Contains("1,000万", s[1]);
+			Assert.Contains("いくつ買いますか?", s[2]);
+			Assert.Contains("宣伝チラシ を購入した", s[3]);
+			Assert.Contains("現在 2個", s[3]);
+			Assert.Contains("×2", s[3]);
+		}
+
+		[Fact]
+		public void ItemWithoutEnoughPointsOffersCoinsAndRefusesWithoutThem()
+		{
+			// ポイント 0: 足りない → コインでの支払いを選ぶ → コインも 0
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_SHOP
+				+ "tap 150 70\nframes 2\ntap 150 70\nuntil 足りません\nframes 10\nscreen\ntap 120 195\nframes 20\ntap 120 195\nframes 20\nscreen\n"));
+			Assert.Contains("ポイントが足りません…", s[1]);
+			Assert.Contains("コインが足りません…", s[2]);
+			Assert.DoesNotContain("を購入した", s[2]);
+		}
+
+		[Fact]
+		public void CoinShopSellsCoinsForMoneyAndTheNextPriceIsRefused()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
+				+ "screen\ntap 170 90\nframes 2\ntap 170 90\nframes 10\nscreen\ntap 120 160\nframes 10\ntap 170 90\nframes 10\nscreen\n"));
+			Assert.Contains("コインショップ", s[1]);
+			Assert.Contains("600万", s[1]);
+			Assert.Contains("コイン10枚 を購入した", s[2]);
+			Assert.Contains("現在 10枚", s[2]);
+			Assert.Contains("400万", s[2]);
+			Assert.Contains("620万", s[2]);
+			Assert.Contains("お金が足りません…", s[3]);
+		}
+
+		[Fact]
+		public void CoinShopPacksStayUnpaidWhileAdReviewAndFollowGiveCoins()
+		{
+			// 100 枚パック (お金で買う: ストアは支払わない) → 広告 → レビュー → フォロー
+			string output = PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
+				+ "tap 60 150\nframes 2\ntap 60 150\nframes 30\nscreen\n"
+				+ "tap 170 150\nframes 2\ntap 170 150\nframes 10\ntap 200 200\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\n"
+				+ "tap 60 220\nframes 2\ntap 60 220\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
+				+ "tap 170 220\nframes 2\ntap 170 220\nframes 10\nscreen\n");
+			string[] s = Screens(output);
+			Assert.Contains("コインショップ", s[1]);
+			Assert.DoesNotContain("届きました", s[1]);
+			Assert.Contains("コインを1枚手に入れました!", s[2]);
+			Assert.Contains("残り 23時間59分", s[2]);
+			Assert.Contains("コインを5枚手に入れました!", s[3]);
+			Assert.Contains("ありがとうございます", s[3]);
+			Assert.Contains("[browser] market://details?id=", output);
+			Assert.Contains("コインを5枚手に入れました!", s[4]);
+			Assert.Contains("ツイートもたまに見てね", s[4]);
+			Assert.Contains("[browser] https://twitter.com/example_studio", output);
+		}
+
+		[Fact]
+		public void TodaysMissionStartsFromTheMenuAndShowsItsProgress()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\ntap 120 280\nframes 5\nscreen\n"));
+			DateTime now = DateTime.Now;
+			Assert.Contains("今日のミッション", s[1]);
+			Assert.Contains(now.Month + "/" + now.Day, s[1]);
+			Assert.Contains("挑戦する", s[1]);
+			Assert.DoesNotContain("挑戦する", s[2]);
+			Assert.Contains(" 0/", s[2]);
+		}
+	}
+}

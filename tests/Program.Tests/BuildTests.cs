@@ -21,17 +21,20 @@ namespace Program.Tests
 		[Fact]
 		public void BuildPaysThePriceOnPlatformAndIsRefusedOutsideOrOnOccupiedChip()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+				+ "key soft2\nframes 5\nkey select\nframes 20\ntap 180 65\nframes 5\nkey select\nframes 5\nscreen\n"	// 空の「特別」タブで決定
+				+ TICKET_MACHINE.Substring(TICKET_MACHINE.IndexOf("tap 90 65"))
 				+ "key select\nframes 5\nscreen\n"	// 通りの床 (区画の外)
 				+ BUILD_AT_13_5
 				+ "key select\nframes 10\nscreen\n"	// 建てた所にもう一度
 				+ "key soft2\nframes 10\ntap 60 100\nframes 2\ntap 60 100\nframes 5\ndrag 20 200 95 238\nframes 3\nkey select\nframes 10\nscreen\n"));	// 戻る → 自動改札を (10,5) に
-			Assert.Contains("そこには建てられません", s[1]);
-			Assert.Contains("1,000万", s[1]);
-			Assert.Contains("985万", s[2]);	// 券売機 30万の春セール半額
-			Assert.Contains("そこには建てられません", s[3]);
-			Assert.Contains("985万", s[3]);
-			Assert.Contains("960万", s[4]);	// 自動改札 50万の半額
+			Assert.Contains("まだ発見されていません", s[1]);	// 選べず一覧のまま
+			Assert.Contains("そこには建てられません", s[2]);
+			Assert.Contains("1,000万", s[2]);
+			Assert.Contains("985万", s[3]);	// 券売機 30万の春セール半額
+			Assert.Contains("そこには建てられません", s[4]);
+			Assert.Contains("985万", s[4]);
+			Assert.Contains("960万", s[5]);	// 自動改札 50万の半額
 		}
 
 		[Fact]
@@ -49,6 +52,74 @@ namespace Program.Tests
 			Assert.Contains("メニュー", s[4]);
 			Assert.Contains("(167,125) 15万", s[5]);	// 建てた数が戻り、値段も元に
 			Assert.Contains("(205,81) ×3", s[5]);	// 在庫が戻る
+		}
+
+		[Fact]
+		public void PlatformExtensionPaysMoneyAndFinishesByTimeWhenCoinsAreShort()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+				+ "key soft2\nframes 5\ntap 33 90\nframes 2\ntap 33 90\nframes 20\n"	// 駅拡張
+				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
+				+ "drag 200 250 82 154\nframes 3\nkey select\nframes 20\nscreen\n"	// ホームの左 (8,4)
+				+ "tap 120 190\nframes 2\ntap 120 190\nframes 20\n"	// 決定
+				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nscreen\n"
+				+ "tap 76 111\nframes 20\nscreen\nkey select\nframes 20\n"	// 工事をコインで終える (コインが無い)
+				+ "frames 2000\nscreen\n"));
+			Assert.Contains("ホーム延長工事を行います", s[1]);
+			Assert.Contains("200万", s[1]);
+			Assert.Contains("800万", s[2]);
+			Assert.Contains("value=0x1001d", s[2]);	// 工事中: すぐ終えるボタン
+			Assert.Contains("コインが足りません", s[3]);
+			Assert.DoesNotContain("value=0x1001d", s[4]);	// 時間で工事が終わった
+		}
+
+		[Fact]
+		public void ConstructionFinishesAtOnceWithTheCoinsTheFirstBuildGave()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5	// 初めての建設でコイン 3 枚
+				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
+				+ "key soft2\nframes 5\ntap 33 90\nframes 2\ntap 33 90\nframes 20\n"
+				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
+				+ "drag 20 150 119 223\nframes 3\nkey select\nframes 20\ntap 120 190\nframes 2\ntap 120 190\nframes 20\n"	// (8,4) を延長
+				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nscreen\n"
+				+ "tap 76 111\nframes 20\nscreen\n"));	// すぐ完了 (コイン 3 枚)
+			Assert.Contains("785万", s[2]);
+			Assert.Contains("value=0x1001d", s[2]);
+			Assert.DoesNotContain("value=0x1001d", s[3]);
+			Assert.DoesNotContain("コインが足りません", s[3]);
+		}
+
+		[Fact]
+		public void FacilityInfoOpensFromPanelAndEmptyItemCannotBeEquipped()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5
+				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
+				+ "key select\nframes 5\ntap 140 305\nframes 10\nscreen\n"	// 情報
+				+ "key select\nframes 10\nscreen\n"	// 空きスロット → アイテム箱
+				+ "tap 110 284\nframes 10\nscreen\n"));	// 在庫 0 のアイテムで決定
+			Assert.Contains("施設の情報 1 / 2", s[2]);
+			Assert.Contains("券売機", s[2]);
+			Assert.Contains("Lv1/5", s[2]);
+			Assert.Contains("ピカピカモップ", s[3]);
+			Assert.Contains("×0", s[3]);
+			Assert.Contains("ピカピカモップ", s[4]);	// 装備されずアイテム箱のまま
+			Assert.Contains("(12,160) 空き", s[4]);
+		}
+
+		[Fact]
+		public void FacilityListShowsBuiltBenchByFloorAndAffinityListOpensInBuildMode()
+		{
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+				+ "key soft2\nframes 5\nkey select\nframes 20\ntap 60 220\nframes 2\ntap 60 220\nframes 5\n"	// 「環境」のベンチ
+				+ "key 4\nframes 10\nscreen\nkey soft2\nframes 5\n"	// 相性の一覧
+				+ BUILD_AT_13_5
+				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
+				+ "key soft2\nframes 5\nkey down\nkey down\nkey down\nframes 3\ntap 33 128\nframes 2\ntap 33 128\nframes 20\nscreen\n"));	// その他 → 施設一覧
+			Assert.Contains("ベンチの相性の良い施設一覧", s[1]);
+			Assert.Contains("995万", s[2]);
+			Assert.Contains("施設一覧 1/1", s[3]);
+			Assert.Contains("#1", s[3]);
+			Assert.Contains("ベンチ", s[3]);
 		}
 	}
 }

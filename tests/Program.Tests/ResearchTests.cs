@@ -95,7 +95,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void TownResearch_AddsPopulationAndRoutePoints_ThenNewsMail()
+		public void TownResearch_AddsPopulationAndRoutePoints_ThenNewsMail_ThenResearcherLevelUp()
 		{
 			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
 				+ "tap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 110 250\nframes 10\ntap 60 190\nframes 20\nscreen\n"
@@ -104,7 +104,12 @@ namespace Program.Tests
 				// 人口 1,500 でニュースのメール (event 150) → 読んで削除
 				+ "tap 120 160\nframes 50\ntap 120 160\nframes 50\ntap 120 160\nframes 50\nkey soft2\nframes 10\n"
 				+ "until ニュースが届きました 3000\nframes 200\ntap 10 30\nframes 10\ntap 100 95\nframes 20\nscreen\n"
-				+ "tap 60 280\nframes 10\ntap 180 190\nframes 20\nscreen\n");
+				+ "tap 60 280\nframes 10\ntap 180 190\nframes 20\nscreen\n"
+				// 6 月にもらった 10 ポイントで (夏のセール) ピカピカモップを買い, 研究員アキラのレベルアップに使う
+				+ "key soft2\nframes 10\nkey soft2\nframes 10\ntap 8 138\nframes 10\ntap 38 90\nframes 20\ntap 50 100\nframes 20\n"
+				+ "tap 100 300\nframes 20\ntap 110 215\nframes 30\ntap 120 160\nframes 20\nkey soft2\nframes 10\n"
+				+ "tap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\ntap 100 110\nframes 10\ntap 160 180\nframes 5\ntap 160 180\nframes 20\n"
+				+ "key select\nframes 10\ntap 25 115\nframes 10\nscreen\ntap 160 250\nframes 10\ntap 110 250\nframes 150\nscreen\n");
 			Assert.Contains("街の開発を開始しました", s[1]);
 			Assert.Contains("670万", s[1]);						// 970万 - 300万
 			Assert.Contains("地下鉄はなの線が見つかりました", s[4]);
@@ -113,6 +118,10 @@ namespace Program.Tests
 			Assert.Contains("はこにわ通信", s[5]);
 			Assert.Contains("みどり町の人口が増えています。", s[5]);
 			Assert.Contains("メール 0通", s[6]);
+			Assert.Contains("ピカピカモップ", s[7]);
+			Assert.DoesNotContain("×1", s[7]);					// 1 個をレベルアップの枠に入れた
+			Assert.Contains("研究員のレベルアップ", s[8]);
+			Assert.Contains("使えるアイテムがありません", s[8]);	// 経験値にして使い切った
 		}
 
 		[Fact]
@@ -130,15 +139,18 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void CustomerListAndInfo()
+		public void CustomerListAndInfo_LevelUnlockNeedsPoints()
 		{
-			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\nscreen\nkey select\nframes 20\nscreen\n");
+			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\nscreen\nkey select\nframes 20\nscreen\n"
+				+ "key 67108864\nframes 10\nscreen\nkey select\nframes 20\nscreen\n");	// レベル上限アップ (ポイント 0)
 			Assert.Contains("客一覧 1/4", s[1]);
 			Assert.Contains("学生くん", s[1]);
 			Assert.Contains("学生さん", s[1]);
 			Assert.Contains("お客さん情報", s[2]);
 			Assert.Contains("学生くんの予定", s[2]);
 			Assert.Contains("グルメ", s[2]);					// 好み
+			Assert.Contains("レベルの上限をアップします", s[3]);
+			Assert.Contains("ポイントが足りません", s[4]);
 		}
 
 		[Fact]

@@ -667,7 +667,7 @@ namespace form
 			this.apdat_.resCom_.seb[107].Frame();
 			this.apdat_.resCom_.seb[65].Frame();
 			this.scrollList_.Update(true);
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(1048576) && !((java.util.Vector<object>)this.aryList_[this.select_]).IsEmpty())	// 「まだ発見されていません」のタブでは選べない
 			{
 				int num = (int)((java.util.Vector<object>)this.aryList_[this.select_]).ElementAt(this.select2_);
 				data.ChipModel chipModel = this.apdat_.chipModels_[num];

@@ -81,8 +81,8 @@ namespace Program.Tests
 		public void SettingIsKeptAfterRestart()
 		{
 			string save = PlayerRun.NewSaveDir();
-			// 設定 (その他の 5 番目) → 「読み込み表示」(9 番目) を「なし」 → 戻る (保存)
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "tap 33 200\nframes 5\nscreen\n"
+			// 設定 (その他の 6 番目: 一覧を送って) → 「読み込み表示」(9 番目) を「なし」 → 戻る (保存)
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 158\nframes 5\nscreen\n"
 				+ "key down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey right\nkey soft2\nframes 3\n", save));
 			Assert.Contains("フロアボタン", s[1]);
 			Assert.Contains("[touch 7] 136,122 104x22 value=0x90000", s[1]);	// 値の選択肢は左から右へ並ぶ
@@ -93,7 +93,7 @@ namespace Program.Tests
 		[Fact]
 		public void ManualPagesEndWithAbout()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 158\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"));
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"));
 			Assert.Contains("遊び方 1 / 3", s[1]);
 			Assert.Contains("このゲームについて", s[2]);
 		}

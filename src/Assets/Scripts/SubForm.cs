@@ -37,6 +37,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 			yield return 15;
 			yield return 16;
 			yield return 25;
+			yield return 17;
 			yield return 18;
 			yield return 19;
 			yield return 20;

@@ -14,11 +14,26 @@ namespace Program.Tests
 		public const string NEW_GAME = BOOT + "tap 100 212\nuntil 決定\ntap 110 250\nuntil はじめる\ntap 60 150\nframes 5\ntap 60 150\nuntil 駅長助手\n"
 			+ "frames 10\ntap 120 160\nframes 10\ntap 120 160\nframes 10\ntap 120 160\nuntil メニュー\n";
 
+		private static readonly System.Collections.Generic.List<string> made_ = new System.Collections.Generic.List<string>();
+
+		static PlayerRun()
+		{
+			// 作ったフォルダはテストの終わりに消す
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => {
+				foreach (string dir in made_) {
+					try { Directory.Delete(dir, true); } catch (IOException) { }
+				}
+			};
+		}
+
 		/// 新しいセーブフォルダ
 		public static string NewSaveDir()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "kairo-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
+			lock (made_) {
+				made_.Add(dir);
+			}
 			return dir;
 		}
 
@@ -47,6 +62,7 @@ namespace Program.Tests
 				System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
 				string output = p.StandardOutput.ReadToEnd();
 				p.WaitForExit();
+				File.Delete(scriptFile);
 				return output + err.Result;
 			}
 		}

@@ -343,7 +343,7 @@ namespace form
             longArray1_ = new long[maxPeriods];
             for (int from = 0; from < maxPeriods; from++)
             {
-                longArray1_[from] = manager.ComputeTotal((game.BalanceRecordPeriod)from);
+                longArray1_[from] = manager.ComputeTotal((game.BalanceRecordPeriod)(from + 1));
             }
             pagesNum_ = maxPeriods;
             apdat_.ExecEvent(73);

@@ -259,7 +259,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public static readonly string INVEST_CHECK_TIMING_TEXT = "研究の結果は\n毎月はじめに届きます";
 	public static readonly string[] PERIOD_NAMES = {"今日", "今日", "今月", "今年"};
 	public static readonly string[] BALANCE_RECORD_NAMES = {
-		"建設", "運賃", "家賃", "利用料", "研究", "給料", "車両", "その他",
+		"建設", "賃料", "売上", "広告", "給料", "小計",
 	};
 
 	/// <summary>[店の種類] = 名前 / 枠の色 / 店員</summary>

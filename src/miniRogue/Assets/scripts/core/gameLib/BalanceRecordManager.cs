@@ -10,8 +10,8 @@ namespace game
 /// 決算種別(表情報)
 public enum BalanceRecordType
 {
+	Construction,      //!< 建設費(費用)
 	Rent,              //!< 賃料(収入)
-	MetaseriaRent,     //!< メタセリア賃料(収入)
 	Sales,             //!< 売上(収入)
 	Advertisement,     //!< 店広告(収入)
 	Staff,             //!< 従業員給料(費用)
@@ -21,8 +21,7 @@ public enum BalanceRecordType
 	Maintenance,       //!< 店メンテ料(費用)
 	DepositIncome,     //!< 預り金(収入)
 	DepositRefund,     //!< 預り金返済(支払)
-	InterestDecrease,	       //!< 価値減少
-	Construction       //!< 建設費(費用)
+	InterestDecrease	       //!< 価値減少
 };
 
 /// 決算期間(表)
@@ -30,7 +29,6 @@ public enum BalanceRecordPeriod
 {
 	Hour,    //!< 時間枠で操作する、経過を見る
 	Daily,   //!< 1日、
-	Weekly,  //!< 1週間、従業員給料は週
 	Monthly, //!< 1か月、月額は1ヶ月ごとに支払う
 	Yearly	 //!< 1年、
 };

@@ -32,6 +32,27 @@ namespace Program.Tests
 			Assert.Contains("改札を建てよう", s[1]);
 		}
 
+		/// 建設 → タブ → 一覧の item を選んで建設モード
+		private static string BuildMenu(string tab, string item)
+		{
+			return "key soft2\nframes 5\nkey select\nframes 20\ntap " + tab + "\nframes 5\ntap " + item + "\nframes 2\ntap " + item + "\nframes 5\n";
+		}
+
+		[Fact]
+		public void TutorialAsksForFeverAfterWicketAndThreeFacilitiesAreBuilt()
+		{
+			// 改札をホーム (13,5) に建てるとチュートリアル 0 が終わり, 売店 2 つと運賃表示板で施設が 3 つになると 1 が出る
+			string talk = string.Concat(System.Linq.Enumerable.Repeat("key select\nframes 20\n", 6));
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + BuildMenu("90 65", "60 100") + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\n" + talk
+				+ "key soft1\nframes 10\nscreen\n"
+				+ BuildMenu("135 65", "60 100") + "drag 20 200 95 238\nframes 3\nkey select\nframes 10\ndrag 20 200 45 213\nframes 3\nkey select\nframes 10\nkey soft1\nframes 10\n"
+				+ BuildMenu("90 65", "60 220") + "drag 20 200 -30 175\nframes 3\nkey select\nframes 10\nkey soft1\nframes 400\nscreen\n"));
+			Assert.Contains("975万", s[1]);
+			Assert.DoesNotContain("改札を建てよう", s[1]);
+			Assert.Contains("860万", s[2]);	// 売店 40万 + 55万, 運賃表示板 20万
+			Assert.Contains("フィーバーボタンを押そう", s[2]);
+		}
+
 		[Fact]
 		public void HighScoreSavesThenOpensLobiRankingAndLobiChatIsNotAvailable()
 		{

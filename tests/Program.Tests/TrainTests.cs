@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Program.Tests
@@ -84,15 +85,17 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void PassengersBuyTicketsAndFaresAreCollectedAtThree()
+		public void PassengersBuyTicketsRideAndPayFaresInYenCollectedAtThree()
 		{
-			// 改札と券売機を建てると, 人が来て券を買い列車に乗り降りする; 15時に券売機の利用料 (上限 30万) が入る
+			// 改札と券売機を建てると, 人が来て券を買い列車に乗り降りする; 15時に券売機の利用料が入る。
+			// 降りた人の運賃 (150円～) は 1万円ごとにしか報酬にならないので, 上限 30万には届かない
 			string[] s = Screens(ROUTE + Build("110 140", "60 100") + Build("160 140", "170 100")
-				+ "screen\nframes 2700\nscreen\nkey soft2\nframes 10\ntap 5 185\nframes 10\nscreen\n");
+				+ "screen\nframes 2700\nkey soft2\nframes 10\ntap 5 185\nframes 10\nscreen\n");
 			Assert.Contains("960万", s[2]);	// 1000万 - 改札 25万 - 券売機 15万
-			Assert.Contains("990万", s[3]);
-			Assert.Contains("今月売上", s[4]);
-			Assert.Contains("<pic=money>30万", s[4]);
+			int riders = int.Parse(Regex.Match(s[3], @"今月利用\n[^\n]*\n[^\n]* (\d+)人").Groups[1].Value);
+			int sales = int.Parse(Regex.Match(s[3], @"今月売上\n[^\n]*\n[^\n]*<pic=money>(\d+)万").Groups[1].Value);
+			Assert.True(riders > 0, "今月利用 " + riders);	// 乗った人が数えられる
+			Assert.InRange(sales, 1, 29);
 		}
 
 		[Fact]

@@ -475,7 +475,7 @@ namespace game {
 				model_.itemChanceCount_ = 0;
 				Vector<ItemData> items = new Vector<ItemData>();
 				foreach (ItemData item in apdat_.itemData_) {
-					if (item != null && item.rank_ == model_.rewardItemRank_) items.Add(item);
+					if (item != null && item.category_ == ItemData.CATEGORY_ITEM && item.rank_ == model_.rewardItemRank_) items.Add(item);
 				}
 				if (!items.IsEmpty()) present_ = Lib.RandomElement(items).id_;
 			}

@@ -315,7 +315,10 @@ namespace game {
 				if (wicket == null || b.mapchip_.floor_ == floor_) wicket = b;
 			}
 			if (wicket != null) {
-				wicket.AddReward(fare);
+				// 運賃は円、報酬は万で回収される: 1万円たまるごとに 1
+				map_.fareYen_ += fare;
+				wicket.AddReward(map_.fareYen_ / 10000);
+				map_.fareYen_ %= 10000;
 			}
 		}
 
@@ -662,6 +665,7 @@ namespace game {
 						}
 						break;
 					case CMD_REMOVE:
+						if (Check(FLAG_ARRIVED) && !Check(FLAG_ON_TRAIN)) apdat_.save_.ints[AppData.TOTAL_EXIT_NUM]++;
 						commands_.RemoveAllElements();
 						removed_ = true;
 						return false;
@@ -672,6 +676,7 @@ namespace game {
 					case CMD_FLAG_ON:
 						commands_.RemoveElementAt(0);
 						flag_ |= cmd[1];
+						if ((cmd[1] & FLAG_ON_TRAIN) != 0) Ride();
 						break;
 					case CMD_WAIT:
 						cmd[1]--;
@@ -707,6 +712,14 @@ namespace game {
 			int max = apdat_.resBody_.seb[seb_].GetMaxFrame();
 			frame_ = max > 0 ? (animFrame_ / 5) % max : 0;
 			return true;
+		}
+
+		/// 列車に乗った: 今月の利用者, のべ利用者, 1編成の乗車数を数える
+		private void Ride() {
+			apdat_.save_.ints[26]++;
+			apdat_.save_.ints[(int)PropertyKey.TOTAL_CUSTOMER]++;
+			Train train = TrainManager.GetInstance().SearchTrainStoppingAt(platformNo_);
+			if (train != null) apdat_.save_.ints[AppData.RIDE_NUM] = Math.Max(apdat_.save_.ints[AppData.RIDE_NUM], train.CountPassengers());
 		}
 
 		/// (x, y) へ1フレーム分歩く。着いたら true
@@ -746,6 +759,7 @@ namespace game {
 				return;
 			}
 			satisfaction_ += add;
+			apdat_.save_.ints[28] += add;	// 年間の合計満足
 			if (satisfaction_ >= GetSatisfactionMax()) {
 				satisfaction_ = GetSatisfactionMax();
 				satisfied_ = true;

@@ -155,6 +155,7 @@ namespace game {
 				float d2 = dx * dx + dy * dy;
 				if (d2 <= c * c) {
 					state_ = STATE_SPEED_DOWN;
+					speed_ = System.Math.Min(speed_, (float)System.Math.Sqrt(2 * GetDecel() * System.Math.Sqrt(d2)));	// 線路の端より手前から減速していた速さ
 				}
 			} else if (state_ == STATE_SPEED_DOWN) {
 				speed_ -= GetDecel();

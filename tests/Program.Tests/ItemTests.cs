@@ -1,0 +1,106 @@
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Program.Tests
+{
+	/// アイテムを施設に使う, 装備, テナント (業者) の選択, 施設のプレゼント
+	public class ItemTests
+	{
+		private static readonly string CLOSE = string.Concat(Enumerable.Repeat("key select\nframes 10\n", 8));
+		/// 1番線にみどり線をつなぐ (TrainTests と同じ)
+		private static readonly string ROUTE = CLOSE + "drag 120 160 120 60\ndrag 120 160 120 60\ndrag 120 160 20 160\ndrag 120 160 20 160\nframes 5\n"
+			+ "tap 130 120\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE;
+		/// メニュー → ショップタブ → アイテム (アイテム箱)
+		private const string ITEM_BOX = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 50\nframes 10\n";
+
+		/// 画面の xy をタップしてカーソルを置き, 建設 → tab のタブの item を建てる
+		private static string Build(string xy, string tab, string item)
+		{
+			return "tap " + xy + "\nframes 10\nkey soft2\nframes 10\ntap 40 58\nframes 10\ntap " + tab + "\nframes 10\n"
+				+ "tap " + item + "\nframes 5\ntap " + item + "\nframes 10\nkey select\nframes 10\nkey soft1\nframes 10\n";
+		}
+
+		/// 6 月 12:00 の季節イベントまで進め (オーナーから 10 ポイント), スキップする
+		private static StringBuilder June()
+		{
+			StringBuilder s = new StringBuilder(PlayerRun.NEW_GAME);
+			for (int i = 0; i < 40; i++) {
+				s.Append("until 季節イベント 500\ntap 230 200\n");
+			}
+			return s.Append("until 季節イベント 500\ntap 20 280\nframes 45\n");
+		}
+
+		private static string[] Screens(string script)
+		{
+			string output = PlayerRun.Run(script);
+			Assert.DoesNotContain("エラーが発生しました", output);
+			return output.Split("---- screen ----");
+		}
+
+		[Fact]
+		public void BadgeBoughtWithCoinsIsUsedOnFacilityNotOnPlatformAndMopIsEquipped()
+		{
+			// 6 月: コイン 10 枚 (600万) を買い, バッジ (夏 12pt) をポイント不足でコインで, モップ (夏 10pt) をポイントで買う
+			StringBuilder s = June()
+				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\ntap 170 100\nframes 10\ntap 170 90\nframes 2\ntap 170 90\nframes 10\ntap 120 160\nframes 10\nkey soft2\n")
+				.Append("tap 30 88\nframes 3\ntap 50 100\nframes 10\n")
+				.Append("tap 60 160\nframes 2\ntap 60 160\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\ntap 120 160\nframes 10\n")
+				.Append("tap 50 70\nframes 2\ntap 50 70\nframes 10\ntap 120 222\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append(ROUTE).Append(Build("160 140", "90 65", "170 100"))	// 券売機を建てる (カーソルはその上)
+				.Append(ITEM_BOX).Append("screen\ntap 63 81\nframes 5\ntap 110 284\nframes 10\n")	// バッジを使う → 施設を選ぶモード
+				.Append("tap 190 130\nframes 10\nkey select\nframes 10\nscreen\n")	// ホームを選ぶ: 使えない
+				.Append("tap 70 190\nframes 10\nkey select\nframes 10\nscreen\n")	// 券売機を選ぶ
+				.Append(ITEM_BOX).Append("screen\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append("key select\nframes 5\ntap 140 305\nframes 10\nkey select\nframes 10\ntap 110 284\nframes 10\nscreen\n");	// 券売機の情報 → 空きスロットにモップ
+			string[] r = Screens(s.ToString());
+			Assert.Contains("ピカピカモップ", r[1]);
+			Assert.Equal(2, Regex.Matches(r[1], @"×1\n").Count);	// モップとバッジ
+			Assert.Contains("満足UPする施設をタッチしてください", r[2]);
+			Assert.Contains("戻る", r[2]);	// 選ぶモードのまま
+			Assert.Contains("メニュー", r[3]);	// 使って元のモードへ
+			Assert.Equal(1, Regex.Matches(r[4], @"×1\n").Count);	// バッジは使った
+			Assert.DoesNotContain("にっこりバッジ", r[4]);
+			Assert.Contains("ピカピカモップ をセット", r[5]);
+			Assert.Contains("(+1)", r[5]);
+			Assert.DoesNotContain("空き", r[5]);
+		}
+
+		[Fact]
+		public void FlyerRestocksTheFloorPickedFromTheFloorList()
+		{
+			// 6 月に宣伝チラシを 2 つ (夏 5pt) 買い, 売店を建てて 1 つ使う: フロア選択 (1F だけ開いている) → 1F の在庫回復
+			string[] r = Screens(June()
+				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\ntap 50 100\nframes 10\n")
+				.Append("tap 150 70\nframes 2\ntap 150 70\nframes 10\nkey down\nframes 3\ntap 120 220\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append(ROUTE).Append(Build("210 140", "135 65", "60 100")).Append(ITEM_BOX)
+				.Append("tap 110 284\nframes 10\nscreen\ntap 100 100\nframes 3\ntap 100 100\nframes 10\nscreen\n").ToString());
+			Assert.Contains("フロア選択", r[1]);
+			Assert.Contains("B1F", r[1]);
+			Assert.Contains("1Fの施設の在庫が回復しました！", r[2]);
+			Assert.Contains("×1", r[2]);
+		}
+
+		[Fact]
+		public void TenantIsChosenForShopAndItsCustomersLeaveAPresent()
+		{
+			// 改札, 券売機, 売店を建てる; 売店に業者が応募し (約 600 フレーム), 選ぶと客が使い, 10 回でプレゼント
+			StringBuilder s = new StringBuilder(PlayerRun.NEW_GAME + ROUTE
+				+ Build("110 140", "90 65", "60 100") + Build("160 140", "90 65", "170 100") + Build("210 140", "135 65", "60 100")
+				+ "frames 2000\ntap 210 140\nframes 5\nscreen\nkey select\nframes 10\n");
+			for (int i = 0; i < 7; i++) {
+				s.Append("frames 300\ntap 120 250\nframes 5\n");	// 夜まで (レベルアップの窓を閉じながら)
+			}
+			s.Append("screen\ntap 208 128\nframes 5\nscreen\n").Append(ITEM_BOX).Append("screen\n");
+			string[] r = Screens(s.ToString());
+			Assert.Contains("業者の選択", r[1]);
+			Assert.Contains("申請 1件", r[1]);
+			Assert.Contains("まちかど商店", r[1]);
+			Assert.Contains("value=0x1c0000", r[2]);	// プレゼントが置かれた
+			Assert.DoesNotContain("value=0x1c0000", r[3]);	// 受け取った
+			Assert.Equal(1, Regex.Matches(r[4], @"×1\n").Count);	// アイテムが 1 つ増えた
+			Assert.Equal(0, Regex.Matches(r[4], @"×[2-9]\n").Count);
+		}
+	}
+}

@@ -73,7 +73,7 @@ namespace Program.Tests
 			// 6 月に宣伝チラシを 2 つ (夏 5pt) 買い, 売店を建てて 1 つ使う: フロア選択 (1F だけ開いている) → 1F の在庫回復
 			string[] r = Screens(June()
 				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\ntap 50 100\nframes 10\n")
-				.Append("tap 150 70\nframes 2\ntap 150 70\nframes 10\nkey down\nframes 3\ntap 120 220\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append("tap 150 70\nframes 2\ntap 150 70\nframes 10\nkey right\nframes 3\ntap 120 220\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
 				.Append(ROUTE).Append(Build("210 140", "135 65", "60 100")).Append(ITEM_BOX)
 				.Append("tap 110 284\nframes 10\nscreen\ntap 100 100\nframes 3\ntap 100 100\nframes 10\nscreen\n").ToString());
 			Assert.Contains("フロア選択", r[1]);

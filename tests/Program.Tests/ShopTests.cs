@@ -61,7 +61,7 @@ namespace Program.Tests
 		{
 			// 季節イベントはスキップ (無料), オーナーの 10 ポイントで宣伝チラシ (夏は半額 5) を 2 つ買う
 			string[] s = Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 20 280\nframes 45\n" + ITEM_SHOP
-				+ "screen\ntap 150 70\nframes 2\ntap 150 70\nframes 10\nkey down\nframes 3\nscreen\ntap 120 220\nframes 10\nscreen\n"));
+				+ "screen\ntap 150 70\nframes 2\ntap 150 70\nframes 10\nkey right\nframes 3\nscreen\ntap 120 220\nframes 10\nscreen\n"));
 			Assert.Contains("アイテムショップ", s[1]);
 			Assert.Contains("夏の 50%OFF セール中!", s[1]);
 			Assert.Contains("1,000万", s[1]);

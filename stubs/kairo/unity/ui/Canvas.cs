@@ -12,8 +12,10 @@ namespace kairo.unity.ui
 {
 	public class Canvas
 	{
-		public const int UP_PRESSED = 1 << 17;
-		public const int DOWN_PRESSED = 1 << 19;
+		// 数量と一覧のページ送り (SubForm 66, 67, 68) は、その矢印のボタンが左 (1 << 16) と右 (1 << 18) のキーを送り、
+		// 左で減らし右で増やす (UP_PRESSED で -1, DOWN_PRESSED で +1)
+		public const int UP_PRESSED = 1 << 16;
+		public const int DOWN_PRESSED = 1 << 18;
 		public const int SELECT_PRESSED = 1 << 20;
 
 		/** アプリ側のサーフェイス構成の型 */

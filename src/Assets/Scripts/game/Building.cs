@@ -465,7 +465,10 @@ namespace game {
 			int pay = 0;
 			if (rewardType_ == 1) {
 				pay = GetCharge() * human.GetCharacter().GetFareRate() / 100;
-				AddReward(Math.Max(pay, 1));
+				// 利用料は円、報酬は万で回収される: 運賃と同じく 1万円たまるごとに 1 (利用料のない券売機は 1回 1)
+				map_.fareYen_ += pay;
+				AddReward(pay > 0 ? map_.fareYen_ / 10000 : 1);
+				map_.fareYen_ %= 10000;
 			} else if (rewardType_ == 2 || rewardType_ == 4) {
 				AddReward(1);
 			}

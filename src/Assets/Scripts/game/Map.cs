@@ -62,7 +62,7 @@ namespace game
 		public Vector<Building> invalidBuildings_ = new Vector<Building>();
 		/// 運賃が変わった建物 (AppData.UpdateFareRange が空にする)
 		public Vector<Building> updatesFareRangeBuildings_ = new Vector<Building>();
-		/// 改札の報酬 (万) になっていない運賃の端数 (円)
+		/// 改札・お店の報酬 (万) になっていない運賃・利用料の端数 (円)
 		public int fareYen_;
 		public Vector<Stair> stairs_ = new Vector<Stair>();
 		public Vector<Elevator> elevators_ = new Vector<Elevator>();

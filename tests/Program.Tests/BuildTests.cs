@@ -1,3 +1,6 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -16,6 +19,36 @@ namespace Program.Tests
 		{
 			Assert.DoesNotContain("エラーが発生しました", output);
 			return output.Split("---- screen ----");
+		}
+
+		/// データの file の id の行の欄 field を value に変える
+		private static (string, System.Func<string, string>) Set(string file, string id, int field, string value)
+		{
+			return (file, text => string.Join("\n", text.Split('\n').Select(line => {
+				string[] f = line.Split('\t');
+				if (f[0] == id) f[field] = value;
+				return string.Join("\t", f);
+			})));
+		}
+
+		/// データを変えたプレイヤーの写し
+		private static string PlayerWith(params (string name, System.Func<string, string> change)[] changes)
+		{
+			string dir = PlayerRun.CopyPlayer();
+			using (ZipArchive jar = ZipFile.Open(Path.Combine(dir, "res", "1", "0.dat"), ZipArchiveMode.Update)) {
+				foreach ((string name, System.Func<string, string> change) in changes) {
+					ZipArchiveEntry entry = jar.GetEntry(name);
+					string text;
+					using (StreamReader r = new StreamReader(entry.Open())) {
+						text = r.ReadToEnd();
+					}
+					entry.Delete();
+					using (StreamWriter w = new StreamWriter(jar.CreateEntry(name).Open())) {
+						w.Write(change(text));
+					}
+				}
+			}
+			return dir;
 		}
 
 		[Fact]
@@ -120,6 +153,47 @@ namespace Program.Tests
 			Assert.Contains("施設一覧 1/1", s[3]);
 			Assert.Contains("#1", s[3]);
 			Assert.Contains("ベンチ", s[3]);
+		}
+
+		[Fact]
+		public void BuildRefusedWhenMoneyAndCoinsAreShort()
+		{
+			// 券売機を 3,000万 (セールで 1,500万) にしたデータで: お金が足りずコインを勧められ, コインも無い
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\nscreen\n"
+				+ "tap 120 190\nframes 10\nscreen\nkey select\nframes 10\nscreen\n", null, PlayerWith(Set("chip.txt", "22", 21, "3000"))));
+			Assert.Contains("お金が足りません", s[1]);
+			Assert.Contains("[c150]建てる", s[1]);
+			Assert.Contains("コインが足りません", s[2]);
+			Assert.Contains("1,000万", s[3]);	// 建たず, 建設モードのまま
+			Assert.Contains("完了", s[3]);
+		}
+
+		/// フロア増設のお知らせ (event 10: 2年目に届く) をすぐ届くようにしたデータで: メール → 階を増やす → 2F → 決定 → フロア拡張 → 決定
+		private const string ADD_FLOOR = "frames 400\ntap 10 30\nframes 10\ntap 100 95\nframes 10\nscreen\ntap 170 245\nframes 20\nscreen\n"
+			+ "tap 100 70\nframes 5\ntap 100 70\nframes 20\ntap 120 190\nframes 20\ntap 170 150\nframes 5\ntap 170 150\nframes 20\ntap 120 190\nframes 20\nscreen\n";
+		private static readonly (string, System.Func<string, string>) MAIL_AT_ONCE = Set("event.txt", "10", 5, "1");
+
+		[Fact]
+		public void NewFloorMailOffersFloorWhichIsPaidAndFinishesByTime()
+		{
+			// 増設費を 100万にしたデータで: 100万 + エリア 300万を払い, 工事 (コインが無い) は時間で終わる
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
+				null, PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
+			Assert.Contains("フロア増設のお知らせ", s[1]);
+			Assert.Contains("階を増やす", s[1]);
+			Assert.Contains("費用: <pic=money>100万+増設: <pic=money>300万", s[2]);
+			Assert.Contains("600万", s[3]);
+			Assert.Contains("value=0x170002", s[3]);	// 2F の階ボタン
+			Assert.Contains("value=0x1001d", s[3]);	// 工事中
+			Assert.Contains("コインが足りません", s[4]);
+			Assert.DoesNotContain("value=0x1001d", s[5]);
+			Assert.DoesNotContain("value=0x190004", s[5]);	// メールは消えた
+
+			// 本来の増設費 1,000万 + 300万には 1,000万では足りない
+			s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerWith(MAIL_AT_ONCE)));
+			Assert.Contains("お金が足りません", s[3]);
+			Assert.Contains("1,000万", s[3]);
+			Assert.DoesNotContain("value=0x170002", s[3]);
 		}
 	}
 }

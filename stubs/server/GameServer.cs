@@ -61,13 +61,6 @@ public class GameServer {
 		thread_ = null;
 	}
 
-	// テスト/プレイヤー用: 最後に預かったサポートのデータのお問合せコード (無ければ null)
-	public string GetLastUploadId() {
-		lock (lock_) {
-			return lastUpload_ == null ? null : lastUpload_.id_;
-		}
-	}
-
 	private void Loop() {
 		while (true) {
 			HttpListenerContext ctx;

@@ -31,26 +31,6 @@ namespace Program.Tests
 			})));
 		}
 
-		/// データを変えたプレイヤーの写し
-		private static string PlayerWith(params (string name, System.Func<string, string> change)[] changes)
-		{
-			string dir = PlayerRun.CopyPlayer();
-			using (ZipArchive jar = ZipFile.Open(Path.Combine(dir, "res", "1", "0.dat"), ZipArchiveMode.Update)) {
-				foreach ((string name, System.Func<string, string> change) in changes) {
-					ZipArchiveEntry entry = jar.GetEntry(name);
-					string text;
-					using (StreamReader r = new StreamReader(entry.Open())) {
-						text = r.ReadToEnd();
-					}
-					entry.Delete();
-					using (StreamWriter w = new StreamWriter(jar.CreateEntry(name).Open())) {
-						w.Write(change(text));
-					}
-				}
-			}
-			return dir;
-		}
-
 		[Fact]
 		public void BuildPaysThePriceOnPlatformAndIsRefusedOutsideOrOnOccupiedChip()
 		{
@@ -160,7 +140,7 @@ namespace Program.Tests
 		{
 			// 券売機を 3,000万 (セールで 1,500万) にしたデータで: お金が足りずコインを勧められ, コインも無い
 			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\nscreen\n"
-				+ "tap 120 190\nframes 10\nscreen\nkey select\nframes 10\nscreen\n", null, PlayerWith(Set("chip.txt", "22", 21, "3000"))));
+				+ "tap 120 190\nframes 10\nscreen\nkey select\nframes 10\nscreen\n", null, PlayerRun.PlayerWith(Set("chip.txt", "22", 21, "3000"))));
 			Assert.Contains("お金が足りません", s[1]);
 			Assert.Contains("[c150]建てる", s[1]);
 			Assert.Contains("コインが足りません", s[2]);
@@ -178,7 +158,7 @@ namespace Program.Tests
 		{
 			// 増設費を 100万にしたデータで: 100万 + エリア 300万を払い, 工事 (コインが無い) は時間で終わる
 			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
-				null, PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
+				null, PlayerRun.PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
 			Assert.Contains("フロア増設のお知らせ", s[1]);
 			Assert.Contains("階を増やす", s[1]);
 			Assert.Contains("費用: <pic=money>100万+増設: <pic=money>300万", s[2]);
@@ -190,7 +170,7 @@ namespace Program.Tests
 			Assert.DoesNotContain("value=0x190004", s[5]);	// メールは消えた
 
 			// 本来の増設費 1,000万 + 300万には 1,000万では足りない
-			s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerWith(MAIL_AT_ONCE)));
+			s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));
 			Assert.Contains("お金が足りません", s[3]);
 			Assert.Contains("1,000万", s[3]);
 			Assert.DoesNotContain("value=0x170002", s[3]);

@@ -41,14 +41,7 @@ namespace Program.Tests
 		[Fact]
 		public void MalformedDataLineTakesBootErrorPath()
 		{
-			string dir = PlayerRun.CopyPlayer();
-			string jarFile = Path.Combine(dir, "res", "1", "0.dat");
-			using (ZipArchive jar = ZipFile.Open(jarFile, ZipArchiveMode.Update)) {
-				jar.GetEntry("item.txt").Delete();
-				using (StreamWriter w = new StreamWriter(jar.CreateEntry("item.txt").Open())) {
-					w.Write("0\tモップ\tたくさん\n");
-				}
-			}
+			string dir = PlayerRun.PlayerWith(("item.txt", t => "0\tモップ\tたくさん\n"));
 			string output = PlayerRun.Run("frames 400\nscreen\n", null, dir);
 			Assert.Contains("読み込みに失敗しました", output);
 			Assert.DoesNotContain("スタート", output);

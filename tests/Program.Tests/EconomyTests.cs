@@ -68,29 +68,11 @@ namespace Program.Tests
 			Assert.True(Money(s[5]) - Money(s[1]) > fee);	// 22時の利用料も
 		}
 
-		/// データの name を change で変えたプレイヤーの写し
-		private static string PlayerWith(string name, System.Func<string, string> change)
-		{
-			string dir = PlayerRun.CopyPlayer();
-			using (ZipArchive jar = ZipFile.Open(Path.Combine(dir, "res", "1", "0.dat"), ZipArchiveMode.Update)) {
-				ZipArchiveEntry entry = jar.GetEntry(name);
-				string text;
-				using (StreamReader r = new StreamReader(entry.Open())) {
-					text = r.ReadToEnd();
-				}
-				entry.Delete();
-				using (StreamWriter w = new StreamWriter(jar.CreateEntry(name).Open())) {
-					w.Write(change(text));
-				}
-			}
-			return dir;
-		}
-
 		[Fact]
 		public void MissionSuspendedMissesIncomeAndResumedOneIsRewarded()
 		{
 			// 実際の日付によらないよう, どの日のミッションも「1万を売上げる」(報酬 3万) にしたデータで
-			string dir = PlayerWith("mission.txt", t => string.Concat(Enumerable.Range(1, 31).Select(day => (day - 1) + "\t" + day + "\t2\t-1\t1\t1\t1\t3\t3\n")));
+			string dir = PlayerRun.PlayerWith(("mission.txt", t => string.Concat(Enumerable.Range(1, 31).Select(day => (day - 1) + "\t" + day + "\t2\t-1\t1\t1\t1\t3\t3\n"))));
 			// 挑戦 → 中断 (ボタンは少しずらして離す: 画面のタップはカーソルの決定にもなる) → 15時の利用料 → 再開 → 22時の利用料で達成
 			string[] s = Screens(PlayerRun.Run(STATION + MISSION_TAB + "tap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
 				+ "drag 226 285 232 285\nframes 5\nscreen\ntap 48 195\nframes 5\nframes 2700\n" + MISSION_TAB + "screen\ntap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
@@ -114,13 +96,13 @@ namespace Program.Tests
 		public void FeverGaugeFilledByWhistlesStartsFeverInDaytimeAndRefusesWhistlesUntilItEnds()
 		{
 			// 笛だけを 5本持たせたデータで (アイテム箱の先頭に並ぶ): 改札と券売機の建設のあと笛 5本を使うと, 満タンに要る 3本だけ使われる
-			string dir = PlayerWith("item.txt", t => string.Join("\n", t.Split('\n').Select(line => {
+			string dir = PlayerRun.PlayerWith(("item.txt", t => string.Join("\n", t.Split('\n').Select(line => {
 				string[] f = line.Split('\t');
 				if (f.Length > 8 && f[2] == "0") {
 					f[9 + int.Parse(f[8]) + 3] = f[1] == "フィーバー笛" ? "5" : "0";	// 効果値の配列のあと: 効果時間, ランク, アイコン, 最初の在庫
 				}
 				return string.Join("\t", f);
-			})));
+			}))));
 			string[] s = Screens(PlayerRun.Run(STATION + WHISTLE + "tap 108 217\nframes 10\nscreen\nkey select\nframes 10\ntap 106 282\nframes 10\nscreen\n"
 				+ "key soft2\nframes 10\nkey soft2\nframes 100\nscreen\ntap 200 60\nframes 10\nscreen\n" + WHISTLE + "screen\nkey soft2\nframes 10\nkey soft2\nframes 1100\n"
 				+ WHISTLE + "tap 108 217\nframes 10\nscreen\n", null, dir));

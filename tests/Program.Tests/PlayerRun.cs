@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 
 namespace Program.Tests
 {
@@ -45,6 +46,26 @@ namespace Program.Tests
 				string to = Path.Combine(dir, Path.GetRelativePath(AppContext.BaseDirectory, f));
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
 				File.Copy(f, to);
+			}
+			return dir;
+		}
+
+		/// データを変えたプレイヤーの写し
+		public static string PlayerWith(params (string name, System.Func<string, string> change)[] changes)
+		{
+			string dir = PlayerRun.CopyPlayer();
+			using (ZipArchive jar = ZipFile.Open(Path.Combine(dir, "res", "1", "0.dat"), ZipArchiveMode.Update)) {
+				foreach ((string name, System.Func<string, string> change) in changes) {
+					ZipArchiveEntry entry = jar.GetEntry(name);
+					string text;
+					using (StreamReader r = new StreamReader(entry.Open())) {
+						text = r.ReadToEnd();
+					}
+					entry.Delete();
+					using (StreamWriter w = new StreamWriter(jar.CreateEntry(name).Open())) {
+						w.Write(change(text));
+					}
+				}
 			}
 			return dir;
 		}

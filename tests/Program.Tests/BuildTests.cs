@@ -76,14 +76,15 @@ namespace Program.Tests
 				+ "drag 200 250 82 154\nframes 3\nkey select\nframes 20\nscreen\n"	// ホームの左 (8,4)
 				+ "tap 120 190\nframes 2\ntap 120 190\nframes 20\n"	// 決定
 				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nscreen\n"
-				+ "tap 76 111\nframes 20\nscreen\nkey select\nframes 20\n"	// 工事をコインで終える (コインが無い)
+				+ "tap 76 111\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 20\n"	// 工事をコインで終える (コインが無い)
 				+ "frames 2000\nscreen\n"));
 			Assert.Contains("ホーム延長工事を行います", s[1]);
 			Assert.Contains("200万", s[1]);
 			Assert.Contains("800万", s[2]);
 			Assert.Contains("value=0x1001d", s[2]);	// 工事中: すぐ終えるボタン
-			Assert.Contains("コインが足りません", s[3]);
-			Assert.DoesNotContain("value=0x1001d", s[4]);	// 時間で工事が終わった
+			Assert.Contains("工事をすぐ完了しますか", s[3]);
+			Assert.Contains("コインが足りません", s[4]);
+			Assert.DoesNotContain("value=0x1001d", s[5]);	// 時間で工事が終わった
 		}
 
 		[Fact]
@@ -95,11 +96,13 @@ namespace Program.Tests
 				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
 				+ "drag 20 150 119 223\nframes 3\nkey select\nframes 20\ntap 120 190\nframes 2\ntap 120 190\nframes 20\n"	// (8,4) を延長
 				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nscreen\n"
-				+ "tap 76 111\nframes 20\nscreen\n"));	// すぐ完了 (コイン 3 枚)
+				+ "tap 76 111\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\n"));	// すぐ完了 (コイン 3 枚)
 			Assert.Contains("785万", s[2]);
 			Assert.Contains("value=0x1001d", s[2]);
-			Assert.DoesNotContain("value=0x1001d", s[3]);
-			Assert.DoesNotContain("コインが足りません", s[3]);
+			Assert.Contains("工事をすぐ完了しますか", s[3]);
+			Assert.Contains("券売機 Lv1", s[4]);
+			Assert.DoesNotContain("value=0x1001d", s[4]);
+			Assert.DoesNotContain("コインが足りません", s[4]);
 		}
 
 		[Fact]
@@ -157,7 +160,7 @@ namespace Program.Tests
 		public void NewFloorMailOffersFloorWhichIsPaidAndFinishesByTime()
 		{
 			// 増設費を 100万にしたデータで: 100万 + エリア 300万を払い, 工事 (コインが無い) は時間で終わる
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
+			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
 				null, PlayerRun.PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
 			Assert.Contains("フロア増設のお知らせ", s[1]);
 			Assert.Contains("階を増やす", s[1]);
@@ -165,9 +168,10 @@ namespace Program.Tests
 			Assert.Contains("600万", s[3]);
 			Assert.Contains("value=0x170002", s[3]);	// 2F の階ボタン
 			Assert.Contains("value=0x1001d", s[3]);	// 工事中
-			Assert.Contains("コインが足りません", s[4]);
-			Assert.DoesNotContain("value=0x1001d", s[5]);
-			Assert.DoesNotContain("value=0x190004", s[5]);	// メールは消えた
+			Assert.Contains("工事をすぐ完了しますか", s[4]);
+			Assert.Contains("コインが足りません", s[5]);
+			Assert.DoesNotContain("value=0x1001d", s[6]);
+			Assert.DoesNotContain("value=0x190004", s[6]);	// メールは消えた
 
 			// 本来の増設費 1,000万 + 300万には 1,000万では足りない
 			s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));

@@ -73,9 +73,9 @@ namespace Program.Tests
 		{
 			// 実際の日付によらないよう, どの日のミッションも「1万を売上げる」(報酬 3万) にしたデータで
 			string dir = PlayerRun.PlayerWith(("mission.txt", t => string.Concat(Enumerable.Range(1, 31).Select(day => (day - 1) + "\t" + day + "\t2\t-1\t1\t1\t1\t3\t3\n"))));
-			// 挑戦 → 中断 (ボタンは少しずらして離す: 画面のタップはカーソルの決定にもなる) → 15時の利用料 → 再開 → 22時の利用料で達成
+			// 挑戦 → 中断 → 15時の利用料 → 再開 → 22時の利用料で達成
 			string[] s = Screens(PlayerRun.Run(STATION + MISSION_TAB + "tap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
-				+ "drag 226 285 232 285\nframes 5\nscreen\ntap 48 195\nframes 5\nframes 2700\n" + MISSION_TAB + "screen\ntap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
+				+ "tap 226 285\nframes 5\nscreen\ntap 48 195\nframes 5\nframes 2700\n" + MISSION_TAB + "screen\ntap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
 				+ "until お金ゲット 3000\nframes 40\nscreen\nkey select\nframes 10\n" + MISSION_TAB + "screen\n", null, dir));
 			Assert.Contains("0/1\n", s[1]);
 			Assert.Contains("1<pic=man>  を売上げる", s[1]);

@@ -369,20 +369,13 @@ namespace kairo.unity.surface
 			}
 		}
 
-		/** 点 (論理座標) に当たる有効なコンポーネント (登録順) */
+		/** 点 (論理座標) に当たるコンポーネント (登録順): いちばん上 (最後に登録した) の 1 つと、flag 1 のもの */
 		private List<TouchComponent> Hits(int x, int y)
 		{
-			List<TouchComponent> hits = new List<TouchComponent>();
-			foreach (TouchComponent c in components_) {
-				if (c.Contains(x, y)) {
-					hits.Add(c);
-				}
-			}
+			// flag 1 (GameView のマーカー解除, ScrollList のドラッグ領域) は重なった部品と一緒に受ける。
 			// flag 1024 (GameView が ID_DLGCMD「どこでもタップ」に付ける) は、ほかの部品に当たらないときだけ
-			if (hits.Exists(c => !c.Check(1024))) {
-				hits.RemoveAll(c => c.Check(1024));
-			}
-			return hits;
+			TouchComponent top = components_.FindLast(c => c.Contains(x, y) && !c.Check(1 | 1024)) ?? components_.FindLast(c => c.Contains(x, y) && !c.Check(1));
+			return components_.FindAll(c => c.Contains(x, y) && (c == top || c.Check(1)));
 		}
 
 		/** 押下時のコンポーネントに対応する、今のフレームのコンポーネント */

@@ -15,12 +15,6 @@ namespace Program.Tests
 		private const string BUILD_AT_13_5 = "drag 220 300 7 133\nframes 3\nkey select\nframes 10\nscreen\n"
 			+ "key select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\n";
 
-		private static string[] Screens(string output)
-		{
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
-		}
-
 		/// データの file の id の行の欄 field を value に変える
 		private static (string, System.Func<string, string>) Set(string file, string id, int field, string value)
 		{
@@ -34,7 +28,7 @@ namespace Program.Tests
 		[Fact]
 		public void BuildPaysThePriceOnPlatformAndIsRefusedOutsideOrOnOccupiedChip()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME
 				+ "key soft2\nframes 5\nkey select\nframes 20\ntap 180 65\nframes 5\nkey select\nframes 5\nscreen\n"	// 空の「特別」タブで決定
 				+ TICKET_MACHINE.Substring(TICKET_MACHINE.IndexOf("tap 90 65"))
 				+ "key select\nframes 5\nscreen\n"	// 通りの床 (区画の外)
@@ -53,7 +47,7 @@ namespace Program.Tests
 		[Fact]
 		public void RelocatedFacilityMovesAndDemolishedOneGivesItsStockBack()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5
 				+ "key soft1\nframes 10\nkey select\nframes 20\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
 				+ "key select\nframes 5\nscreen\n"	// 券売機の情報パネル
 				+ "tap 80 305\nframes 5\nscreen\n"	// 移動
@@ -70,7 +64,7 @@ namespace Program.Tests
 		[Fact]
 		public void PlatformExtensionPaysMoneyAndFinishesByTimeWhenCoinsAreShort()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME
 				+ "key soft2\nframes 5\ntap 33 90\nframes 2\ntap 33 90\nframes 20\n"	// 駅拡張
 				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
 				+ "drag 200 250 82 154\nframes 3\nkey select\nframes 20\nscreen\n"	// ホームの左 (8,4)
@@ -90,7 +84,7 @@ namespace Program.Tests
 		[Fact]
 		public void ConstructionFinishesAtOnceWithTheCoinsTheFirstBuildGave()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5	// 初めての建設でコイン 3 枚
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5	// 初めての建設でコイン 3 枚
 				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
 				+ "key soft2\nframes 5\ntap 33 90\nframes 2\ntap 33 90\nframes 20\n"
 				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
@@ -108,7 +102,7 @@ namespace Program.Tests
 		[Fact]
 		public void FacilityInfoOpensFromPanelAndEmptyItemCannotBeEquipped()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5
 				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
 				+ "key select\nframes 5\ntap 140 305\nframes 10\nscreen\n"	// 情報
 				+ "key select\nframes 10\nscreen\n"	// 空きスロット → アイテム箱
@@ -125,7 +119,7 @@ namespace Program.Tests
 		[Fact]
 		public void FacilityListShowsBuiltBenchByFloorAndAffinityListOpensInBuildMode()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME
 				+ "key soft2\nframes 5\nkey select\nframes 20\ntap 60 220\nframes 2\ntap 60 220\nframes 5\n"	// 「環境」のベンチ
 				+ "key 4\nframes 10\nscreen\nkey soft2\nframes 5\n"	// 相性の一覧
 				+ BUILD_AT_13_5
@@ -142,7 +136,7 @@ namespace Program.Tests
 		public void BuildRefusedWhenMoneyAndCoinsAreShort()
 		{
 			// 券売機を 3,000万 (セールで 1,500万) にしたデータで: お金が足りずコインを勧められ, コインも無い
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\nscreen\n"
 				+ "tap 120 190\nframes 10\nscreen\nkey select\nframes 10\nscreen\n", null, PlayerRun.PlayerWith(Set("chip.txt", "22", 21, "3000"))));
 			Assert.Contains("お金が足りません", s[1]);
 			Assert.Contains("[c150]建てる", s[1]);
@@ -160,7 +154,7 @@ namespace Program.Tests
 		public void NewFloorMailOffersFloorWhichIsPaidAndFinishesByTime()
 		{
 			// 増設費を 100万にしたデータで: 100万 + エリア 300万を払い, 工事 (コインが無い) は時間で終わる
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
 				null, PlayerRun.PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
 			Assert.Contains("フロア増設のお知らせ", s[1]);
 			Assert.Contains("階を増やす", s[1]);
@@ -174,7 +168,7 @@ namespace Program.Tests
 			Assert.DoesNotContain("value=0x190004", s[6]);	// メールは消えた
 
 			// 本来の増設費 1,000万 + 300万には 1,000万では足りない
-			s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));
+			s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));
 			Assert.Contains("お金が足りません", s[3]);
 			Assert.Contains("1,000万", s[3]);
 			Assert.DoesNotContain("value=0x170002", s[3]);

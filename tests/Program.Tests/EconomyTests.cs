@@ -27,12 +27,6 @@ namespace Program.Tests
 				+ "tap " + item + "\nframes 5\ntap " + item + "\nframes 10\nkey select\nframes 10\nkey soft1\nframes 10\n";
 		}
 
-		private static string[] Screens(string output)
-		{
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
-		}
-
 		/// 上のバーのお金 (画面で最初に描かれる「…万」)
 		private static long Money(string screen)
 		{
@@ -51,7 +45,7 @@ namespace Program.Tests
 		public void BalanceReportShowsTodaysAndThisYearsIncomeAndTodayStartsAgainNextMonth()
 		{
 			// 15時の利用料のあと: 今日 / (左で) 今年; 月が替わると今日は 0, 今年は 4月の収入の合計
-			string[] s = Screens(PlayerRun.Run(STATION + "screen\nframes 2700\n" + BALANCE + "key left\nframes 3\nscreen\nkey soft2\nframes 5\nkey soft2\nframes 5\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + "screen\nframes 2700\n" + BALANCE + "key left\nframes 3\nscreen\nkey soft2\nframes 5\nkey soft2\nframes 5\n"
 				+ "until 月の報告 8000\nframes 200\ntap 120 160\nframes 20\n" + BALANCE + "key left\nframes 3\nscreen\n"));
 			long fee = Money(s[2]) - Money(s[1]);
 			Assert.True(fee > 0);
@@ -74,7 +68,7 @@ namespace Program.Tests
 			// 実際の日付によらないよう, どの日のミッションも「1万を売上げる」(報酬 3万) にしたデータで
 			string dir = PlayerRun.PlayerWith(("mission.txt", t => string.Concat(Enumerable.Range(1, 31).Select(day => (day - 1) + "\t" + day + "\t2\t-1\t1\t1\t1\t3\t3\n"))));
 			// 挑戦 → 中断 → 15時の利用料 → 再開 → 22時の利用料で達成
-			string[] s = Screens(PlayerRun.Run(STATION + MISSION_TAB + "tap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + MISSION_TAB + "tap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
 				+ "tap 226 285\nframes 5\nscreen\ntap 48 195\nframes 5\nframes 2700\n" + MISSION_TAB + "screen\ntap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
 				+ "until お金ゲット 3000\nframes 40\nscreen\nkey select\nframes 10\n" + MISSION_TAB + "screen\n", null, dir));
 			Assert.Contains("0/1\n", s[1]);
@@ -103,7 +97,7 @@ namespace Program.Tests
 				}
 				return string.Join("\t", f);
 			}))));
-			string[] s = Screens(PlayerRun.Run(STATION + WHISTLE + "tap 108 217\nframes 10\nscreen\nkey select\nframes 10\ntap 106 282\nframes 10\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + WHISTLE + "tap 108 217\nframes 10\nscreen\nkey select\nframes 10\ntap 106 282\nframes 10\nscreen\n"
 				+ "key soft2\nframes 10\nkey soft2\nframes 100\nscreen\ntap 200 60\nframes 10\nscreen\n" + WHISTLE + "screen\nkey soft2\nframes 10\nkey soft2\nframes 1100\n"
 				+ WHISTLE + "tap 108 217\nframes 10\nscreen\n", null, dir));
 			Assert.Contains("フィーバー笛を3個使用しました。", s[1]);
@@ -134,7 +128,7 @@ namespace Program.Tests
 		{
 			// 券売機のある駅で 1年 → 年間報告書 → ランキング (ライバル 50/30/15/5pt) → ランクインボーナス (1位: 金賞の車両も)
 			// → はなの駅を始めて 4月末: 月報に他の駅の売上 (その 40%) → 詳細 (他の駅の売上の一覧)
-			string[] s = Screens(PlayerRun.Run(STATION + TO_YEAR_END + "tap 30 160\nframes 60\ntap 30 160\nframes 60\nscreen\nkey soft2\nframes 60\nscreen\nkey select\nscreen\nframes 60\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + TO_YEAR_END + "tap 30 160\nframes 60\ntap 30 160\nframes 60\nscreen\nkey soft2\nframes 60\nscreen\nkey select\nscreen\nframes 60\nscreen\n"
 				+ "key select\nframes 30\nkey right\nframes 3\ntap 110 250\nframes 30\ntap 60 150\nframes 5\ntap 60 150\nframes 100\n" + CLOSE + CLOSE
 				+ "until 月の報告 8000\nframes 60\nscreen\ntap 199 231\nframes 10\nscreen\n"));
 			Assert.Contains("ランキング入りを果たしました!", s[1]);

@@ -34,9 +34,7 @@ namespace Program.Tests
 
 		private static string[] Screens(string script)
 		{
-			string output = PlayerRun.Run(script);
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
+			return PlayerRun.Screens(PlayerRun.Run(script));
 		}
 
 		[Fact]

@@ -10,24 +10,18 @@ namespace Program.Tests
 		/// タイトルで GamePad のサイトボタンを 5 秒以上押す → サポート (SpForm)
 		private const string SUPPORT = "hold 20 330 110\nframes 5\n";
 
-		private static string[] Screens(string output)
-		{
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
-		}
-
 		[Fact]
 		public void FirstGameOpensWithTalkAndEventThenBuildTutorialOnlyOnce()
 		{
 			string save = PlayerRun.NewSaveDir();
 			string newGame = PlayerRun.NEW_GAME.Replace("until 駅長助手\nframes 10\n", "until 駅長助手\nframes 10\nscreen\n").Replace("tap 120 160\nuntil", "screen\ntap 120 160\nuntil");
-			string[] s = Screens(PlayerRun.Run(newGame + "screen\nkey soft1\nuntil ゲームセーブ完了 100\n", save));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(newGame + "screen\nkey soft1\nuntil ゲームセーブ完了 100\n", save));
 			Assert.Contains("みどり町へようこそ", s[1]);
 			Assert.Contains("みどり町に駅がオープンしました", s[2]);
 			Assert.Contains("メニューから「建設」で改札を建てよう", s[3]);
-			Assert.Contains("おすすめ", Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\n"))[1]);	// 開いたメニュー
+			Assert.Contains("おすすめ", PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\n"))[1]);	// 開いたメニュー
 			// セーブして続きから: 始まりのイベントは 1 回だけ
-			s = Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー 300\nframes 20\nscreen\n", save));
+			s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー 300\nframes 20\nscreen\n", save));
 			Assert.DoesNotContain("ようこそ", s[1]);
 			Assert.Contains("改札を建てよう", s[1]);
 		}
@@ -43,7 +37,7 @@ namespace Program.Tests
 		{
 			// 改札をホーム (13,5) に建てるとチュートリアル 0 が終わり, 売店 2 つと運賃表示板で施設が 3 つになると 1 が出る
 			string talk = string.Concat(System.Linq.Enumerable.Repeat("key select\nframes 20\n", 6));
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + BuildMenu("90 65", "60 100") + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\n" + talk
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + BuildMenu("90 65", "60 100") + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\n" + talk
 				+ "key soft1\nframes 10\nscreen\n"
 				+ BuildMenu("135 65", "60 100") + "drag 20 200 95 238\nframes 3\nkey select\nframes 10\ndrag 20 200 45 213\nframes 3\nkey select\nframes 10\nkey soft1\nframes 10\n"
 				+ BuildMenu("90 65", "60 220") + "drag 20 200 -30 175\nframes 3\nkey select\nframes 10\nkey soft1\nframes 400\nscreen\n"));
@@ -58,7 +52,7 @@ namespace Program.Tests
 		{
 			string output = PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 204\nframes 5\nscreen\ntap 60 210\nframes 10\nscreen\n"
 				+ "tap 120 160\nframes 5\ntap 160 210\nframes 3\ntap 160 210\nframes 5\ntap 35 166\nframes 5\nscreen\n");
-			string[] s = Screens(output);
+			string[] s = PlayerRun.Screens(output);
 			Assert.Contains("年間スコア", s[1]);
 			Assert.Contains("0pt", s[1]);
 			Assert.Contains("ゲームセーブ完了", s[2]);
@@ -73,7 +67,7 @@ namespace Program.Tests
 			const string script = SHOP_TAB + "tap 35 128\nframes 5\nscreen\nkey select\nframes 5\nscreen\n";
 			foreach (bool server in new[] { false, true }) {
 				string output = PlayerRun.Run(PlayerRun.NEW_GAME + script, null, null, server);
-				string[] s = Screens(output);
+				string[] s = PlayerRun.Screens(output);
 				Assert.Contains("紹介できるアプリはありません", s[1]);
 				Assert.Contains("おすすめ", s[2]);
 				Assert.Equal(!server, output.Contains("server login failed"));
@@ -87,7 +81,7 @@ namespace Program.Tests
 			string output = PlayerRun.Run(PlayerRun.BOOT + "frames 30\n" + SUPPORT + "screen\ntap 100 150\nframes 3\ntap 60 195\nuntil ｻｲﾄ 600\n"
 				+ "frames 30\n" + SUPPORT + "text 1\nanswer 1\ntap 100 169\nuntil ｻｲﾄ 600\n"
 				+ SUPPORT + "text 1\ntap 100 169\nframes 3\ntap 100 169\nframes 300\n", null, null, true);
-			Assert.Contains("全てのﾃﾞｰﾀを送信", Screens(output)[1]);
+			Assert.Contains("全てのﾃﾞｰﾀを送信", PlayerRun.Screens(output)[1]);
 			Assert.Contains("送信を完了しました", output);
 			Assert.Contains("システムデータも上書きしますか", output);
 			Assert.Contains("受信完了しました", output);
@@ -105,7 +99,7 @@ namespace Program.Tests
 		[Fact]
 		public void DebugMenuStaysClosedInRelease()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "key 1\nframes 5\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "key 1\nframes 5\nscreen\n"));
 			Assert.Contains("メニュー", s[1]);
 			Assert.DoesNotContain("全発見", s[1]);
 		}
@@ -113,7 +107,7 @@ namespace Program.Tests
 		[Fact]
 		public void ScreenshotModeCapturesAndReturnsToStation()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\ntap 170 110\nframes 3\ntap 170 110\nframes 10\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\ntap 170 110\nframes 3\ntap 170 110\nframes 10\n"
 				+ "tap 50 95\nframes 3\ntap 50 95\nframes 10\nscreen\nkey select\nframes 10\nkey soft2\nframes 5\nscreen\n"));
 			Assert.Contains("撮影", s[1]);
 			Assert.Contains("メニュー", s[2]);

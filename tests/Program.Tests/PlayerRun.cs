@@ -70,6 +70,13 @@ namespace Program.Tests
 			return dir;
 		}
 
+		/// 出力を screen ごとに分ける (エラーのダイアログが出ていないこと)
+		public static string[] Screens(string output)
+		{
+			Xunit.Assert.DoesNotContain("エラーが発生しました", output);
+			return output.Split("---- screen ----");
+		}
+
 		public static string Run(string script, string saveDir = null, string playerDir = null, bool server = false)
 		{
 			string scriptFile = Path.GetTempFileName();

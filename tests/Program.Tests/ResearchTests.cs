@@ -30,9 +30,7 @@ namespace Program.Tests
 
 		private static string[] Screens(string script)
 		{
-			string output = PlayerRun.Run(script);
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
+			return PlayerRun.Screens(PlayerRun.Run(script));
 		}
 
 		private static int Count(string text, string word)

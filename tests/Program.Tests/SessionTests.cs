@@ -10,12 +10,6 @@ namespace Program.Tests
 		/// メインメニューの「その他」タブ (下キーで 3 つ先)
 		private const string OTHER_TAB = "key soft2\nframes 3\nkey down\nkey down\nkey down\nframes 2\n";
 
-		private static string[] Screens(string output)
-		{
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
-		}
-
 		[Fact]
 		public void BootShowsTitleThenNewStationRunsGameForm()
 		{
@@ -33,13 +27,13 @@ namespace Program.Tests
 		{
 			string output = PlayerRun.Run(PlayerRun.BOOT + "key soft1\nframes 3\ntap 50 190\nframes 3\nkey soft2\nframes 3\ntap 50 190\nframes 5\nscreen\n");
 			Assert.Contains("[browser] http://game-server.example/", output);
-			Assert.Single(Screens(output));	// 「終了」はい で終わり、その後の画面は無い
+			Assert.Single(PlayerRun.Screens(output));	// 「終了」はい で終わり、その後の画面は無い
 		}
 
 		[Fact]
 		public void StationRenameTakesTextAndEmptyNameFallsBackToDefault()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil 決定\ntap 110 250\nuntil はじめる\ntext 青空駅\ntap 170 150\nframes 3\nkey soft2\nframes 3\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil 決定\ntap 110 250\nuntil はじめる\ntext 青空駅\ntap 170 150\nframes 3\nkey soft2\nframes 3\nscreen\n"
 				+ "text \ntap 180 70\nframes 3\nkey soft2\nframes 3\ntap 110 250\nframes 3\nscreen\n"));
 			Assert.Contains("青空駅", s[1]);
 			Assert.Contains("みどり駅", s[2]);	// 空の名前は次に開いたとき元の名前に戻る
@@ -48,7 +42,7 @@ namespace Program.Tests
 		[Fact]
 		public void LockedStationShowsNoticeAndCannotStart()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil 決定\nkey right\nframes 3\ntap 110 250\nframes 10\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil 決定\nkey right\nframes 3\ntap 110 250\nframes 10\nscreen\n"));
 			Assert.Contains("はなの駅", s[1]);
 			Assert.Contains("この町にはまだ行けません", s[1]);
 			Assert.DoesNotContain("はじめる", s[1]);
@@ -59,11 +53,11 @@ namespace Program.Tests
 		{
 			string save = PlayerRun.NewSaveDir();
 			string rename = PlayerRun.NEW_GAME.Replace("until はじめる\n", "until はじめる\ntext 青空駅\ntap 170 150\nframes 3\n");
-			Assert.Contains("ゲームセーブ完了", Screens(PlayerRun.Run(rename + "key soft1\nframes 30\nscreen\n", save))[1]);
+			Assert.Contains("ゲームセーブ完了", PlayerRun.Screens(PlayerRun.Run(rename + "key soft1\nframes 30\nscreen\n", save))[1]);
 			// 別のプロセスで: タイトルから続き (駅名はメニューの「その他」の下の欄)
-			Assert.Contains("青空駅", Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save))[1]);
+			Assert.Contains("青空駅", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save))[1]);
 			// 駅の選択: 有料のつくり直し (課金は払われない) → メニューのまま → 続きから
-			string[] s = Screens(PlayerRun.Run(STATION_MENU + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION_MENU + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save));
 			Assert.Contains("最初から", s[1]);
 			Assert.Contains("続きから", s[2]);
 			Assert.Contains("青空駅", s[3]);
@@ -73,8 +67,8 @@ namespace Program.Tests
 		public void AutosaveAtOneOClockIsContinued()
 		{
 			string save = PlayerRun.NewSaveDir();
-			Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "frames 60\n", save));
-			Assert.Contains(") 1:0", Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nscreen\n", save))[1]);
+			PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "frames 60\n", save));
+			Assert.Contains(") 1:0", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nscreen\n", save))[1]);
 		}
 
 		[Fact]
@@ -82,18 +76,18 @@ namespace Program.Tests
 		{
 			string save = PlayerRun.NewSaveDir();
 			// 設定 (その他の 6 番目: 一覧を送って) → 「読み込み表示」(9 番目) を「なし」 → 戻る (保存)
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 158\nframes 5\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 158\nframes 5\nscreen\n"
 				+ "key down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey down\nkey right\nkey soft2\nframes 3\n", save));
 			Assert.Contains("フロアボタン", s[1]);
 			Assert.Contains("[touch 7] 136,122 104x22 value=0x90000", s[1]);	// 値の選択肢は左から右へ並ぶ
-			Assert.DoesNotContain("しばらくお待ちください", Screens(PlayerRun.Run("frames 5\nscreen\n", save))[1]);
-			Assert.Contains("しばらくお待ちください", Screens(PlayerRun.Run("frames 5\nscreen\n"))[1]);
+			Assert.DoesNotContain("しばらくお待ちください", PlayerRun.Screens(PlayerRun.Run("frames 5\nscreen\n", save))[1]);
+			Assert.Contains("しばらくお待ちください", PlayerRun.Screens(PlayerRun.Run("frames 5\nscreen\n"))[1]);
 		}
 
 		[Fact]
 		public void ManualPagesEndWithAbout()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"));
 			Assert.Contains("遊び方 1 / 3", s[1]);
 			Assert.Contains("このゲームについて", s[2]);
 		}
@@ -101,7 +95,7 @@ namespace Program.Tests
 		[Fact]
 		public void SuspendAndResumeKeepTheGameRunning()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "suspend\nresume\nframes 20\nscreen\nkey soft2\nframes 5\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "suspend\nresume\nframes 20\nscreen\nkey soft2\nframes 5\nscreen\n"));
 			Assert.Contains("メニュー", s[1]);
 			Assert.Contains("その他", s[2]);
 		}

@@ -32,17 +32,11 @@ namespace Program.Tests
 			return s.Append("until 季節イベント 500\n").ToString();
 		}
 
-		private static string[] Screens(string output)
-		{
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
-		}
-
 		[Fact]
 		public void SeasonEventIsPaidInJuneAndItsGroupArrivesByTrainInJuly()
 		{
 			// 1番線にみどり線をつなぎ (列車が走る), 6 月に夏祭りを選んで決定 (町レベル 2 で 82 万), 7 月の列車で団体が降りる
-			string[] s = Screens(PlayerRun.Run(UntilSeasonEvent(ROUTE) + "screen\ntap 100 145\nframes 2\ntap 125 280\nframes 5\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent(ROUTE) + "screen\ntap 100 145\nframes 2\ntap 125 280\nframes 5\nscreen\n"
 				+ "frames 45\ntap 230 200\nuntil 団体客 20000\nframes 40\nscreen\n"));
 			Assert.Contains("季節イベント", s[1]);
 			Assert.Contains("夏祭り", s[1]);
@@ -60,7 +54,7 @@ namespace Program.Tests
 		public void ItemShopSellsForPointsAtTheSummerSale()
 		{
 			// 季節イベントはスキップ (無料), オーナーの 10 ポイントで宣伝チラシ (夏は半額 5) を 2 つ買う
-			string[] s = Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 20 280\nframes 45\n" + ITEM_SHOP
+			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 20 280\nframes 45\n" + ITEM_SHOP
 				+ "screen\ntap 150 70\nframes 2\ntap 150 70\nframes 10\nkey right\nframes 3\nscreen\ntap 120 220\nframes 10\nscreen\n"));
 			Assert.Contains("アイテムショップ", s[1]);
 			Assert.Contains("夏の 50%OFF セール中!", s[1]);
@@ -75,7 +69,7 @@ namespace Program.Tests
 		public void ItemWithoutEnoughPointsOffersCoinsAndRefusesWithoutThem()
 		{
 			// ポイント 0: 足りない → コインでの支払いを選ぶ → コインも 0
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_SHOP
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_SHOP
 				+ "tap 150 70\nframes 2\ntap 150 70\nuntil 足りません\nframes 10\nscreen\ntap 120 195\nframes 20\ntap 120 195\nframes 20\nscreen\n"));
 			Assert.Contains("ポイントが足りません…", s[1]);
 			Assert.Contains("コインが足りません…", s[2]);
@@ -85,7 +79,7 @@ namespace Program.Tests
 		[Fact]
 		public void CoinShopSellsCoinsForMoneyAndTheNextPriceIsRefused()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
 				+ "screen\ntap 170 90\nframes 2\ntap 170 90\nframes 10\nscreen\ntap 120 160\nframes 10\ntap 170 90\nframes 10\nscreen\n"));
 			Assert.Contains("コインショップ", s[1]);
 			Assert.Contains("600万", s[1]);
@@ -105,7 +99,7 @@ namespace Program.Tests
 				+ "tap 170 150\nframes 2\ntap 170 150\nframes 10\ntap 200 200\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\n"
 				+ "tap 60 220\nframes 2\ntap 60 220\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
 				+ "tap 170 220\nframes 2\ntap 170 220\nframes 10\nscreen\n");
-			string[] s = Screens(output);
+			string[] s = PlayerRun.Screens(output);
 			Assert.Contains("コインショップ", s[1]);
 			Assert.DoesNotContain("届きました", s[1]);
 			Assert.Contains("コインを1枚手に入れました!", s[2]);
@@ -121,7 +115,7 @@ namespace Program.Tests
 		[Fact]
 		public void TodaysMissionStartsFromTheMenuAndShowsItsProgress()
 		{
-			string[] s = Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\ntap 120 280\nframes 5\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\ntap 120 280\nframes 5\nscreen\n"));
 			DateTime now = DateTime.Now;
 			Assert.Contains("今日のミッション", s[1]);
 			Assert.Contains(now.Month + "/" + now.Day, s[1]);

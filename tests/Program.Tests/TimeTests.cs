@@ -14,9 +14,7 @@ namespace Program.Tests
 
 		private static string[] Screens(string script)
 		{
-			string output = PlayerRun.Run(PlayerRun.NEW_GAME + script);
-			Assert.DoesNotContain("エラーが発生しました", output);
-			return output.Split("---- screen ----");
+			return PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + script));
 		}
 
 		/// 上のバーの時計 (h:mm) の時

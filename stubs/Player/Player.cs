@@ -22,6 +22,8 @@ namespace player
 
 		private static main.Main app_;
 		private static bool script_;
+		private static IEnumerator<bool> steps_;
+		private static bool quit_;
 
 		public static int Main(string[] args)
 		{
@@ -52,28 +54,16 @@ namespace player
 					lock (lines) { eof = true; }
 				}) { IsBackground = true }.Start();
 			}
-			while (!app_.IsTerminated()) {
-				string line;
-				if (script != null) {
-					line = input.ReadLine();
-					if (line == null) {
-						break;
-					}
-				} else {
-					lock (lines) {
-						line = lines.Count > 0 ? lines.Dequeue() : null;
-						if (line == null && eof) {
-							break;
-						}
-					}
-					if (line == null) {
-						Frame();
-						continue;
-					}
+			// ゲームが自分でフレームを回す所 (SpForm.Show) でも、そのフレームを描いて次のコマンドを渡す
+			kairo.unity.form.FormManagerBase.SetNextFrame(() => {
+				EndFrame();
+				if (app_.IsTerminated() || !steps_.MoveNext()) {
+					throw new OperationCanceledException("player ended");
 				}
-				if (!Command(line.Trim())) {
-					break;
-				}
+			});
+			steps_ = Steps(input, lines, () => eof).GetEnumerator();
+			while (!app_.IsTerminated() && steps_.MoveNext()) {
+				Frame();
 			}
 			app_.RunDestroy();
 			if (gameServer != null) {
@@ -82,32 +72,68 @@ namespace player
 			return 0;
 		}
 
+		// コマンドを読んで実行する。1 フレームごとに 1 つ返す (そのフレームは呼んだ側が回す)
+		private static IEnumerable<bool> Steps(TextReader input, Queue<string> lines, Func<bool> eof)
+		{
+			while (true) {
+				string line;
+				if (script_) {
+					line = input.ReadLine();
+					if (line == null) {
+						yield break;
+					}
+				} else {
+					lock (lines) {
+						line = lines.Count > 0 ? lines.Dequeue() : null;
+					}
+					if (line == null && eof()) {
+						yield break;
+					}
+					if (line == null) {
+						yield return true;
+						continue;
+					}
+				}
+				foreach (bool frame in Command(line.Trim())) {
+					yield return frame;
+				}
+				if (quit_) {
+					yield break;
+				}
+			}
+		}
+
 		private static void Frame()
 		{
 			app_.RunUpdate();
+			EndFrame();
+		}
+
+		private static void EndFrame()
+		{
 			app_.RunDraw();
 			if (script_) {
 				java.lang.JThread.WaitOthers();
 			}
 		}
 
-		// 1 行のコマンドを実行する。終わるなら false
-		private static bool Command(string line)
+		// 1 行のコマンドを実行する。フレームを回す所で 1 つ返す。quit なら quit_ を立てる
+		private static IEnumerable<bool> Command(string line)
 		{
 			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0 || w[0].StartsWith("#")) {
-				return true;
+				yield break;
 			}
 			switch (w[0]) {
 			case "frames":
 				for (int i = int.Parse(w[1]); i > 0 && !app_.IsTerminated(); i--) {
-					Frame();
+					yield return true;
 				}
 				break;
 			case "until":
 				// 文字列 w[1] が画面に出るまでフレームを回す (長くて w[2] フレーム)
 				for (int i = w.Length > 2 ? int.Parse(w[2]) : 3000; i > 0 && !app_.IsTerminated(); i--) {
-					Frame();
+					yield return true;
 					if (Graphics.GetDrawnStrings().Any(s => s.text.Contains(w[1]))) {
 						break;
 					}
@@ -115,33 +141,33 @@ namespace player
 				break;
 			case "tap":
 				Canvas.Touch(0, int.Parse(w[1]), int.Parse(w[2]));
-				Frame();
+				yield return true;
 				Canvas.Touch(1, int.Parse(w[1]), int.Parse(w[2]));
-				Frame();
+				yield return true;
 				break;
 			case "hold":
 				// 押したまま N フレーム
 				Canvas.Touch(0, int.Parse(w[1]), int.Parse(w[2]));
 				for (int i = int.Parse(w[3]); i > 0; i--) {
-					Frame();
+					yield return true;
 				}
 				Canvas.Touch(1, int.Parse(w[1]), int.Parse(w[2]));
-				Frame();
+				yield return true;
 				break;
 			case "drag":
 				int x1 = int.Parse(w[1]), y1 = int.Parse(w[2]), x2 = int.Parse(w[3]), y2 = int.Parse(w[4]);
 				Canvas.Touch(0, x1, y1);
-				Frame();
+				yield return true;
 				for (int i = 1; i <= 8; i++) {
 					Canvas.Touch(2, x1 + (x2 - x1) * i / 8, y1 + (y2 - y1) * i / 8);
-					Frame();
+					yield return true;
 				}
 				Canvas.Touch(1, x2, y2);
-				Frame();
+				yield return true;
 				break;
 			case "key":
 				Canvas.PressKey(KEYS.TryGetValue(w[1], out int bits) ? bits : int.Parse(w[1]));
-				Frame();
+				yield return true;
 				break;
 			case "text":
 				system.panel.InputPanel.SetNextText(line.Length > 5 ? line.Substring(5) : string.Empty);
@@ -157,15 +183,15 @@ namespace player
 				break;
 			case "resume":
 				app_.RunResume();
-				Frame();
+				yield return true;
 				break;
 			case "quit":
-				return false;
+				quit_ = true;
+				break;
 			default:
 				Console.WriteLine("? " + line);
 				break;
 			}
-			return true;
 		}
 
 		// 最後のフレームが描いた文字列 (位置つき) と、登録されたタッチ領域

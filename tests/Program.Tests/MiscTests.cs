@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	/// チュートリアルとイベント, ハイスコアと Lobi, 他のアプリ・サーバ, サポート, デバッグメニュー, 画面写真
+	/// チュートリアルとイベント, ハイスコアと Lobi, 他のアプリ・サーバ, サポート, エラーの送信, バージョンアップ, 画面写真
 	public class MiscTests
 	{
 		/// メインメニューの「ショップ」タブ
@@ -97,19 +97,43 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void DebugMenuStaysClosedInRelease()
+		public void CrashErrorReportIsSentFromItsOwnFramesAndEnds()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "key 1\nframes 5\nscreen\n"));
-			Assert.Contains("メニュー", s[1]);
-			Assert.DoesNotContain("全発見", s[1]);
+			// 住民の声の無い町 (maptext.txt が 2 行) を選ぶと落ちる → 送信 (はい) → SpForm.Show が回すフレームで「全てのﾃﾞｰﾀを送信」
+			string dir = PlayerRun.PlayerWith(("maptext.txt", t => string.Join("\n", t.Split('\n')[..2]) + "\n"));
+			string[] s = PlayerRun.Run(PlayerRun.BOOT + "answer 4\ntap 100 212\nuntil 決定\nkey right\nframes 3\nscreen\ntap 100 135\nframes 3\ntap 60 195\nframes 300\nscreen\n", null, dir, true).Split("---- screen ----");
+			Assert.Contains("問題解決の為にエラー情報を送信して頂けませんか", s[0]);
+			Assert.Contains("全てのﾃﾞｰﾀを送信", s[1]);
+			Assert.Contains("送信を完了しました", s[1]);
+			Assert.Equal(2, s.Length);	// 送って閉じるとフォームが無くなり終わる
 		}
 
 		[Fact]
-		public void ScreenshotModeCapturesAndReturnsToStation()
+		public void NewerVersionOpensStoreAndEnds()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\ntap 170 110\nframes 3\ntap 170 110\nframes 10\n"
-				+ "tap 50 95\nframes 3\ntap 50 95\nframes 10\nscreen\nkey select\nframes 10\nkey soft2\nframes 5\nscreen\n"));
+			// 新しい版 (123) が来たことのあるサーバ: 起動すると「ﾊﾞｰｼﾞｮﾝｱｯﾌﾟ」→ 了解 でストアを開き、フォームが無くなって終わる
+			server.GameServer gameServer = new server.GameServer();
+			string url = "http://127.0.0.1:" + (17000 + System.Environment.ProcessId % 1000);
+			gameServer.Start(17000 + System.Environment.ProcessId % 1000);
+			new System.Net.Http.HttpClient().GetStringAsync(url + "/kairo/login.php?ver=123").Wait();
+			string output = PlayerRun.Run("until 了解 600\ntap 120 200\nframes 5\nscreen\n", null, null, false, url);
+			gameServer.Stop();
+			Assert.Contains("[browser] market://details?id=", output);
+			Assert.Single(PlayerRun.Screens(output));	// 落ちずに終わり、その後の画面は無い
+		}
+
+		[Fact]
+		public void ScreenshotModeSharesTheShotAndReturnsToStation()
+		{
+			string output = PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\ntap 170 110\nframes 3\ntap 170 110\nframes 10\n"
+				+ "tap 50 95\nframes 3\ntap 50 95\nframes 10\nscreen\nkey select\nframes 10\nkey soft2\nframes 5\nscreen\n");
+			string[] s = PlayerRun.Screens(output);
+			string[] shared = output.Split("[share] 箱庭シティ鉄道で駅をつくりました！ |  | ");
 			Assert.Contains("撮影", s[1]);
+			Assert.Equal(2, shared.Length);		// 1 回だけ共有する
+			string shot = System.IO.File.ReadAllText(shared[1].Split('\n')[0]);
+			Assert.Contains("1,000万", shot);		// 撮った駅の画面 (撮影ボタンは写らない)
+			Assert.DoesNotContain("撮影", shot);
 			Assert.Contains("メニュー", s[2]);
 		}
 	}

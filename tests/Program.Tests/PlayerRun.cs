@@ -77,7 +77,7 @@ namespace Program.Tests
 			return output.Split("---- screen ----");
 		}
 
-		public static string Run(string script, string saveDir = null, string playerDir = null, bool server = false)
+		public static string Run(string script, string saveDir = null, string playerDir = null, bool server = false, string serverUrl = null)
 		{
 			string scriptFile = Path.GetTempFileName();
 			File.WriteAllText(scriptFile, script + "\nquit\n");
@@ -86,6 +86,9 @@ namespace Program.Tests
 			info.RedirectStandardError = true;
 			info.Environment["KAIRO_SAVE_DIR"] = saveDir ?? NewSaveDir();
 			info.Environment.Remove("KAIRO_SERVER_URL");
+			if (serverUrl != null) {
+				info.Environment["KAIRO_SERVER_URL"] = serverUrl;	// テストが立てたサーバ
+			}
 			using (Process p = Process.Start(info)) {
 				System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
 				string output = p.StandardOutput.ReadToEnd();

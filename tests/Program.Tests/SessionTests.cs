@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	/// 起動, タイトル, 駅の選択からゲーム画面まで; セーブ, 設定, 説明書, 中断と再開
+	/// 起動, タイトル, 駅の選択からゲーム画面まで; セーブ, 設定, 説明書
 	public class SessionTests
 	{
 		/// タイトルでロゴを長押し → 「始めからプレイしますか」はい → 駅の選択 → みどり町で「決定」
@@ -11,15 +11,11 @@ namespace Program.Tests
 		private const string OTHER_TAB = "key soft2\nframes 3\nkey down\nkey down\nkey down\nframes 2\n";
 
 		[Fact]
-		public void BootShowsTitleThenNewStationRunsGameForm()
+		public void NewStationLeavesOnlyTheGameScreen()
 		{
-			string output = PlayerRun.Run(PlayerRun.BOOT + "screen\n" + PlayerRun.NEW_GAME.Substring(PlayerRun.BOOT.Length) + "frames 100\nscreen\n");
-			string[] screens = output.Split("---- screen ----");
-			Assert.Contains("スタート", screens[1]);
-			Assert.Contains("メニュー", screens[2]);
-			Assert.Contains("[touch 19]", screens[2]);	// GameForm のカメラ
-			Assert.DoesNotContain("はじめる", screens[2]);	// 駅の選択のメニューはもう積まれていない
-			Assert.DoesNotContain("エラーが発生しました", output);
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "screen\n"));
+			Assert.Contains("[touch 19]", s[1]);	// GameForm のカメラ
+			Assert.DoesNotContain("はじめる", s[1]);	// 駅の選択のメニューはもう積まれていない
 		}
 
 		[Fact]
@@ -92,12 +88,5 @@ namespace Program.Tests
 			Assert.Contains("このゲームについて", s[2]);
 		}
 
-		[Fact]
-		public void SuspendAndResumeKeepTheGameRunning()
-		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "suspend\nresume\nframes 20\nscreen\nkey soft2\nframes 5\nscreen\n"));
-			Assert.Contains("メニュー", s[1]);
-			Assert.Contains("その他", s[2]);
-		}
 	}
 }

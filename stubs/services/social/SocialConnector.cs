@@ -1,6 +1,7 @@
-// 代役 (stand-in): SNS 共有プラグイン SocialConnector。この機械には共有先の SNS アプリが無い (使えない) ので、
-// 共有は何もしない。呼ぶ側 (ext.util.SNSShareUtil) は結果を受け取らないので、それで終わる。
+// 代役 (stand-in): SNS 共有プラグイン SocialConnector。この機械には共有先の SNS アプリが無いので、
+// 受け取ったもの (文, URL, 画像のファイル) を標準出力に書く ([share] …)。呼ぶ側 (ext.util.SNSShareUtil) は結果を受け取らない。
 public static class SocialConnector {
 	public static void Share(string text, string url, string textureUrl) {
+		System.Console.WriteLine("[share] " + text.Replace("\n", "\\n") + " | " + url + " | " + textureUrl);
 	}
 }

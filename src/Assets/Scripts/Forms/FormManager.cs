@@ -149,6 +149,11 @@ namespace form
 		protected override void Drawn() {
 			base.Drawn();
 			AppData.drawTime_ = java.lang.JSystem.CurrentTimeMillis() - startTime_;
+			System.Action capture = capture_;
+			capture_ = null;
+			if (capture != null) {
+				capture();
+			}
 		}
 
 		public int GetFps()
@@ -236,6 +241,7 @@ namespace form
 
 
 		private bool capturing_;
+		private System.Action capture_;		// 描画の終わりに撮る
 
 		public bool IsCapturing() { return capturing_; }
 
@@ -249,16 +255,25 @@ namespace form
 			return true;
 		}
 
-		/// <summary>画面写真(代役では撮れないので空の一覧を渡す)</summary>
+		/// <summary>画面写真: このフレームの描画の終わりに tables("幅:高さ,名前")ごとに Unity の画面撮影で端末の welmelia/名前.png に撮り、そのファイル名の一覧を渡す</summary>
 		public void Capture(surface.GameView view, string[] tables, System.Action<string[]> captured, bool showTexts = false) {
 			capturing_ = true;
-			try {
-				if (captured != null) {
-					captured(new string[0]);
+			capture_ = () => {
+				try {
+					string dir = UnityEngine.Application.persistentDataPath;
+					dir = dir.Substring(0, dir.IndexOf("/Android")) + "/welmelia/";
+					string[] files = new string[tables == null ? 0 : tables.Length];
+					for (int i = 0; i < files.Length; i++) {
+						files[i] = tables[i].Substring(tables[i].IndexOf(',') + 1) + ".png";
+						UnityEngine.ScreenCapture.CaptureScreenshot(dir + files[i]);
+					}
+					if (captured != null) {
+						captured(files);
+					}
+				} finally {
+					capturing_ = false;
 				}
-			} finally {
-				capturing_ = false;
-			}
+			};
 		}
 	}
 }

@@ -1,5 +1,7 @@
 // 代役 (stand-in): kairo フレームワークの FormManagerBase。フォームのスタックを持ち、毎フレームの更新 (Execute) と描画 (OnDraw) を回す。
-// 更新: 入力の配信 → PreUpdate → 最前面のフォームの Update → Updated。
+// 更新: 入力の配信 → PreUpdate → 最前面のフォームの Update → Updated。フォームが無いフレームは何もしない。
+// 描画の前にもう一度 Execute が呼ばれたら (ゲームが自分でフレームを回す: SpForm.Show)、それは次のフレーム:
+// プレイヤー (SetNextFrame) が今のフレームを描き、次のフレームの入力を渡してから進む。
 // 描画: PreDraw → サーフェイス (GameView が Draw(g) を呼ぶ) → Drawn。フォームは下から順にすべて描く。
 using java.util;
 using kairo.unity.surface;
@@ -15,6 +17,9 @@ namespace kairo.unity.form
 		/** 次の描画で全フォームを描き直す要求 */
 		protected bool drawall_;
 		private bool pause_;
+		/** この描画の前に Execute したか */
+		private bool executed_;
+		private static System.Action nextFrame_;
 
 		// ---- スタック ----
 		public FormBase GetTopForm()
@@ -123,6 +128,13 @@ namespace kairo.unity.form
 		/** 1 フレームの更新 */
 		public void Execute()
 		{
+			if (executed_ && nextFrame_ != null) {
+				nextFrame_();
+			}
+			executed_ = true;
+			if (GetFormsNum() == 0) {
+				return;
+			}
 			Canvas.GetInstance().ProcessInput();
 			PreUpdate();
 			FormBase top = GetTopForm();
@@ -135,6 +147,12 @@ namespace kairo.unity.form
 				}
 			}
 			Updated();
+		}
+
+		/** プレイヤー用: ゲームが自分で回すフレームの区切りで呼ぶ処理 (今のフレームを描き、次のフレームの入力を渡す) */
+		public static void SetNextFrame(System.Action nextFrame)
+		{
+			nextFrame_ = nextFrame;
 		}
 
 		protected virtual void PreUpdate()
@@ -160,6 +178,7 @@ namespace kairo.unity.form
 		{
 			Canvas canvas = Canvas.GetInstance();
 			Graphics g = canvas.GetGraphics();
+			executed_ = false;
 			Graphics.ClearDrawnStrings();
 			g.ResetState();
 			PreDraw();

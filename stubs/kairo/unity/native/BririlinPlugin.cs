@@ -1,6 +1,6 @@
 // 代役 (stand-in): kairo フレームワークの BririlinPlugin (Android 側 Java の窓口)。
 // 設定 (preference) はセーブフォルダ (KAIRO_SAVE_DIR、既定 save) のファイル pref_<key>.dat に持つ。
-// 他のアプリは入っていない。画面キャプチャは取らないので消すものも無い。
+// 他のアプリは入っていない。撮った画面 (FormManager.Capture) は同じ名前に上書きされるので消さない。
 using System.IO;
 
 namespace kairo.unity.native {

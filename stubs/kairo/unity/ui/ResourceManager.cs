@@ -4,6 +4,8 @@
 //   seb                            新しい Seb を seb[] に足す
 //   frame                          今の Seb に新しいフレームを足す
 //   sp <i0> <i1> ...               今のフレームにスプライト (int[]: 列は Seb.cs の先頭) を 1 つ足す
+//   again                          今の Seb のフレームの並びをもう一度足す
+//   copy <count> <from>            count 個の Seb を足す。フレームは seb[from] と同じ
 //   sebs <count> <frames> <w> <h>  count 個の Seb を足す。各フレームは img 0 の (0,0) から w x h を中心に描くスプライト 1 つ
 //   glyphs <w> <h> <chars>         文字画像の Seb (数字など) を 1 つ足す。chars の i 文字目がフレーム i で、その文字を表す w x h の画像
 //                                  (img[] の末尾に足す) を左上 (0,0) から描くスプライト 1 つ。'_' は文字を表さない空のフレーム
@@ -70,6 +72,25 @@ namespace kairo.unity.ui
 							sp[i] = int.Parse(f[i + 1]);
 						}
 						frame.Add(sp);
+						break;
+					case "again":
+						EndFrame(cur, frame);
+						frame = null;
+						for (int i = 0, n = cur.GetMaxFrame(); i < n; i++) {
+							cur.AddFrame(cur.GetSprites(i));
+						}
+						break;
+					case "copy":
+						EndFrame(cur, frame);
+						frame = null;
+						cur = null;
+						for (int i = int.Parse(f[1]); i > 0; i--) {
+							Seb from = sebs[int.Parse(f[2])], c = new Seb(this);
+							for (int j = 0; j < from.GetMaxFrame(); j++) {
+								c.AddFrame(from.GetSprites(j));
+							}
+							sebs.Add(c);
+						}
 						break;
 					case "sebs":
 						EndFrame(cur, frame);

@@ -188,7 +188,7 @@ namespace system.form
                         }
                 }
                 
-                // Override of kairo.unity.form.FormBase
+                // Override of bririlin.unity.form.FormBase
                 public override bool Init()
                 {
                         base.Init();
@@ -254,7 +254,7 @@ namespace system.form
                         return true;
                 }
             
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override void Draw(Graphics g)
             {
                 base.Draw(g);
@@ -583,21 +583,21 @@ namespace system.form
                         
             }
             
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override bool Finish()
             {
                 base.Finish();
                 return true;
             }
 
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override bool Resume()
             {
                 base.Resume();
                 return true;
             }
 
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override bool Update()
             {
                 base.Update();
@@ -1046,7 +1046,7 @@ namespace system.form
                 return this.apdat_.DrawCommand(g, str, x, y, anchor, active, margin, cursor, this, this.loopCounter_);
             }
             
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override int GetTouchValue(int type, int index)
             {
                 type = (int) (type & 0xffff0000L);
@@ -1061,7 +1061,7 @@ namespace system.form
                 }
             }
 
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override void SetTouchValue(int type, int value)
             {
                 type = (int) (type & 0xffff0000L);
@@ -1080,7 +1080,7 @@ namespace system.form
                 
             }
 
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override bool OnTouchEvent(TouchEvent e)
             {
                 TouchComponent touchComponent = e.component;
@@ -1102,7 +1102,7 @@ namespace system.form
                 return true;
             } 
             
-            // Override of kairo.unity.form.FormBase
+            // Override of bririlin.unity.form.FormBase
             public override bool CheckMainWindow()
             {
                         return false;

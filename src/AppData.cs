@@ -469,7 +469,7 @@ namespace main {
 					PopupSystem.GetInstance().CreatePopup( 
 						Popup.Type.Customer,
 						presenter,
-						LT("", addNum),
+						LT("人口が<0>人増えました!", addNum),
 						false);
 				}
 				return null;

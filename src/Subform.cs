@@ -327,7 +327,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             {
                 if( ced.script_[ i ].Length == 0 ) continue;
                 int lv = data.CharaEventData.EVENT_LEVELS[ i ];
-                v.Add( new string[]{ chara_.level_ >= lv ? "達成" : "", LT( "", lv ), ced.GetEventText( i ) } );
+                v.Add( new string[]{ chara_.level_ >= lv ? "達成" : "", LT( "Lv<0>", lv ), ced.GetEventText( i ) } );
             }
             textTable2_ = v.ToArray();
         }
@@ -394,7 +394,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         if( chara_.generation_ != 3 )
         {
             plus = 24;
-            str = form.MyFormBase.LT( "", str );
+            str = form.MyFormBase.LT( "<0>のお客", str );
         }
 
         g.DrawString( LF( "9, -1, +2" ), str, w + plus, y );
@@ -629,7 +629,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         string str = data.Character.GENERATION_STRS[ page_ ];
         if( page_ != 3 )
         {
-            str = LT( "", str );
+            str = LT( "<0>のお客", str );
         }
         g.DrawString( str, x, y, 2 );
         if( pagesNum_ > 1 ) DrawArrowLR( g, y+6, 148, 18, 16, 16, 18, 0 );
@@ -647,10 +647,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         g.SetColor( main.AppData.DEF_COLOR_BLACK );
         x = TYPE_ITEM_BOX; y = 222;
         g.DrawString( LF( ", -10" ), "発見", x, y );
-        g.DrawString( LF( ", +5" ), LT( "", value1_ ), x + TYPE_PLATFORM_SELECT, y, 4 );
+        g.DrawString( LF( ", +5" ), LT( "<0>人", value1_ ), x + TYPE_PLATFORM_SELECT, y, 4 );
         x = 119;
         g.DrawString( LF( ", +10" ), "滞在中", x, y );
-        g.DrawString( LT( "", value2_ ), x + TYPE_ITEM_USE_NUM_SELECT, y, 4 );
+        g.DrawString( LT( "<0>人", value2_ ), x + TYPE_ITEM_USE_NUM_SELECT, y, 4 );
 
         DrawCharaLevelPackageUnlockButton( g, 71, 241, !ary1_.IsEmpty() );
     }

@@ -980,7 +980,7 @@ namespace form
                     DrawAttributeIcon(g, model.attribute_, x + 1, y + TYPE_MAIL_BOX);
 
                     string attributeStr = AppData.AttributeStrs[model.attribute_];
-                    g.DrawStringBold(LT("" , attributeStr), 
+                    g.DrawStringBold(LT("<0>施設" , attributeStr), 
                          x + 15 + 3, y + 34, 
                          Color(DLGID_24H_AD, DLGID_24H_AD, DLGID_24H_AD, 255));
                 }

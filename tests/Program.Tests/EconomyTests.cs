@@ -135,6 +135,7 @@ namespace Program.Tests
 			Assert.Contains("年間全国ランキング", s[2]);
 			Assert.DoesNotContain("圏外", s[2]);
 			Assert.Contains("ランクインボーナス", s[3]);
+			Assert.Contains(") 1位\n", s[3]);
 			Assert.Equal(Bar(s[3], 4) + 4, Bar(s[4], 4));	// ふつうの駅の賞: 4万, 10ポイント, コイン 5枚
 			Assert.Equal(Bar(s[3], 5) + 10, Bar(s[4], 5));
 			Assert.Equal(Bar(s[3], 6) + 5, Bar(s[4], 6));

@@ -72,6 +72,8 @@ namespace Program.Tests
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_SHOP
 				+ "tap 150 70\nframes 2\ntap 150 70\nuntil 足りません\nframes 10\nscreen\ntap 120 195\nframes 20\ntap 120 195\nframes 20\nscreen\n"));
 			Assert.Contains("ポイントが足りません…", s[1]);
+			Assert.Contains("コイン10枚で支払いますか?", s[1]);	// 20pt をコインで: 文と値段つきのボタン
+			Assert.Contains("[c10]支払う", s[1]);
 			Assert.Contains("コインが足りません…", s[2]);
 			Assert.DoesNotContain("を購入した", s[2]);
 		}

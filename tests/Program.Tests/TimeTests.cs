@@ -56,8 +56,11 @@ namespace Program.Tests
 			string[] s = Screens(script.ToString());
 			Assert.Contains("1年目の年間報告書", s[1]);
 			Assert.Contains("今年もおつかれさまでした。", s[1]);
+			Assert.Contains(") 4pt\n", s[1]);	// 合計ポイント (駅利用, 人口増加, 合計満足, 合計財産の 1pt ずつ)
 			Assert.DoesNotContain("年間全国ランキング", s[1]);
 			Assert.Contains("年間全国ランキング", s[2]);
+			Assert.Contains(") 1位\n", s[2]);
+			Assert.Contains(") 5位\n", s[2]);	// 自分の順位
 			Assert.Contains("みどり駅が圏外だった", s[2]);
 			Assert.Contains("(203,345) 次\n", s[2]);
 			Assert.DoesNotContain("年間全国ランキング", s[3]);

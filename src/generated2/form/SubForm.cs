@@ -466,19 +466,19 @@ namespace form
             g.SetColor(main.AppData.ColorBlack);
             game.Map map = apdat_.maps_[0];
             g.DrawString(map.GetMapData().name_, px3 + 85, py3 + 4, 2);
-            g.DrawString(MyFormBase.LT("", addValue), px3 + 85, py3 + 19, 2);
+            g.DrawString(MyFormBase.LT("人口<0>人達成", addValue), px3 + 85, py3 + 19, 2);
             apdat_.DrawChara(g, px2 + 22, py2 + 80, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
             apdat_.DrawChara(g, px2 + 199, py2 + 80, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-            g.DrawString(MyFormBase.LT("", result), px1_ + 120, py1_ + DLGID_SPEED_UP, 2);
+            g.DrawString(MyFormBase.LT("Lv<0>", result), px1_ + 120, py1_ + DLGID_SPEED_UP, 2);
             apdat_.resCom2_.DrawSebAnchor(g, px1_ + 120, py1_ - 13, DLGID_24H_AD, 2);
             px1_ = 5;
             py1_ = 114;
             if (value3_ > 0)
             {
-                DrawMapLevelUpBonusBox(g, MyFormBase.LT("", value3_), px1_, py1_, false);
+                DrawMapLevelUpBonusBox(g, MyFormBase.LT("建物<0>種類のｽﾄｯｸが増えた", value3_), px1_, py1_, false);
                 py1_ += 24;
             }
-            DrawMapLevelUpBonusBox(g, MyFormBase.LT("", 5), px1_, py1_, true);
+            DrawMapLevelUpBonusBox(g, MyFormBase.LT("ｺｲﾝ<0>枚ゲット!", 5), px1_, py1_, true);
             g.SetRenderMode();
             surface.GameView.AddTouch(2);
         }
@@ -599,7 +599,7 @@ namespace form
             g.PopFont();
             g.PushFont(text.TextMan.ID.L);
             g.SetColor(83, 246, TYPE_PAY_COST);
-            g.DrawStringBold(MyFormBase.LT("", value1_), DLGW - 11, 246, main.AppData.ColorBlack, 4);
+            g.DrawStringBold(MyFormBase.LT("<0>pt", value1_), DLGW - 11, 246, main.AppData.ColorBlack, 4);
             g.PopFont();
             apdat_.DrawFukidashi(g, "今年もおつかれさまでした。", main.AppData.ColorBlack, 9, view_.GetGameHeight() - TYPE_MAP_LEVEL_UP, 222, 25, 210, 34, false);
             apdat_.DrawChara(g, DLGW - 13, view_.GetGameHeight() - 2, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
@@ -642,7 +642,7 @@ namespace form
                     name = apdat_.rankingData_[mapId].name_;
                 }
 
-                textTable_[0][index] = MyFormBase.LT("", rank);
+                textTable_[0][index] = MyFormBase.LT("<0>位", rank);
                 textTable_[1][index] = name;
                 textTable_[2][index] = MyFormBase.LT("<0>pt", MyFormBase.Comma(score));
             }
@@ -657,7 +657,7 @@ namespace form
             {
                 mapName = MyFormBase.LT("<0>が圏外だった", apdat_.save_.strs[main.AppData.SAVES_NAME]);
             }
-            textAry_ = new string[]{MyFormBase.LT("", value1_), mapName, MyFormBase.LT("<0>pt", MyFormBase.Comma(value2_))};
+            textAry_ = new string[]{MyFormBase.LT("<0>位", value1_), mapName, MyFormBase.LT("<0>pt", MyFormBase.Comma(value2_))};
 
             int size = apdat_.rankingData_.Length;
             scrollList_ = new ext.util.ScrollList(1, 10, size, size, ELEM_SIZE_H, 1, 131072, 0, true)

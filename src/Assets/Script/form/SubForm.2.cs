@@ -168,7 +168,7 @@ namespace form{
             g.ClipRect(4, 161, 228, dy);
             g.SetColor(65,65,65);
             g.DrawString(apdat_.map_.GetMapData().name_, 118, 166, HCENTER);
-            g.DrawString(LT("", value1_), 118, 184, HCENTER);
+            g.DrawString(LT("お客の財産+<0>万UP", value1_), 118, 184, HCENTER);
 
             DrawStringArray(g, textAry_, 9, 200, 16, Color(65,65,65,255), 1, 12);
             DrawValueStrArray(g, array1_, textAry2_, 140, 200, 16, Color(159,159,159,255), 4);
@@ -228,13 +228,13 @@ namespace form{
             }
             if(currency == main.AppData.CostPayer.Money){
                 int coin = apdat_.GetMoneyProxyCoin(cost);
-                dialog_ = MakeDialog(LT("", coin), LT("", coin), 0, "メッセージ");
+                dialog_ = MakeDialog(LT("お金が足りません\nコイン<0>枚で支払いますか?", coin), LT("[c<0>]支払う", coin), 0, "メッセージ");
                 dialog_.value1_ = coin;
                 return Push(dialog_);
             }
             if(currency == main.AppData.CostPayer.Point){
                 int coin = apdat_.GetPointProxyCoin(cost);
-                dialog_ = MakeDialog(LT("", coin), LT("", coin), 0, "メッセージ");
+                dialog_ = MakeDialog(LT("ポイントが足りません\nコイン<0>枚で支払いますか?", coin), LT("[c<0>]支払う", coin), 0, "メッセージ");
                 dialog_.value1_ = coin;
                 return Push(dialog_);
             }

@@ -119,7 +119,7 @@ namespace form
 					}
 
 					string msg1 = SkillData.GetEffectText(skill);
-					string msg1_2 = LT("", lv) + "→" + LT("", oldLv);
+					string msg1_2 = LT("Lv<0>", lv) + "→" + LT("Lv<0>", oldLv);
 					string msg2 = SkillData.GetEffectChangeText(skill, lastVal, newVal);
 					int w1 = Lib.StringWidth(g, LT(skill.name_) + " " + msg1_2);
 					int w2 = Lib.StringWidth(g, msg1 + " " + msg2);

@@ -38,7 +38,7 @@ namespace form
                     emptyNum --;
                 }
             }
-            DrawWindow(g, LT("車両の編成") + " " + LT("", emptyNum), 1);
+            DrawWindow(g, LT("車両の編成") + " " + LT("(残り<0>両)", emptyNum), 1);
             if (apdat_.IsCostSale(AppData.SeasonCategory.Summer)) { DrawSeb(g, 4, 5, 3, 107); }
             x = 5; y = 29;
             Lib.FillBox(g, x + 1, y + 1, 224, 148, Color(198, 209, 138));

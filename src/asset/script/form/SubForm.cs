@@ -39,7 +39,7 @@ namespace form
 					if (floorState == 1)
 					{
 						string msg = form.MyFormBase.MakeFloorStr2(num2);
-						this.dialog_ = MakeDialog(1, form.MyFormBase.LT("", msg) + "\n" + form.MyFormBase.LT("費用") + " <pic=money>" + form.MyFormBase.YEN("万", ((long)this.apdat_.map_.GetAddFloorCost())), "決定", 0, "確認", null);
+						this.dialog_ = MakeDialog(1, form.MyFormBase.LT("<0>を追加します", msg) + "\n" + form.MyFormBase.LT("費用") + " <pic=money>" + form.MyFormBase.YEN("万", ((long)this.apdat_.map_.GetAddFloorCost())), "決定", 0, "確認", null);
 						return base.Push(this.dialog_);
 					}
 				}
@@ -222,12 +222,12 @@ namespace form
 				}
 				else
 				{
-					str2 = form.MyFormBase.LT("", msg2);
+					str2 = form.MyFormBase.LT("<0>を追加します", msg2);
 				}
 			}
 			else
 			{
-				str2 = form.MyFormBase.LT("", msg2);
+				str2 = form.MyFormBase.LT("<0>の施設の在庫を回復します", msg2);
 			}
 			g.SetColor(AppData.DEF_COLOR_WHITE);
 			Lib.DrawString2(g, str2, num32, num33, 218, 35, 34, 4);

@@ -335,7 +335,7 @@ namespace main
 				}else if(type == 2){
 					msg += "\n<pic=lamp><co=0000ff>" + collect + "</co> " + LT("回収しました！");
 				}else if(type == 4){
-					msg += "\n" + LT("", collect);
+					msg += "\n" + LT("人口が<co=0000ff><0>人</co>増えました！", collect);
 				}
 
 				// 季節ボーナス
@@ -346,7 +346,7 @@ namespace main
 					}else if(type == 2){
 						temp += "<pic=lamp>" + gainBonus;
 					}else if(type == 4){
-						temp += LT("", gainBonus);
+						temp += LT("<0>人", gainBonus);
 					}
 					temp += "</co>";
 					msg += "\n" + LT("さらに<0>ﾎﾞｰﾅｽ<1>% <2>GET!", SEASON_STRS[save_.ints[9]] + "\t" + (seasonBonus.value_-100) + "\t" + temp);
@@ -437,7 +437,7 @@ namespace main
 					numstr = Comma(value);
 					numIndex = 2;
 				}else if(type == 4){
-					numstr = LT("", value);
+					numstr = LT("<0>人", value);
 					numIndex = 4;
 				}
 				int padWidth = 16 + Lib.MeasureNumImageWidth(numstr, 26);

@@ -382,7 +382,7 @@ namespace form
 				Color( 159,138,71,255 )
 			});
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(LT("", value1_), x + 50, y + 7, 4);
+			g.DrawString(LT("<0>位", value1_), x + 50, y + 7, 4);
 			g.DrawString("ランクインボーナス", x + 116, y + 7, 2);
 			
 			// ボーナス
@@ -557,7 +557,7 @@ namespace form
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(LT("合計 <0>つ実施", ext.util.Lib.Count(array1_, 0, 0, -1)), 15, 221);
 			
-			string skipText = bool1_ ? LT("",value1_) : "スキップ";
+			string skipText = bool1_ ? LT("スキップ(<0>)",value1_) : "スキップ";
 			DrawButton2(g, skipText, 14, 242, 85, MyFormBase.Color(77,77,77,255), 5, 65561, TouchOption.Create().Margin(10,10,10,10));
 			DrawButton2(g, "決定", 126, 242, 85, AppData.ColorBlack, 5, 65562, TouchOption.Create().Margin(10,10,10,10));
     }

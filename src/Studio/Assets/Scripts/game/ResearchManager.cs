@@ -344,9 +344,9 @@ namespace game
 				                          MakeCurrentValueText(
 					                          apdat_.map_.GetExpandCount()) };
 				case Script.Type.AddUpperFloor:
-				    return new string[] { AppData.LT("", 2), "" };
+				    return new string[] { AppData.LT("<0>階を作る", 2), "" };
 				case Script.Type.AddUnderGround:
-				    return new string[] { AppData.LT("", 1), "" };
+				    return new string[] { AppData.LT("地下<0>階を作る", 1), "" };
 				case Script.Type.CustomerMaxLevel:
 				    return new string[] { AppData.LT("お客のLvが<0>になる", scr[1]),
 				                          MakeCurrentValueText(
@@ -408,7 +408,7 @@ namespace game
 		/// <returns>現在値のテキスト</returns>
 		private string MakeCurrentValueText(string value)
 		{
-			return AppData.LT("", value);
+			return AppData.LT("現在 <0>", value);
 		}
 
 		/// <summary>

@@ -746,7 +746,7 @@ namespace form {
 			Lib.FillBox(g, x, y, 191, 45,
 				new int[] { MyFormBase.Color(152, 168, 239, 255), AppData.ColorWhite, MyFormBase.Color(48, 97, 199, 255) });
 			g.PushFont (10);
-			var profitsMsg = LT ("", 4);
+			var profitsMsg = LT ("他の駅の売上の<0>割GET!", 4);
 			var lines = profitsMsg.Split ('\n');
 			var linesL = lines.Length;
 			g.SetColor(AppData.ColorWhite);

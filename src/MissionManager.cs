@@ -207,6 +207,7 @@ namespace game
 		{
 			state_ = STATE_IDLE;
 			value_ = 0;
+			reward_ = 0;
 			if (mission_ != null)
 			{
 				mission_.state_ = 0;

@@ -1259,7 +1259,7 @@ namespace surface
                             TouchComponent sub = c;
                             if (bwh)
                             {
-                                if (sub.x < main.x)
+                                if (sub.x <= main.x) // 同じ位置なら先に登録した方を左に
                                 {
                                     main = c;
                                     sub = tc;

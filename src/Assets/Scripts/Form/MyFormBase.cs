@@ -50,7 +50,7 @@ namespace form
 		public IApplication app_;
 		public SubForm dialog_;
 		/// <summary>フォームの結果(ダイアログの選択など)</summary>
-		public int result_;
+		public int result_ = -1;	// -1: 選ばずに閉じた
 		/// <summary>Push(form, method) の呼び返し</summary>
 		public delegate void PopMethod(int result);
 		private FormBase pushedForm_;

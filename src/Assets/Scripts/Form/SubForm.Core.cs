@@ -88,10 +88,10 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public const int BUILD_BUTTON_WIDTH = 104;
 	/// <summary>ダイアログの文章枠</summary>
 	public const int DialogBoxWidth = 206;
-	public const int DialogBoxHeight = 120;
+	public const int DialogBoxHeight = 74;	// 年間報告書の値の行 (ラベル 76, pt 74) にも使われる
 	/// <summary>イベント画面の背景</summary>
 	public const int EventBgWidth = 230;
-	public const int EventBgHeight = 100;
+	public const int EventBgHeight = 130;	// 収支一覧の収入と支出の境の線 (収入の右端 127) にも使われる
 	public const int ItemShopBoxWidth = 110;
 	public const int CoinShopBoxWidth = 112;
 	public const int HCENTER = Graphics.HCENTER;
@@ -118,7 +118,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 			data[i] = new int[]{0, 3, 0, 0};
 		}
 		data[0] = new int[]{0, 0, 0, 3};	// 会話
-		data[1] = new int[]{0, 0, 0, 1};	// ダイアログ
+		data[1] = new int[]{0, 3, 0, 1};	// ダイアログ (右: 戻る。× も押す)
 		data[3] = new int[]{0, 0, 0, 0};	// イベント
 		data[6] = new int[]{0, 0, 0, 1};	// セーブ
 		data[8] = new int[]{0, 0, 0, 1};	// 待ち
@@ -135,6 +135,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 		data[TYPE_ENTRANCE_LOAD] = new int[]{0, 0, 0, 1};
 		data[44] = new int[]{0, 21, 0, 0};	// 全国ランキング (右: 次。押すとボーナスか駅選択へ)
 		data[24] = new int[]{0, 20, 0, 0};	// 編成 (右: 中止。変更せずに戻るか聞く)
+		data[TYPE_FACILITY_LIST] = new int[]{19, 3, 0, 0};	// 施設一覧 (左: 切替。一覧と相性)
 		return data;
 	}
 
@@ -491,7 +492,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 		int count = selectButtons_.Length;
 		int totalWidth = 120 * count - 26;
 		int left = (winW_ - totalWidth) / 2;
-		int top = y + DialogBoxHeight - 36;
+		int top = y + DialogBoxHeight + 10;	// ボタンは文章枠の下
 		for(int i = 0; i < count; i++){
 			DrawButton(g, selectButtons_[i], left + 120 * i, top, 94, 3, 0x00020000 | i);
 			if(i == select_){
@@ -505,8 +506,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 	}
 
 	private void DialogSideCharasRender(Graphics g, int x, int y){
-		apdat_.DrawChara(g, x + 24, y + DialogBoxHeight - 40, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + DialogBoxWidth - 24, y + DialogBoxHeight - 40, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, x + 24, y + DialogBoxHeight + 6, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, x + DialogBoxWidth - 24, y + DialogBoxHeight + 6, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
 	}
 
 	private void DialogGetCoinRender(Graphics g, int x, int y){

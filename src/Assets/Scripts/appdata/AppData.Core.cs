@@ -498,7 +498,7 @@ public partial class AppData {
 			MapData md = mapList_[mapDataId];
 			save_.ints[SAVEI_GAME_MODE] = firstGame ? DEF_GAMEMODE_SHINKIGIZI : 0;
 			save_.ints[SAVEI_POP] = md.population_;
-			save_.strs[SAVES_NAME] = md.stationName_;
+			save_.strs[SAVES_NAME] = GetStationName(mapDataId);	// 駅選択で付けた名前
 			save_.ints[SAVEI_MONTH] = 3;		// 4月から
 			save_.ints[9] = GetSeason();
 			map_ = new Map();

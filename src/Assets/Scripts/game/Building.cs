@@ -130,15 +130,6 @@ namespace game {
 				applyFrame_ = -1;
 			}
 
-			// 付加アイテムの効果時間
-			if (attachedItem_ != null) {
-				attachedItemTime_ -= apdat_.GetAddTime();
-				if (attachedItemTime_ <= 0) {
-					attachedItem_ = null;
-					attachedItemTime_ = 0;
-				}
-			}
-
 			// 報酬表示
 			if (rewardFrame_ < int.MaxValue) rewardFrame_++;
 			if (rewardFrame_ >= REWARD_VALUE_FRAME) rewardValue_ = 0;
@@ -146,6 +137,17 @@ namespace game {
 			// 商談コーナーのキャラを時々入れ替える
 			if (model_.id_ == 172 && Lib.Random(1000) == 0) {
 				eventCornerChara_ = ChooseEventCornerChara();
+			}
+		}
+
+		/// 付加アイテムの効果時間を減らす (時間が進むたびに Map.SubBuildingsItemTime から)
+		public void SubAttachedItemTime(int add) {
+			if (attachedItem_ != null) {
+				attachedItemTime_ -= add;
+				if (attachedItemTime_ <= 0) {
+					attachedItem_ = null;
+					attachedItemTime_ = 0;
+				}
 			}
 		}
 
@@ -241,7 +243,7 @@ namespace game {
 			if (type == ChipModel.PARAM_QUALITY || type == ChipModel.PARAM_CHARGE || type == ChipModel.PARAM_RENT) {
 				rate += GetEquipmentParam(type);
 			}
-			rate += GetTradersParam(type);
+			if (type != ChipModel.PARAM_STOCK_MAX) rate += GetTradersParam(type);	// 在庫は個数 (GetStockMax)
 			if (model_.skillParams_ != null && type < model_.skillParams_.Length) {
 				rate += model_.GetSkillParam(type);
 			}
@@ -260,7 +262,7 @@ namespace game {
 		public int GetStockMax() {
 			int max = model_.GetStockMax();
 			if (max <= 0) return 0;
-			return (max + GetEquipmentParam(ChipModel.PARAM_STOCK_MAX)) * GetParamRate(ChipModel.PARAM_STOCK_MAX) / 100;
+			return (max + GetEquipmentParam(ChipModel.PARAM_STOCK_MAX) + GetTradersParam(ChipModel.PARAM_STOCK_MAX)) * GetParamRate(ChipModel.PARAM_STOCK_MAX) / 100;
 		}
 
 		public int GetStock() {

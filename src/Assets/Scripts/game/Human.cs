@@ -623,7 +623,8 @@ namespace game {
 					if (empty) {
 						FukidashiSystem.GetInstance().CreateFukidashi(Fukidashi.ID_SHINAGIREKA, this);
 					} else if (!b.model_.Check(ChipModel.FLAG_SATISFACTION_NO)) {
-						int add = b.GetQuality(true) * GetCharacter().GetSatisfactionRate() / 100 / 10;
+						ItemData badge = b.GetAttachedItem();	// にっこりバッジ: 満足の率 +値%
+						int add = b.GetQuality(true) * (GetCharacter().GetSatisfactionRate() + (badge != null && badge.type_ == ItemData.TYPE_SATISFACTION_UP ? badge.value_[0] : 0)) / 100 / 10;
 						satisfactionAddBuffer_.Add(Math.Max(add, 1));
 					}
 				}

@@ -896,9 +896,10 @@ namespace game
 			return false;
 		}
 
-		/// 付加アイテムの時間は Building.Update が減らす
+		/// 施設の付加アイテムの効果時間を減らす
 		public void SubBuildingsItemTime(int add)
 		{
+			foreach (Building building in buildings_) building.SubAttachedItemTime(add);
 		}
 
 		//===================================================

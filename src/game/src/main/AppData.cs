@@ -1283,7 +1283,7 @@ namespace main
 				return;
 			}
 
-			if(save_ != null){
+			if(save_ != null && map_ != null && map_.GetMapData().id_ == mapDataId){
 				save_.strs[SAVES_NAME] = name;
 			}
 			GetSysGame(mapDataId).strs[0] = name;

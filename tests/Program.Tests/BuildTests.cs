@@ -106,7 +106,7 @@ namespace Program.Tests
 				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
 				+ "key select\nframes 5\ntap 140 305\nframes 10\nscreen\n"	// 情報
 				+ "key select\nframes 10\nscreen\n"	// 空きスロット → アイテム箱
-				+ "tap 110 284\nframes 10\nscreen\n"));	// 在庫 0 のアイテムで決定
+				+ "tap 110 284\nframes 10\nscreen\nkey soft2\nframes 10\nscreen\n"));	// 在庫 0 のアイテムで決定; 戻る
 			Assert.Contains("施設の情報 1 / 2", s[2]);
 			Assert.Contains("券売機", s[2]);
 			Assert.Contains("Lv1/5", s[2]);
@@ -114,6 +114,8 @@ namespace Program.Tests
 			Assert.Contains("×0", s[3]);
 			Assert.Contains("ピカピカモップ", s[4]);	// 装備されずアイテム箱のまま
 			Assert.Contains("(12,160) 空き", s[4]);
+			Assert.Contains("(12,160) 空き", s[5]);		// 戻るでは何も装備しない
+			Assert.DoesNotContain("をセット", s[5]);
 		}
 
 		[Fact]
@@ -124,12 +126,13 @@ namespace Program.Tests
 				+ "key 4\nframes 10\nscreen\nkey soft2\nframes 5\n"	// 相性の一覧
 				+ BUILD_AT_13_5
 				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
-				+ "key soft2\nframes 5\nkey down\nkey down\nkey down\nframes 3\ntap 33 128\nframes 2\ntap 33 128\nframes 20\nscreen\n"));	// その他 → 施設一覧
+				+ "key soft2\nframes 5\nkey down\nkey down\nkey down\nframes 3\ntap 33 128\nframes 2\ntap 33 128\nframes 20\nscreen\nkey soft1\nframes 5\nscreen\n"));	// その他 → 施設一覧 → 切替
 			Assert.Contains("ベンチの相性の良い施設一覧", s[1]);
 			Assert.Contains("995万", s[2]);
 			Assert.Contains("施設一覧 1/1", s[3]);
 			Assert.Contains("#1", s[3]);
 			Assert.Contains("ベンチ", s[3]);
+			Assert.Contains("施設の相性 1/1", s[4]);
 		}
 
 		[Fact]

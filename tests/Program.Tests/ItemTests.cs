@@ -86,7 +86,8 @@ namespace Program.Tests
 			// 改札, 券売機, 売店を建てる; 売店に業者が応募し (約 600 フレーム), 選ぶと客が使い, 10 回でプレゼント
 			StringBuilder s = new StringBuilder(PlayerRun.NEW_GAME + ROUTE
 				+ Build("110 140", "90 65", "60 100") + Build("160 140", "90 65", "170 100") + Build("210 140", "135 65", "60 100")
-				+ "frames 2000\ntap 210 140\nframes 5\nscreen\nkey select\nframes 10\n");
+				+ "frames 2000\ntap 210 140\nframes 5\nscreen\nkey select\nframes 10\n"
+				+ "tap 210 140\nframes 5\nkey select\nframes 5\ntap 140 305\nframes 10\nscreen\nkey soft2\nframes 10\n");	// 売店の情報
 			for (int i = 0; i < 7; i++) {
 				s.Append("frames 300\ntap 120 250\nframes 5\n");	// 夜まで (レベルアップの窓を閉じながら)
 			}
@@ -95,10 +96,12 @@ namespace Program.Tests
 			Assert.Contains("業者の選択", r[1]);
 			Assert.Contains("申請 1件", r[1]);
 			Assert.Contains("まちかど商店", r[1]);
-			Assert.Contains("value=0x1c0000", r[2]);	// プレゼントが置かれた
-			Assert.DoesNotContain("value=0x1c0000", r[3]);	// 受け取った
-			Assert.Equal(1, Regex.Matches(r[4], @"×1\n").Count);	// アイテムが 1 つ増えた
-			Assert.Equal(0, Regex.Matches(r[4], @"×[2-9]\n").Count);
+			Assert.Contains("(146,168) +10\n", r[1]);	// 在庫 +10個
+			Assert.Matches(@"\) \d+/30\n", r[2]);	// 在庫の上限 20 に 10 個足す
+			Assert.Contains("value=0x1c0000", r[3]);	// プレゼントが置かれた
+			Assert.DoesNotContain("value=0x1c0000", r[4]);	// 受け取った
+			Assert.Equal(1, Regex.Matches(r[5], @"×1\n").Count);	// アイテムが 1 つ増えた
+			Assert.Equal(0, Regex.Matches(r[5], @"×[2-9]\n").Count);
 		}
 	}
 }

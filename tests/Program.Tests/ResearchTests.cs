@@ -140,7 +140,8 @@ namespace Program.Tests
 		public void CustomerListAndInfo_LevelUnlockNeedsPoints()
 		{
 			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\nscreen\nkey select\nframes 20\nscreen\n"
-				+ "key 67108864\nframes 10\nscreen\nkey select\nframes 20\nscreen\n");	// レベル上限アップ (ポイント 0)
+				+ "key 67108864\nframes 10\nscreen\nkey select\nframes 20\nscreen\n"	// レベル上限アップ (ポイント 0)
+				+ "tap 120 160\nframes 10\nscreen\ntap 222 60\nframes 10\nscreen\n");	// コインで払うかの窓 → × で閉じる
 			Assert.Contains("客一覧 1/4", s[1]);
 			Assert.Contains("学生くん", s[1]);
 			Assert.Contains("学生さん", s[1]);
@@ -149,6 +150,10 @@ namespace Program.Tests
 			Assert.Contains("グルメ", s[2]);					// 好み
 			Assert.Contains("レベルの上限をアップします", s[3]);
 			Assert.Contains("ポイントが足りません", s[4]);
+			Assert.Contains("(198,345) 戻る", s[5]);
+			Assert.Contains("メッセージ", s[5]);
+			Assert.DoesNotContain("メッセージ", s[6]);		// 払わずに閉じた
+			Assert.Contains("学生くんの予定", s[6]);
 		}
 
 		[Fact]

@@ -85,11 +85,14 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void ManualPagesEndWithAbout()
+		public void ManualPagesEndWithAboutAndTurnByTouchingTheRightOrLeftHalf()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"
+				+ "tap 200 40\nframes 3\nscreen\ntap 40 40\nframes 3\nscreen\n"));
 			Assert.Contains("遊び方 1 / 3", s[1]);
 			Assert.Contains("このゲームについて", s[2]);
+			Assert.Contains("遊び方 1 / 3", s[3]);	// 右半分: 次へ (3 → 1)
+			Assert.Contains("遊び方 3 / 3", s[4]);	// 左半分: 前へ
 		}
 
 		[Fact]

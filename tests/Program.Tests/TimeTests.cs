@@ -53,12 +53,15 @@ namespace Program.Tests
 			}
 			script.Append("until 年間報告書 30000\nframes 60\nscreen\ntap 30 160\nframes 60\ntap 30 160\nframes 60\nscreen\n"
 				+ "key soft2\nframes 30\nscreen\ntap 100 250\nframes 30\ntap 180 190\nframes 30\nscreen\n");
-			string[] s = Screens(script.ToString());
+			// 駅選択で「さくら駅」と名付けて始める
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME.Replace("until はじめる\n", "until はじめる\ntext さくら駅\ntap 170 150\nframes 3\n") + script));
 			Assert.Contains("1年目の年間報告書", s[1]);
+			Assert.Contains("(10,180) 駅利用\n", s[1]);
+			Assert.Matches(@"\(\d+,178\) [\d,]+人\n", s[1]);	// 値はラベルの行に並ぶ
 			Assert.Contains("今年もおつかれさまでした。", s[1]);
 			Assert.DoesNotContain("年間全国ランキング", s[1]);
 			Assert.Contains("年間全国ランキング", s[2]);
-			Assert.Contains("みどり駅が圏外だった", s[2]);
+			Assert.Contains("さくら駅が圏外だった", s[2]);
 			Assert.Contains("(203,345) 次\n", s[2]);
 			Assert.DoesNotContain("年間全国ランキング", s[3]);
 			Assert.Contains("地域のマップ", s[3]);

@@ -74,7 +74,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public const int DLGID_LAYOFF = 85;
 	public const int DLGID_SPEED_UP = 86;
 	public const int DLGID_24H_AD = 87;
-	public const int DLGID_TRAIN_SET_CONFIRM = 88;
+	public const int DLGID_TRAIN_SET_CONFIRM = 97;	// ハイスコアの「年間スコア」を枠 (幅 194) の中央に置く値でもある
 	public const int DLGID_RENEW = 89;
 	public const int DLGID_CHARA_LEVEL_UNLOCK = 90;
 	public const int DLGID_PURCHASE_HIGHSPEED_MODE = 99;

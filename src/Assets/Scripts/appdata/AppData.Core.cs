@@ -341,8 +341,8 @@ public partial class AppData {
 	public static readonly int[] CURRENCY_ICONS = { 50, 34, 55 };
 	/// <summary>足りない時のイベント(通貨ごと)</summary>
 	public readonly int[] NOT_ENOUGH_EVENTS = { 4, 5, 8 };
-	/// <summary>季節ボーナスの報酬種類(0 お金 1 ポイント 2 コイン)</summary>
-	public readonly int[] REWARD_SEASON_BONUS_TYPES = { 0, 1, 2, 0 };
+	/// <summary>回収の種類(CollectReward: 1 利用料 2 ポイント 4 人口)ごとの季節ボーナスの種類(SeasonBonusData.TYPE_COLLECT_*)。3 は回収しない</summary>
+	public readonly int[] REWARD_SEASON_BONUS_TYPES = { SeasonBonusData.TYPE_COLLECT_RENT_UP, SeasonBonusData.TYPE_COLLECT_CHARGE_UP, SeasonBonusData.TYPE_COLLECT_POINT_UP, -1, SeasonBonusData.TYPE_COLLECT_POPULATION_UP };
 
 	// --- 比較(スクリプト条件) ---
 	public const int COMP_OVER_UP = Script.COMPARA_OVER_UP;

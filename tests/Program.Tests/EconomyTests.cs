@@ -135,9 +135,9 @@ namespace Program.Tests
 			Assert.Contains("年間全国ランキング", s[2]);
 			Assert.DoesNotContain("圏外", s[2]);
 			Assert.Contains("ランクインボーナス", s[3]);
-			Assert.Equal(Bar(s[3], 4) + 4, Bar(s[4], 4));	// ふつうの駅の賞: 4万, 10ポイント, コイン 5枚
-			Assert.Equal(Bar(s[3], 5) + 10, Bar(s[4], 5));
-			Assert.Equal(Bar(s[3], 6) + 5, Bar(s[4], 6));
+			Assert.Equal(Bar(s[3], 4) + 1, Bar(s[4], 4));	// 1位は日本一の駅の賞: 1万, 100ポイント, コイン 30枚
+			Assert.Equal(Bar(s[3], 5) + 100, Bar(s[4], 5));
+			Assert.Equal(Bar(s[3], 6) + 30, Bar(s[4], 6));
 			Assert.Contains("はやて特急を手に入れました!", s[5]);
 			Assert.Contains("4月の報告", s[6]);
 			Assert.Contains(") 詳細\n", s[6]);

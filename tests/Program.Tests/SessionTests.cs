@@ -72,6 +72,21 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ContinuedGameKeepsItsPopulationAtTownLevelOneAndTwo()
+		{
+			// 人口 1000人の駅をセーブ → 続きから (町レベル 1) → 4月末にレベル 2 でセーブ → 続きから: 人口はそのまま (その他の下の欄)
+			string save = PlayerRun.NewSaveDir();
+			const string CONTINUE = PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\nkey soft2\nframes 3\n";
+			PlayerRun.Run(PlayerRun.NEW_GAME + "key soft1\nuntil ゲームセーブ完了 100\n", save);
+			string[] s = PlayerRun.Screens(PlayerRun.Run(CONTINUE + "until 月の報告 8000\nframes 200\ntap 120 160\nframes 10\nkey soft1\nuntil ゲームセーブ完了 100\n", save));
+			Assert.Contains("Lv1\n", s[1]);
+			Assert.Contains(") 1000人\n", s[1]);
+			s = PlayerRun.Screens(PlayerRun.Run(CONTINUE, save));
+			Assert.Contains("Lv2\n", s[1]);
+			Assert.Contains(") 1000人\n", s[1]);
+		}
+
+		[Fact]
 		public void SettingIsKeptAfterRestart()
 		{
 			string save = PlayerRun.NewSaveDir();

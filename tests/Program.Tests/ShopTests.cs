@@ -51,6 +51,21 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void TownDevelopAndAutumnEventReadEveryAttributeOfTheRoute()
+		{
+			// みどり線の駅で: 研究員を雇って周辺の開発 (街の特色 1〜6 に路線の値も) → 6月はスキップ → 9月に紅葉狩り (特色 5) → 10月の列車で団体
+			string town = "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\ntap 100 110\nframes 20\ntap 110 250\nframes 10\ntap 110 250\nframes 20\n"
+				+ "tap 100 110\nframes 10\ntap 100 110\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\nscreen\n" + string.Concat(Enumerable.Repeat("key soft2\nframes 10\n", 4));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent(UntilSeasonEvent(ROUTE + town) + "tap 20 280\nframes 45\n")
+				+ "screen\ntap 100 145\nframes 2\ntap 125 280\nframes 50\ntap 230 200\nuntil 団体客 20000\nframes 40\nscreen\n"));
+			Assert.Contains("周辺の開発", s[1]);
+			Assert.Contains("実施可能", s[1]);
+			Assert.Contains("10月", s[2]);
+			Assert.Contains("紅葉狩り開催のおかげで", s[3]);
+			Assert.Contains("団体客が", s[3]);
+		}
+
+		[Fact]
 		public void ItemShopSellsForPointsAtTheSummerSale()
 		{
 			// 季節イベントはスキップ (無料), オーナーの 10 ポイントで宣伝チラシ (夏は半額 5) を 2 つ買う

@@ -497,7 +497,7 @@ public partial class AppData {
 			}
 			MapData md = mapList_[mapDataId];
 			save_.ints[SAVEI_GAME_MODE] = firstGame ? DEF_GAMEMODE_SHINKIGIZI : 0;
-			save_.ints[SAVEI_POP] = md.population_;
+			save_.ints[SAVEI_POP] = popEventData_[0].population_[mapDataId];	// タウンレベル 1 の人口 (マップの人口はロード時の下限)
 			save_.strs[SAVES_NAME] = md.stationName_;
 			save_.ints[SAVEI_MONTH] = 3;		// 4月から
 			save_.ints[9] = GetSeason();

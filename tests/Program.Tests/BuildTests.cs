@@ -173,5 +173,17 @@ namespace Program.Tests
 			Assert.Contains("1,000万", s[3]);
 			Assert.DoesNotContain("value=0x170002", s[3]);
 		}
+
+		[Fact]
+		public void FloorButtonHintShowsWhenTheYearTwoMailAddsAFloor()
+		{
+			// 増設費 100万のデータで改札を建て (最初のヒントを終える) 1年を終え, 同じ駅の 2年目: フロア増設のお知らせで階を増やすと, フロアボタンのヒントが出る
+			string year = TICKET_MACHINE.Replace("160 100", "60 100") + BUILD_AT_13_5.Replace("screen\n", "") + "key soft1\nframes 10\n" + "until 月の報告 8000\nframes 200\ntap 120 160\n" + string.Concat(Enumerable.Repeat("until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n", 3))
+				+ "until 年間報告書 30000\nframes 60\ntap 30 160\nframes 60\ntap 30 160\nframes 60\nkey soft2\nframes 30\ntap 100 250\nframes 30\ntap 180 190\nframes 30\n";
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + year + ADD_FLOOR, null, PlayerRun.PlayerWith(Set("map.txt", "0", 24, "100"))));
+			Assert.Contains("フロア増設のお知らせ", s[1]);
+			Assert.Contains("value=0x170002", s[3]);	// 2F の階ボタン
+			Assert.Contains("フロアボタンで階を切り替えよう", s[3]);
+		}
 	}
 }

@@ -102,9 +102,10 @@ namespace Program.Tests
 		[Fact]
 		public void ManualPagesEndWithAbout()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"));
-			Assert.Contains("遊び方 1 / 3", s[1]);
-			Assert.Contains("このゲームについて", s[2]);
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\nkey right\nframes 3\nscreen\n"));
+			Assert.Contains("遊び方 1 / 4", s[1]);
+			Assert.Contains("研究員を雇うと", s[2]);	// データの最後の行は「このゲームについて」の枠
+			Assert.Contains("このゲームについて", s[3]);
 		}
 
 		[Fact]

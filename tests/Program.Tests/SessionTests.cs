@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -51,14 +52,17 @@ namespace Program.Tests
 		[Fact]
 		public void SavedStationContinuesAfterRestartAndPaidRestartStaysUnpaid()
 		{
+			// はなの市を最初から行けるようにしたデータで (マップ再開発の課金は町ごとの商品 11 + 町の番号)
 			string save = PlayerRun.NewSaveDir();
-			string rename = PlayerRun.NEW_GAME.Replace("until はじめる\n", "until はじめる\ntext 青空駅\ntap 170 150\nframes 3\n");
-			Assert.Contains("ゲームセーブ完了", PlayerRun.Screens(PlayerRun.Run(rename + "key soft1\nframes 30\nscreen\n", save))[1]);
+			string dir = PlayerRun.PlayerWith(("map.txt", t => t.Replace("\t1\t2\t1\n", "\t1\t2\t2\n")));
+			string rename = PlayerRun.BOOT + "tap 100 212\nuntil 決定\nkey right\nframes 3\ntap 110 250\nuntil はじめる\ntext 青空駅\ntap 170 150\nframes 3\ntap 60 150\nframes 5\ntap 60 150\nuntil メニュー\n";
+			Assert.Contains("ゲームセーブ完了", PlayerRun.Screens(PlayerRun.Run(rename + string.Concat(Enumerable.Repeat("frames 40\ntap 120 160\n", 8)) + "key soft1\nframes 30\nscreen\n", save, dir))[1]);
 			// 別のプロセスで: タイトルから続き (駅名はメニューの「その他」の下の欄)
-			Assert.Contains("青空駅", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save))[1]);
+			Assert.Contains("青空駅", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save, dir))[1]);
 			// 駅の選択: 有料のつくり直し (課金は払われない) → メニューのまま → 続きから
-			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION_MENU + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION_MENU.Replace("until 決定\n", "until 決定\nkey right\nframes 3\n") + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save, dir));
 			Assert.Contains("最初から", s[1]);
+			Assert.Contains("￥---", s[1]);	// 課金のつくり直し (値段はストアが返さない)
 			Assert.Contains("続きから", s[2]);
 			Assert.Contains("青空駅", s[3]);
 		}

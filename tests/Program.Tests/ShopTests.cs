@@ -81,6 +81,15 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ItemShopListsOnlyItemsItSellsForPoints()
+		{
+			// 一覧の下まで送る: ポイントで買えないもの (ポイント袋) は並ばない
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_SHOP + "drag 120 200 120 40\nframes 10\ndrag 120 200 120 40\nframes 10\nscreen\n"));
+			Assert.Contains("お金袋", s[1]);
+			Assert.DoesNotContain("ポイント袋", s[1]);
+		}
+
+		[Fact]
 		public void ItemWithoutEnoughPointsOffersCoinsAndRefusesWithoutThem()
 		{
 			// ポイント 0: 足りない → コインでの支払いを選ぶ → コインも 0

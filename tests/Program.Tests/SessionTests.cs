@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -47,14 +48,17 @@ namespace Program.Tests
 		[Fact]
 		public void SavedStationContinuesAfterRestartAndPaidRestartStaysUnpaid()
 		{
+			// はなの市を最初から行けるようにしたデータで (マップ再開発の課金は町ごとの商品 11 + 町の番号)
 			string save = PlayerRun.NewSaveDir();
-			string rename = PlayerRun.NEW_GAME.Replace("until はじめる\n", "until はじめる\ntext 青空駅\ntap 170 150\nframes 3\n");
-			Assert.Contains("ゲームセーブ完了", PlayerRun.Screens(PlayerRun.Run(rename + "key soft1\nframes 30\nscreen\n", save))[1]);
+			string dir = PlayerRun.PlayerWith(("map.txt", t => t.Replace("\t1\t2\t1\n", "\t1\t2\t2\n")));
+			string rename = PlayerRun.BOOT + "tap 100 212\nuntil 決定\nkey right\nframes 3\ntap 110 250\nuntil はじめる\ntext 青空駅\ntap 170 150\nframes 3\ntap 60 150\nframes 5\ntap 60 150\nuntil メニュー\n";
+			Assert.Contains("ゲームセーブ完了", PlayerRun.Screens(PlayerRun.Run(rename + string.Concat(Enumerable.Repeat("frames 40\ntap 120 160\n", 8)) + "key soft1\nframes 30\nscreen\n", save, dir))[1]);
 			// 別のプロセスで: タイトルから続き (駅名はメニューの「その他」の下の欄)
-			Assert.Contains("青空駅", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save))[1]);
+			Assert.Contains("青空駅", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save, dir))[1]);
 			// 駅の選択: 有料のつくり直し (課金は払われない) → メニューのまま → 続きから
-			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION_MENU + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION_MENU.Replace("until 決定\n", "until 決定\nkey right\nframes 3\n") + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save, dir));
 			Assert.Contains("最初から", s[1]);
+			Assert.Contains("￥---", s[1]);	// 課金のつくり直し (値段はストアが返さない)
 			Assert.Contains("続きから", s[2]);
 			Assert.Contains("青空駅", s[3]);
 		}
@@ -65,6 +69,21 @@ namespace Program.Tests
 			string save = PlayerRun.NewSaveDir();
 			PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "frames 60\n", save));
 			Assert.Contains(") 1:0", PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nscreen\n", save))[1]);
+		}
+
+		[Fact]
+		public void ContinuedGameKeepsItsPopulationAtTownLevelOneAndTwo()
+		{
+			// 人口 1000人の駅をセーブ → 続きから (町レベル 1) → 4月末にレベル 2 でセーブ → 続きから: 人口はそのまま (その他の下の欄)
+			string save = PlayerRun.NewSaveDir();
+			const string CONTINUE = PlayerRun.BOOT + "tap 100 212\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\nkey soft2\nframes 3\n";
+			PlayerRun.Run(PlayerRun.NEW_GAME + "key soft1\nuntil ゲームセーブ完了 100\n", save);
+			string[] s = PlayerRun.Screens(PlayerRun.Run(CONTINUE + "until 月の報告 8000\nframes 200\ntap 120 160\nframes 10\nkey soft1\nuntil ゲームセーブ完了 100\n", save));
+			Assert.Contains("Lv1\n", s[1]);
+			Assert.Contains(") 1000人\n", s[1]);
+			s = PlayerRun.Screens(PlayerRun.Run(CONTINUE, save));
+			Assert.Contains("Lv2\n", s[1]);
+			Assert.Contains(") 1000人\n", s[1]);
 		}
 
 		[Fact]
@@ -83,12 +102,13 @@ namespace Program.Tests
 		[Fact]
 		public void ManualPagesEndWithAboutAndTurnByTouchingTheRightOrLeftHalf()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + OTHER_TAB + "drag 33 220 33 170\nframes 40\ntap 33 196\nframes 5\nscreen\nkey right\nkey right\nframes 3\nscreen\nkey right\nframes 3\nscreen\n"
 				+ "tap 200 40\nframes 3\nscreen\ntap 40 40\nframes 3\nscreen\n"));
-			Assert.Contains("遊び方 1 / 3", s[1]);
-			Assert.Contains("このゲームについて", s[2]);
-			Assert.Contains("遊び方 1 / 3", s[3]);	// 右半分: 次へ (3 → 1)
-			Assert.Contains("遊び方 3 / 3", s[4]);	// 左半分: 前へ
+			Assert.Contains("遊び方 1 / 4", s[1]);
+			Assert.Contains("研究員を雇うと", s[2]);	// データの最後の行は「このゲームについて」の枠
+			Assert.Contains("このゲームについて", s[3]);
+			Assert.Contains("遊び方 1 / 4", s[4]);	// 右半分: 次へ (4 → 1)
+			Assert.Contains("遊び方 4 / 4", s[5]);	// 左半分: 前へ
 		}
 
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -119,7 +120,7 @@ namespace Program.Tests
 		[Fact]
 		public void CoinShopPacksStayUnpaidWhileAdReviewAndFollowGiveCoins()
 		{
-			// 100 枚パック (お金で買う: ストアは支払わない) → 広告 → レビュー → フォロー
+			// 施設Lvアップ×3 (課金: ストアは支払わない) → 広告 → レビュー → フォロー
 			string output = PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
 				+ "tap 60 150\nframes 2\ntap 60 150\nframes 30\nscreen\n"
 				+ "tap 170 150\nframes 2\ntap 170 150\nframes 10\ntap 200 200\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\n"
@@ -136,6 +137,42 @@ namespace Program.Tests
 			Assert.Contains("コインを5枚手に入れました!", s[4]);
 			Assert.Contains("ツイートもたまに見てね", s[4]);
 			Assert.Contains("[browser] https://twitter.com/example_studio", output);
+		}
+
+		/// 台本の screen (プレイヤーのスレッド) のたびに, ストアで保留中の購入をこのテストが支払い済みにする
+		private class StorePays : StringWriter
+		{
+			public bool paid_;
+
+			public override void WriteLine(string value)
+			{
+				paid_ |= value == "---- screen ----" && system.billing.ui.BillingManager.CompletePendingPurchase();
+				base.WriteLine(value);
+			}
+		}
+
+		[Fact]
+		public void PaidPackIsDeliveredOnTheNextStartAsThreeManuals()
+		{
+			// このプロセスで遊ぶ (支払いはこのプロセスのストア): 施設Lvアップ×3 を買う → 支払い済み → セーブ
+			string save = PlayerRun.NewSaveDir(), script = Path.GetTempFileName();
+			File.WriteAllText(script, PlayerRun.NEW_GAME + COIN_SHOP + "tap 60 150\nframes 2\ntap 60 150\nframes 30\nscreen\nkey soft2\nframes 10\nkey soft2\nframes 10\nkey soft1\nuntil ゲームセーブ完了 100\nquit\n");
+			TextWriter console = Console.Out;
+			StorePays store = new StorePays();
+			Environment.SetEnvironmentVariable("KAIRO_SAVE_DIR", save);	// PlayerRun は子プロセスに自分の値を渡す
+			Console.SetOut(store);
+			try {
+				player.Player.Main(new[] { script });
+			} finally {
+				Console.SetOut(console);
+			}
+			Assert.True(store.paid_, store.ToString());
+			// 次の起動で続きから: 届いた報告を閉じると付与 → アイテム箱に改良マニュアル 3 個
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.BOOT + "tap 100 212\nuntil 届きました\nscreen\nkey select\nframes 5\nkey select\nframes 10\n"
+				+ SHOP_TAB + "tap 30 50\nframes 10\nscreen\n", save));
+			Assert.Contains("施設Lvｱｯﾌﾟ ｱｲﾃﾑ", s[1]);
+			Assert.Contains("改良マニュアル", s[2]);
+			Assert.Contains("×3", s[2]);
 		}
 
 		[Fact]

@@ -67,6 +67,10 @@ namespace kairo.unity.ui
 				return;
 			}
 			OnUpdate();
+			// フレームワークのサービス (ゲームの BririlinService: 課金の付与など) も毎フレーム更新する
+			if (kairo.unity.system.BririlinBase.GetInstance() != null) {
+				kairo.unity.system.BririlinBase.GetInstance().Update();
+			}
 			// フォームが無くなったらアプリを終える (タイトルの「終了」は RemoveAllForms する)
 			if (GetFormManager() != null && GetFormManager().GetFormsNum() == 0) {
 				Terminate();

@@ -10,7 +10,9 @@ namespace Program.Tests
 	public class BuildTests
 	{
 		/// メニュー → 建設 → 「施設」タブ → 券売機 (2 回タップで決定) → 建設モード
-		private const string TICKET_MACHINE = "key soft2\nframes 5\nkey select\nframes 20\ntap 90 65\nframes 5\ntap 160 100\nframes 2\ntap 160 100\nframes 5\n";
+		private const string TICKET_MACHINE = "key soft2\nframes 5\nkey select\nframes 20\n" + TALK + "tap 90 65\nframes 5\ntap 160 100\nframes 2\ntap 160 100\nframes 5\n" + TALK;
+		/// 初めての画面や操作で出る会話 (建設の一覧: event 35, 1 マスの施設の建設モード: event 82, メール箱: 63, 階の増設: 44, 新しい階: 3) を閉じる
+		private const string TALK = "key select\nframes 10\n";
 		/// カーソルをホームの (13,5) へ動かして建てる; 続くチュートリアルの話を閉じる
 		private const string BUILD_AT_13_5 = "drag 220 300 7 133\nframes 3\nkey select\nframes 10\nscreen\n"
 			+ "key select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\n";
@@ -29,7 +31,7 @@ namespace Program.Tests
 		public void BuildPaysThePriceOnPlatformAndIsRefusedOutsideOrOnOccupiedChip()
 		{
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME
-				+ "key soft2\nframes 5\nkey select\nframes 20\ntap 180 65\nframes 5\nkey select\nframes 5\nscreen\n"	// 空の「特別」タブで決定
+				+ "key soft2\nframes 5\nkey select\nframes 20\n" + TALK + "tap 180 65\nframes 5\nkey select\nframes 5\nscreen\n"	// 空の「特別」タブで決定
 				+ TICKET_MACHINE.Substring(TICKET_MACHINE.IndexOf("tap 90 65"))
 				+ "key select\nframes 5\nscreen\n"	// 通りの床 (区画の外)
 				+ BUILD_AT_13_5
@@ -120,7 +122,7 @@ namespace Program.Tests
 		public void FacilityListShowsBuiltBenchByFloorAndAffinityListOpensInBuildMode()
 		{
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME
-				+ "key soft2\nframes 5\nkey select\nframes 20\ntap 60 220\nframes 2\ntap 60 220\nframes 5\n"	// 「環境」のベンチ
+				+ "key soft2\nframes 5\nkey select\nframes 20\n" + TALK + "tap 60 220\nframes 2\ntap 60 220\nframes 5\n" + TALK	// 「環境」のベンチ
 				+ "key 4\nframes 10\nscreen\nkey soft2\nframes 5\n"	// 相性の一覧
 				+ BUILD_AT_13_5
 				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
@@ -146,15 +148,15 @@ namespace Program.Tests
 		}
 
 		/// フロア増設のお知らせ (event 10: 2年目に届く) をすぐ届くようにしたデータで: メール → 階を増やす → 2F → 決定 → フロア拡張 → 決定
-		private const string ADD_FLOOR = "frames 400\ntap 10 30\nframes 10\ntap 100 95\nframes 10\nscreen\ntap 170 245\nframes 20\nscreen\n"
-			+ "tap 100 70\nframes 5\ntap 100 70\nframes 20\ntap 120 190\nframes 20\ntap 170 150\nframes 5\ntap 170 150\nframes 20\ntap 120 190\nframes 20\nscreen\n";
+		private const string ADD_FLOOR = "frames 400\ntap 10 30\nframes 10\n" + TALK + "tap 100 95\nframes 10\nscreen\ntap 170 245\nframes 20\nscreen\n" + TALK
+			+ "tap 100 70\nframes 5\ntap 100 70\nframes 20\ntap 120 190\nframes 20\ntap 170 150\nframes 5\ntap 170 150\nframes 20\ntap 120 190\nframes 20\n";
 		private static readonly (string, System.Func<string, string>) MAIL_AT_ONCE = Set("event.txt", "10", 5, "1");
 
 		[Fact]
 		public void NewFloorMailOffersFloorWhichIsPaidAndFinishesByTime()
 		{
 			// 増設費を 100万にしたデータで: 100万 + エリア 300万を払い, 工事 (コインが無い) は時間で終わる
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "tap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + TALK + "screen\ntap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
 				null, PlayerRun.PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
 			Assert.Contains("フロア増設のお知らせ", s[1]);
 			Assert.Contains("階を増やす", s[1]);
@@ -168,7 +170,7 @@ namespace Program.Tests
 			Assert.DoesNotContain("value=0x190004", s[6]);	// メールは消えた
 
 			// 本来の増設費 1,000万 + 300万には 1,000万では足りない
-			s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR, null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));
+			s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "screen\n", null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));
 			Assert.Contains("お金が足りません", s[3]);
 			Assert.Contains("1,000万", s[3]);
 			Assert.DoesNotContain("value=0x170002", s[3]);

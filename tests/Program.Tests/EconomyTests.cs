@@ -14,17 +14,19 @@ namespace Program.Tests
 		/// 新しい駅でみどり線を 1番線につなぎ, 改札と券売機を建てる (TrainTests と同じ)
 		private static readonly string STATION = PlayerRun.NEW_GAME + CLOSE
 			+ "drag 120 160 120 60\ndrag 120 160 120 60\ndrag 120 160 20 160\ndrag 120 160 20 160\nframes 5\n"
-			+ "tap 130 120\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE
-			+ Build("110 140", "60 100") + Build("160 140", "170 100");
+			+ "tap 130 120\nframes 10\nkey select\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE
+			+ Build("110 140", "60 100", TALK) + Build("160 140", "170 100");
+		/// 初めての画面や操作で出る会話 (建設の一覧: event 35, 1 マスの施設: 82, 利用料の回収: 78, 収支: 73, ミッション: 100 と達成: 1, アイテム箱: 72, 季節イベントのスキップ: 115, 1年目の年間報告書: 74, ゲージが満タン: 95, 使えないアイテム: 132) を閉じる
+		private const string TALK = "frames 10\nkey select\nframes 10\n";
 		/// メニュー → その他 → 収支 (4 番目)
 		private const string BALANCE = "key soft2\nframes 10\ntap 5 185\nframes 10\ntap 33 162\nframes 10\nscreen\n";
 		/// メニュー → ショップのタブ (下の欄に今日のミッション)
 		private const string MISSION_TAB = "key soft2\nframes 5\ntap 5 137\nframes 5\n";
 
-		private static string Build(string xy, string item)
+		private static string Build(string xy, string item, string talk = "")
 		{
-			return "tap " + xy + "\nframes 10\nkey soft2\nframes 10\ntap 40 58\nframes 10\ntap 90 65\nframes 10\n"
-				+ "tap " + item + "\nframes 5\ntap " + item + "\nframes 10\nkey select\nframes 10\nkey soft1\nframes 10\n";
+			return "tap " + xy + "\nframes 10\nkey soft2\nframes 10\ntap 40 58\nframes 10\n" + talk + "tap 90 65\nframes 10\n"
+				+ "tap " + item + "\nframes 5\ntap " + item + "\nframes 10\n" + talk + "key select\nframes 10\nkey soft1\nframes 10\n";
 		}
 
 		/// 上のバーのお金 (画面で最初に描かれる「…万」)
@@ -45,7 +47,7 @@ namespace Program.Tests
 		public void BalanceReportShowsTodaysAndThisYearsIncomeAndTodayStartsAgainNextMonth()
 		{
 			// 15時の利用料のあと: 今日 / (左で) 今年; 月が替わると今日は 0, 今年は 4月の収入の合計
-			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + "screen\nframes 2700\n" + BALANCE + "key left\nframes 3\nscreen\nkey soft2\nframes 5\nkey soft2\nframes 5\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + "screen\nframes 2700\n" + TALK + BALANCE.Replace("screen\n", TALK + "screen\n") + "key left\nframes 3\nscreen\nkey soft2\nframes 5\nkey soft2\nframes 5\n"
 				+ "until 月の報告 8000\nframes 200\ntap 120 160\nframes 20\n" + BALANCE + "key left\nframes 3\nscreen\n"));
 			long fee = Money(s[2]) - Money(s[1]);
 			Assert.True(fee > 0);
@@ -68,9 +70,9 @@ namespace Program.Tests
 			// 実際の日付によらないよう, どの日のミッションも「1万を売上げる」(報酬 3万) にしたデータで
 			string dir = PlayerRun.PlayerWith(("mission.txt", t => string.Concat(Enumerable.Range(1, 31).Select(day => (day - 1) + "\t" + day + "\t2\t-1\t1\t1\t1\t3\t3\n"))));
 			// 挑戦 → 中断 → 15時の利用料 → 再開 → 22時の利用料で達成
-			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + MISSION_TAB + "tap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
-				+ "tap 226 285\nframes 5\nscreen\ntap 48 195\nframes 5\nframes 2700\n" + MISSION_TAB + "screen\ntap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
-				+ "until お金ゲット 3000\nframes 40\nscreen\nkey select\nframes 10\n" + MISSION_TAB + "screen\n", null, dir));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + MISSION_TAB + "tap 100 280\nframes 10\n" + TALK + "screen\nkey soft2\nframes 10\n"
+				+ "tap 226 285\nframes 5\nscreen\ntap 48 195\nframes 5\nframes 2700\n" + TALK + MISSION_TAB + "screen\ntap 100 280\nframes 10\nscreen\nkey soft2\nframes 10\n"
+				+ "until お金ゲット 3000\nframes 40\nscreen\nkey select\nframes 10\n" + TALK + MISSION_TAB + "screen\n", null, dir));
 			Assert.Contains("0/1\n", s[1]);
 			Assert.Contains("1<pic=man>  を売上げる", s[1]);
 			Assert.Contains("今日のミッションを中断しますか？", s[2]);
@@ -83,7 +85,7 @@ namespace Program.Tests
 		}
 
 		/// アイテム箱でフィーバー笛 (先頭) を選んで「使う」
-		private const string WHISTLE = "key soft2\nframes 5\ntap 5 137\nframes 5\ntap 33 50\nframes 2\ntap 33 50\nframes 20\ntap 26 80\nframes 5\ntap 106 282\nframes 10\n";
+		private const string WHISTLE = "key soft2\nframes 5\ntap 5 137\nframes 5\ntap 33 50\nframes 2\ntap 33 50\nframes 20\ntap 26 80\nframes 5\ntap 106 282\nframes 30\n";
 		private const string FEVER_BUTTON = "value=0x1001f";
 
 		[Fact]
@@ -97,8 +99,8 @@ namespace Program.Tests
 				}
 				return string.Join("\t", f);
 			}))));
-			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + WHISTLE + "tap 108 217\nframes 10\nscreen\nkey select\nframes 10\ntap 106 282\nframes 10\nscreen\n"
-				+ "key soft2\nframes 10\nkey soft2\nframes 100\nscreen\ntap 200 60\nframes 10\nscreen\n" + WHISTLE + "screen\nkey soft2\nframes 10\nkey soft2\nframes 1100\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + WHISTLE + "tap 108 217\nframes 10\nscreen\nkey select\nframes 10\ntap 106 282\nframes 10\nscreen\n" + TALK
+				+ "key soft2\nframes 10\nkey soft2\nframes 100\n" + TALK + "screen\ntap 200 60\nframes 10\nscreen\n" + WHISTLE + "screen\n" + TALK + "key soft2\nframes 10\nkey soft2\nframes 1100\n"
 				+ WHISTLE + "tap 108 217\nframes 10\nscreen\n", null, dir));
 			Assert.Contains("フィーバー笛を3個使用しました。", s[1]);
 			Assert.DoesNotContain("いくつ使いますか", s[2]);	// 満タンになるので使えない
@@ -111,10 +113,10 @@ namespace Program.Tests
 		}
 
 		/// 4月末の月報と町のレベルアップ, 6・9・12月の季節イベントを越えて年間報告書まで (TimeTests と同じ)
-		private const string TO_YEAR_END = "until 月の報告 8000\nframes 200\ntap 120 160\n"
-			+ "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n"
-			+ "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n"
-			+ "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n"
+		private const string TO_YEAR_END = "until 利用料を回収しました 3000\n" + TALK + "until 月の報告 8000\nframes 200\ntap 120 160\n"
+			+ "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n" + TALK
+			+ "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n" + TALK
+			+ "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n" + TALK
 			+ "until 年間報告書 30000\nframes 60\nscreen\n";
 
 		/// 上のバーの数 (時計, 年, 月, 利用者, お金, ポイント, コイン) の i 番目
@@ -128,7 +130,7 @@ namespace Program.Tests
 		{
 			// 券売機のある駅で 1年 → 年間報告書 → ランキング (ライバル 50/30/15/5pt) → ランクインボーナス (1位: 金賞の車両も)
 			// → はなの駅を始めて 4月末: 月報に他の駅の売上 (その 40%) → 詳細 (他の駅の売上の一覧)
-			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + TO_YEAR_END + "tap 30 160\nframes 60\ntap 30 160\nframes 60\nscreen\nkey soft2\nframes 60\nscreen\nkey select\nscreen\nframes 60\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + TO_YEAR_END + "tap 30 160\nframes 60\n" + TALK + "tap 30 160\nframes 60\nscreen\nkey soft2\nframes 60\nscreen\nkey select\nscreen\nframes 60\nscreen\n"
 				+ "key select\nframes 30\nkey right\nframes 3\ntap 110 250\nframes 30\ntap 60 150\nframes 5\ntap 60 150\nframes 100\n" + CLOSE + CLOSE
 				+ "until 月の報告 8000\nframes 60\nscreen\ntap 199 231\nframes 10\nscreen\n"));
 			Assert.Contains("ランキング入りを果たしました!", s[1]);

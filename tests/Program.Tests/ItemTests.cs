@@ -11,15 +11,18 @@ namespace Program.Tests
 		private static readonly string CLOSE = string.Concat(Enumerable.Repeat("key select\nframes 10\n", 8));
 		/// 1番線にみどり線をつなぐ (TrainTests と同じ)
 		private static readonly string ROUTE = CLOSE + "drag 120 160 120 60\ndrag 120 160 120 60\ndrag 120 160 20 160\ndrag 120 160 20 160\nframes 5\n"
-			+ "tap 130 120\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE;
+			+ "tap 130 120\nframes 10\nkey select\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE;
 		/// メニュー → ショップタブ → アイテム (アイテム箱)
 		private const string ITEM_BOX = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 50\nframes 10\n";
+		/// 初めての画面や操作で出る会話 (季節イベントのスキップ: event 115, ショップ選択: 111, コインショップ: 67, コインの購入: 113, アイテムショップ: 66,
+		/// アイテムの購入: 112, 建設の一覧: 35, 1 マスの施設: 82, アイテム箱: 72, 満足UPのアイテム: 28 と使用: 29, 業者の選択: 38) を閉じる
+		private const string TALK = "frames 10\nkey select\nframes 10\n";
 
 		/// 画面の xy をタップしてカーソルを置き, 建設 → tab のタブの item を建てる
-		private static string Build(string xy, string tab, string item)
+		private static string Build(string xy, string tab, string item, string talk = "")
 		{
-			return "tap " + xy + "\nframes 10\nkey soft2\nframes 10\ntap 40 58\nframes 10\ntap " + tab + "\nframes 10\n"
-				+ "tap " + item + "\nframes 5\ntap " + item + "\nframes 10\nkey select\nframes 10\nkey soft1\nframes 10\n";
+			return "tap " + xy + "\nframes 10\nkey soft2\nframes 10\ntap 40 58\nframes 10\n" + talk + "tap " + tab + "\nframes 10\n"
+				+ "tap " + item + "\nframes 5\ntap " + item + "\nframes 10\n" + talk + "key select\nframes 10\nkey soft1\nframes 10\n";
 		}
 
 		/// 6 月 12:00 の季節イベントまで進め (オーナーから 10 ポイント), スキップする
@@ -29,7 +32,7 @@ namespace Program.Tests
 			for (int i = 0; i < 40; i++) {
 				s.Append("until 季節イベント 500\ntap 230 200\n");
 			}
-			return s.Append("until 季節イベント 500\ntap 20 280\nframes 45\n");
+			return s.Append("until 季節イベント 500\ntap 20 280\nframes 45\n" + TALK);
 		}
 
 		private static string[] Screens(string script)
@@ -42,14 +45,14 @@ namespace Program.Tests
 		{
 			// 6 月: コイン 10 枚 (600万) を買い, バッジ (夏 12pt) をポイント不足でコインで, モップ (夏 10pt) をポイントで買う
 			StringBuilder s = June()
-				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\ntap 170 100\nframes 10\ntap 170 90\nframes 2\ntap 170 90\nframes 10\ntap 120 160\nframes 10\nkey soft2\n")
-				.Append("tap 30 88\nframes 3\ntap 50 100\nframes 10\n")
-				.Append("tap 60 160\nframes 2\ntap 60 160\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\ntap 120 160\nframes 10\n")
+				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 170 100\nframes 10\n" + TALK + "tap 170 90\nframes 2\ntap 170 90\nframes 10\n" + TALK + "tap 120 160\nframes 10\nkey soft2\n")
+				.Append("tap 30 88\nframes 3\ntap 50 100\nframes 10\n" + TALK)
+				.Append("tap 60 160\nframes 2\ntap 60 160\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\n" + TALK + "tap 120 160\nframes 10\n")
 				.Append("tap 50 70\nframes 2\ntap 50 70\nframes 10\ntap 120 222\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
-				.Append(ROUTE).Append(Build("160 140", "90 65", "170 100"))	// 券売機を建てる (カーソルはその上)
-				.Append(ITEM_BOX).Append("screen\ntap 63 81\nframes 5\ntap 110 284\nframes 10\n")	// バッジを使う → 施設を選ぶモード
+				.Append(ROUTE).Append(Build("160 140", "90 65", "170 100", TALK))	// 券売機を建てる (カーソルはその上)
+				.Append(ITEM_BOX + TALK).Append("screen\ntap 63 81\nframes 5\ntap 110 284\nframes 10\n" + TALK)	// バッジを使う → 施設を選ぶモード
 				.Append("tap 190 130\nframes 10\nkey select\nframes 10\nscreen\n")	// ホームを選ぶ: 使えない
-				.Append("tap 70 190\nframes 10\nkey select\nframes 10\nscreen\n")	// 券売機を選ぶ
+				.Append("tap 70 190\nframes 10\nkey select\nframes 10\n" + TALK + "screen\n")	// 券売機を選ぶ
 				.Append(ITEM_BOX).Append("screen\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
 				.Append("key select\nframes 5\ntap 140 305\nframes 10\nkey select\nframes 10\ntap 110 284\nframes 10\nscreen\n");	// 券売機の情報 → 空きスロットにモップ
 			string[] r = Screens(s.ToString());
@@ -70,9 +73,9 @@ namespace Program.Tests
 		{
 			// 6 月に宣伝チラシを 2 つ (夏 5pt) 買い, 売店を建てて 1 つ使う: フロア選択 (1F だけ開いている) → 1F の在庫回復
 			string[] r = Screens(June()
-				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\ntap 50 100\nframes 10\n")
-				.Append("tap 150 70\nframes 2\ntap 150 70\nframes 10\nkey right\nframes 3\ntap 120 220\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
-				.Append(ROUTE).Append(Build("210 140", "135 65", "60 100")).Append(ITEM_BOX)
+				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 50 100\nframes 10\n" + TALK)
+				.Append("tap 150 70\nframes 2\ntap 150 70\nframes 10\nkey right\nframes 3\ntap 120 220\nframes 10\n" + TALK + "tap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append(ROUTE).Append(Build("210 140", "135 65", "60 100", TALK)).Append(ITEM_BOX + TALK)
 				.Append("tap 110 284\nframes 10\nscreen\ntap 100 100\nframes 3\ntap 100 100\nframes 10\nscreen\n").ToString());
 			Assert.Contains("フロア選択", r[1]);
 			Assert.Contains("B1F", r[1]);
@@ -85,8 +88,8 @@ namespace Program.Tests
 		{
 			// 改札, 券売機, 売店を建てる; 売店に業者が応募し (約 600 フレーム), 選ぶと客が使い, 10 回でプレゼント
 			StringBuilder s = new StringBuilder(PlayerRun.NEW_GAME + ROUTE
-				+ Build("110 140", "90 65", "60 100") + Build("160 140", "90 65", "170 100") + Build("210 140", "135 65", "60 100")
-				+ "frames 2000\ntap 210 140\nframes 5\nscreen\nkey select\nframes 10\n");
+				+ Build("110 140", "90 65", "60 100", TALK) + Build("160 140", "90 65", "170 100") + Build("210 140", "135 65", "60 100")
+				+ "frames 2000\ntap 210 140\nframes 5\n" + TALK + "screen\nkey select\nframes 10\n");
 			for (int i = 0; i < 7; i++) {
 				s.Append("frames 300\ntap 120 250\nframes 5\n");	// 夜まで (レベルアップの窓を閉じながら)
 			}

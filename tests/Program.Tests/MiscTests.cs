@@ -9,6 +9,8 @@ namespace Program.Tests
 		private const string SHOP_TAB = "key soft2\nframes 10\ntap 8 139\nframes 5\n";
 		/// タイトルで GamePad のサイトボタンを 5 秒以上押す → サポート (SpForm)
 		private const string SUPPORT = "hold 20 330 110\nframes 5\n";
+		/// 初めての画面や操作で出る会話 (建設の一覧: event 35, 1 マスの施設: 82, ショップ選択: 111, コインショップ: 67, 他のアプリ: 68, ハイスコア送信: 99, チャット: 69) を閉じる
+		private const string TALK = "frames 10\nkey select\nframes 10\n";
 
 		[Fact]
 		public void FirstGameOpensWithTalkAndEventThenBuildTutorialOnlyOnce()
@@ -27,9 +29,9 @@ namespace Program.Tests
 		}
 
 		/// 建設 → タブ → 一覧の item を選んで建設モード
-		private static string BuildMenu(string tab, string item)
+		private static string BuildMenu(string tab, string item, string talk = "")
 		{
-			return "key soft2\nframes 5\nkey select\nframes 20\ntap " + tab + "\nframes 5\ntap " + item + "\nframes 2\ntap " + item + "\nframes 5\n";
+			return "key soft2\nframes 5\nkey select\nframes 20\n" + talk + "tap " + tab + "\nframes 5\ntap " + item + "\nframes 2\ntap " + item + "\nframes 5\n" + talk;
 		}
 
 		[Fact]
@@ -37,7 +39,7 @@ namespace Program.Tests
 		{
 			// 改札をホーム (13,5) に建てるとチュートリアル 0 が終わり, 売店 2 つと運賃表示板で施設が 3 つになると 1 が出る
 			string talk = string.Concat(System.Linq.Enumerable.Repeat("key select\nframes 20\n", 6));
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + BuildMenu("90 65", "60 100") + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\n" + talk
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + BuildMenu("90 65", "60 100", TALK) + "drag 220 300 7 133\nframes 3\nkey select\nframes 10\n" + talk
 				+ "key soft1\nframes 10\nscreen\n"
 				+ BuildMenu("135 65", "60 100") + "drag 20 200 95 238\nframes 3\nkey select\nframes 10\ndrag 20 200 45 213\nframes 3\nkey select\nframes 10\nkey soft1\nframes 10\n"
 				+ BuildMenu("90 65", "60 220") + "drag 20 200 -30 175\nframes 3\nkey select\nframes 10\nkey soft1\nframes 400\nscreen\n"));
@@ -50,8 +52,8 @@ namespace Program.Tests
 		[Fact]
 		public void HighScoreSavesThenOpensLobiRankingAndLobiChatIsNotAvailable()
 		{
-			string output = PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 204\nframes 5\nscreen\ntap 60 210\nframes 10\nscreen\n"
-				+ "tap 120 160\nframes 5\ntap 160 210\nframes 3\ntap 160 210\nframes 5\ntap 35 166\nframes 5\nscreen\n");
+			string output = PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 204\nframes 5\nscreen\ntap 60 210\nframes 10\n" + TALK + "screen\n"
+				+ "tap 120 160\nframes 5\ntap 160 210\nframes 3\ntap 160 210\nframes 5\ntap 35 166\nframes 5\n" + TALK + "screen\n");
 			string[] s = PlayerRun.Screens(output);
 			Assert.Contains("年間スコア", s[1]);
 			Assert.Contains("0pt", s[1]);
@@ -64,7 +66,7 @@ namespace Program.Tests
 		[Fact]
 		public void OtherAppsOpenWithAndWithoutServer()
 		{
-			const string script = SHOP_TAB + "tap 35 128\nframes 5\nscreen\nkey select\nframes 5\nscreen\n";
+			const string script = SHOP_TAB + "tap 35 128\nframes 5\nscreen\nkey select\nframes 5\n" + TALK + "screen\n";
 			foreach (bool server in new[] { false, true }) {
 				string output = PlayerRun.Run(PlayerRun.NEW_GAME + script, null, null, server);
 				string[] s = PlayerRun.Screens(output);
@@ -97,6 +99,21 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ScreensOpenedTheFirstTimeShowTheirTalkOnceAndNoEventIsMissing()
+		{
+			// ショップ選択 (event 111) → コインショップ (67) → 戻って建設 (35); 2 度目のショップ選択には会話が出ない
+			string output = PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\nscreen\n" + TALK + "tap 170 110\nframes 10\nscreen\n" + TALK
+				+ "key soft2\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 5\nkey select\nframes 20\nscreen\n" + TALK + "key soft2\nframes 10\n" + SHOP_TAB + "tap 35 90\nframes 10\nscreen\n");
+			string[] s = PlayerRun.Screens(output);
+			Assert.Contains("ショップです。アイテム", s[1]);
+			Assert.Contains("コインショップです。", s[2]);
+			Assert.Contains("建てたい施設を選んで", s[3]);
+			Assert.Contains("ショップへいく", s[4]);
+			Assert.DoesNotContain("駅長助手", s[4]);
+			Assert.DoesNotContain("のイベントは、null です", output);
+		}
+
+		[Fact]
 		public void DebugMenuStaysClosedInRelease()
 		{
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "key 1\nframes 5\nscreen\n"));
@@ -107,7 +124,7 @@ namespace Program.Tests
 		[Fact]
 		public void ScreenshotModeCapturesAndReturnsToStation()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\ntap 170 110\nframes 3\ntap 170 110\nframes 10\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "tap 35 90\nframes 10\n" + TALK + "tap 170 110\nframes 3\ntap 170 110\nframes 10\n"
 				+ "tap 50 95\nframes 3\ntap 50 95\nframes 10\nscreen\nkey select\nframes 10\nkey soft2\nframes 5\nscreen\n"));
 			Assert.Contains("撮影", s[1]);
 			Assert.Contains("メニュー", s[2]);

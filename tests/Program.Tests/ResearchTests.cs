@@ -15,18 +15,23 @@ namespace Program.Tests
 		private const string WAIT_15 = "until 15: 8000\nframes 40\n";
 		/// メニュー → 経営 → 研究
 		private const string OPEN_RESEARCH = "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\n";
+		/// 初めての画面や操作で出る会話 (研究: event 54, 雇う: 55, 指示: 56, 車両の開発: 57, 周辺の開発: 59, 入れ替え: 61, 施設の投資: 58, 研究の開始: 120, 客一覧: 70, レベル上限: 109, ターゲット: 64, メール箱: 63, 研究の完了: 68, 季節イベントのスキップ: 115, ショップ: 111, 66, 112) を閉じる
+		private const string TALK = "frames 10\nkey select\nframes 10\n";
+		/// 初めて研究を開く
+		private const string FIRST_RESEARCH = OPEN_RESEARCH;
 		/// 空きの枠 0 に研究員アキラ (月給 10万, 獲得 30万) を雇い、会話を閉じる
-		private const string HIRE = "tap 100 110\nframes 20\ntap 110 250\nframes 10\ntap 110 250\nframes 20\n";
+		private const string HIRE = "tap 100 110\nframes 20\n" + TALK + "tap 110 250\nframes 10\ntap 110 250\nframes 20\n";
 		/// 枠 0 の研究員の指示画面 (1 回目は「採用しました」を消す)
 		private const string OPEN_MENU = "tap 100 110\nframes 10\ntap 100 110\nframes 10\n";
+		private const string FIRST_MENU = OPEN_MENU + TALK;
 		/// 研究を始めたお知らせを閉じてゲーム画面に戻り、月末の報告を閉じる
 		private const string CLOSE_AND_PASS_MONTH = "tap 120 160\nframes 10\nkey soft2\nframes 5\nkey soft2\nframes 5\n"
 			+ "until みどり町 9000\n"
 			+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\ntap 120 160\nframes 20\n"
 			+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\ntap 120 160\nframes 20\n";
 		/// 研究の完了 (遅れても) を待ち、メールボックス → 先頭のメール → 読み終える
-		private const string CLAIM_MAIL = "until 研究が 9000\nframes 2500\n"
-			+ "tap 10 30\nframes 10\nscreen\ntap 100 95\nframes 10\nscreen\ntap 60 245\nframes 20\nscreen\n";
+		private const string CLAIM_MAIL = "until 研究の成果 9000\n" + TALK + "until 研究が 9000\nframes 2500\n"
+			+ "tap 10 30\nframes 10\n" + TALK + "screen\ntap 100 95\nframes 10\nscreen\ntap 60 245\nframes 20\nscreen\n";
 
 		private static string[] Screens(string script)
 		{
@@ -41,7 +46,7 @@ namespace Program.Tests
 		[Fact]
 		public void HireResearcher_PaysRecruitCostAndAddsSalary()
 		{
-			string[] s = Screens(START + OPEN_RESEARCH + "tap 100 110\nframes 20\nscreen\ntap 110 250\nframes 10\nscreen\n");
+			string[] s = Screens(START + FIRST_RESEARCH + "tap 100 110\nframes 20\n" + TALK + "screen\ntap 110 250\nframes 10\nscreen\n");
 			Assert.Contains("研究員アキラ", s[1]);
 			Assert.Contains("獲得", s[1]);
 			Assert.Contains("研究員アキラさんを採用しました", s[2]);
@@ -53,8 +58,8 @@ namespace Program.Tests
 		public void ReplacedResearcherCanBeRecruitedAgain()
 		{
 			// アキラを雇い, 入れ替えでミドリ (獲得 40万, 月給 12万) に替え, もう一度「入れ替える」
-			string[] s = Screens(START + OPEN_RESEARCH + HIRE + OPEN_MENU
-				+ "tap 60 250\nframes 5\ntap 60 250\nframes 20\nscreen\n"
+			string[] s = Screens(START + FIRST_RESEARCH + HIRE + FIRST_MENU
+				+ "tap 60 250\nframes 5\ntap 60 250\nframes 20\n" + TALK + "screen\n"
 				+ "tap 120 160\nframes 10\n" + OPEN_MENU + "tap 60 250\nframes 20\nscreen\n");
 			Assert.Contains("研究員ミドリさんを採用しました", s[1]);
 			Assert.Contains("930万", s[1]);
@@ -66,7 +71,7 @@ namespace Program.Tests
 		[Fact]
 		public void MoreResearcherSlotsNeedCoins()
 		{
-			string[] s = Screens(START + OPEN_RESEARCH + "tap 120 160\nframes 10\nscreen\ntap 120 190\nframes 20\nscreen\n");
+			string[] s = Screens(START + FIRST_RESEARCH + "tap 120 160\nframes 10\nscreen\ntap 120 190\nframes 20\nscreen\n");
 			Assert.Contains("研究員枠を増やしますか？", s[1]);
 			Assert.Contains("コインが足りません", s[2]);
 		}
@@ -74,12 +79,12 @@ namespace Program.Tests
 		[Fact]
 		public void CarResearch_RunsPaysSalaryAndIsClaimedFromMail_TownFinishesWithCoins()
 		{
-			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
-				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 110 250\nframes 10\ntap 60 190\nframes 10\nscreen\n"
+			string[] s = Screens(START + WAIT_15 + FIRST_RESEARCH + HIRE + FIRST_MENU
+				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 60 100\nframes 5\ntap 110 250\nframes 10\ntap 60 190\nframes 10\nscreen\n" + TALK
 				+ CLOSE_AND_PASS_MONTH + CLAIM_MAIL
 				// 月末にもらったコイン 5 枚で、街の開発を「すぐ完成」
 				+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\nkey soft2\nframes 10\n" + OPEN_RESEARCH
-				+ "tap 100 110\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
+				+ "tap 100 110\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 60 190\nframes 5\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
 			Assert.Contains("車両の開発を開始しました", s[1]);
 			Assert.Contains("770万", s[1]);						// 970万 - 200万
 			Assert.Contains("メール 1通", s[2]);
@@ -95,17 +100,17 @@ namespace Program.Tests
 		[Fact]
 		public void TownResearch_AddsPopulationAndRoutePoints_ThenNewsMail_ThenResearcherLevelUp()
 		{
-			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
-				+ "tap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 110 250\nframes 10\ntap 60 190\nframes 20\nscreen\n"
+			string[] s = Screens(START + WAIT_15 + FIRST_RESEARCH + HIRE + FIRST_MENU
+				+ "tap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 60 190\nframes 5\ntap 110 250\nframes 10\ntap 60 190\nframes 20\nscreen\n" + TALK
 				+ CLOSE_AND_PASS_MONTH + CLOSE_AND_PASS_MONTH.Substring(CLOSE_AND_PASS_MONTH.IndexOf("until"))
-				+ "until 季節イベント 6000\ntap 20 280\nframes 10\n" + CLAIM_MAIL
+				+ "until 季節イベント 6000\ntap 20 280\nframes 10\n" + TALK + CLAIM_MAIL
 				// 人口 1,500 でニュースのメール (event 150) → 読んで削除
 				+ "tap 120 160\nframes 50\ntap 120 160\nframes 50\ntap 120 160\nframes 50\nkey soft2\nframes 10\n"
 				+ "until ニュースが届きました 3000\nframes 200\ntap 10 30\nframes 10\ntap 100 95\nframes 20\nscreen\n"
 				+ "tap 60 280\nframes 10\ntap 180 190\nframes 20\nscreen\n"
 				// 6 月にもらった 10 ポイントで (夏のセール) ピカピカモップを買い, 研究員アキラのレベルアップに使う
-				+ "key soft2\nframes 10\nkey soft2\nframes 10\ntap 8 138\nframes 10\ntap 38 90\nframes 20\ntap 50 100\nframes 20\n"
-				+ "tap 100 300\nframes 20\ntap 110 215\nframes 30\ntap 120 160\nframes 20\nkey soft2\nframes 10\n"
+				+ "key soft2\nframes 10\nkey soft2\nframes 10\ntap 8 138\nframes 10\ntap 38 90\nframes 20\n" + TALK + "tap 50 100\nframes 20\n" + TALK
+				+ "tap 100 300\nframes 20\ntap 110 215\nframes 30\n" + TALK + "tap 120 160\nframes 20\nkey soft2\nframes 10\n"
 				+ "tap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\ntap 100 110\nframes 10\ntap 160 180\nframes 5\ntap 160 180\nframes 20\n"
 				+ "key select\nframes 10\ntap 25 115\nframes 10\nscreen\ntap 160 250\nframes 10\ntap 110 250\nframes 150\nscreen\n");
 			Assert.Contains("街の開発を開始しました", s[1]);
@@ -126,8 +131,8 @@ namespace Program.Tests
 		public void ResearchRefusedWithoutPointsOrCoins()
 		{
 			// 施設の投資 (ポイント 20) を決定, 車両の開発を「すぐ完成」(コイン 5)
-			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + OPEN_MENU
-				+ "tap 160 100\nframes 5\ntap 160 100\nframes 10\ntap 60 190\nframes 20\nscreen\n"
+			string[] s = Screens(START + WAIT_15 + FIRST_RESEARCH + HIRE + FIRST_MENU
+				+ "tap 160 100\nframes 5\ntap 160 100\nframes 10\n" + TALK + "tap 60 190\nframes 20\nscreen\n"
 				+ "tap 120 160\nframes 10\nkey soft2\nframes 10\n"
 				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
 			Assert.Contains("ポイントが足りません", s[1]);
@@ -139,8 +144,8 @@ namespace Program.Tests
 		[Fact]
 		public void CustomerListAndInfo_LevelUnlockNeedsPoints()
 		{
-			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\nscreen\nkey select\nframes 20\nscreen\n"
-				+ "key 67108864\nframes 10\nscreen\nkey select\nframes 20\nscreen\n");	// レベル上限アップ (ポイント 0)
+			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\n" + TALK + "screen\nkey select\nframes 20\nscreen\n"
+				+ "key 67108864\nframes 10\nscreen\n" + TALK + "key select\nframes 20\nscreen\n");	// レベル上限アップ (ポイント 0)
 			Assert.Contains("客一覧 1/4", s[1]);
 			Assert.Contains("学生くん", s[1]);
 			Assert.Contains("学生さん", s[1]);
@@ -155,9 +160,9 @@ namespace Program.Tests
 		public void TargetCustomers_RemoveAndSet()
 		{
 			// 枠 0 を撤去し, 空いた枠で客一覧から学生くんを選び直す; 既にターゲットの学生さんは選べない
-			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 166\nframes 20\nscreen\n"
+			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 166\nframes 20\n" + TALK + "screen\n"
 				+ "key soft1\nframes 10\nscreen\n"
-				+ "key select\nframes 10\nkey select\nframes 10\nscreen\n"
+				+ "key select\nframes 10\n" + TALK + "key select\nframes 10\nscreen\n"
 				+ "tap 60 180\nframes 10\nkey select\nframes 10\nscreen\n");
 			Assert.Contains("動向調査ターゲット", s[1]);
 			Assert.Equal(4, Count(s[1], "未設定"));				// 学生くん, 学生さん + 空き 4

@@ -11,16 +11,18 @@ namespace Program.Tests
 		/// メインメニューの「ショップ」タブ (下を 2 回)
 		private const string SHOP_TAB = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\n";
 		/// ショップタブの「ショップ」→ ショップ選択
-		private const string SHOP_SELECT = SHOP_TAB + "tap 30 88\nframes 3\n";
-		private const string ITEM_SHOP = SHOP_SELECT + "tap 50 100\nframes 5\n";
-		private const string COIN_SHOP = SHOP_SELECT + "tap 170 100\nframes 10\n";
+		private const string SHOP_SELECT = SHOP_TAB + "tap 30 88\nframes 3\n" + TALK;
+		private const string ITEM_SHOP = SHOP_SELECT + "tap 50 100\nframes 5\n" + TALK;
+		private const string COIN_SHOP = SHOP_SELECT + "tap 170 100\nframes 10\n" + TALK;
+		/// 初めての画面や操作で出る会話 (ショップ選択: event 111, アイテムショップ: 66, コインショップ: 67, 季節イベントのスキップ: 115 と予定: 102, ミッション: 100, コインの購入: 113, 広告: 80, レビュー: 81) を閉じる
+		private const string TALK = "frames 10\nkey select\nframes 10\n";
 
 		/// 会話やイベントの窓を閉じる
 		private static readonly string CLOSE = string.Concat(Enumerable.Repeat("key select\nframes 10\n", 8));
 		/// 新しい駅で 1番線の「路線を選ぶ」札をタップし, みどり線をつなぐ (TrainTests と同じ)
 		private static readonly string ROUTE = PlayerRun.NEW_GAME + CLOSE
 			+ "drag 120 160 120 60\ndrag 120 160 120 60\ndrag 120 160 20 160\ndrag 120 160 20 160\nframes 5\n"
-			+ "tap 130 120\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE;
+			+ "tap 130 120\nframes 10\nkey select\nframes 10\ntap 100 80\nframes 10\ntap 50 190\nframes 10\n" + CLOSE;
 
 		/// 6 月 12:00 の季節イベント選択まで (会話や月末の報告はタップで閉じる)
 		private static string UntilSeasonEvent(string start = PlayerRun.NEW_GAME)
@@ -36,7 +38,7 @@ namespace Program.Tests
 		public void SeasonEventIsPaidInJuneAndItsGroupArrivesByTrainInJuly()
 		{
 			// 1番線にみどり線をつなぎ (列車が走る), 6 月に夏祭りを選んで決定 (町レベル 2 で 82 万), 7 月の列車で団体が降りる
-			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent(ROUTE) + "screen\ntap 100 145\nframes 2\ntap 125 280\nframes 5\nscreen\n"
+			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent(ROUTE) + "screen\ntap 100 145\nframes 2\ntap 125 280\nframes 5\nscreen\n" + TALK
 				+ "frames 45\ntap 230 200\nuntil 団体客 20000\nframes 40\nscreen\n"));
 			Assert.Contains("季節イベント", s[1]);
 			Assert.Contains("夏祭り", s[1]);
@@ -54,7 +56,7 @@ namespace Program.Tests
 		public void ItemShopSellsForPointsAtTheSummerSale()
 		{
 			// 季節イベントはスキップ (無料), オーナーの 10 ポイントで宣伝チラシ (夏は半額 5) を 2 つ買う
-			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 20 280\nframes 45\n" + ITEM_SHOP
+			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 20 280\nframes 45\n" + TALK + ITEM_SHOP
 				+ "screen\ntap 150 70\nframes 2\ntap 150 70\nframes 10\nkey right\nframes 3\nscreen\ntap 120 220\nframes 10\nscreen\n"));
 			Assert.Contains("アイテムショップ", s[1]);
 			Assert.Contains("夏の 50%OFF セール中!", s[1]);
@@ -80,7 +82,7 @@ namespace Program.Tests
 		public void CoinShopSellsCoinsForMoneyAndTheNextPriceIsRefused()
 		{
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
-				+ "screen\ntap 170 90\nframes 2\ntap 170 90\nframes 10\nscreen\ntap 120 160\nframes 10\ntap 170 90\nframes 10\nscreen\n"));
+				+ "screen\ntap 170 90\nframes 2\ntap 170 90\nframes 10\nscreen\n" + TALK + "tap 120 160\nframes 10\ntap 170 90\nframes 2\ntap 170 90\nframes 10\nscreen\n"));
 			Assert.Contains("コインショップ", s[1]);
 			Assert.Contains("600万", s[1]);
 			Assert.Contains("コイン10枚 を購入した", s[2]);
@@ -96,8 +98,8 @@ namespace Program.Tests
 			// 100 枚パック (お金で買う: ストアは支払わない) → 広告 → レビュー → フォロー
 			string output = PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP
 				+ "tap 60 150\nframes 2\ntap 60 150\nframes 30\nscreen\n"
-				+ "tap 170 150\nframes 2\ntap 170 150\nframes 10\ntap 200 200\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\n"
-				+ "tap 60 220\nframes 2\ntap 60 220\nframes 10\nscreen\nframes 50\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
+				+ "tap 170 150\nframes 2\ntap 170 150\nframes 10\ntap 200 200\nframes 10\n" + TALK + "screen\nframes 50\ntap 120 160\nframes 10\n"
+				+ "tap 60 220\nframes 2\ntap 60 220\nframes 10\n" + TALK + "screen\nframes 50\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
 				+ "tap 170 220\nframes 2\ntap 170 220\nframes 10\nscreen\n");
 			string[] s = PlayerRun.Screens(output);
 			Assert.Contains("コインショップ", s[1]);
@@ -115,7 +117,7 @@ namespace Program.Tests
 		[Fact]
 		public void TodaysMissionStartsFromTheMenuAndShowsItsProgress()
 		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\ntap 120 280\nframes 5\nscreen\n"));
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\ntap 120 280\nframes 5\n" + TALK + "screen\n"));
 			DateTime now = DateTime.Now;
 			Assert.Contains("今日のミッション", s[1]);
 			Assert.Contains(now.Month + "/" + now.Day, s[1]);

@@ -10,7 +10,9 @@ namespace Program.Tests
 		/// 4月末の月報 (タップで早送り) と町のレベルアップ (タップで閉じる)
 		private const string FIRST_MONTH_END = "until 月の報告 8000\nframes 200\ntap 120 160\n";
 		/// 6, 9, 12月 12:00 のオーナーのイベントを閉じ, 季節イベントの選択はスキップ
-		private const string SKIP_SEASON_EVENT = "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n";
+		private const string SKIP_SEASON_EVENT = "until 季節イベント 30000\nframes 40\ntap 120 160\nframes 40\ntap 20 280\nframes 20\n" + TALK;
+		/// 初めての画面や操作で出る会話 (季節イベントのスキップ: event 115, ショップ選択: 111, コインショップ: 67, コインの購入: 113, レビュー: 81, 高速モード: 121, 1年目の年間報告書: 74) を閉じる
+		private const string TALK = "frames 10\nkey select\nframes 10\n";
 
 		private static string[] Screens(string script)
 		{
@@ -51,7 +53,7 @@ namespace Program.Tests
 			for (int i = 0; i < 3; i++) {
 				script.Append(SKIP_SEASON_EVENT);
 			}
-			script.Append("until 年間報告書 30000\nframes 60\nscreen\ntap 30 160\nframes 60\ntap 30 160\nframes 60\nscreen\n"
+			script.Append("until 年間報告書 30000\nframes 60\nscreen\ntap 30 160\nframes 60\n" + TALK + "tap 30 160\nframes 60\nscreen\n"
 				+ "key soft2\nframes 30\nscreen\ntap 100 250\nframes 30\ntap 180 190\nframes 30\nscreen\n");
 			string[] s = Screens(script.ToString());
 			Assert.Contains("1年目の年間報告書", s[1]);
@@ -68,9 +70,9 @@ namespace Program.Tests
 		}
 
 		/// コインショップでコイン 10枚 (お金で), レビュー 5枚, フォロー 5枚 → メニューに戻る
-		private const string GET_20_COINS = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\ntap 170 100\nframes 10\n"
-			+ "tap 170 90\nframes 2\ntap 170 90\nframes 10\ntap 120 160\nframes 10\n"
-			+ "tap 60 220\nframes 2\ntap 60 220\nframes 60\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
+		private const string GET_20_COINS = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 170 100\nframes 10\n" + TALK
+			+ "tap 170 90\nframes 2\ntap 170 90\nframes 10\n" + TALK + "tap 120 160\nframes 10\n"
+			+ "tap 60 220\nframes 2\ntap 60 220\nframes 10\n" + TALK + "frames 50\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n"
 			+ "tap 170 220\nframes 2\ntap 170 220\nframes 60\ntap 120 160\nframes 10\ntap 110 188\nframes 10\nkey soft2\nframes 10\n";
 		/// メインメニューの速度ボタン
 		private const string SPEED_BUTTON = "tap 30 310\nframes 10\n";
@@ -79,7 +81,7 @@ namespace Program.Tests
 		public void HighSpeedModeRentedForCoinsRunsTheClockFaster()
 		{
 			// 20 コインでレンタル → 速度ボタンで切り替え → 深夜の 100 フレームで 5 時を過ぎる (通常は 2 時ごろ)
-			string[] s = Screens(GET_20_COINS + SPEED_BUTTON + "tap 60 190\nframes 10\ntap 120 190\nframes 20\nscreen\n"
+			string[] s = Screens(GET_20_COINS + SPEED_BUTTON + "tap 60 190\nframes 10\ntap 120 190\nframes 20\nscreen\n" + TALK
 				+ SPEED_BUTTON + "key soft2\nframes 100\nscreen\n");
 			Assert.Contains("(230,17) 0\n", s[1]);	// コインを払った
 			Assert.True(Hour(s[2]) >= 5);

@@ -15,10 +15,8 @@ namespace Program.Tests
 		private const string WAIT_15 = "until 15: 8000\nframes 40\n";
 		/// メニュー → 経営 → 研究
 		private const string OPEN_RESEARCH = "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\n";
-		/// 初めての画面や操作で出る会話 (研究: event 54, 雇う: 55, 指示: 56, 車両の開発: 57, 周辺の開発: 59, 入れ替え: 61, 施設の投資: 58, 研究の開始: 120, 客一覧: 70, レベル上限: 109, ターゲット: 64, メール箱: 63, 研究の完了: 68, 季節イベントのスキップ: 115, ショップ: 111, 66, 112) を閉じる
+		/// 初めての画面や操作で出る会話 (雇う: event 55, 指示: 56, 車両の開発: 57, 周辺の開発: 59, 入れ替え: 61, 施設の投資: 58, 研究の開始: 120, 客一覧: 70, レベル上限: 109, ターゲット: 64, メール箱: 63, 研究の完了: 68, 季節イベントのスキップ: 115, ショップ: 111, 66, 112) を閉じる
 		private const string TALK = "frames 10\nkey select\nframes 10\n";
-		/// 初めて研究を開く
-		private const string FIRST_RESEARCH = OPEN_RESEARCH;
 		/// 空きの枠 0 に研究員アキラ (月給 10万, 獲得 30万) を雇い、会話を閉じる
 		private const string HIRE = "tap 100 110\nframes 20\n" + TALK + "tap 110 250\nframes 10\ntap 110 250\nframes 20\n";
 		/// 枠 0 の研究員の指示画面 (1 回目は「採用しました」を消す)
@@ -46,7 +44,7 @@ namespace Program.Tests
 		[Fact]
 		public void HireResearcher_PaysRecruitCostAndAddsSalary()
 		{
-			string[] s = Screens(START + FIRST_RESEARCH + "tap 100 110\nframes 20\n" + TALK + "screen\ntap 110 250\nframes 10\nscreen\n");
+			string[] s = Screens(START + OPEN_RESEARCH + "tap 100 110\nframes 20\n" + TALK + "screen\ntap 110 250\nframes 10\nscreen\n");
 			Assert.Contains("研究員アキラ", s[1]);
 			Assert.Contains("獲得", s[1]);
 			Assert.Contains("研究員アキラさんを採用しました", s[2]);
@@ -58,7 +56,7 @@ namespace Program.Tests
 		public void ReplacedResearcherCanBeRecruitedAgain()
 		{
 			// アキラを雇い, 入れ替えでミドリ (獲得 40万, 月給 12万) に替え, もう一度「入れ替える」
-			string[] s = Screens(START + FIRST_RESEARCH + HIRE + FIRST_MENU
+			string[] s = Screens(START + OPEN_RESEARCH + HIRE + FIRST_MENU
 				+ "tap 60 250\nframes 5\ntap 60 250\nframes 20\n" + TALK + "screen\n"
 				+ "tap 120 160\nframes 10\n" + OPEN_MENU + "tap 60 250\nframes 20\nscreen\n");
 			Assert.Contains("研究員ミドリさんを採用しました", s[1]);
@@ -71,7 +69,7 @@ namespace Program.Tests
 		[Fact]
 		public void MoreResearcherSlotsNeedCoins()
 		{
-			string[] s = Screens(START + FIRST_RESEARCH + "tap 120 160\nframes 10\nscreen\ntap 120 190\nframes 20\nscreen\n");
+			string[] s = Screens(START + OPEN_RESEARCH + "tap 120 160\nframes 10\nscreen\ntap 120 190\nframes 20\nscreen\n");
 			Assert.Contains("研究員枠を増やしますか？", s[1]);
 			Assert.Contains("コインが足りません", s[2]);
 		}
@@ -79,7 +77,7 @@ namespace Program.Tests
 		[Fact]
 		public void CarResearch_RunsPaysSalaryAndIsClaimedFromMail_TownFinishesWithCoins()
 		{
-			string[] s = Screens(START + WAIT_15 + FIRST_RESEARCH + HIRE + FIRST_MENU
+			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU
 				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 60 100\nframes 5\ntap 110 250\nframes 10\ntap 60 190\nframes 10\nscreen\n" + TALK
 				+ CLOSE_AND_PASS_MONTH + CLAIM_MAIL
 				// 月末にもらったコイン 5 枚で、街の開発を「すぐ完成」
@@ -100,7 +98,7 @@ namespace Program.Tests
 		[Fact]
 		public void TownResearch_AddsPopulationAndRoutePoints_ThenNewsMail_ThenResearcherLevelUp()
 		{
-			string[] s = Screens(START + WAIT_15 + FIRST_RESEARCH + HIRE + FIRST_MENU
+			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU
 				+ "tap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 60 190\nframes 5\ntap 110 250\nframes 10\ntap 60 190\nframes 20\nscreen\n" + TALK
 				+ CLOSE_AND_PASS_MONTH + CLOSE_AND_PASS_MONTH.Substring(CLOSE_AND_PASS_MONTH.IndexOf("until"))
 				+ "until 季節イベント 6000\ntap 20 280\nframes 10\n" + TALK + CLAIM_MAIL
@@ -131,7 +129,7 @@ namespace Program.Tests
 		public void ResearchRefusedWithoutPointsOrCoins()
 		{
 			// 施設の投資 (ポイント 20) を決定, 車両の開発を「すぐ完成」(コイン 5)
-			string[] s = Screens(START + WAIT_15 + FIRST_RESEARCH + HIRE + FIRST_MENU
+			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU
 				+ "tap 160 100\nframes 5\ntap 160 100\nframes 10\n" + TALK + "tap 60 190\nframes 20\nscreen\n"
 				+ "tap 120 160\nframes 10\nkey soft2\nframes 10\n"
 				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");

@@ -138,7 +138,7 @@ namespace Program.Tests
 			Assert.DoesNotContain("圏外", s[2]);
 			Assert.Contains("ランクインボーナス", s[3]);
 			Assert.Contains(") 1位\n", s[3]);
-			Assert.Equal(Bar(s[3], 4) + 1, Bar(s[4], 4));	// 1位は日本一の駅の賞: 1万, 100ポイント, コイン 30枚
+			Assert.Equal(Bar(s[3], 4) + 100, Bar(s[4], 4));	// 1位は日本一の駅の賞: 100万, 100ポイント, コイン 30枚
 			Assert.Equal(Bar(s[3], 5) + 100, Bar(s[4], 5));
 			Assert.Equal(Bar(s[3], 6) + 30, Bar(s[4], 6));
 			Assert.Contains("はやて特急を手に入れました!", s[5]);

@@ -41,7 +41,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void BadgeBoughtWithCoinsIsUsedOnFacilityNotOnPlatformAndMopIsEquipped()
+		public void BadgeBoughtWithCoinsIsUsedOnFacilityNotOnPlatformAndMopIsEquippedAndBadgeSatisfies()
 		{
 			// 6 月: コイン 10 枚 (600万) を買い, バッジ (夏 12pt) をポイント不足でコインで, モップ (夏 10pt) をポイントで買う
 			StringBuilder s = June()
@@ -54,8 +54,10 @@ namespace Program.Tests
 				.Append("tap 190 130\nframes 10\nkey select\nframes 10\nscreen\n")	// ホームを選ぶ: 使えない
 				.Append("tap 70 190\nframes 10\nkey select\nframes 10\n" + TALK + "screen\n")	// 券売機を選ぶ
 				.Append(ITEM_BOX).Append("screen\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
-				.Append("key select\nframes 5\ntap 140 305\nframes 10\nkey select\nframes 10\ntap 110 284\nframes 10\nscreen\n");	// 券売機の情報 → 空きスロットにモップ
-			string[] r = Screens(s.ToString());
+				.Append("key select\nframes 5\ntap 140 305\nframes 10\nkey select\nframes 10\ntap 110 284\nframes 10\nscreen\n")	// 券売機の情報 → 空きスロットにモップ
+				.Append("tap 120 160\nframes 20\ntap 120 160\nframes 20\nkey soft2\nframes 460\nkey soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\nkey down\nframes 2\ntap 30 50\nframes 10\nscreen\n");	// 14 時台: 客一覧
+			// 券売機の品質を 40 (モップ込み) にした写し: 夏の学生さん (満足率 120%) はバッジ (+20%) で 40 × 140% / 10 = 5 = 満足基準 → 大満足で EXP +1 (バッジなしなら 4)
+			string[] r = PlayerRun.Screens(PlayerRun.Run(s.ToString(), playerDir: PlayerRun.PlayerWith(("chip.txt", t => Regex.Replace(t, @"(券売機.*?\t6\t2\t)10\t40", "${1}50\t90")))));
 			Assert.Contains("ピカピカモップ", r[1]);
 			Assert.Equal(2, Regex.Matches(r[1], @"×1\n").Count);	// モップとバッジ
 			Assert.Contains("満足UPする施設をタッチしてください", r[2]);
@@ -64,8 +66,10 @@ namespace Program.Tests
 			Assert.Equal(1, Regex.Matches(r[4], @"×1\n").Count);	// バッジは使った
 			Assert.DoesNotContain("にっこりバッジ", r[4]);
 			Assert.Contains("ピカピカモップ をセット", r[5]);
-			Assert.Contains("(+1)", r[5]);
+			Assert.Contains("(+5)", r[5]);
 			Assert.DoesNotContain("空き", r[5]);
+			Assert.Contains("(168,98) 学生さん\n", r[6]);
+			Assert.Contains("(191,133) 1/3\n", r[6]);
 		}
 
 		[Fact]

@@ -245,16 +245,6 @@ namespace form
 
 		public bool IsCapturing() { return capturing_; }
 
-		/// <summary>form の下に next を積む(init なら初期化する)</summary>
-		public bool Push(FormBase form, FormBase next, bool init) {
-			int index = formStack_.IndexOf(form);
-			formStack_.InsertElementAt(next, index < 0 ? formStack_.Size() : index);
-			if (init) {
-				next.Init();
-			}
-			return true;
-		}
-
 		/// <summary>画面写真: このフレームの描画の終わりに tables("幅:高さ,名前")ごとに Unity の画面撮影で端末の welmelia/名前.png に撮り、そのファイル名の一覧を渡す</summary>
 		public void Capture(surface.GameView view, string[] tables, System.Action<string[]> captured, bool showTexts = false) {
 			capturing_ = true;

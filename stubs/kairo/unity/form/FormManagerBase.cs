@@ -65,6 +65,18 @@ namespace kairo.unity.form
 			return true;
 		}
 
+		/** form の下に next を積む (init なら初期化する)。上に積んだフォームと同じく生きている */
+		public bool Push(FormBase form, FormBase next, bool init)
+		{
+			int index = formStack_.IndexOf(form);
+			formStack_.InsertElementAt(next, index < 0 ? formStack_.Size() : index);
+			next.alive_ = true;
+			if (init) {
+				next.Init();
+			}
+			return true;
+		}
+
 		/** 最前面を外す */
 		public bool Pop()
 		{

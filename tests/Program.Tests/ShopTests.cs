@@ -178,6 +178,20 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ShopCodeGivesItsCoinsAtOnceDuringPlay()
+		{
+			// サーバに登録された購入の注文ID がショップコード: コインショップで入れると, その場で報告と 30 枚
+			server.GameServer gameServer = new server.GameServer();
+			string url = "http://127.0.0.1:" + (16000 + Environment.ProcessId % 1000);
+			gameServer.Start(16000 + Environment.ProcessId % 1000);
+			new System.Net.Http.HttpClient().PostAsync(url + "/kairo/purchase.php", new System.Net.Http.StringContent("coin_30\tORDER-1\t0\n")).Wait();
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + COIN_SHOP + "text ORDER-1\nhold 20 355 110\nuntil 届きました 300\nscreen\nkey select\nframes 5\nkey select\nframes 10\nscreen\n", null, null, false, url));
+			gameServer.Stop();
+			Assert.Contains("届きました", s[1]);
+			Assert.Contains("(222,17) 30", s[2]);	// 持っているコイン
+		}
+
+		[Fact]
 		public void TodaysMissionStartsFromTheMenuAndShowsItsProgress()
 		{
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + SHOP_TAB + "screen\ntap 120 280\nframes 5\n" + TALK + "screen\n"));

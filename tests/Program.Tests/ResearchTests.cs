@@ -140,6 +140,17 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void EmptyResearchListsIgnoreSelect()
+		{
+			// 15:00 前: 車両の開発と周辺の開発は空 (「投資のお話しは現在ありません。」); 決定しても何も起きない
+			string[] s = Screens(START + OPEN_RESEARCH + HIRE + FIRST_MENU + "tap 60 100\nframes 5\ntap 60 100\nframes 10\n" + TALK + "key select\nframes 10\nscreen\n"
+				+ "key soft2\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\n" + TALK + "key select\nframes 10\nscreen\n");
+			Assert.Contains("投資のお話しは現在ありません。", s[1]);
+			Assert.Contains("周辺の開発", s[2]);
+			Assert.Contains("投資のお話しは現在ありません。", s[2]);
+		}
+
+		[Fact]
 		public void CustomerListAndInfo_LevelUnlockNeedsPoints()
 		{
 			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 186\nframes 10\ntap 38 52\nframes 20\n" + TALK + "screen\nkey select\nframes 20\nscreen\n"

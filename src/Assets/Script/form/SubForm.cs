@@ -259,8 +259,10 @@ namespace form
 			if (canvas_.CheckKeyPulse(0x100000)) {
 				// 決定
 				if (page_ == 0) {
-					ResearchData research = ary1_.ElementAt(select_) as ResearchData;
-					return Push(CreateTrainDevelopConfirm(value1_, research));
+					if (!ary1_.IsEmpty()) {
+						ResearchData research = ary1_.ElementAt(select_) as ResearchData;
+						return Push(CreateTrainDevelopConfirm(value1_, research));
+					}
 				} else {
 					// 調査ダイアログ
 					if (!ary2_.IsEmpty()) {
@@ -500,8 +502,10 @@ namespace form
 			if (canvas_.CheckKeyPulse(0x100000)) {
 				// 決定
 				if (page_ == 0) {
-					ResearchData research = ary1_.ElementAt(select_) as ResearchData;
-					return Push(CreateTownDevelopConfirm(value1_, research));
+					if (!ary1_.IsEmpty()) {
+						ResearchData research = ary1_.ElementAt(select_) as ResearchData;
+						return Push(CreateTownDevelopConfirm(value1_, research));
+					}
 				} else {
 					// 調査ダイアログ
 					if (!ary2_.IsEmpty()) {

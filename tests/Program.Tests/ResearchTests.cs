@@ -13,6 +13,8 @@ namespace Program.Tests
 			+ "tap 120 160\nframes 10\ntap 120 160\nframes 10\ntap 120 160\nframes 10\n";
 		/// 15:00 (研究の一覧が更新される) まで待つ
 		private const string WAIT_15 = "until 15: 8000\nframes 40\n";
+		/// 6 月 12:00 の季節イベント (オーナーから 10 ポイント) まで月末の報告を閉じて進め, スキップする
+		private static readonly string JUNE = string.Concat(Enumerable.Repeat("until 季節イベント 500\ntap 230 200\n", 40)) + "until 季節イベント 500\ntap 20 280\nframes 45\n" + TALK;
 		/// メニュー → 経営 → 研究
 		private const string OPEN_RESEARCH = "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\n";
 		/// 初めての画面や操作で出る会話 (雇う: event 55, 指示: 56, 車両の開発: 57, 周辺の開発: 59, 入れ替え: 61, 施設の投資: 58, 研究の開始: 120, 客一覧: 70, レベル上限: 109, ターゲット: 64, メール箱: 63, 研究の完了: 68, 季節イベントのスキップ: 115, ショップ: 111, 66, 112) を閉じる
@@ -77,22 +79,26 @@ namespace Program.Tests
 		[Fact]
 		public void CarResearch_RunsPaysSalaryAndIsClaimedFromMail_TownFinishesWithCoins()
 		{
-			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU
-				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 60 100\nframes 5\ntap 110 250\nframes 10\ntap 60 190\nframes 10\nscreen\n" + TALK
-				+ CLOSE_AND_PASS_MONTH + CLAIM_MAIL
-				// 月末にもらったコイン 5 枚で、街の開発を「すぐ完成」
+			// 6 月にもらった 10 ポイントで車両の開発 (地下鉄 10pt)
+			string[] s = Screens(START + JUNE + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU
+				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 60 100\nframes 5\ntap 110 250\nframes 10\nscreen\ntap 60 190\nframes 10\nscreen\n" + TALK
+				+ CLOSE_AND_PASS_MONTH.Substring(0, CLOSE_AND_PASS_MONTH.IndexOf("until")) + CLAIM_MAIL
+				// 6 月のコイン 5 枚で、街の開発を「すぐ完成」
 				+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\nkey soft2\nframes 10\n" + OPEN_RESEARCH
 				+ "tap 100 110\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 60 190\nframes 5\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
-			Assert.Contains("車両の開発を開始しました", s[1]);
-			Assert.Contains("770万", s[1]);						// 970万 - 200万
-			Assert.Contains("メール 1通", s[2]);
-			Assert.Contains("760万", s[2]);						// 月末に月給 10万
-			Assert.True(s[3].Contains("研究が完了しました") || s[3].Contains("研究が大成功しました"));
-			Assert.Contains("もぐら地下鉄が使えるようになりました", s[4]);
-			Assert.Contains("メール 0通", s[4]);
-			Assert.Contains("街の開発を開始しました", s[5]);
-			Assert.Contains("460万", s[5]);						// 760万 - 300万
-			Assert.Contains("何をしましょう", s[5]);				// もう研究中ではない
+			Assert.Contains("費用 <pic=lamp>10", s[1]);			// 確認の窓の費用はポイント
+			Assert.Contains("(172,17) 10\n", s[1]);
+			Assert.Contains("車両の開発を開始しました", s[2]);
+			Assert.Contains("(180,17) 0\n", s[2]);					// ポイント 10 → 0
+			Assert.Contains("970万", s[2]);						// お金は払わない (1,000万 - 獲得 30万)
+			Assert.Contains("メール 1通", s[3]);
+			Assert.Contains("960万", s[3]);						// 月末に月給 10万
+			Assert.True(s[4].Contains("研究が完了しました") || s[4].Contains("研究が大成功しました"));
+			Assert.Contains("もぐら地下鉄が使えるようになりました", s[5]);
+			Assert.Contains("メール 0通", s[5]);
+			Assert.Contains("街の開発を開始しました", s[6]);
+			Assert.Contains("660万", s[6]);						// 960万 - 300万
+			Assert.Contains("何をしましょう", s[6]);				// もう研究中ではない
 		}
 
 		[Fact]

@@ -168,18 +168,18 @@ namespace form
 				if (type == Script.Type.TownLevel)
 				{
 					array[i][0] = MyFormBase.LT("ﾀｳﾝﾚﾍﾞﾙが<0>になる", (long)array2[1]);
-					array[i][1] = MyFormBase.LT("現在 <0>", (long)1);
+					array[i][1] = MyFormBase.LT("解放条件", (long)1);
 				}
 				else if (type == Script.Type.ItemTypeNum)
 				{
 					array[i][0] = MyFormBase.LT("ｱｲﾃﾑを<0>種類集める", (long)array2[1]);
-					array[i][1] = MyFormBase.LT("現在 <0>", (long)1);
+					array[i][1] = MyFormBase.LT("解放条件", (long)1);
 				}
 				else if (type == Script.Type.ItemNum)
 				{
 					ItemData itemData = this.apdat_.itemData_[array2[1]];
 					array[i][0] = MyFormBase.LT("ｱｲﾃﾑ:<0>を<1>個集める", itemData.name_ + "\t" + array2[2]);
-					array[i][1] = MyFormBase.LT("現在 <0>", (long)1);
+					array[i][1] = MyFormBase.LT("解放条件", (long)1);
 				}
 			}
 			return array;

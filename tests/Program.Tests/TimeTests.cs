@@ -53,7 +53,7 @@ namespace Program.Tests
 			for (int i = 0; i < 3; i++) {
 				script.Append(SKIP_SEASON_EVENT);
 			}
-			script.Append("until 年間報告書 30000\nframes 60\nscreen\ntap 30 160\nframes 60\n" + TALK + "tap 30 160\nframes 60\nscreen\n"
+			script.Append("until 年間報告書 30000\nframes 60\ntap 30 160\nframes 60\n" + TALK + "key soft2\nframes 30\nscreen\ntap 30 160\nframes 60\nscreen\n"
 				+ "key soft2\nframes 30\nscreen\ntap 100 250\nframes 30\ntap 180 190\nframes 30\nscreen\n");
 			// 駅選択で「さくら駅」と名付けて始める
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME.Replace("until はじめる\n", "until はじめる\ntext さくら駅\ntap 170 150\nframes 3\n") + script));
@@ -63,6 +63,7 @@ namespace Program.Tests
 			Assert.Contains("今年もおつかれさまでした。", s[1]);
 			Assert.Contains(") 4pt\n", s[1]);	// 合計ポイント (駅利用, 人口増加, 合計満足, 合計財産の 1pt ずつ)
 			Assert.DoesNotContain("年間全国ランキング", s[1]);
+			Assert.DoesNotContain("戻る", s[1]);	// 決定で進むだけ (右のソフトキーは効かない)
 			Assert.Contains("年間全国ランキング", s[2]);
 			Assert.Contains(") 1位\n", s[2]);
 			Assert.Contains(") 5位\n", s[2]);	// 自分の順位

@@ -136,6 +136,13 @@ public partial class SubForm : MyFormBase, JRunnable{
 		data[44] = new int[]{0, 21, 0, 0};	// 全国ランキング (右: 次。押すとボーナスか駅選択へ)
 		data[24] = new int[]{0, 20, 0, 0};	// 編成 (右: 中止。変更せずに戻るか聞く)
 		data[TYPE_FACILITY_LIST] = new int[]{19, 3, 0, 0};	// 施設一覧 (左: 切替。一覧と相性)
+		data[TYPE_MAP_LEVEL_UP] = new int[]{0, 0, 0, 0};	// 町のレベルアップ (決定で閉じるだけ)
+		data[TYPE_YEARLY_REPORT] = new int[]{0, 0, 0, 0};	// 年間報告書 (決定でランキングへ)
+		data[TYPE_MAP_LOAD] = new int[]{0, 0, 0, 0};	// マップの読み込み
+		data[TYPE_RANKING_BONUS] = new int[]{0, 0, 0, 0};	// ランクインボーナス (決定で受け取る)
+		data[TYPE_SEASON_EVENT_SELECT] = new int[]{0, 0, 0, 0};	// 季節イベント (スキップと決定のボタン)
+		data[TYPE_SEASON_EVENT] = new int[]{0, 0, 0, 0};	// 季節イベントの実施 (決定で進む)
+		data[TYPE_LOBI] = new int[]{0, 0, 0, 0};	// Lobi (開いてすぐ閉じる)
 		return data;
 	}
 

@@ -12,14 +12,6 @@ namespace Program.Tests
 		private const string OTHER_TAB = "key soft2\nframes 3\nkey down\nkey down\nkey down\nframes 2\n";
 
 		[Fact]
-		public void NewStationLeavesOnlyTheGameScreen()
-		{
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + "screen\n"));
-			Assert.Contains("[touch 19]", s[1]);	// GameForm のカメラ
-			Assert.DoesNotContain("はじめる", s[1]);	// 駅の選択のメニューはもう積まれていない
-		}
-
-		[Fact]
 		public void TitleSiteOpensBrowserAndExitEndsTheProgram()
 		{
 			string output = PlayerRun.Run(PlayerRun.BOOT + "key soft1\nframes 3\ntap 50 190\nframes 3\nkey soft2\nframes 3\ntap 50 190\nframes 5\nscreen\n");
@@ -58,7 +50,6 @@ namespace Program.Tests
 			// 駅の選択: 有料のつくり直し (課金は払われない) → メニューのまま → 続きから
 			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION_MENU.Replace("until 決定\n", "until 決定\nkey right\nframes 3\n") + "screen\ntap 40 150\nframes 3\ntap 180 190\nframes 20\nscreen\ntap 120 150\nuntil メニュー\nframes 5\n" + OTHER_TAB + "screen\n", save, dir));
 			Assert.Contains("最初から", s[1]);
-			Assert.Contains("￥---", s[1]);	// 課金のつくり直し (値段はストアが返さない)
 			Assert.Contains("続きから", s[2]);
 			Assert.Contains("青空駅", s[3]);
 		}

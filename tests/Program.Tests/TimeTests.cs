@@ -66,8 +66,7 @@ namespace Program.Tests
 			Assert.DoesNotContain("戻る", s[1]);	// 決定で進むだけ (右のソフトキーは効かない)
 			Assert.Contains("年間全国ランキング", s[2]);
 			Assert.Contains(") 1位\n", s[2]);
-			Assert.Contains(") 5位\n", s[2]);	// 自分の順位
-			Assert.Contains("さくら駅が圏外だった", s[2]);
+			Assert.Matches(@"\) 101位\n[^\n]*\) さくら駅が圏外だった\n", s[2]);	// 自分の順位 (100位より下)
 			Assert.Contains("(203,345) 次\n", s[2]);
 			Assert.DoesNotContain("年間全国ランキング", s[3]);
 			Assert.Contains("地域のマップ", s[3]);

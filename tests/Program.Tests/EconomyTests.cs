@@ -100,7 +100,7 @@ namespace Program.Tests
 				return string.Join("\t", f);
 			}))));
 			string[] s = PlayerRun.Screens(PlayerRun.Run(STATION + WHISTLE + "tap 108 217\nframes 10\nscreen\nkey select\nframes 10\ntap 106 282\nframes 10\nscreen\n" + TALK
-				+ "key soft2\nframes 10\nkey soft2\nframes 100\n" + TALK + "screen\ntap 200 60\nframes 10\nscreen\n" + WHISTLE + "screen\n" + TALK + "key soft2\nframes 10\nkey soft2\nframes 1100\n"
+				+ "key soft2\nframes 10\nkey soft2\nframes 100\n" + TALK + "screen\ntap 200 60\nframes 10\nscreen\n" + TALK + WHISTLE + "screen\n" + TALK + "key soft2\nframes 10\nkey soft2\nframes 1100\n"
 				+ WHISTLE + "tap 108 217\nframes 10\nscreen\n", null, dir));
 			Assert.Contains("フィーバー笛を3個使用しました。", s[1]);
 			Assert.DoesNotContain("いくつ使いますか", s[2]);	// 満タンになるので使えない
@@ -108,6 +108,7 @@ namespace Program.Tests
 			Assert.Contains(FEVER_BUTTON, s[3]);
 			Assert.InRange(Hour(s[3]), 6, 17);
 			Assert.DoesNotContain(FEVER_BUTTON, s[4]);	// フィーバー中
+			Assert.Contains("フィーバー開始!", s[4]);	// event 96 の会話
 			Assert.DoesNotContain("いくつ使いますか", s[5]);	// フィーバー中は使えない
 			Assert.Contains("フィーバー笛を2個使用しました。", s[6]);	// 終わると使える (最大値が増え, 満タンにならない)
 		}

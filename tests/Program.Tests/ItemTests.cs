@@ -110,5 +110,17 @@ namespace Program.Tests
 			Assert.Equal(1, Regex.Matches(r[5], @"×1\n").Count);	// アイテムが 1 つ増えた
 			Assert.Equal(0, Regex.Matches(r[5], @"×[2-9]\n").Count);
 		}
+
+		[Fact]
+		public void TenCarTicketsAtOnceAreToldByOneTalk()
+		{
+			// 車両引換券をアイテム箱に 12 枚, まとめて使えるようにしたデータで: 12 枚を一度に使うと通知の代わりに会話 (event 130)
+			string dir = PlayerRun.PlayerWith(("item.txt", t => Regex.Replace(t, @"(車両引換券\t)2(\t(?:[^\t]*\t){10})0(\t[^\n]*\t)1(\t0)", "${1}0${2}12${3}5${4}")));
+			string output = PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_BOX + TALK + "tap 26 80\nframes 5\ntap 106 282\nframes 30\nscreen\ntap 108 217\nframes 10\nscreen\n", null, dir);
+			string[] s = PlayerRun.Screens(output);
+			Assert.Contains("12/12", s[1]);
+			Assert.Contains("引換券で車両をまとめて", s[2]);
+			Assert.DoesNotContain("のイベントは、null です", output);
+		}
 	}
 }

@@ -71,6 +71,7 @@ namespace Program.Tests
 				string output = PlayerRun.Run(PlayerRun.NEW_GAME + script, null, null, server);
 				string[] s = PlayerRun.Screens(output);
 				Assert.Contains("紹介できるアプリはありません", s[1]);
+				Assert.Contains("他のアプリの紹介です", s[1]);	// 研究の完了 (event 135) とは別の会話 (68)
 				Assert.Contains("おすすめ", s[2]);
 				Assert.Equal(!server, output.Contains("server login failed"));
 				Assert.DoesNotContain("ﾊﾞｰｼﾞｮﾝｱｯﾌﾟ", output);	// 最新版なので更新へ進まない

@@ -15,7 +15,7 @@ namespace Program.Tests
 		private const string WAIT_15 = "until 15: 8000\nframes 40\n";
 		/// メニュー → 経営 → 研究
 		private const string OPEN_RESEARCH = "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 52\nframes 5\ntap 38 52\nframes 20\n";
-		/// 初めての画面や操作で出る会話 (雇う: event 55, 指示: 56, 車両の開発: 57, 周辺の開発: 59, 入れ替え: 61, 施設の投資: 58, 研究の開始: 120, 客一覧: 70, レベル上限: 109, ターゲット: 64, メール箱: 63, 研究の完了: 68, 季節イベントのスキップ: 115, ショップ: 111, 66, 112) を閉じる
+		/// 初めての画面や操作で出る会話 (雇う: event 55, 指示: 56, 車両の開発: 57, 周辺の開発: 59, 入れ替え: 61, 施設の投資: 58, 研究の開始: 120, 客一覧: 70, レベル上限: 109, ターゲット: 64, メール箱: 63, 研究の完了: 135, 季節イベントのスキップ: 115, ショップ: 111, 66, 112) を閉じる
 		private const string TALK = "frames 10\nkey select\nframes 10\n";
 		/// 空きの枠 0 に研究員アキラ (月給 10万, 獲得 30万) を雇い、会話を閉じる
 		private const string HIRE = "tap 100 110\nframes 20\n" + TALK + "tap 110 250\nframes 10\ntap 110 250\nframes 20\n";
@@ -79,20 +79,21 @@ namespace Program.Tests
 		{
 			string[] s = Screens(START + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU
 				+ "tap 60 100\nframes 5\ntap 60 100\nframes 10\ntap 60 100\nframes 5\ntap 110 250\nframes 10\ntap 60 190\nframes 10\nscreen\n" + TALK
-				+ CLOSE_AND_PASS_MONTH + CLAIM_MAIL
+				+ CLOSE_AND_PASS_MONTH + "until 研究の成果 9000\nscreen\n" + CLAIM_MAIL
 				// 月末にもらったコイン 5 枚で、街の開発を「すぐ完成」
 				+ "tap 120 160\nframes 20\ntap 120 160\nframes 20\nkey soft2\nframes 10\n" + OPEN_RESEARCH
 				+ "tap 100 110\nframes 10\ntap 60 190\nframes 5\ntap 60 190\nframes 10\ntap 60 190\nframes 5\ntap 110 250\nframes 10\ntap 180 190\nframes 20\nscreen\n");
 			Assert.Contains("車両の開発を開始しました", s[1]);
 			Assert.Contains("770万", s[1]);						// 970万 - 200万
-			Assert.Contains("メール 1通", s[2]);
-			Assert.Contains("760万", s[2]);						// 月末に月給 10万
-			Assert.True(s[3].Contains("研究が完了しました") || s[3].Contains("研究が大成功しました"));
-			Assert.Contains("もぐら地下鉄が使えるようになりました", s[4]);
-			Assert.Contains("メール 0通", s[4]);
-			Assert.Contains("街の開発を開始しました", s[5]);
-			Assert.Contains("460万", s[5]);						// 760万 - 300万
-			Assert.Contains("何をしましょう", s[5]);				// もう研究中ではない
+			Assert.Contains("研究の成果が出ました", s[2]);		// 研究の完了の会話 (event 135, 他のアプリの 68 とは別)
+			Assert.Contains("メール 1通", s[3]);
+			Assert.Contains("760万", s[3]);						// 月末に月給 10万
+			Assert.True(s[4].Contains("研究が完了しました") || s[4].Contains("研究が大成功しました"));
+			Assert.Contains("もぐら地下鉄が使えるようになりました", s[5]);
+			Assert.Contains("メール 0通", s[5]);
+			Assert.Contains("街の開発を開始しました", s[6]);
+			Assert.Contains("460万", s[6]);						// 760万 - 300万
+			Assert.Contains("何をしましょう", s[6]);				// もう研究中ではない
 		}
 
 		[Fact]
@@ -165,14 +166,15 @@ namespace Program.Tests
 			// 枠 0 を撤去し, 空いた枠で客一覧から学生くんを選び直す; 既にターゲットの学生さんは選べない
 			string[] s = Screens(START + "key soft2\nframes 10\ntap 8 90\nframes 10\ntap 38 166\nframes 20\n" + TALK + "screen\n"
 				+ "key soft1\nframes 10\nscreen\n"
-				+ "key select\nframes 10\n" + TALK + "key select\nframes 10\nscreen\n"
+				+ "key select\nframes 10\nscreen\n" + TALK + "key select\nframes 10\nscreen\n"
 				+ "tap 60 180\nframes 10\nkey select\nframes 10\nscreen\n");
 			Assert.Contains("動向調査ターゲット", s[1]);
 			Assert.Equal(4, Count(s[1], "未設定"));				// 学生くん, 学生さん + 空き 4
 			Assert.Equal(5, Count(s[2], "未設定"));
-			Assert.Equal(4, Count(s[3], "未設定"));
-			Assert.DoesNotContain("客一覧", s[3]);
-			Assert.Contains("客一覧", s[4]);					// ターゲット済みの学生くんでは閉じない
+			Assert.Contains("動向を調べたいお客さんを", s[3]);	// ターゲットを選ぶ客一覧の会話 (event 65)
+			Assert.Equal(4, Count(s[4], "未設定"));
+			Assert.DoesNotContain("客一覧", s[4]);
+			Assert.Contains("客一覧", s[5]);					// ターゲット済みの学生くんでは閉じない
 		}
 	}
 }

@@ -70,7 +70,7 @@ namespace ext.util {
 			SeasonEvent,
 			FindSeasonEvent,
 			PlayedMapNum,
-			ResearchEndNum,	// 研究完了時に実行するイベントのID
+			ResearchEndNum = 135,	// 研究完了時に実行するイベントのID (68 は他のアプリの初回の会話)
 		}
 
 		public const int COMPARA_OVER_UP = 0;

@@ -112,10 +112,28 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void MoneyBagBoughtWithCoinsIsUsedFromTheItemBoxOnce()
+		{
+			// 6 月: コイン 10 枚 (600万) を買い, お金袋 (夏 15pt) をポイント不足でコインで買う → アイテム箱で使うと 100万, もう一度は持っていない
+			string[] r = Screens(June()
+				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 170 100\nframes 10\n" + TALK + "tap 170 90\nframes 2\ntap 170 90\nframes 10\n" + TALK + "tap 120 160\nframes 10\nkey soft2\n")
+				.Append("tap 30 88\nframes 3\ntap 50 100\nframes 10\n" + TALK + string.Concat(Enumerable.Repeat("key down\nframes 3\n", 5)))
+				.Append("tap 60 200\nframes 2\ntap 60 200\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\n" + TALK + "tap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append(ITEM_BOX + TALK + "screen\ntap 26 80\nframes 5\ntap 106 282\nframes 30\nscreen\n" + string.Concat(Enumerable.Repeat("key select\nframes 60\n", 4)) + "screen\ntap 106 282\nframes 30\nscreen\n").ToString());
+			Assert.Contains("(45,233) お金袋\n", r[1]);
+			Assert.Contains("(26,89) ×1\n", r[1]);
+			Assert.Contains("400万", r[1]);
+			Assert.Contains("100万円を手に入れました!", r[2]);
+			Assert.Contains("500万", r[3]);
+			Assert.Contains("(26,89) ×0\n", r[3]);
+			Assert.Contains("そのアイテムは持っていません。", r[4]);
+		}
+
+		[Fact]
 		public void TenCarTicketsAtOnceAreToldByOneTalk()
 		{
-			// 車両引換券をアイテム箱に 12 枚, まとめて使えるようにしたデータで: 12 枚を一度に使うと通知の代わりに会話 (event 130)
-			string dir = PlayerRun.PlayerWith(("item.txt", t => Regex.Replace(t, @"(車両引換券\t)2(\t(?:[^\t]*\t){10})0(\t[^\n]*\t)1(\t0)", "${1}0${2}12${3}5${4}")));
+			// 車両引換券を最初から 12 枚持たせたデータで: 12 枚を一度に使うと通知の代わりに会話 (event 130)
+			string dir = PlayerRun.PlayerWith(("item.txt", t => Regex.Replace(t, @"(車両引換券(?:\t[^\t]*){11}\t)0", "${1}12")));
 			string output = PlayerRun.Run(PlayerRun.NEW_GAME + ITEM_BOX + TALK + "tap 26 80\nframes 5\ntap 106 282\nframes 30\nscreen\ntap 108 217\nframes 10\nscreen\n", null, dir);
 			string[] s = PlayerRun.Screens(output);
 			Assert.Contains("12/12", s[1]);

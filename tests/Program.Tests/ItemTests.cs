@@ -35,6 +35,16 @@ namespace Program.Tests
 			return s.Append("until 季節イベント 500\ntap 20 280\nframes 45\n" + TALK);
 		}
 
+		/// メニュー → ショップ → コインショップでコイン 10 枚 (600万) を買い, アイテムショップを開く
+		private static readonly string COINS_THEN_ITEM_SHOP = "key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 170 100\nframes 10\n" + TALK
+			+ "tap 170 90\nframes 2\ntap 170 90\nframes 10\n" + TALK + "tap 120 160\nframes 10\nkey soft2\ntap 30 88\nframes 3\ntap 50 100\nframes 10\n" + TALK;
+
+		/// アイテムショップで xy の品をポイント不足のためコインで買う
+		private static string BuyWithCoins(string xy)
+		{
+			return "tap " + xy + "\nframes 2\ntap " + xy + "\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\n" + TALK + "tap 120 160\nframes 10\n";
+		}
+
 		private static string[] Screens(string script)
 		{
 			return PlayerRun.Screens(PlayerRun.Run(script));
@@ -45,9 +55,8 @@ namespace Program.Tests
 		{
 			// 6 月: コイン 10 枚 (600万) を買い, バッジ (夏 12pt) をポイント不足でコインで, モップ (夏 10pt) をポイントで買う
 			StringBuilder s = June()
-				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 170 100\nframes 10\n" + TALK + "tap 170 90\nframes 2\ntap 170 90\nframes 10\n" + TALK + "tap 120 160\nframes 10\nkey soft2\n")
-				.Append("tap 30 88\nframes 3\ntap 50 100\nframes 10\n" + TALK)
-				.Append("tap 60 160\nframes 2\ntap 60 160\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\n" + TALK + "tap 120 160\nframes 10\n")
+				.Append(COINS_THEN_ITEM_SHOP)
+				.Append(BuyWithCoins("60 160"))
 				.Append("tap 50 70\nframes 2\ntap 50 70\nframes 10\ntap 120 222\nframes 10\ntap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
 				.Append(ROUTE).Append(Build("160 140", "90 65", "170 100", TALK))	// 券売機を建てる (カーソルはその上)
 				.Append(ITEM_BOX + TALK).Append("screen\ntap 63 81\nframes 5\ntap 110 284\nframes 10\n" + TALK)	// バッジを使う → 施設を選ぶモード
@@ -116,9 +125,8 @@ namespace Program.Tests
 		{
 			// 6 月: コイン 10 枚 (600万) を買い, お金袋 (夏 15pt) をポイント不足でコインで買う → アイテム箱で使うと 100万, もう一度は持っていない
 			string[] r = Screens(June()
-				.Append("key soft2\nframes 10\nkey down\nframes 2\nkey down\nframes 2\ntap 30 88\nframes 3\n" + TALK + "tap 170 100\nframes 10\n" + TALK + "tap 170 90\nframes 2\ntap 170 90\nframes 10\n" + TALK + "tap 120 160\nframes 10\nkey soft2\n")
-				.Append("tap 30 88\nframes 3\ntap 50 100\nframes 10\n" + TALK + string.Concat(Enumerable.Repeat("key down\nframes 3\n", 5)))
-				.Append("tap 60 200\nframes 2\ntap 60 200\nframes 20\ntap 120 195\nframes 20\ntap 120 195\nframes 20\n" + TALK + "tap 120 160\nframes 10\nkey soft2\nframes 10\nkey soft2\nframes 10\n")
+				.Append(COINS_THEN_ITEM_SHOP + string.Concat(Enumerable.Repeat("key down\nframes 3\n", 5)))
+				.Append(BuyWithCoins("60 200") + "key soft2\nframes 10\nkey soft2\nframes 10\n")
 				.Append(ITEM_BOX + TALK + "screen\ntap 26 80\nframes 5\ntap 106 282\nframes 30\nscreen\n" + string.Concat(Enumerable.Repeat("key select\nframes 60\n", 4)) + "screen\ntap 106 282\nframes 30\nscreen\n").ToString());
 			Assert.Contains("(45,233) お金袋\n", r[1]);
 			Assert.Contains("(26,89) ×1\n", r[1]);

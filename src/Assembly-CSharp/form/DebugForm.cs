@@ -1275,12 +1275,13 @@ namespace form
                 }
 
                 // カーソル移動
+                j = GetText()[state_].Length;
                 if(canvas_.CheckKeyRepeat(KEY_UP))
                 {
                     select_--;
                     if(select_ < 0)
                     {
-                        select_ = 11;
+                        select_ = j - 1;
                     }
                     if(select_ < scrollValue_)
                     {
@@ -1294,7 +1295,7 @@ namespace form
                 else if(canvas_.CheckKeyRepeat(KEY_DOWN))
                 {
                     select_++;
-                    if(select_ > 11)
+                    if(select_ > j - 1)
                     {
                         select_ = 0;
                     }

@@ -529,8 +529,12 @@ namespace form
 			if (!CheckBuild(sel, model, area)) return;
 			
 			Building tmp = selectedMapChip_.building_;
-			Destruct(selectedMapChip_);
+			bool destructed = Destruct(selectedMapChip_);
 			Build(sel, model, true, true);
+			if (destructed && state_ != 7 && model.type_ != 6 && model.type_ != 8) {
+				model.SubBuildStock(1);
+				model.AddBuildNum(1);
+			}
 			tmp.Copy(sel.building_);
 			selectedMapChip_.UpdateAroundBonusParam();
 			selectedMapChip_ = null;

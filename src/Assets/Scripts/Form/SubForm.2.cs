@@ -490,7 +490,7 @@ namespace form
 			g.SetColor(130, 130, 130);
 			g.DrawLine(x, y + 56, x + 108, y + 56, 1f);
 			g.PopFont();
-			if (type_ == 20 && mode_ == 1 && apdat_.IsTargetCustomer(chara.id_)) {
+			if (type_ == 20 && mode_ == 1 && chara != null && apdat_.IsTargetCustomer(chara.id_)) {
 				Lib.FillAlpha(g, Lib.BLACK, x, y, 107, 54);
 				g.SetColor(main.AppData.ColorWhite);
 				g.DrawStringBold("選択済み", x + 53, y + 27, main.AppData.ColorBlack, 34 );

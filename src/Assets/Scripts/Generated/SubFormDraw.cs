@@ -620,7 +620,7 @@ public partial class SubForm : MyFormBase {
 						frame2_ = 0;
 					}
 
-				if (frame_ > 20 && frame2_ == -1) {
+				if (frame_ > 30 && frame2_ == -1) {
 					frame_ = 0;
 					if (researcher_.GetLevel() > value4_) {
 						processStep_ = 6;

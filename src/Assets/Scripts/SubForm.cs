@@ -144,7 +144,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 				blurFrame_ = 0;
 				apdat_.frmGame_.blur_.enabled = true;
 			}
-		}else{
+		}else if(apdat_.frmGame_.blur_ != null){
 			apdat_.frmGame_.blur_.enabled = false;
 		}
 		int key_num = 0;
@@ -237,6 +237,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 		base.Draw(g);
 		view_.BeginWindow(g);
 		if(type_ == 2 && !apdat_.IsTopForm(this)){
+			view_.EndWindow();
 			return;
 		}
 		if(apdat_.CountSubFormNum() > 1 && type_ != TYPE_CAMERA_MOVE){

@@ -158,19 +158,22 @@ namespace Program.Tests
 		[Fact]
 		public void NewFloorMailOffersFloorWhichIsPaidAndFinishesByTime()
 		{
-			// 増設費を 100万にしたデータで: 100万 + エリア 300万を払い, 工事 (コインが無い) は時間で終わる
-			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + TALK + "screen\ntap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
+			// 増設費を 100万にしたデータで: フロア拡張の費用は 100万 + エリア 300万と示され, それを払い, 工事 (コインが無い) は時間で終わる
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR.Replace("tap 170 150\nframes 20\n", "tap 170 150\nframes 20\nscreen\n") + TALK + "screen\ntap 120 120\nframes 20\nscreen\ntap 120 190\nframes 20\nscreen\nkey select\nframes 2000\nscreen\n",
 				null, PlayerRun.PlayerWith(MAIL_AT_ONCE, Set("map.txt", "0", 24, "100"))));
 			Assert.Contains("フロア増設のお知らせ", s[1]);
 			Assert.Contains("階を増やす", s[1]);
 			Assert.Contains("費用: <pic=money>100万+増設: <pic=money>300万", s[2]);
-			Assert.Contains("600万", s[3]);
-			Assert.Contains("value=0x170002", s[3]);	// 2F の階ボタン
-			Assert.Contains("value=0x1001d", s[3]);	// 工事中
-			Assert.Contains("工事をすぐ完了しますか", s[4]);
-			Assert.Contains("コインが足りません", s[5]);
-			Assert.DoesNotContain("value=0x1001d", s[6]);
-			Assert.DoesNotContain("value=0x190004", s[6]);	// メールは消えた
+			Assert.Contains("費用: <pic=money>400万", s[3]);
+			Assert.Contains("フロアを追加します", s[3]);
+			Assert.Contains("費用 <pic=money>400万", s[3]);
+			Assert.Contains("600万", s[4]);
+			Assert.Contains("value=0x170002", s[4]);	// 2F の階ボタン
+			Assert.Contains("value=0x1001d", s[4]);	// 工事中
+			Assert.Contains("工事をすぐ完了しますか", s[5]);
+			Assert.Contains("コインが足りません", s[6]);
+			Assert.DoesNotContain("value=0x1001d", s[7]);
+			Assert.DoesNotContain("value=0x190004", s[7]);	// メールは消えた
 
 			// 本来の増設費 1,000万 + 300万には 1,000万では足りない
 			s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + ADD_FLOOR + "screen\n", null, PlayerRun.PlayerWith(MAIL_AT_ONCE)));

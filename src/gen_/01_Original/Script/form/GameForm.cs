@@ -884,7 +884,7 @@ namespace form
 				else if (this.canvas_.CheckKeyPulse(1048576))
 				{
 					Map map3 = this.apdat_.maps_[0];
-					this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("ホームを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)map3.GetAddAreaCost()), "決定", 0, "確認");
+					this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("ホームを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)(map3.GetAddAreaCost() + (this.platformAddFloor_ ? map3.GetAddFloorCost() : 0))), "決定", 0, "確認");
 					this.dialog_.dialogId_ = 96;
 					base.Push(this.dialog_);
 					return false;

@@ -817,7 +817,7 @@ namespace form
 				{
 					if (this.select_ == 1)
 					{
-						this.dialog_ = MakeDialog(MyFormBase.LT("フロアを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)map.GetAddAreaCost()), "決定", 0, "確認");
+						this.dialog_ = MakeDialog(MyFormBase.LT("フロアを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)(map.GetAddAreaCost() + (this.bool1_ ? map.GetAddFloorCost() : 0))), "決定", 0, "確認");
 						return base.Push(this.dialog_);
 					}
 				}
@@ -899,7 +899,7 @@ namespace form
 			{
 				MyFormBase.LT("費用"),
 				": <pic=money>",
-				MyFormBase.YEN("万", (long)map.GetAddAreaCost())
+				MyFormBase.YEN("万", (long)(map.GetAddAreaCost() + (this.bool1_ ? map.GetAddFloorCost() : 0)))
 			}), num + 112, num2 + 11, 2);
 			int num6 = num + 3;
 			int num7 = num2 + TYPE_RESEARCHER_LEVEL_UP;

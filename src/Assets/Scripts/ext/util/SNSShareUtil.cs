@@ -59,7 +59,7 @@ namespace ext.util
 		private static void Share(string text, string url, string textureUrl = null)
 		{
 			GameObject obj = new GameObject("SNSShare");
-			MonoBehaviour behaviour = obj.AddComponent<MonoBehaviour>();
+			MonoBehaviour behaviour = obj.AddComponent<ShareBehaviour>();
 			behaviour.StartCoroutine(Share(obj, text, url, textureUrl));
 		}
 
@@ -79,6 +79,10 @@ namespace ext.util
 
 			SocialConnector.Share(text, url, textureUrl);
 			Object.Destroy(obj);
+		}
+
+		private class ShareBehaviour : MonoBehaviour
+		{
 		}
 
 		private static string[] GetCaptureTables()

@@ -686,7 +686,7 @@ namespace ext.util
 
 		private int GetColumnsNum()
 		{
-			return elementsMaxNum_ / height_;
+			return (elementsMaxNum_ + height_ - 1) / height_;
 		}
 
 		private int GetLinesNum()

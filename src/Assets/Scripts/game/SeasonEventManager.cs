@@ -131,6 +131,7 @@ namespace game {
 					string text = AppData.LT("<0>の集団が<1>番線に到着予定", ch.name_ + "\t" + (train.platformNo_ + 1));
 					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, text, false, string.Empty, new object[0]);
 				}
+				break;
 			}
 		}
 		

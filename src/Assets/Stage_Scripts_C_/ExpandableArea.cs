@@ -126,10 +126,11 @@ namespace game
 					xi += width - 1;
 				}
 				if (!this.IsEnableArea(map, rect, xi)) {
-					rect.width--;
+					rect.width = i;
 					if (dir == GameObject.DIR_LEFT) {
-						rect.x++;
+						rect.x += width - i;
 					}
+					break;
 				}
 			}
 		}
@@ -153,19 +154,20 @@ namespace game
 				int chipId = model.id_;
 				// 非表示床は拡張OK
 				if (chipId == apdat_.hideChip_) {
-					return true;
+					continue;
 				}
 				// 床なら拡張OK
 				if (chipId == 3) {
-					return true;
+					continue;
 				}
 				
 				// 森、水広場、公前なら拡張OK
 				if ((chipId == 9) || (chipId == 307)) {
-					return true;
+					continue;
 				}
+				return false;
 			}
-			return false;
+			return true;
 		}
 
 		/// <summary>

@@ -130,6 +130,7 @@ namespace game
 			fukidashi.frame_ = -delay;
 			fukidashi.frameMax_ = frameMax;
 			fukidashi.args_ = args;
+			fukidashi.parent_ = null;
 			
 			return index;
 		}

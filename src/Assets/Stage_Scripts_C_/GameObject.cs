@@ -38,6 +38,8 @@ namespace game
 
 		public void SetPosition(float x, float y, int dir)
 		{
+			this.x_ = (int)x;
+			this.y_ = (int)y;
 			this.dir_ = dir;
 		}
 	}

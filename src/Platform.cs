@@ -82,7 +82,7 @@ namespace game
 
 		public bool IsFull()
 		{
-			for (int xx = 0; xx < width_; xx++)
+			for (int xx = xi_ - width_ + 1; xx <= xi_; xx++)
 			{
 				if (xx < xi_ - width_ + 1 || xx > xi_)
 				{
@@ -106,7 +106,7 @@ namespace game
 			if (emptyOnly)
 			{
 				mapchips_tmp.RemoveAllElements();
-				for (int xx = 0; xx < width_; xx++)
+				for (int xx = xi_ - width_ + 1; xx <= xi_; xx++)
 				{
 					if (xx < xi_ - width_ + 1 || xx > xi_)
 					{

@@ -202,7 +202,7 @@ namespace main{
 						int jd = mapTexts[j];
 						MapTextData jmapTextData = mapTextData_[jd];
 						if (jmapTextData.termYears_ <= termYear) {
-							vect.Add(mapTextData);
+							vect.Add(jmapTextData);
 						}
 					}
 					break;

@@ -2151,6 +2151,10 @@ namespace surface
                 case 6:
                 case 10:
                     int key2 = GetKey(e.component, -1);
+                    if (key2 != -1)
+                    {
+                        canvas_.KeyUp(key2);
+                    }
                     break;
             }
         }

@@ -34,7 +34,7 @@ namespace main
 						g.DrawImage(image, 
                             (float)(dx + (int)(((j - (width / 2)) * cos_) - ((i - (height / 2)) * sin_))), 
                             (float)(dy + (int)(((j - (width / 2)) * sin_) + ((i - (height / 2)) * cos_))), 
-                            sx + i, sy + j, 1, 1);
+                            sx + j, sy + i, 1, 1);
 					}
 				}
 			}
@@ -114,8 +114,8 @@ namespace main
 				{
 					h = sprite[5];
 				}
-				int rw = (width * 100) / sprite[4];
-				int rh = (height * 100) / sprite[5];
+				int rw = (w * 100) / sprite[4];
+				int rh = (h * 100) / sprite[5];
 				Image image = md.img[sprite[1]];
 				g.DrawScaledImage(image, (x + sprite[6] * rw / 100), y + (sprite[7] * rh / 100), w, h, sprite[2], sprite[3], sprite[4], sprite[5]);
 			}

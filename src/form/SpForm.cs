@@ -538,6 +538,7 @@ namespace form
                                     catch (System.Exception th)
                                     {
                                         Log.Println(th.Message);
+                                        throw;
                                     }
                                     finally
                                     {
@@ -591,6 +592,11 @@ namespace form
                     catch (System.Exception th)
                     {
                         Log.Println(th.Message);
+                        Dialog diaE = new Dialog(0, "失敗");
+                        diaE.SetText("受信に失敗しました。");
+                        diaE.Show();
+                        ChangeState(STATE_MAIN);
+                        return true;
                     }
                     Dialog diaF = new Dialog(0, "完了");
                     diaF.SetText("受信完了しました。" + (finish ? "\nｱﾌﾟﾘを終了します" : string.Empty));

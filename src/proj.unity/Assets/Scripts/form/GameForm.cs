@@ -255,7 +255,7 @@ using Object = System.Object;
                 int offsetY = 7 * scale / 100;
                 apdat_.resCom_.DrawSebScale(g, x + offsetX, y + offsetY, 4, loopCounter_, scale);
             }
-            GameView.AddTouch(g, 3, x-30, y, 30, 14, (23 << 16) | floor);
+            GameView.AddTouch(g, 3, x-30 * scale / 100, y, 30 * scale / 100, 14 * scale / 100, (23 << 16) | floor);
         }
         
         private void DrawBuildModeButtons(Graphics g) {

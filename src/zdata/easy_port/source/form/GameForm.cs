@@ -392,7 +392,7 @@ public partial class GameForm : MyFormBase
                         if (neighborChip == null || (!neighborChip.GetModel(building: false).Check(32) && neighborChip.GetModelType(building: false) != 7))
                         {
                             int num32 = 0;
-                            if (!neighborChip2.GetModel(building: false).Check(32))
+                            if (neighborChip2 == null || !neighborChip2.GetModel(building: false).Check(32))
                             {
                                 num32 = 4;
                             }
@@ -415,7 +415,7 @@ public partial class GameForm : MyFormBase
                                 num34 = mapChip3.GetParent().depth_;
                             }
                             int num35 = 2;
-                            if (!neighborChip4.GetModel(building: false).Check(32))
+                            if (neighborChip4 == null || !neighborChip4.GetModel(building: false).Check(32))
                             {
                                 num35 = 6;
                             }

@@ -12,7 +12,7 @@ using ext.util;
 namespace main {
 /// <summary>
 /// AppData の中核: フィールド・セーブ番号・表・インスタンス・新規ゲーム・サウンド。
-/// 他の部品(AppData.cs 他 5 つ)が使い、どこにも宣言されていないものをここにまとめる。
+/// 他の部品(AppData.EventsAndClock.cs 他 5 つ)が使い、どこにも宣言されていないものをここにまとめる。
 /// </summary>
 public partial class AppData {
 

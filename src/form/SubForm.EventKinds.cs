@@ -45,7 +45,7 @@ namespace form
                          x + 228 / 2, y + 8, 2);
 
             const int n = 25;
-            int sy = y + TYPE_RESEARCH;
+            int sy = y + 28;
             int sz = ((Vector<object>)ary1_).Size();
             for (int i = 0; i < sz; ++i)
             {
@@ -59,10 +59,10 @@ namespace form
                 g.SetColor(AppData.ColorBlue);
                 g.DrawString(name, tx, ty);
                 g.SetColor(AppData.ColorBlack);
-                g.DrawString(plus, tx + TYPE_ITEM_BUY_NUM_SELECT, ty, 4);
-                g.DrawString(old,  tx + TYPE_ITEM_BUY_NUM_SELECT, ty);
+                g.DrawString(plus, tx + 66, ty, 4);
+                g.DrawString(old,  tx + 66, ty);
                 g.SetColor(AppData.ColorYellow);
-                g.DrawStringBold(now, tx + DLGID_RENEW, ty, AppData.ColorBlack, 2);
+                g.DrawStringBold(now, tx + 89, ty, AppData.ColorBlack, 2);
             }
 
             g.PopFont();
@@ -75,7 +75,7 @@ namespace form
             else
             {
                 apdat_.resCom_.DrawSeb(g, 
-                    x + DialogBoxWidth, y + TYPE_FACILITY_LIST, TYPE_ITEM_BOX);
+                    x + 206, y + 68, 47);
                 GameView.AddTouch(2);
             }
         }
@@ -110,22 +110,22 @@ namespace form
         //---------------------------------------------------------------------
         private void DrawEventRankingAchievement(Graphics g, int x, int y)
         {
-            apdat_.DrawHuman(g, x + DLGID_INVEST_UNLOCK, y + BUILD_BUTTON_WIDTH, 1, loopCounter_, 8);
-            apdat_.DrawHuman(g, x + 138, y + BUILD_BUTTON_WIDTH, 2, loopCounter_, 8);
+            apdat_.DrawHuman(g, x + 83, y + 104, 1, loopCounter_, 8);
+            apdat_.DrawHuman(g, x + 138, y + 104, 2, loopCounter_, 8);
             apdat_.DrawHuman(g, x + 69, y + 107, 1, loopCounter_, 8);
             apdat_.DrawHuman(g, x + 161, y + 107, 2, loopCounter_, 8);
 
-            resEvent_.DrawSeb(g, x + TYPE_MAP_LOAD, y + EventBgHeight, 0, 0);
-            resEvent_.DrawSeb(g, x + EventBgWidth - TYPE_MAP_LOAD, y + EventBgHeight, 0, 1);
+            resEvent_.DrawSeb(g, x + 50, y + EventBgHeight, 0, 0);
+            resEvent_.DrawSeb(g, x + EventBgWidth - 50, y + EventBgHeight, 0, 1);
 
             if (mapData_ != null)
             {
                 apdat_.resCom2_.DrawSebImg(
-                    g, x + 85, y + 12, TYPE_ENTRANCE_LOAD, mapData_.imgId_, 0, -1);
+                    g, x + 85, y + 12, 64, mapData_.imgId_, 0, -1);
 
                 apdat_.resCom_.DrawSeb(g, x + 85 + 17, y + 12 + 3, 65);
 
-                g.SetColor(DLGID_RENEW_PAY, 172, 216);
+                g.SetColor(84, 172, 216);
                 g.DrawLine(x + 85, y + 12, x + 85, y + 12 + 84, 1.0f);
 
                 const int h = 19;
@@ -158,7 +158,7 @@ namespace form
         //---------------------------------------------------------------------
         private bool UpdateEventNewBuilding()
         {
-            int seb = TYPE_ITEM_BOX;
+            int seb = 47;
             apdat_.resCom_.seb[seb].Frame();
 
             int num = 1;
@@ -193,26 +193,26 @@ namespace form
         {
             resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 
-            int sz = SHOP_SELECT_MENU_SIZE;
+            int sz = 100;
             if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1)
             {
-                sz = TYPE_MAP_LOAD;
+                sz = 50;
             }
 
-            g.ClipRect(x + 115 - TYPE_MAIL, y + 9 + 3, 64, 64, true);
+            g.ClipRect(x + 115 - 32, y + 9 + 3, 64, 64, true);
             DrawScaledChipModel(g, chipModel_, 
-                x + 115 - 30 * sz / SHOP_SELECT_MENU_SIZE, 
-                y + 9 + 3 + TYPE_ENTRANCE_LOAD - TYPE_RESEARCH_MENU * sz / SHOP_SELECT_MENU_SIZE, sz);
+                x + 115 - 30 * sz / 100, 
+                y + 9 + 3 + 64 - 29 * sz / 100, sz);
             g.PopClip();
 
             string word = array1_[1] == 0 ? "新発見" : "追加!";
             apdat_.DrawFukidashi(g, word, AppData.ColorBlack, 
-                x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE,
+                x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49,
                 34,
                 true, 0);
 
-            apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-            apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+            apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+            apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
         }
 
         //---------------------------------------------------------------------
@@ -232,7 +232,7 @@ namespace form
         //---------------------------------------------------------------------
         private bool UpdateEventNewTrain()
         {
-            int seb = TYPE_ITEM_BOX;
+            int seb = 47;
             apdat_.resCom_.seb[seb].Frame();
 
             int num = 1;
@@ -266,17 +266,17 @@ namespace form
         private void DrawEventNewTrain(Graphics g, int x, int y)
         {
             resEvent_.DrawSeb(g, x + 115, y + 9, 4);
-            apdat_.DrawCar(g, x + 9 + TYPE_HIGHSCORE + 72, y + 3 + TYPE_PAY_COST - 4 + 6, 
-                    carModel_.seb_, 2, carModel_, TYPE_MAP_LOAD);
+            apdat_.DrawCar(g, x + 9 + 49 + 72, y + 3 + 62 - 4 + 6, 
+                    carModel_.seb_, 2, carModel_, 50);
 
             string word = array1_[1] == 0 ? "新発見" : "追加!";
             apdat_.DrawFukidashi(g, word, AppData.ColorBlack, 
-                x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE,
+                x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49,
                 34,
                 true, 0);
 
-            apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-            apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+            apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+            apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
         }
 
         //---------------------------------------------------------------------
@@ -286,7 +286,7 @@ namespace form
         //---------------------------------------------------------------------
         private bool UpdateEventGet()
         {
-            int seb = TYPE_ITEM_BOX;
+            int seb = 47;
             apdat_.resCom_.seb[seb].Frame();
 
             int num = 1;
@@ -306,34 +306,34 @@ namespace form
                     {
                         int type = array1_[0];
                         int value= array1_[1];
-                        int num2 = array1_[2];
+                        int amount = array1_[2];
 
                         if (type == 0)
                         {
-                            apdat_.AddMoney(num2, false);
+                            apdat_.AddMoney(amount, false);
                         }
                         else if (type == 1)
                         {
-                            apdat_.AddCoin(num2);
+                            apdat_.AddCoin(amount);
                         }
                         else if (type == 2)
                         {
-                            apdat_.AddPoint(num2, false);
+                            apdat_.AddPoint(amount, false);
                         }
                         else if (type == 3)
                         {
                             CarModel model = apdat_.carModels_[value];
-                            model.AddStock(num2);
+                            model.AddStock(amount);
                         }
                         else if (type == 4)
                         {
                             ChipModel model = apdat_.chipModels_[value];
-                            model.AddBuildStock(num2);
+                            model.AddBuildStock(amount);
                         }
                         else if (type == 5)
                         {
                             ItemData model = apdat_.itemData_[value];
-                            model.AddStock(num2);
+                            model.AddStock(amount);
                         }
 
 
@@ -364,8 +364,8 @@ namespace form
 
             DrawGetObj(g, type, value, x + 115, y + 9);
            
-            apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-            apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+            apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+            apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 
             if (bool1_)
             {
@@ -383,20 +383,20 @@ namespace form
         {
             if (type == 0)
             {
-                apdat_.resCom_.DrawSebAnchor(g, x, y + TYPE_TRAIN_DEVELOP_CONFIRM, 34, 34);
+                apdat_.resCom_.DrawSebAnchor(g, x, y + 35, 34, 34);
             }
             else if (type == 1)
             {
-                apdat_.resCom_.DrawSebAnchor(g, x, y + TYPE_TRAIN_DEVELOP_CONFIRM, TYPE_PLATFORM_SELECT, 34);
+                apdat_.resCom_.DrawSebAnchor(g, x, y + 35, 55, 34);
             }
             else if (type == 2)
             {
-                apdat_.resCom_.DrawSebAnchor(g, x, y + TYPE_TRAIN_DEVELOP_CONFIRM, TYPE_MAP_LOAD, 34);
+                apdat_.resCom_.DrawSebAnchor(g, x, y + 35, 50, 34);
             }
             else if (type == 3)
             {
                 CarModel model = apdat_.carModels_[value];
-                apdat_.DrawCar(g, x + 15, y + 9 + 48, model.seb_, 2, model, TYPE_MAP_LOAD);
+                apdat_.DrawCar(g, x + 15, y + 9 + 48, model.seb_, 2, model, 50);
             }
             else if (type == 4)
             {
@@ -406,7 +406,7 @@ namespace form
             else if (type == 5)
             {
                 ItemData model = apdat_.itemData_[value];
-                DrawItemIcon(g, model, x - 16, y + TYPE_TRAIN_DEVELOP_CONFIRM - 16, 
+                DrawItemIcon(g, model, x - 16, y + 35 - 16, 
                         false, false, false, false);
             }
         }
@@ -418,7 +418,7 @@ namespace form
         //---------------------------------------------------------------------
         private void DrawChipModel(Graphics g, int x, int y, ChipModel model)
         {
-            DrawChipModel(g, x, y, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, y + 3, model);
+            DrawChipModel(g, x, y, 64, 64, y + 3, model);
         }
 
         //---------------------------------------------------------------------
@@ -429,16 +429,16 @@ namespace form
         private void DrawChipModel(Graphics g, 
                int x, int y, int w, int h, int clipY, ChipModel model)
         {
-            int sz = SHOP_SELECT_MENU_SIZE;
+            int sz = 100;
             if (model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
             {
-                sz = TYPE_MAP_LOAD;
+                sz = 50;
             }
 
             g.ClipRect(x - w / 2, clipY, w, h, true);
             DrawScaledChipModel(g, model, 
-                x - 30 * sz / SHOP_SELECT_MENU_SIZE, 
-                y + 3 + h - TYPE_RESEARCH_MENU * sz / SHOP_SELECT_MENU_SIZE, sz);
+                x - 30 * sz / 100, 
+                y + 3 + h - 29 * sz / 100, sz);
             g.PopClip();
         }
 
@@ -462,14 +462,14 @@ namespace form
             resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 
             apdat_.DrawHuman(g, 
-                    x + 115 + 25, y + 9 + TYPE_PAY_COST, 2, loopCounter_, chara_, 200, -1);
+                    x + 115 + 25, y + 9 + 62, 2, loopCounter_, chara_, 200, -1);
 
             apdat_.DrawFukidashi(g, "雇ってね", AppData.ColorBlack, 
-                x + 115 - TYPE_MAP_LEVEL_UP, y - 1 + loopCounter_ / 10 % 2, DLGID_HIGHSPEED_MODE_RENTAL, 20, TYPE_ITEM_BOX,
+                x + 115 - 42, y - 1 + loopCounter_ / 10 % 2, 81, 20, 47,
                 34, false, 0);
 
-            apdat_.DrawChara(g, x + TYPE_RECRUIT_SELECT, y + 112, TYPE_YEARLY_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + 185, y + 112, 44, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 45, y + 112, 43, loopCounter_, 28, 100);
+            apdat_.DrawChara(g, x + 185, y + 112, 44, loopCounter_, 34, 100);
         }
 
         //---------------------------------------------------------------------
@@ -501,15 +501,15 @@ namespace form
 
             for (int i = 0; i < num; ++i)
             {
-                if (frame_ > TYPE_RECRUIT_SELECT && levelup.GetCurFrame() < levelup.GetMaxFrame() - 1)
+                if (frame_ > 45 && levelup.GetCurFrame() < levelup.GetMaxFrame() - 1)
                 {
                     levelup.Frame();
                 }
 
                 frame_++;
-                if (frame_ >= DialogBoxHeight)
+                if (frame_ >= 74)
                 {
-                    frame_ = DialogBoxHeight;
+                    frame_ = 74;
                     return Pop();
                 }
             }
@@ -541,29 +541,29 @@ namespace form
         //---------------------------------------------------------------------
         private void DrawEventUseItem(Graphics g, int x, int y)
         {
-            apdat_.DrawChara(g, x + TYPE_ITEM_USE_NUM_SELECT, y + 112, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 67, y + 112, 38, loopCounter_, 28, 100);
 
-            apdat_.DrawChara(g, x + 85, y + 112, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + 144, y + 112, TYPE_CAMERA_MOVE, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 85, y + 112, 38, loopCounter_, 34, 100);
+            apdat_.DrawChara(g, x + 144, y + 112, 39, loopCounter_, 37, 100);
 
-            apdat_.DrawChara(g, x + 163, y + 112, TYPE_CAMERA_MOVE, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 163, y + 112, 39, loopCounter_, 38, 100);
             
-            int staOfY = Graph.Easing(0, -24, 20, frame_ - 15, SHOP_SELECT_MENU_SIZE);
+            int staOfY = Graph.Easing(0, -24, 20, frame_ - 15, 100);
             if (frame_ < 30 ||
-                frame_ < TYPE_RECRUIT_SELECT && frame_ % 2 == 0)
+                frame_ < 45 && frame_ % 2 == 0)
             {
                 DrawItemIcon(g, item_, 
-                        x + SHOP_SELECT_MENU_SIZE + 1, y + TYPE_BACKGROUND_LOAD + staOfY, 
+                        x + 100 + 1, y + 63 + staOfY, 
                         false, false, false, false);
             }
-            if (frame_ >= TYPE_RECRUIT_SELECT)
+            if (frame_ >= 45)
             {
                 int seb = 123;
                 apdat_.resCom_.DrawSeb(g, x + 115, 
-                                       y + TYPE_BACKGROUND_LOAD + staOfY, seb);
+                                       y + 63 + staOfY, seb);
             }
 
-            int alpha = Graph.Easing(0, 255, 20, frame_ - TYPE_PLATFORM_SELECT, SHOP_SELECT_MENU_SIZE);
+            int alpha = Graph.Easing(0, 255, 20, frame_ - 55, 100);
             Lib.FillAlpha(g, AppData.ColorWhite, x, y, EventBgWidth, 131, alpha);
         }
 
@@ -612,30 +612,30 @@ namespace form
                 {
                     text_ = "こんにちは";
                 }
-                else if (frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ <= 40)
+                else if (frame_ >= 35 && frame_ <= 40)
                 {
                     value4_ = 0;
                 }
                 else if (frame_ == 40)
                 {
                     text_ = string.Empty;
-                    value3_ = TYPE_CAMERA_MOVE;
+                    value3_ = 39;
                 }
-                else if (frame_ == TYPE_RECRUIT_SELECT)
+                else if (frame_ == 45)
                 {
                     value3_ = 127;
                 }
-                else if (frame_ == TYPE_MAP_LOAD)
+                else if (frame_ == 50)
                 {
-                    value3_ = TYPE_TARGET_CUSTOMER_SELECT;
+                    value3_ = 38;
                 }
-                else if (frame_ == TYPE_LOBI)
+                else if (frame_ == 60)
                 {
                     text_ = "移住します!";
                 }
                 else if (frame_ == 80)
                 {
-                    value3_ = TYPE_YEARLY_REPORT;
+                    value3_ = 43;
                 }
 
                 if (canvas_.CheckKeyPulse(1048576))
@@ -654,17 +654,17 @@ namespace form
         //---------------------------------------------------------------------
         private void DrawEventMove(Graphics g, int x, int y)
         {
-            apdat_.DrawChara(g, x + TYPE_TRAIN_SET_APPLY, y + DLGID_HIGHSPEED_MODE_RENTAL, value3_, value4_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + 72, y + DLGID_HIGHSPEED_MODE_RENTAL, value3_, value4_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + DLGID_LAYOFF, y + DLGID_HIGHSPEED_MODE_RENTAL, value3_, value4_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 52, y + 81, value3_, value4_, 28, 100);
+            apdat_.DrawChara(g, x + 72, y + 81, value3_, value4_, 38, 100);
+            apdat_.DrawChara(g, x + 85, y + 81, value3_, value4_, 37, 100);
 
-            apdat_.DrawHuman(g, x + value1_, y + DLGID_HIGHSPEED_MODE_RENTAL, value2_, 
-                             loopCounter_, chara_, SHOP_SELECT_MENU_SIZE, -1);
+            apdat_.DrawHuman(g, x + value1_, y + 81, value2_, 
+                             loopCounter_, chara_, 100, -1);
 
             if (text_.Length > 0)
             {
                 DrawFukidashi(g, text_, x + value1_, 
-                              y + TYPE_TOWN_DEVELOP_COMPLETE + loopCounter_ / 10 % 2, AppData.ColorBlue);
+                              y + 61 + loopCounter_ / 10 % 2, AppData.ColorBlue);
             }
         }
 
@@ -695,7 +695,7 @@ namespace form
             else
             {
                 apdat_.resCom_.DrawSeb(g, 
-                    x + DialogBoxWidth, y + TYPE_FACILITY_LIST, TYPE_ITEM_BOX);
+                    x + 206, y + 68, 47);
                 GameView.AddTouch(2);
             }
         }
@@ -713,14 +713,14 @@ namespace form
             int tx = y;
             int x2 = x + 65;
             int x3 = w[WNDRET_BOX_RIGHT] - 15;
-            int targnetWidth = TYPE_TOWN_DEVELOP;
+            int targnetWidth = 36;
             if (i == 10 || i == 11)
             {
-                targnetWidth = TYPE_SHOP_SELECT;
+                targnetWidth = 54;
             }
             else if (i == 13)
             {
-                targnetWidth = TYPE_ITEM_EQUIP;
+                targnetWidth = 48;
             }
 
             if (select_ == i)
@@ -753,7 +753,7 @@ namespace form
             if (i == 10 || i == 11)
             {
                 g.SetColor(AppData.ColorBlack);
-                g.DrawString((long)confValue, x2 - 12, tx, 4);
+                g.DrawString(confValue, x2 - 12, tx, 4);
                 GameView.AddTouch(g, 23, 
                     tx2, tx - 6, x2 + 20 - tx2, 22, 131072 | i, 
                     TouchOption.Create().ExtendValues(65552));
@@ -762,11 +762,11 @@ namespace form
                     TouchOption.Create().ExtendValues(65554));
                 
                 GameView.AddTouch(g, 21, 
-                    x2 + 25, tx - 6, x3 - x2 - TYPE_MAP_LOAD, 22,
+                    x2 + 25, tx - 6, x3 - x2 - 50, 22,
                     CONFIG_VALUES[i],
                     TouchOption.Drag(
                         g.GetOriginX() + x2 + 25, g.GetOriginY(), 
-                        x3 - x2 - TYPE_MAP_LOAD, 0, 
+                        x3 - x2 - 50, 0, 
                         6, 0).Flag(0x04).ExtendValues(131072 | i));
             }
             else
@@ -798,7 +798,7 @@ namespace form
 
                     if (isSelected)
                     {
-                        int targetWidth = TYPE_ITEM_EQUIP;
+                        int targetWidth = 48;
                         if (CONFIG_VALUE_NAMES[i].Length == 3)
                         {
                             targetWidth = 24;
@@ -886,7 +886,7 @@ namespace form
             
             for (int i = 0; i < 4; ++i)
             {
-                int x = dx + i * TYPE_RECRUIT_SELECT;
+                int x = dx + i * 45;
                 int y = dy;
                 bool isSelect = i == select_;
 
@@ -936,14 +936,14 @@ namespace form
 
             apdat_.resCom_.DrawSeb(g, x, y, 18);
             g.ClipRect(x + 2, y + 2, 98, 44, true);
-            int sz = TYPE_MAP_LOAD;
+            int sz = 50;
             if (model.sizeWidth_ == 1 && model.sizeHeight_ == 1)
             {
-                sz = SHOP_SELECT_MENU_SIZE;
+                sz = 100;
             }
             DrawScaledChipModel(g, model, 
-                x + TYPE_TRADER_SELECT - 30 * sz / SHOP_SELECT_MENU_SIZE, 
-                y + 57 - TYPE_RESEARCH_MENU * sz / SHOP_SELECT_MENU_SIZE - 3, sz);
+                x + 51 - 30 * sz / 100, 
+                y + 57 - 29 * sz / 100 - 3, sz);
             g.PopClip();
   
             if (model.new_)
@@ -954,7 +954,7 @@ namespace form
             if (!model.IsInifinity())
             {
                 apdat_.DrawNumImage(g, "×" + model.GetBuildStock(), 78,
-                              x + SHOP_SELECT_MENU_SIZE, y + 3, 4, false, SHOP_SELECT_MENU_SIZE);
+                              x + 100, y + 3, 4, false, 100);
 
                 // 所持数制限
                 if (model.IsStockLimit())
@@ -971,18 +971,18 @@ namespace form
                 g.SetColor(AppData.ColorWhite);
                 if (model.addNumLevelInterval_ > 0)
                 {
-                    g.DrawStringBold(LT("ﾀｳﾝLv<0>ずつで1個", (long)model.addNumLevelInterval_), 
-                         x + 3, y + 4, Color(DLGID_24H_AD, DLGID_24H_AD, DLGID_24H_AD, 255));
+                    g.DrawStringBold(LT("ﾀｳﾝLv<0>ずつで1個", model.addNumLevelInterval_), 
+                         x + 3, y + 4, Color(87, 87, 87, 255));
                 }
 
                 if (model.attribute_ != 0)
                 {
-                    DrawAttributeIcon(g, model.attribute_, x + 1, y + TYPE_MAIL_BOX);
+                    DrawAttributeIcon(g, model.attribute_, x + 1, y + 31);
 
                     string attributeStr = AppData.AttributeStrs[model.attribute_];
                     g.DrawStringBold(LT("<0>施設" , attributeStr), 
                          x + 15 + 3, y + 34, 
-                         Color(DLGID_24H_AD, DLGID_24H_AD, DLGID_24H_AD, 255));
+                         Color(87, 87, 87, 255));
                 }
 
                 g.PopFont();
@@ -993,27 +993,27 @@ namespace form
                         11, 786432 | index))
             {
                 g.SetColor(AppData.ColorWhite);
-                g.DrawStringBold(model.name_, x + TYPE_TRADER_SELECT, y + TYPE_MAIL, 
+                g.DrawStringBold(model.name_, x + 51, y + 32, 
                     AppData.ColorBlack, 2);
             }
 
             // 概算価格
             int price = model.GetPrice();
-            string priceStr = YEN("万", (long)price);
+            string priceStr = YEN("万", price);
             int priceSeb = GetPriceSeb(price, 1);
 
             int w = 15 + 4
-                + apdat_.GetNumImageWidth(priceStr, priceSeb, SHOP_SELECT_MENU_SIZE);
+                + apdat_.GetNumImageWidth(priceStr, priceSeb, 100);
 
-            apdat_.resCom_.DrawSeb(g, x + TYPE_TRADER_SELECT - w / 2, y + TYPE_RECRUIT_SELECT, 34);
+            apdat_.resCom_.DrawSeb(g, x + 51 - w / 2, y + 45, 34);
             apdat_.DrawNumImage(g, priceStr, priceSeb, 
-                        x + TYPE_TRADER_SELECT + w / 2 , y + TYPE_ITEM_BOX, 4, false, SHOP_SELECT_MENU_SIZE);
+                        x + 51 + w / 2 , y + 47, 4, false, 100);
 
             // 暗転（所持金が足りてない時）
             if (!apdat_.CheckMoney(price) ||
                 !model.IsInifinity() && model.GetBuildStock() <= 0)
             {
-                Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, 57, TYPE_ENTRANCE_LOAD);
+                Lib.FillAlpha(g, Lib.BLACK, x, y, BUILD_BUTTON_WIDTH, 57, 64);
             }
         }
 
@@ -1037,20 +1037,20 @@ namespace form
             DrawItemIcon(g, item, x + 1, y + 1, true, false, true, true);
 
             g.PushFont(Jp() ? 10 : 9);
-            g.SetColor(TYPE_ITEM_BUY_NUM_SELECT, TYPE_ITEM_BUY_NUM_SELECT, TYPE_ITEM_BUY_NUM_SELECT);
+            g.SetColor(66, 66, 66);
             g.DrawString(item.name_, 
-                         x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 4);
+                         x + 35, y + 4);
             g.PopFont();
 
-            apdat_.resCom2_.DrawSeb(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 18, SHOP_SELECT_MENU_SIZE, item.dayOfWeek_);
+            apdat_.resCom2_.DrawSeb(g, x + 35, y + 18, 100, item.dayOfWeek_);
 
             int seb = apdat_.CheckPoint(item.GetPrice()) ? 26 : 112;
             int berryWidth = apdat_.DrawNumImage(g, 
                       Comma(item.GetPrice()), seb, 
-                              x + BUILD_BUTTON_WIDTH, y + 21, 4, false, SHOP_SELECT_MENU_SIZE);
+                              x + 104, y + 21, 4, false, 100);
 
             apdat_.resCom_.DrawSebAnchor(g, 
-                x + BUILD_BUTTON_WIDTH - berryWidth - 3, y + 18, TYPE_MAP_LOAD, 4);
+                x + 104 - berryWidth - 3, y + 18, 50, 4);
         }
 
     }  // SubForm

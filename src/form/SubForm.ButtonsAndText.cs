@@ -57,17 +57,17 @@ namespace form {
 			int mx = x + 1;
 			int my = y + 1;
 			g.ClipRect(mx, my, 45, 42, true);
-			g.DrawImage(apdat_.resCom2_.img[mapData.imgId_], mx, my, 1, 25, TYPE_RECRUIT_SELECT, TYPE_MAP_LEVEL_UP);
+			g.DrawImage(apdat_.resCom2_.img[mapData.imgId_], mx, my, 1, 25, 45, 42);
 			g.PopClip();
 			g.PushFont(10);
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(mapData.name_, x + TYPE_TRADER_SELECT, y + 10);
+			g.DrawString(mapData.name_, x + 51, y + 10);
 			g.DrawString(apdat_.GetStationName(mapIndex), x + 139, y + 10);
 			if (apdat_.SaveDataExists(mapIndex)) {
-				int w = apdat_.DrawNumImage(g, YEN("万", apdat_.GetMapLastProfits(mapIndex)), 26, x + 193, y + TYPE_RESEARCH, 4, false, 100);
-				apdat_.resCom_.DrawSebAnchor(g, x + 193 - w - 2, y + TYPE_ROUTE_SELECT, 34, 4);
+				int w = apdat_.DrawNumImage(g, YEN("万", apdat_.GetMapLastProfits(mapIndex)), 26, x + 193, y + 28, 4, false, 100);
+				apdat_.resCom_.DrawSebAnchor(g, x + 193 - w - 2, y + 27, 34, 4);
 			} else {
-				g.DrawString("まだ開発していません…", x + TYPE_RECRUIT_SELECT + 76, y + TYPE_ROUTE_SELECT, 2);
+				g.DrawString("まだ開発していません…", x + 45 + 76, y + 27, 2);
 				Lib.FillAlpha(g, Lib.BLACK, x, y, 200, 44);
 			}
 			g.PopFont();
@@ -80,9 +80,9 @@ namespace form {
 			DrawCheckBox(g, x + 5, y + 12, index, array2_[index], empty);
 			g.PushFont(10);
 			if (seData.state_ == 1) {
-				g.SetColor(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+				g.SetColor(97, 97, 97);
 				g.DrawString(LT("<0>月", seData.month_ + 1), x + (Jp() ? 65 : 80), y + 5, 4);
-				g.SetColor(empty ? Color(184, 184, 184, 255) : Color(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, 255));
+				g.SetColor(empty ? Color(184, 184, 184, 255) : Color(97, 97, 97, 255));
 				g.DrawString(seData.name_, x + (Jp() ? 69 : 84), y + 5);
 				if (empty) {
 					g.SetRenderMode(0, 128);
@@ -96,14 +96,14 @@ namespace form {
 					apdat_.resCom_.DrawSebAnchor(g, x + 206 - w - 2 - 9, y + 23 - 7 + (loopCounter_ / 10) % 2, 138, 2);
 				}
 			} else {
-				g.SetColor(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+				g.SetColor(97, 97, 97);
 				g.DrawString("？？？？", x + 122, y + 19, 34);
 			}
 			g.PopFont();
 			surface.GameView.AddTouch(g, 11, x, y, 212, 38, 131072 | index, TouchOption.Create().Margin(0, 0, 0, 0));
 		}
 		private void DrawCheckBox(Graphics g, int x, int y, int index, int frame, bool isChecked) {
-			Lib.FillBox(g, x, y, 38, 14, new int[]{Color(151, 152, 183, 255), Color(DLGID_RENEW_PAY, DLGID_RENEW_PAY, 113, 255)});
+			Lib.FillBox(g, x, y, 38, 14, new int[]{Color(151, 152, 183, 255), Color(84, 84, 113, 255)});
 			int xOffset;
 			int alpha;
 			if (isChecked) {
@@ -114,7 +114,7 @@ namespace form {
 				alpha = Graph.Easing(255, 128, 5, frame, 80);
 			}
 			g.SetRenderMode(0, alpha);
-			apdat_.resGame2_.DrawSeb(g, (float)(x + xOffset), (float)(y - 5), 13, 0);
+			apdat_.resGame2_.DrawSeb(g, x + xOffset, y - 5, 13, 0);
 			g.SetRenderMode();
 		}
 
@@ -201,13 +201,13 @@ namespace form {
 			g.PopClip();
 			g.SetColor(AppData.ColorBlack);
 			Integer floorIndex = facility.mapchip_.floor_;
-			apdat_.resGame_.DrawSeb(g, (float)(x + 1), (float)(y + 24), 11, apdat_.map_.GetFloorLabelFrame(floorIndex));
-			g.DrawString(LT("#<0>", (long)facility.GetBuildNo()), x + 78, y + 6, 4);
+			apdat_.resGame_.DrawSeb(g, x + 1, y + 24, 11, apdat_.map_.GetFloorLabelFrame(floorIndex));
+			g.DrawString(LT("#<0>", facility.GetBuildNo()), x + 78, y + 6, 4);
 			g.DrawString(chipModel.name_, x + 85, y + 6);
 			if (mode_ == 0) {
 				g.PushFont(10);
 				g.SetColor(AppData.ColorLightGray);
-				g.DrawString("利用", x + TYPE_RANKING_BONUS, y + 25);
+				g.DrawString("利用", x + 56, y + 25);
 				g.DrawString(LT("<0>人", facility.GetVisitorCount()), x + 83, y + 25);
 				g.PopFont();
 				DrawFacilityEquipmentSlots(g, facility, chipModel, x + 115, y + 25);
@@ -225,9 +225,9 @@ namespace form {
 
 		private static void DrawButtonBase(Graphics g, int x, int y, int w) {
 			AppData appData = AppData.GetInstance();
-			appData.resCom_.DrawSeb(g, (float)x, (float)y, TYPE_MAIL, 0);
-			appData.DrawSebScale(g, x + 2, y, appData.resCom_.seb[TYPE_MAIL], 1, w - 4, 24);
-			appData.resCom_.DrawSeb(g, (float)(x + 2 + w - 4), (float)y, TYPE_MAIL, 2);
+			appData.resCom_.DrawSeb(g, x, y, 32, 0);
+			appData.DrawSebScale(g, x + 2, y, appData.resCom_.seb[32], 1, w - 4, 24);
+			appData.resCom_.DrawSeb(g, x + 2 + w - 4, y, 32, 2);
 		}
 
 		public static void DrawButton(Graphics g, string str, int x, int y, int w, int touchId = 0, int touchValue = 0, TouchOption touchOption = null) {
@@ -236,9 +236,9 @@ namespace form {
 			int width = Lib.StringWidth(g, str);
 			System.Text.RegularExpressions.Match series = Regex.Match(str, "<[^>]*>");
 			if (series.Success) {
-				string str2 = series.Value;
-				str = str.Replace(str2, string.Empty);
-				g.DrawString(str2, x + w/2 - width/2, y + 12, 32);
+				string tag = series.Value;
+				str = str.Replace(tag, string.Empty);
+				g.DrawString(tag, x + w/2 - width/2, y + 12, 32);
 			}
 			g.DrawStringBold(str, x + w/2 + width/2, y + 12, Lib.GetColorOfRGB(215, 215, 215), 36);
 			if (touchId != 0) {
@@ -250,9 +250,9 @@ namespace form {
 			Integer[] sprite = apdat_.resCom_.seb[seb].GetSprite(0, 0);
 			Integer w = sprite[4];
 			Integer h = sprite[5];
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, seb);
+			apdat_.resCom_.DrawSeb(g, x, y, seb);
 			g.SetColor(50, 50, 50);
-			TextLayout.Draw(g, str, (float)x, (float)(y + 4), (float)w, (float)(h - 8), color, 2, 34);
+			TextLayout.Draw(g, str, x, y + 4, w, h - 8, color, 2, 34);
 			if (touchId != 0) {
 				surface.GameView.AddTouch(g, touchId, x, y, w, 24, touchValue, touchOption);
 			}
@@ -268,10 +268,10 @@ namespace form {
 		}
 
 		private void DrawCoinButton(Graphics g, string str, int coinNum, int x, int y, int touchId = 0, int touchValue = 0) {
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, TYPE_MAIL, 0);
-			apdat_.DrawSebScale(g, x + 2, y, apdat_.resCom_.seb[TYPE_MAIL], 1, 90, 24);
-			apdat_.resCom_.DrawSeb(g, (float)(x + 2 + 94 - 4), (float)y, TYPE_MAIL, 2);
-			apdat_.resCom_.DrawSeb(g, (float)(x + 5), (float)(y + 4), TYPE_PLATFORM_SELECT);
+			apdat_.resCom_.DrawSeb(g, x, y, 32, 0);
+			apdat_.DrawSebScale(g, x + 2, y, apdat_.resCom_.seb[32], 1, 90, 24);
+			apdat_.resCom_.DrawSeb(g, x + 2 + 94 - 4, y, 32, 2);
+			apdat_.resCom_.DrawSeb(g, x + 5, y + 4, 55);
 			apdat_.DrawNumImage(g, coinNum, 26, x + 17, y + 12, 1, false, 100);
 			g.SetColor(50, 50, 50);
 			g.DrawStringBold(str, x + 60, y + 12, Lib.GetColorOfRGB(215, 215, 215), 34);
@@ -281,7 +281,7 @@ namespace form {
 		}
 
 		private void DrawCancelButton(Graphics g, int x, int y, int key = 22) {
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, 33);
+			apdat_.resCom_.DrawSeb(g, x, y, 33);
 			surface.GameView.AddTouch(g, 5, x, y, 22, 22, 65536 | key, TouchOption.Create().Margin(20, 20, 20, 20));
 		}
 
@@ -289,7 +289,7 @@ namespace form {
 			if (focus) {
 				g.SetRenderMode(0, 128);
 			}
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, 85);
+			apdat_.resCom_.DrawSeb(g, x, y, 85);
 			if (focus) {
 				g.SetRenderMode();
 			}
@@ -332,13 +332,13 @@ namespace form {
 			if (index < 0) {
 				return;
 			}
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, TYPE_RANKING_BONUS, index);
+			apdat_.resCom_.DrawSeb(g, x, y, 56, index);
 		}
 
 		private void DrawItemIcon(Graphics g, ItemData item, int x, int y, bool drawsStock = false, bool darkNoStock = true, bool darkNoMoney = false, bool newMark = true) {
-			g.DrawImage(apdat_.resCom2_.img[TYPE_RECRUIT_SELECT], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
+			g.DrawImage(apdat_.resCom2_.img[45], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
 			if (drawsStock) {
-				apdat_.DrawNumImage(g, "×" + item.GetStock(), DLGID_PURCHASE_HIGHSPEED_MODE, x + 31, y + 24, 4, false, 100);
+				apdat_.DrawNumImage(g, "×" + item.GetStock(), 99, x + 31, y + 24, 4, false, 100);
 			}
 			if (darkNoStock && item.GetStock() == 0 || darkNoMoney && !apdat_.CheckPoint(item.GetPrice())) {
 				Lib.FillAlpha(g, Lib.BLACK, x, y, 32, 32);
@@ -399,8 +399,8 @@ namespace form {
 
 		private void DrawArrowLR(Graphics g, int y, int w, int h, int touchAnchor, int leftKey = 16, int rightKey = 18, int touchFlag = 0) {
 			Integer screenW = AppData.WINDOW_SIZES[winType_][0];
-			apdat_.resCom_.DrawSeb(g, (float)(screenW/2 - w/2), (float)y, 40, loopCounter_, 0);
-			apdat_.resCom_.DrawSeb(g, (float)(screenW/2 + w/2), (float)y, 40, loopCounter_, 1);
+			apdat_.resCom_.DrawSeb(g, screenW/2 - w/2, y, 40, loopCounter_, 0);
+			apdat_.resCom_.DrawSeb(g, screenW/2 + w/2, y, 40, loopCounter_, 1);
 			if (BitUtil.Check(touchAnchor, 16)) {
 				surface.GameView.AddTouch(g, 6, 0, 0, 120, 27, 65536 | leftKey, TouchOption.Create(touchFlag).Margin(120, 120, 120, 20));
 				surface.GameView.AddTouch(g, 6, 120, 0, 120, 27, 65536 | rightKey, TouchOption.Create(touchFlag).Margin(120, 120, 120, 20));
@@ -411,8 +411,8 @@ namespace form {
 		}
 
 		private void DrawAffinityBox(Graphics g, int x, int y, int generation, int gender, int affinity) {
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, 71);
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)(y + 8), 74, generation * 2 + gender);
+			apdat_.resCom_.DrawSeb(g, x, y, 71);
+			apdat_.resCom_.DrawSeb(g, x, y + 8, 74, generation * 2 + gender);
 			int width = apdat_.DrawNumImage(g, affinity, 99, x + 20, y + 1, 4, true, 100);
 			apdat_.resCom_.DrawSebAnchor(g, x + 20 - width - 2, y + 1, 69, 4);
 		}

@@ -26,7 +26,7 @@ namespace form {
 				((java.util.Vector<object>) ary1_).Add(ext.util.Lib.RandomElement<data.MapTextData>(vector));
 			}
 			textLay_ = new kairo.unity.ui.TextLayout();
-			textLay_.SetSize(Jp() ? 220 : DialogBoxWidth, 29);
+			textLay_.SetSize(Jp() ? 220 : 206, 29);
 			textLay_.SetFontSize(10);
 			textLay_.SetAnchor(34);
 			textLay_.SetColor(main.AppData.ColorBlack);
@@ -38,26 +38,26 @@ namespace form {
 		private bool UpdateMapSelect()
 		{
 			if (dialog_ != null) {
-				SubForm subForm2 = dialog_;
+				SubForm dialog = dialog_;
 				dialog_ = null;
-				if (subForm2.result_ == 1) {
+				if (dialog.result_ == 1) {
 					return Pop();
 				}
 			}
 			apdat_.resCom_.seb[65].Frame();
 			textLay_.Frame();
 			
-			int num3 = apdat_.mapList_.Length;
-			int num4 = num3 - 3 + 1;
+			int mapsNum = apdat_.mapList_.Length;
+			int scrollNum = mapsNum - 3 + 1;
 			if (canvas_.CheckKeyRepeat(262144)) {
 				scrollValue_++;
 				select_++;
-				if (scrollValue_ >= num4) {
-					if (select_ >= num3) {
+				if (scrollValue_ >= scrollNum) {
+					if (select_ >= mapsNum) {
 						scrollValue_ = 0;
 						select_ = 0;
 					} else {
-						scrollValue_ = num4 - 1;
+						scrollValue_ = scrollNum - 1;
 					}
 				}
 			} else if (canvas_.CheckKeyRepeat(65536)) {
@@ -65,8 +65,8 @@ namespace form {
 				select_--;
 				if (scrollValue_ < 0 ) {
 					if (select_ < 0) {
-						scrollValue_ = num4 - 1;
-						select_ = num3 - 1;
+						scrollValue_ = scrollNum - 1;
+						select_ = mapsNum - 1;
 					} else {
 						scrollValue_ = 0;
 					}
@@ -87,7 +87,7 @@ namespace form {
 				}
 				if (map != null && map.dataId_ == mapData.id_) {
 					dialog_ = MakeDialog("同じマップを\n引き続きプレイしますか?", ButtonHaiIIe, 0, "確認");
-					return base.Push((kairo.unity.form.FormBase) dialog_);
+					return base.Push(dialog_);
 				}
 				int[] selectMenu;
 				if (apdat_.SaveDataExists(select_)) {
@@ -103,7 +103,7 @@ namespace form {
 						selectMenu = new int[] { 5, 4 };
 					}
 				}
-				return base.Push((kairo.unity.form.FormBase) CreateMapSelectMenu(mapData.id_, selectMenu, bool1_, bool2_));
+				return base.Push(CreateMapSelectMenu(mapData.id_, selectMenu, bool1_, bool2_));
 			} else if (canvas_.CheckKeyPulse(33554432)) {
 				apdat_.ShowStationNameInputPanel(select_);
 			} else if (apdat_.IsPushSoftLabel(3)) {
@@ -137,32 +137,32 @@ namespace form {
 			data.MapData mapData = apdat_.mapList_[select_];
 			g.SetColor(main.AppData.ColorBlack);
 			g.DrawString("駅名", x3 + 19, y3 + 4);
-			g.DrawString(apdat_.GetStationName(select_), x3 + CoinShopBoxWidth, (y3 + 4), 2);
-			apdat_.resCom_.DrawSeb(g, (float) (x3 + 174), (float) (y3 + 2), TYPE_TOWN_DEVELOP_COMPLETE);
+			g.DrawString(apdat_.GetStationName(select_), x3 + 112, (y3 + 4), 2);
+			apdat_.resCom_.DrawSeb(g, x3 + 174, y3 + 2, 61);
 			
-			surface.GameView.AddTouch(g, 5, x3 + 174, y3 + 2, TYPE_RESEARCH, 16, 65561, kairo.unity.surface.TouchOption.Create().Margin(20, 20, 10, 20));
+			surface.GameView.AddTouch(g, 5, x3 + 174, y3 + 2, 28, 16, 65561, kairo.unity.surface.TouchOption.Create().Margin(20, 20, 10, 20));
 			g.SetColor(main.AppData.ColorWhite);
-			g.DrawString(LF(", -15"), mapData.name_, x1 + 70, y1 + TYPE_RESEARCH_MENU, 2);
-			g.DrawString(LF(", -25"), "人口", x1 + 127, y1 + TYPE_RESEARCH_MENU);
-			g.DrawString(LF(", +5"), LT("<0>人", Comma(apdat_.GetSysGame(mapData.id_).ints[11])), x1 + 157, y1 + TYPE_RESEARCH_MENU);
+			g.DrawString(LF(", -15"), mapData.name_, x1 + 70, y1 + 29, 2);
+			g.DrawString(LF(", -25"), "人口", x1 + 127, y1 + 29);
+			g.DrawString(LF(", +5"), LT("<0>人", Comma(apdat_.GetSysGame(mapData.id_).ints[11])), x1 + 157, y1 + 29);
 			g.PushClip(x1 + 207, y1 + 25, 14, 22);
-			apdat_.DrawChara(g, (x1 + 213), (y1 + 52), TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, (73 + 27));
+			apdat_.DrawChara(g, (x1 + 213), (y1 + 52), 39, loopCounter_, 28, (73 + 27));
 			g.PopClip();
 			g.PushFont(10);
 			x1 = 2;
 			y1 = 78;
 			g.SetColor(57, 108, 135);
 			g.DrawLine(x1, y1 + 1, x1 + 232, y1 + 1, 1);
-			ext.util.Lib.FillGradationRectV(g, x1, y1 + 1, 232, TYPE_RANKING_BONUS, (Color(117, 162, 185, 255)), (Color(80, 149, 185, 255)), 3);
+			ext.util.Lib.FillGradationRectV(g, x1, y1 + 1, 232, 56, (Color(117, 162, 185, 255)), (Color(80, 149, 185, 255)), 3);
 			ext.util.Lib.FillBox(g, x1, y1 + 57, 232, 3, (Color(45, 169, 106, 255)));
-			ext.util.Lib.FillBox(g, x1, y1 + TYPE_LOBI, 232, 24, (Color(129, 90, 38, 255)));
+			ext.util.Lib.FillBox(g, x1, y1 + 60, 232, 24, (Color(129, 90, 38, 255)));
 			g.SetColor(57, 108, 135);
 			g.DrawLine(x1, y1 + 86 - 1, x1 + 232, y1 + 86 - 1, 1);
 			for (int i = 0; i < 3; i++) {
-				int num8 = x1 + 25 + i * TYPE_TOWN_DEVELOP_COMPLETE;
-				int num9 = y1;
+				int boxX = x1 + 25 + i * 61;
+				int boxY = y1;
 				int index = scrollValue_ + i;
-				DrawMapSelectBox(g, num8, num9, index);
+				DrawMapSelectBox(g, boxX, boxY, index);
 			}
 			DrawArrowLR(g, y1 + 43, 200, 86, 32, 16, 18, 0);
 			x1 = 5;
@@ -173,7 +173,7 @@ namespace form {
 			} else {
 				textData = (((java.util.Vector<object>) ary1_).ElementAt(select_) as data.MapTextData);
 			}
-			ext.util.Lib.FillBox(g, x1, y1, 226, TYPE_ITEM_EQUIP, new int[]{(Color(191, 235, 255, 255)), (Color(78, 147, 181, 255))});
+			ext.util.Lib.FillBox(g, x1, y1, 226, 48, new int[]{(Color(191, 235, 255, 255)), (Color(78, 147, 181, 255))});
 			int x4 = x1 + 3;
 			int y4 = y1 - 1;
 			
@@ -268,32 +268,32 @@ namespace form {
 				select_ = (select_ - 1 + selectMenuList_.Length) % selectMenuList_.Length;
 			} 
 			if (canvas_.CheckKeyPulse(1048576)) {
-				int num = selectMenuList_[select_];
-				if (num == 0) {
+				int menu = selectMenuList_[select_];
+				if (menu == 0) {
 					// このマップを開始する
 					apdat_.PopAllSubForms();
 					return base.Push(CreateMapLoad(value1_, bool1_, true, bool2_));
 				}
-				if (num == 1) {
+				if (menu == 1) {
 					// 続ける
 					apdat_.PopAllSubForms();
 					return base.Push(CreateMapLoad(value1_, bool1_, false, bool2_));
 				}
-				if (num == 2) {
+				if (menu == 2) {
 					// 最初から遊ぶ
 					dialog_ = MakeDialog(LT("<0>を最初から\nつくり直します", apdat_.GetStationName(value1_)), SubForm.ButtonHaiIIe, 0, "メッセージ");
 					dialog_.dialogId_ = DLGID_RENEW;
 					return base.Push(dialog_);
 				}
-				if (num == 3) {
+				if (menu == 3) {
 					// 最初から遊ぶ
 					dialog_ = MakeDialog(LT("<0>を最初から\nつくり直します", apdat_.GetStationName(value1_)), SubForm.ButtonHaiIIe, 0, "メッセージ");
 					dialog_.dialogId_ = DLGID_RENEW_PAY;
 					return base.Push(dialog_);
 				}
-				if (num == 4) {
+				if (menu == 4) {
 					apdat_.ShowStationNameInputPanel(value1_);
-				} else if (num == 5) {
+				} else if (menu == 5) {
 					apdat_.PopAllSubForms();
 					return base.Push(CreateMapLoad(value1_, bool1_, true, bool2_));
 				}
@@ -311,19 +311,19 @@ namespace form {
 			int x, y;
 			int selectMenuLen = selectMenuList_.Length;
 			int pad = selectMenuLen < 3 ? 14 : 0;
-			int num2 = 80 + pad;
-			int num3 = selectMenuLen * num2 - pad;
-			x = (winW_ - num3) / 2;
+			int step = 80 + pad;
+			int totalWidth = selectMenuLen * step - pad;
+			x = (winW_ - totalWidth) / 2;
 			y = 0;
 			for (int i = 0; i < selectMenuLen; i++) {
-				int x2 = x + i * num2;
+				int x2 = x + i * step;
 				int y2 = y;
-				int num7 = selectMenuList_[i];
-				apdat_.resCom2_.DrawSeb(g, x2, y2, TYPE_BACKGROUND_LOAD);
-				string text = MapSelectMenuStrs[num7];
-				if (num7 == 4 || num7 == 5) {
+				int menu = selectMenuList_[i];
+				apdat_.resCom2_.DrawSeb(g, x2, y2, 63);
+				string text = MapSelectMenuStrs[menu];
+				if (menu == 4 || menu == 5) {
 					text = LT(text, apdat_.GetStationName(value1_));
-				} else if (num7 == 3) {
+				} else if (menu == 3) {
 					if (kairo.common.cfg.Config.APPLI_TYPE == 2) {
 						text = LT(text, apdat_.GetMapRestartBillingPrice(value1_));
 					} else if (kairo.common.cfg.Config.APPLI_TYPE == 3) {
@@ -333,7 +333,7 @@ namespace form {
 					text = LT(text).Replace("<br>", "\n");
 				}
 				string[] strArray = kairo.unity.util.StringUtil.Split(text.Replace("<br>", "\n"), "\n");
-				int yy = TYPE_MAIL;
+				int yy = 32;
 				switch (strArray.Length) {
 				case 2:
 					yy = 24;
@@ -342,16 +342,16 @@ namespace form {
 					yy = 16;
 					break;
 				}
-				int num10 = (strArray.Length * 18) - 5;
+				int textHeight = (strArray.Length * 18) - 5;
 				g.SetColor(main.AppData.ColorWhite);
 				for (int j = 0; j < strArray.Length; j++) {
 					ext.util.Extensions.DrawStringBoldStartsWithPictgraph(g, strArray[j], x2 + 40, y2 + yy + (j * 0x12), (Color(0x7c, 0x74, 0x41, 0xff)), 2);
 				}
-				int[] numArray = MapSelectMenuCharas[num7];
+				int[] numArray = MapSelectMenuCharas[menu];
 				if (numArray[0] != -1) {
 					apdat_.DrawChara(g, (x2 + numArray[1]), (y2 + numArray[2]), 37 + numArray[3],
 						i == select_ ? loopCounter_ : 0,
-						numArray[0], SHOP_SELECT_MENU_SIZE);
+						numArray[0], 100);
 				}
 				if (i == select_) {
 					apdat_.resCom_.DrawSeb(g, x2 + 40, y2 + 9 + loopCounter_/10 % 2,
@@ -367,9 +367,9 @@ namespace form {
 		void InitTrainSetSelect()
 		{
 			array1_ = MakeTrainSetUpperUnderAffinities(game.TrainSetManager.GetInstance().trainSetSlots_);
-			int num = 30;
-			scrollList_ = new ext.util.ScrollList(1, 4, num, num, TYPE_LOBI, 1, 
-				131072, 0, true).SetElementSize(220, TYPE_LOBI)
+			int slotsNum = 30;
+			scrollList_ = new ext.util.ScrollList(1, 4, slotsNum, slotsNum, 60, 1, 
+				131072, 0, true).SetElementSize(220, 60)
 					.SetScrollBarOffset(2).SetListAreaHeightMax(199);
 			ScrollListElementRender = DrawTrainSetListBoxRender;
 			apdat_.ExecEvent(105);
@@ -409,14 +409,14 @@ namespace form {
 			}
 			if (apdat_.IsPushSoftLabel(3)) {
 				game.Map map = apdat_.maps_[0];
-				int num = 0;
+				int usedPlatformsNum = 0;
 				foreach (game.Platform platform in map.platforms_) {
 					if (platform.Route != -1) {
-						num++;
+						usedPlatformsNum++;
 					}
 				}
-				int num2 = game.TrainManager.GetInstance().CountRunningTrainSets();
-				if (num2 < num) {
+				int runningNum = game.TrainManager.GetInstance().CountRunningTrainSets();
+				if (runningNum < usedPlatformsNum) {
 					return base.Push(MakeDialog(1, "電車がないホームがあります。\n車輌を配置してください。", "了解", 0, "確認", null));
 				} else {
 					return Pop();
@@ -447,8 +447,8 @@ namespace form {
 			ary1_ = new java.util.Vector();
 			trainSet_ = tManager.GetTrainSet(value1_);
 			if (trainSet_ != null) {
-				data.CarModel[] array = trainSet_.ToArray();
-				foreach (data.CarModel model in array) {
+				data.CarModel[] models = trainSet_.ToArray();
+				foreach (data.CarModel model in models) {
 					((java.util.Vector<object>) ary1_).Add(model);
 				}
 			}
@@ -476,10 +476,10 @@ namespace form {
 			select_ = ((java.util.Vector<object>) ary1_).Size() - 1;
 			value3_ = main.AppData.ClampMin(select_ - 4 + 1, 0);
 			
-			int num = ((java.util.Vector<object>) ary2_).Size();
-			scrollList_ = new ext.util.ScrollList(4, 1, num, num, TYPE_TRADER_SELECT, 
-				0, 0xC0000, 1, true).SetOrientation(1).SetElementSize(TYPE_MAP_LOAD,
-					TYPE_TRADER_SELECT).SetScrollBarOffset(1)
+			int carModelsNum = ((java.util.Vector<object>) ary2_).Size();
+			scrollList_ = new ext.util.ScrollList(4, 1, carModelsNum, carModelsNum, 51, 
+				0, 0xC0000, 1, true).SetOrientation(1).SetElementSize(50,
+					51).SetScrollBarOffset(1)
 						.SetListAreaWidthMax(175).SetListAreaOffsetY(-14)
 							.SetListAreaHeightMax(65);
 			ScrollListElementRender = CarBoxListRender;
@@ -488,9 +488,9 @@ namespace form {
 		bool UpdateTrainSet()
 		{
 			apdat_.resCom_.seb[65].Frame();
-			int num = ((java.util.Vector<object>) ary1_).Size();
-			int num2 = num - 4 + 1;
-			bool flag = num > 4;
+			int carsNum = ((java.util.Vector<object>) ary1_).Size();
+			int scrollNum = carsNum - 4 + 1;
+			bool scrollable = carsNum > 4;
 			if (dialog_ != null) {
 				SubForm subForm = dialog_;
 				dialog_ = null;
@@ -507,39 +507,39 @@ namespace form {
 						if ((select_ == ((java.util.Vector<object>) ary1_).Size() - 1) && (((java.util.Vector<object>) ary1_).Size() < value2_)) {
 							((java.util.Vector<object>) ary1_).Add(apdat_.carModels_[data.CarModel.IdDummy]);
 							select_ = ((java.util.Vector<object>) ary1_).Size() - 1;
-							num = ((java.util.Vector<object>) ary1_).Size();
-							num2 = num - 4 + 1;
-							flag = num > 4;
-							if (flag) {
+							carsNum = ((java.util.Vector<object>) ary1_).Size();
+							scrollNum = carsNum - 4 + 1;
+							scrollable = carsNum > 4;
+							if (scrollable) {
 								value3_++;
-								if (value3_ >= num2) {
-									value3_ = num2 - 1;
+								if (value3_ >= scrollNum) {
+									value3_ = scrollNum - 1;
 								}
 							}
 						}
 					}
 				} else if ((subForm.dialogId_ == 96) && (subForm.result_ == 1)) {
-					foreach (int[] arrayNum2 in ((java.util.Vector<object>) ary4_)) {
-						int index = arrayNum2[0];
-						int num4 = arrayNum2[1];
-						int num5 = arrayNum2[2];
-						int num6 = arrayNum2[3];
-						data.CarModel model3 = (index != -1) ? apdat_.carModels_[index] : null;
-						data.CarModel model4 = (num4 != -1) ? apdat_.carModels_[num4] : null;
-						if (model3 != null) {
-							model3.AddStock(1);
+					foreach (int[] change in ((java.util.Vector<object>) ary4_)) {
+						int addedModelId = change[0];
+						int removedModelId = change[1];
+						int cost = change[2];
+						int currency = change[3];
+						data.CarModel addedModel = (addedModelId != -1) ? apdat_.carModels_[addedModelId] : null;
+						data.CarModel removedModel = (removedModelId != -1) ? apdat_.carModels_[removedModelId] : null;
+						if (addedModel != null) {
+							addedModel.AddStock(1);
 						}
-						if (model4 != null) {
-							model4.SubStock(1);
+						if (removedModel != null) {
+							removedModel.SubStock(1);
 						}
-						if (num5 > 0) {
-							if (num6 == 1) {
-								apdat_.AddMoney(num5, false);
-							} else if (num6 == 2) {
-								apdat_.AddCoin(num5);
+						if (cost > 0) {
+							if (currency == 1) {
+								apdat_.AddMoney(cost, false);
+							} else if (currency == 2) {
+								apdat_.AddCoin(cost);
 							}
-							if (model3 != null) {
-								model3.SubStock(1);
+							if (addedModel != null) {
+								addedModel.SubStock(1);
 							}
 						}
 					}
@@ -550,16 +550,16 @@ namespace form {
 			
 			apdat_.resCom_.seb[107].Frame();
 			scrollList_.Update(true);
-			if (flag) {
+			if (scrollable) {
 				if (canvas_.CheckKeyRepeat(262144)) {
 					value3_++;
 					select_++;
-					if (value3_ >= num2) {
-						if (select_ >= num) {
+					if (value3_ >= scrollNum) {
+						if (select_ >= carsNum) {
 							value3_ = 0;
 							select_ = 0;
 						} else {
-							value3_ = num2 - 1;
+							value3_ = scrollNum - 1;
 						}
 					}
 				} else if (canvas_.CheckKeyRepeat(65536)) {
@@ -567,8 +567,8 @@ namespace form {
 					select_--;
 					if (value3_ < 0) {
 						if (select_ < 0) {
-							value3_ = num2 - 1;
-							select_ = num - 1;
+							value3_ = scrollNum - 1;
+							select_ = carsNum - 1;
 						} else {
 							value3_ = 0;
 						}
@@ -613,8 +613,8 @@ namespace form {
 				}
 				apdat_.UpdateFareRange();
 				base.Push(CreateTrainSetApply(trainSet_));
-				data.CarModel model5 = (modelArray.Length == 0) ? null : modelArray[0];
-				if ((model5 != null) && model5.Check(4)) {
+				data.CarModel firstModel = (modelArray.Length == 0) ? null : modelArray[0];
+				if ((firstModel != null) && firstModel.Check(4)) {
 					apdat_.ExecDelayEvent(129);
 				}
 				return Pop();
@@ -627,9 +627,9 @@ namespace form {
 				if (model.Check(1)) {
 					return true;
 				}
-				bool flag2 = (((java.util.Vector<object>) ary1_).Size() == value2_) && !((data.CarModel) ((java.util.Vector<object>) ary1_).ElementAt(value2_ - 1)).Check(1);
+				bool isFull = (((java.util.Vector<object>) ary1_).Size() == value2_) && !((data.CarModel) ((java.util.Vector<object>) ary1_).ElementAt(value2_ - 1)).Check(1);
 				((java.util.Vector<object>) ary1_).RemoveElementAt(select_);
-				if (flag2) {
+				if (isFull) {
 					foreach (data.CarModel model3 in apdat_.carModels_) {
 						if (model3.Check(1)) {
 							((java.util.Vector<object>) ary1_).Add(model3);

@@ -18,8 +18,8 @@ public partial class SubForm : MyFormBase {
 
 			DrawWindow(g, "研究投資", 1);
 
-			x = TYPE_RESEARCH;
-			y = TYPE_TRAIN_DEVELOP_CONFIRM;
+			x = 28;
+			y = 35;
 			string[] texts = {
 				AppData.ResearchStrs[0],
 				AppData.ResearchStrs[1],
@@ -44,14 +44,14 @@ public partial class SubForm : MyFormBase {
 					apdat_.resCom2_.DrawSebAnchor(g, (x2+40),(y2+46), 115,type, 34);
 
 					if (type == 3) {
-						apdat_.DrawHuman(g, x2+40,y2+62, 2, loopCounter_, researcher_.GetCharacter(), SHOP_SELECT_MENU_SIZE, -1);
+						apdat_.DrawHuman(g, x2+40,y2+62, 2, loopCounter_, researcher_.GetCharacter(), 100, -1);
 					}
 					surface.GameView.AddTouch(g, 3,
 				x2,y2,80,80, 131072|type
 					);
 				}
 			}
-			DrawButton(g, "入れ替える", TYPE_RESEARCH, 208,80, 3, 131076, null);
+			DrawButton(g, "入れ替える", 28, 208,80, 3, 131076, null);
 			DrawButton(g, "解雇", 123,208,80, 3, 131077, null);
 
 			DrawSkillBox(g, 6,241, researcher_);
@@ -130,12 +130,12 @@ public partial class SubForm : MyFormBase {
 			if (this.canvas_.CheckKeyPulse(1048576)) {
 				if (page_ == 0) {
 					var research = ary1_.ElementAt(select_) as data.ResearchData;
-					var string0 = LT("設備の投資")
+					var message = LT("設備の投資")
                                         +"\n"+research.name_
                                         +"\n"+LT("費用 <pic=lamp><0>",Comma( research.cost_ ));
 					dialog_ = MakeDialog(
 								4,
-								string0,
+								message,
 								LT("決定")+"\t"+"[c"+5+"]"+LT("すぐ完成"),
 								0,
 								"確認",
@@ -339,7 +339,7 @@ public partial class SubForm : MyFormBase {
 						OnMailButtonClicked(mail_);
 						apdat_.Push(new SubForm(TYPE_RESEARCH));
 						apdat_.RemoveSubForm(TYPE_MAIL_BOX);
-						apdat_.RemoveSubForm(2);
+						apdat_.RemoveSubForm(TYPE_MENU);
 						return Pop();
 					} else if (mailData.category_ == 3) {
 						OnMailButtonClicked(mail_);
@@ -383,11 +383,11 @@ public partial class SubForm : MyFormBase {
 			}
 
 			if (chara_.id_ == 0) {
-				apdat_.DrawChara(g, x+25,y+143, 38, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawChara(g, x+25,y+143, 38, loopCounter_, 28, 100);
 			} else if (chara_.imgId_ != -1){
 				apdat_.DrawEventChara(g, x+25,y+143, chara_, false);
 			} else {
-				apdat_.DrawHuman(g, x+25,y+143, 1, loopCounter_, chara_, SHOP_SELECT_MENU_SIZE, -1);
+				apdat_.DrawHuman(g, x+25,y+143, 1, loopCounter_, chara_, 100, -1);
 			}
 
 			string tag = LF("10, , +3");
@@ -465,7 +465,7 @@ public partial class SubForm : MyFormBase {
 				textAry2_ = MakeItemParamStrs(ary1_.FirstElement() as data.ItemData);
 			}
 
-			int size = ((java.util.Vector)ary1_).Size();
+			int size = ary1_.Size();
 			scrollList_ = new ext.util.ScrollList(6, 4, size,size, 32, 2, 786432, 4, true)
 				.SetElementSize(32, 32).SetScrollBarOffset(4);
 			ScrollListElementRender = ResearcherLevelUpItemListBoxRender;
@@ -487,13 +487,13 @@ public partial class SubForm : MyFormBase {
 					processStep_ = 1;
 				}else if (this.canvas_.CheckKeyPulse(33554432)) {
 
-					int num = 0;
+					int setItemsNum = 0;
 					for (int i = 0 ; i < array1_.Length ; i++) {
 						if (array1_[i] != -1) {
-							num++;
+							setItemsNum++;
 						}
 					}
-					if (num == 0) {
+					if (setItemsNum == 0) {
 						apdat_.ExecEvent(22, null, string.Empty, -1);
 						return true;
 					}
@@ -501,7 +501,7 @@ public partial class SubForm : MyFormBase {
 					value2_ = 0;
 					value3_ = 0;
 					value4_ = researcher_.GetLevel();
-					value5_ = num;
+					value5_ = setItemsNum;
 					frame_ = 0;
 					frame2_ = -1;
 					processStep_ = 2;
@@ -510,8 +510,8 @@ public partial class SubForm : MyFormBase {
 				}  else if (apdat_.IsPushSoftLabel(3)) {
 					for (int i = 0 ; i < array1_.Length ; i++) {
 						if (array1_[i] != -1) {
-							int n2 = array1_[i];
-							var item = apdat_.itemData_[n2];
+							int itemId = array1_[i];
+							var item = apdat_.itemData_[itemId];
 							item.AddStock(1);
 						}
 					}
@@ -525,16 +525,16 @@ public partial class SubForm : MyFormBase {
 					if (item.GetStock() <= 0) {
 						return true;
 					}
-					bool t = true;
+					bool noEmptySlot = true;
 					for (int i = 0 ; i < array1_.Length ; i++) {
 						if (array1_[i] == -1) {
 							array1_[i] = item.id_;
 							item.SubStock(1);
-							t = false;
+							noEmptySlot = false;
 							break;
 						}
 					}
-					if (t) {
+					if (noEmptySlot) {
 						apdat_.ExecEvent(23, null, string.Empty, -1);
 						return true;
 					}
@@ -543,9 +543,9 @@ public partial class SubForm : MyFormBase {
 					this.apdat_.DeleteNew(this.apdat_.itemData_);
 				} else if (this.canvas_.CheckKeyPulse(67108864)) {
 					for (int i = 0 ; i < array1_.Length ; i++) {
-						int n1 = array1_[i];
-						if (n1 != -1) {
-							var item = apdat_.itemData_[n1];
+						int itemId = array1_[i];
+						if (itemId != -1) {
+							var item = apdat_.itemData_[itemId];
 							item.AddStock(1);
 							array1_[i] = -1;
 						}
@@ -555,9 +555,9 @@ public partial class SubForm : MyFormBase {
 				frame_++;
 
 				for (int i = 0 ; i < array2_.Length ; i++) {
-					int n2 = frame_ - i * 1;
+					int delayedFrame = frame_ - i * 1;
 					if (array1_[i] == -1) {
-						array2_[i] = Graph.Easing(0, 43, 5, n2, 100);
+						array2_[i] = Graph.Easing(0, 43, 5, delayedFrame, 100);
 					}
 				}
 				int t2 = 5 - value5_ + 2;
@@ -568,9 +568,9 @@ public partial class SubForm : MyFormBase {
 			} else if (processStep_ == 3) {
 				frame_++;
 				for (int i = 0 ; i < array2_.Length ; i++) {
-					int n2 = frame_ - i * 2;
+					int delayedFrame = frame_ - i * 2;
 					if (array1_[i] != -1) {
-						array2_[i] = Graph.Easing(0, -157, 5, n2, -50);
+						array2_[i] = Graph.Easing(0, -157, 5, delayedFrame, -50);
 					}
 				}
 				if (frame_ > value5_ * 2 + 5) {
@@ -580,21 +580,21 @@ public partial class SubForm : MyFormBase {
 			} else if (processStep_ == 4) {
 				frame_++;
 				for (int i = 0 ; i < value5_ ; i++) {
-					int n = frame_ - i * 3;
-					int n2 = array1_[i];
-					if (n2 == -1) {
+					int delayedFrame = frame_ - i * 3;
+					int itemId = array1_[i];
+					if (itemId == -1) {
 						continue;
 					}
 
-					array2_[i] = Graph.Easing(-157, -96, 5, n, -50);
+					array2_[i] = Graph.Easing(-157, -96, 5, delayedFrame, -50);
 
-					if (n > 5 && value2_ <= i) {
-						var item = apdat_.itemData_[n2];
-						int n4 = item.exp_;
+					if (delayedFrame > 5 && value2_ <= i) {
+						var item = apdat_.itemData_[itemId];
+						int exp = item.exp_;
 						if (chara_.attribute_ == item.attribute_) {
-							n4 *= 2;
+							exp *= 2;
 						}
-						value1_ += n4;
+						value1_ += exp;
 						value2_++;
 					}
 				}
@@ -613,10 +613,10 @@ public partial class SubForm : MyFormBase {
 					}
 				}
 				frame_++;
-				int n5 = value3_;
+				int oldRest = value3_;
 				value3_ = Graph.Easing(value1_, 0, 30, frame_, 0);
-				int n6 = n5 - value3_;
-					if (researcher_.AddExp(n6)) {
+				int addExp = oldRest - value3_;
+					if (researcher_.AddExp(addExp)) {
 						frame2_ = 0;
 					}
 
@@ -645,8 +645,8 @@ public partial class SubForm : MyFormBase {
 			} else if (processStep_ == 7) {
 				frame_++;
 				for (int i = 0 ; i < array2_.Length ; i++) {
-					int n2 = frame_ - i * 1;
-					array2_[i] = Graph.Easing(43, 0, 5, n2, 100);
+					int delayedFrame = frame_ - i * 1;
+					array2_[i] = Graph.Easing(43, 0, 5, delayedFrame, 100);
 				}
 				if (frame_ > array2_.Length * 1 + 5) {
 					processStep_ = 0;

@@ -161,13 +161,13 @@ namespace form
             int seb = 47;
             apdat_.resCom_.seb[seb].Frame();
 
-            int num = 1;
+            int steps = 1;
             if (canvas_.CheckKeyState(1048576))
             {
-                num = 4;
+                steps = 4;
             }
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < steps; ++i)
             {
                 frame_++;
                 if (frame_ > 40)
@@ -235,13 +235,13 @@ namespace form
             int seb = 47;
             apdat_.resCom_.seb[seb].Frame();
 
-            int num = 1;
+            int steps = 1;
             if (canvas_.CheckKeyState(1048576))
             {
-                num = 4;
+                steps = 4;
             }
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < steps; ++i)
             {
                 frame_++;
                 if (frame_ > 40)
@@ -289,13 +289,13 @@ namespace form
             int seb = 47;
             apdat_.resCom_.seb[seb].Frame();
 
-            int num = 1;
+            int steps = 1;
             if (canvas_.CheckKeyState(1048576))
             {
-                num = 4;
+                steps = 4;
             }
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < steps; ++i)
             {
                 frame_++;
                 if (frame_ > 40)
@@ -490,16 +490,16 @@ namespace form
         //---------------------------------------------------------------------
         private bool UpdateEventUseItem()
         {
-            int num = 1;
+            int steps = 1;
             if (canvas_.CheckKeyState(1048576))
             {
-                num = 4;
+                steps = 4;
             }
 
             int seb = 123;
             Seb levelup = apdat_.resCom_.seb[seb];
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < steps; ++i)
             {
                 if (frame_ > 45 && levelup.GetCurFrame() < levelup.GetMaxFrame() - 1)
                 {
@@ -588,13 +588,13 @@ namespace form
         //---------------------------------------------------------------------
         private bool UpdateEventMove()
         {
-            int num = 1;
+            int steps = 1;
             if (canvas_.CheckKeyState(1048576))
             {
-                num = 4;
+                steps = 4;
             }
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < steps; ++i)
             {
                 frame_++;
 

@@ -457,14 +457,14 @@ namespace form {
 			}
 			map_ = apdat_.maps_[0];
 			ary2_ = new java.util.Vector();
-			foreach (data.CarModel model2 in apdat_.carModels_) {
-				if (model2.Check(1)) {
+			foreach (data.CarModel carModel in apdat_.carModels_) {
+				if (carModel.Check(1)) {
 					continue;
 				}
-				if (model2.state_ == 0) {
+				if (carModel.state_ == 0) {
 					continue;
 				}
-				((java.util.Vector<object>) ary2_).Add(model2);
+				((java.util.Vector<object>) ary2_).Add(carModel);
 			}
 			ary4_ = new java.util.Vector();
 			int platformNo = (trainSet_ == null) ? (-1) : trainSet_.platformNo_;
@@ -496,13 +496,13 @@ namespace form {
 				dialog_ = null;
 				if (subForm.dialogId_ == DLGID_TRAIN_SET_CONFIRM) {
 					if (subForm.result_ == 0) {
-						data.CarModel model = ((java.util.Vector<object>) ary1_).ElementAt(select_) as data.CarModel;
-						data.CarModel model2 = (((java.util.Vector<object>) ary2_).ElementAt(select2_)) as data.CarModel;
-						((java.util.Vector<object>) ary1_).SetElementAt(model2, select_);
-						if (model2.id_ != model.id_) {
-							model.AddStock(1);
-							model2.SubStock(1);
-							((java.util.Vector<object>) ary4_).Add((new int[]{model2.id_, model.id_, subForm.value4_, subForm.value6_}));
+						data.CarModel oldModel = ((java.util.Vector<object>) ary1_).ElementAt(select_) as data.CarModel;
+						data.CarModel newModel = (((java.util.Vector<object>) ary2_).ElementAt(select2_)) as data.CarModel;
+						((java.util.Vector<object>) ary1_).SetElementAt(newModel, select_);
+						if (newModel.id_ != oldModel.id_) {
+							oldModel.AddStock(1);
+							newModel.SubStock(1);
+							((java.util.Vector<object>) ary4_).Add((new int[]{newModel.id_, oldModel.id_, subForm.value4_, subForm.value6_}));
 						}
 						if ((select_ == ((java.util.Vector<object>) ary1_).Size() - 1) && (((java.util.Vector<object>) ary1_).Size() < value2_)) {
 							((java.util.Vector<object>) ary1_).Add(apdat_.carModels_[data.CarModel.IdDummy]);
@@ -576,13 +576,13 @@ namespace form {
 				}
 			}
 			if (canvas_.CheckKeyPulse(1048576)) {
-				data.CarModel model = ((java.util.Vector<object>) ary1_).ElementAt(select_) as data.CarModel;
-				data.CarModel model2 = (((java.util.Vector<object>) ary2_).ElementAt(select2_)) as data.CarModel;
-				if (model2.id_ == model.id_) {
+				data.CarModel oldModel = ((java.util.Vector<object>) ary1_).ElementAt(select_) as data.CarModel;
+				data.CarModel newModel = (((java.util.Vector<object>) ary2_).ElementAt(select2_)) as data.CarModel;
+				if (newModel.id_ == oldModel.id_) {
 					return true;
 				}
-				model2.new_ = false;
-				dialog_ = CreateTrainSetConfirm(model.id_, model2.id_, value2_, ary1_, select_, trainSet_);
+				newModel.new_ = false;
+				dialog_ = CreateTrainSetConfirm(oldModel.id_, newModel.id_, value2_, ary1_, select_, trainSet_);
 				dialog_.dialogId_ = DLGID_TRAIN_SET_CONFIRM;
 				return base.Push(dialog_);
 			} else if (canvas_.CheckKeyPulse(33554432)) {
@@ -596,9 +596,9 @@ namespace form {
 						return Pop();
 					}
 				}
-				foreach (data.CarModel model3 in ((java.util.Vector<object>) ary1_)) {
-					if (model3.id_ == data.CarModel.IdDummy) {
-						((java.util.Vector<object>) ary1_).Remove(model3);
+				foreach (data.CarModel carModel in ((java.util.Vector<object>) ary1_)) {
+					if (carModel.id_ == data.CarModel.IdDummy) {
+						((java.util.Vector<object>) ary1_).Remove(carModel);
 						break;
 					}
 				}
@@ -630,9 +630,9 @@ namespace form {
 				bool isFull = (((java.util.Vector<object>) ary1_).Size() == value2_) && !((data.CarModel) ((java.util.Vector<object>) ary1_).ElementAt(value2_ - 1)).Check(1);
 				((java.util.Vector<object>) ary1_).RemoveElementAt(select_);
 				if (isFull) {
-					foreach (data.CarModel model3 in apdat_.carModels_) {
-						if (model3.Check(1)) {
-							((java.util.Vector<object>) ary1_).Add(model3);
+					foreach (data.CarModel carModel in apdat_.carModels_) {
+						if (carModel.Check(1)) {
+							((java.util.Vector<object>) ary1_).Add(carModel);
 							break;
 						}
 					}

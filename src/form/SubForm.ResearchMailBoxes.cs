@@ -17,9 +17,9 @@ namespace form
 		{
 			int iconX = x + 2;
 			int iconY = y + 2;
-			ResearchManager instance = ResearchManager.GetInstance();
-			Researcher researcher = instance.GetResearcher(index);
-			int openSlotsNum = instance.GetOpenSlotsNum();
+			ResearchManager researchMan = ResearchManager.GetInstance();
+			Researcher researcher = researchMan.GetResearcher(index);
+			int openSlotsNum = researchMan.GetOpenSlotsNum();
 			g.PushFont(10);
 			if (index == openSlotsNum)
 			{
@@ -31,7 +31,7 @@ namespace form
 				Lib.FillBox(g, iconX, iconY, 46, 46, MyFormBase.Color(104, 104, 81, 255));
 				this.apdat_.resCom_.DrawSebAnchor(g, iconX + 23, iconY + 23, 62, 34);
 				this.apdat_.resCom_.DrawSeb(g, x + 65, y + 17, 55);
-				this.apdat_.DrawNumImage(g, instance.GetOpenSlotCoinCost(), 26, x + 83, y + 20, 1, false, 100);
+				this.apdat_.DrawNumImage(g, researchMan.GetOpenSlotCoinCost(), 26, x + 83, y + 20, 1, false, 100);
 				g.SetColor(AppData.ColorWhite);
 				g.DrawString("研究員枠の追加", x + 112, y + 25, 32);
 			}
@@ -189,13 +189,13 @@ namespace form
 		{
 			if (this.page_ == 0)
 			{
-				ResearchData data = this.ary1_.ElementAt(index) as ResearchData;
-				this.DrawBuildInvestBox(g, x, y, data);
+				ResearchData research = this.ary1_.ElementAt(index) as ResearchData;
+				this.DrawBuildInvestBox(g, x, y, research);
 			}
 			else
 			{
-				ResearchData data2 = this.ary2_.ElementAt(index) as ResearchData;
-				this.DrawInvestTermBox(g, index, x, y, data2);
+				ResearchData research = this.ary2_.ElementAt(index) as ResearchData;
+				this.DrawInvestTermBox(g, index, x, y, research);
 			}
 		}
 
@@ -253,16 +253,16 @@ namespace form
 			g.PushFont(10);
 			this.DrawString(g, MyFormBase.LT("#<0>", research.number_), x + 17, y + 25, 2, AppData.ColorBlack);
 			g.PopFont();
-			string[][] array = this.textTables_[index];
-			for (int i = 0; i < array.Length; i++)
+			string[][] texts = this.textTables_[index];
+			for (int i = 0; i < texts.Length; i++)
 			{
 				int x2 = x + 35;
 				int y2 = y + 4 + i * 16;
 				g.PushFont(MyFormBase.Jp() ? 12 : 10);
-				this.DrawString(g, array[i][0], x2 + (MyFormBase.Jp() ? 0 : -5), y2, 1, AppData.ColorBlack);
+				this.DrawString(g, texts[i][0], x2 + (MyFormBase.Jp() ? 0 : -5), y2, 1, AppData.ColorBlack);
 				g.PopFont();
 				g.PushFont(10);
-				this.DrawString(g, array[i][1], x2 + 177, y2 + 18, 4, AppData.ColorBlue);
+				this.DrawString(g, texts[i][1], x2 + 177, y2 + 18, 4, AppData.ColorBlue);
 				g.PopFont();
 			}
 		}
@@ -304,12 +304,12 @@ namespace form
 
 		private int[] GetMailsNumEachType()
 		{
-			int[] array = new int[3];
-			for (int i = 0; i < array.Length; i++)
+			int[] mailsNums = new int[3];
+			for (int i = 0; i < mailsNums.Length; i++)
 			{
-				array[i] = MailManager.GetMailsNumTypeOf(i);
+				mailsNums[i] = MailManager.GetMailsNumTypeOf(i);
 			}
-			return array;
+			return mailsNums;
 		}
 
 		private void DrawMailsNumBox(kairo.unity.ui.Graphics g, int x, int y, int mailType, int num)
@@ -455,11 +455,11 @@ namespace form
 					int propertyBonus = researchData.bonusValues_[0];
 					int populationBonus = researchData.bonusValues_[6];
 					int routePointBonus = researchData.bonusValues_[3];
-					foreach (Character current in this.apdat_.characters_)
+					foreach (Character character in this.apdat_.characters_)
 					{
-						if (current.state_ == 1)
+						if (character.state_ == 1)
 						{
-							current.AddExtraProperty(propertyBonus);
+							character.AddExtraProperty(propertyBonus);
 						}
 					}
 					int oldPopulation = this.apdat_.save_.ints[18];
@@ -523,13 +523,13 @@ namespace form
 		{
 			if (this.page_ == 0)
 			{
-				ResearchData data = this.ary1_.ElementAt(index) as ResearchData;
-				this.DrawTrainDevelopBox(g, x, y, data);
+				ResearchData research = this.ary1_.ElementAt(index) as ResearchData;
+				this.DrawTrainDevelopBox(g, x, y, research);
 			}
 			else
 			{
-				ResearchData data2 = this.ary2_.ElementAt(index) as ResearchData;
-				this.DrawInvestTermBox(g, index, x, y, data2);
+				ResearchData research = this.ary2_.ElementAt(index) as ResearchData;
+				this.DrawInvestTermBox(g, index, x, y, research);
 			}
 		}
 
@@ -575,13 +575,13 @@ namespace form
 		{
 			if (this.page_ == 0)
 			{
-				ResearchData data = this.ary1_.ElementAt(index) as ResearchData;
-				this.DrawTownDevelopBox(g, x, y, data, true);
+				ResearchData research = this.ary1_.ElementAt(index) as ResearchData;
+				this.DrawTownDevelopBox(g, x, y, research, true);
 			}
 			else
 			{
-				ResearchData data2 = this.ary2_.ElementAt(index) as ResearchData;
-				this.DrawInvestTermBox(g, index, x, y, data2);
+				ResearchData research = this.ary2_.ElementAt(index) as ResearchData;
+				this.DrawInvestTermBox(g, index, x, y, research);
 			}
 		}
 

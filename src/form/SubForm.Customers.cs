@@ -19,32 +19,32 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         int x, y;
         if( page_ == 0 )
         {
-            x = 4; y = TYPE_RESEARCH_MENU;
-            int w = detail ? SHOP_SELECT_MENU_SIZE : 228;
+            x = 4; y = 29;
+            int w = detail ? 100 : 228;
             ext.util.Lib.FillGradationRect2( g, x, y, w, 85,
                 ext.util.Lib.GetColorOfRGB( 169, 169, 157 ),
                 ext.util.Lib.GetColorOfRGB( 247, 246, 233 ),
                 ext.util.Lib.GetColorOfRGB( 219, 219, 203 ) );
             g.PushClip( x + 1, y + 1, w - 2, 83 );
 
-            int scale = SHOP_SELECT_MENU_SIZE;
+            int scale = 100;
             int lift = 0;
             if( chipModel_.sizeWidth_ == 1 && chipModel_.sizeHeight_ == 1 )
             {
-                scale = SHOP_SELECT_MENU_SIZE;
+                scale = 100;
                 lift = 5;
             }
             else if( chipModel_.sizeWidth_ == 2 || chipModel_.sizeHeight_ == 2 )
             {
-                scale = SHOP_SELECT_MENU_SIZE;
+                scale = 100;
             }
             else
             {
-                scale = TYPE_MAP_LOAD;
+                scale = 50;
             }
             DrawScaledChipModel( g, chipModel_,
-                x + w/2 - 30 * scale / SHOP_SELECT_MENU_SIZE,
-                y + 85 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE - (3 + lift),
+                x + w/2 - 30 * scale / 100,
+                y + 85 - 29 * scale / 100 - (3 + lift),
                 scale );
             g.PopClip();
 
@@ -53,37 +53,37 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 DrawAttributeIcon( g, chipModel_.attribute_, x+2, y+2 );
                 if( building_ != null && building_.GetAttributeValue() > 0 )
                 {
-                    apdat_.DrawNumImage( g, building_.GetAttributeValue(), TYPE_TRAIN_SET_APPLY, x+20, y+5, 1, false, SHOP_SELECT_MENU_SIZE );
+                    apdat_.DrawNumImage( g, building_.GetAttributeValue(), 52, x+20, y+5, 1, false, 100 );
                 }
                 if( building_ != null && building_.trader_ != null )
                 {
-                    DrawRankStars( g, x + TYPE_ENTRANCE_LOAD, y+4, building_.trader_.rank_, 3, 0 );
+                    DrawRankStars( g, x + 64, y+4, building_.trader_.rank_, 3, 0 );
                 }
                 if( building_ != null && building_.model_.rewardType_ == 1 && building_.GetCharge() > 0 && loopCounter_/40 % 2 == 0 )
                 {
                     int bounce = loopCounter_/10 % 2;
-                    apdat_.resCom_.DrawSeb( g, x + TYPE_MAP_LOAD, y + TYPE_TARGET_CUSTOMER_SELECT + bounce, 113 );
+                    apdat_.resCom_.DrawSeb( g, x + 50, y + 38 + bounce, 113 );
                     g.PushFont( 10 );
-                    g.SetColor( TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD );
+                    g.SetColor( 64, 64, 64 );
                     g.DrawString( LT( "利用<0>円～", Comma( building_.GetCharge() ) ),
-                        x + TYPE_MAP_LOAD - ( Jp() ? 30 : TYPE_RESEARCHER_LEVEL_UP ),
-                        y + TYPE_TARGET_CUSTOMER_SELECT - 17 + bounce );
+                        x + 50 - ( Jp() ? 30 : 33 ),
+                        y + 38 - 17 + bounce );
                     g.PopFont();
                 }
 
                 string lv = LT( "Lv<0>/<1>", chipModel_.level_ + "\t" + chipModel_.levelMax_ );
                 g.SetColor( 255, 255, 255 );
                 g.DrawStringBold( lv, x + w/2, y + 70,
-                    ext.util.Lib.GetColorOfRGB( TYPE_ITEM_USE_NUM_SELECT, TYPE_FACILITY_LIST, TYPE_ITEM_USE_NUM_SELECT ), 2 );
+                    ext.util.Lib.GetColorOfRGB( 67, 68, 67 ), 2 );
 
                 // 右
-                x = 105; y = TYPE_RESEARCH_MENU;
+                x = 105; y = 29;
                 ext.util.Lib.FillBox( g, x, y, 120, 85, new int[]{
                     ext.util.Lib.GetColorOfRGB( 210, 211, 211 ),
-                    ext.util.Lib.GetColorOfRGB( DLGID_IOS_HIGHSPEED_MODE_BUY, DLGID_IOS_HIGHSPEED_MODE_BUY, DLGID_IOS_HIGHSPEED_MODE_BUY ),
+                    ext.util.Lib.GetColorOfRGB( 82, 82, 82 ),
                 } );
-                ext.util.Lib.FillBox( g, x+2, y + TYPE_BACKGROUND_LOAD, 116, 20,
-                    Color( TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, TYPE_ENTRANCE_LOAD, 255 ) );
+                ext.util.Lib.FillBox( g, x+2, y + 63, 116, 20,
+                    Color( 64, 64, 64, 255 ) );
                 g.SetColor( main.AppData.DEF_COLOR_WHITE );
                 g.PushFont( 10 );
                 if( mapchip_ != null )
@@ -136,14 +136,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                     if( i == 3 )
                     {
                         y2 += 5;
-                        apdat_.resGame_.DrawSeb( g, x2-1, y2-4, TYPE_TOWN_DEVELOP, chipModel_.rewardType_ );
+                        apdat_.resGame_.DrawSeb( g, x2-1, y2-4, 36, chipModel_.rewardType_ );
                         g.DrawString( label, x2+17, y2-1 );
                     }
                     else
                     {
                         g.DrawString( label, x2, y2 );
                     }
-                    int numW = apdat_.DrawNumImage( g, value, 26, x2+111, y2, 4, false, SHOP_SELECT_MENU_SIZE );
+                    int numW = apdat_.DrawNumImage( g, value, 26, x2+111, y2, 4, false, 100 );
                     if( i == 2 )
                     {
                         apdat_.resCom_.DrawSebAnchor( g, x2 + 111 - numW - 3, y2-1, 34, 4 );
@@ -164,23 +164,23 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             {
                 for( int i = 0; i < 10; i++ )
                 {
-                    int x2 = x + 2 + i%5 * TYPE_MAIL;
-                    int y2 = y + 4 + (i/5) * TYPE_RESEARCHER_LEVEL_UP;
+                    int x2 = x + 2 + i%5 * 32;
+                    int y2 = y + 4 + (i/5) * 33;
                     int itemId = -1;
                     if( building_ != null ) itemId = building_.equipmentSlots_[i];
 
                     if( itemId == -1 )
                     {
-                        ext.util.Lib.FillBox( g, x2, y2, TYPE_MAIL, TYPE_MAIL, ext.util.Lib.GetColorOfRGB( 108, 108, 108 ) );
+                        ext.util.Lib.FillBox( g, x2, y2, 32, 32, ext.util.Lib.GetColorOfRGB( 108, 108, 108 ) );
                         int max = chipModel_.GetEquipmentMax();
                         if( building_ != null ) max = building_.GetEquipmentMax();
                         if( i < max )
                         {
-                            g.SetColor( TYPE_LOBI, 134, 76 );
+                            g.SetColor( 60, 134, 76 );
                             g.DrawRect2( x2, y2, 32, 32 );
                             g.SetColor( 209, 247, 242 );
                             g.DrawString( "空き", x2+16, y2+16, 34 );
-                            surface.GameView.AddTouch( g, 11, x2, y2, TYPE_MAIL, TYPE_MAIL, 131072 | i,
+                            surface.GameView.AddTouch( g, 11, x2, y2, 32, 32, 131072 | i,
                                 kairo.unity.surface.TouchOption.Create().Margin( 0, 0, 0, 0 ) );
                         }
                     }
@@ -189,16 +189,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                         DrawItemIcon( g, apdat_.itemData_[ itemId ], x2, y2, false, false, false, false );
                         if( i >= building_.GetEquipmentMax() )
                         {
-                            ext.util.Lib.FillAlpha( g, ext.util.Lib.BLACK, x2, y2, TYPE_MAIL, TYPE_MAIL );
-                            ext.util.Lib.FillBox( g, x2, y2+10, TYPE_MAIL, 11, ext.util.Lib.GetColorOfRGB( 156, 169, 175 ) );
+                            ext.util.Lib.FillAlpha( g, ext.util.Lib.BLACK, x2, y2, 32, 32 );
+                            ext.util.Lib.FillBox( g, x2, y2+10, 32, 11, ext.util.Lib.GetColorOfRGB( 156, 169, 175 ) );
                             g.SetColor( main.AppData.DEF_COLOR_BLACK );
                             g.DrawString( "枠不足", x2+16, y2+10+5, 34 );
                         }
                         if( i == select_ && item_ != null )
                         {
-                            DrawCursorRect( g, x2, y2, TYPE_MAIL, TYPE_MAIL );
+                            DrawCursorRect( g, x2, y2, 32, 32 );
                         }
-                        surface.GameView.AddTouch( g, 11, x2, y2, TYPE_MAIL, TYPE_MAIL, 131072 | i,
+                        surface.GameView.AddTouch( g, 11, x2, y2, 32, 32, 131072 | i,
                             kairo.unity.surface.TouchOption.Create().Margin( 0, 0, 0, 0 ) );
                     }
                 }
@@ -210,19 +210,19 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 } );
                 g.PushFont( 10 );
                 g.SetColor( 0, 0, 0 );
-                g.DrawStringBold( "そうび", x + 163 + TYPE_RESEARCH, y+4+3, main.AppData.DEF_COLOR_WHITE, 2 );
+                g.DrawStringBold( "そうび", x + 163 + 28, y+4+3, main.AppData.DEF_COLOR_WHITE, 2 );
                 for( int i = 0; i < ary2_.Size(); i++ )
                 {
                     int x2 = x + 163 + 3;
                     int y2 = y + 4 + 16 + i * 12;
                     string[] pair = ary2_.ElementAt( i ) as string[];
-                    g.SetColor( 80, DLGID_IOS_HIGHSPEED_MODE_BUY, 253 );
+                    g.SetColor( 80, 82, 253 );
                     g.DrawString( pair[0], x2, y2 );
-                    g.SetColor( TYPE_ITEM_BUY, TYPE_ITEM_BUY, TYPE_ITEM_BUY );
-                    g.DrawString( pair[1], x2 + TYPE_TRADER_SELECT, y2, 4 );
+                    g.SetColor( 46, 46, 46 );
+                    g.DrawString( pair[1], x2 + 51, y2, 4 );
                 }
 
-                ext.util.Lib.FillBox( g, x+1, y+70, 219, TYPE_RESEARCHER_LEVEL_UP, new int[]{
+                ext.util.Lib.FillBox( g, x+1, y+70, 219, 33, new int[]{
                     main.AppData.DEF_COLOR_WHITE,
                     ext.util.Lib.GetColorOfRGB( 187, 229, 215 ),
                 } );
@@ -230,17 +230,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 {
                     if( chipModel_.level_ >= chipModel_.levelMax_ )
                     {
-                        g.SetColor( TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT );
+                        g.SetColor( 45, 45, 45 );
                         g.DrawString( "レベルは最大です。", x+109, y+70+12, 2 );
                     }
                     else
                     {
                         data.Character chara = apdat_.characters_[ chipModel_.levelTermChara_ ];
-                        apdat_.DrawHuman( g, x+1+16, y + 70 + TYPE_MAIL_BOX, 1, loopCounter_, chara, SHOP_SELECT_MENU_SIZE, -1 );
-                        g.SetColor( TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT );
+                        apdat_.DrawHuman( g, x+1+16, y + 70 + 31, 1, loopCounter_, chara, 100, -1 );
+                        g.SetColor( 45, 45, 45 );
                         ext.util.Lib.DrawString2( g,
                             LT( "<0> があと<co=ff1e1e><1>回</co>利用でレベルアップ", chara.name_ + "\t" + Comma( chipModel_.remainingUseCountToLevelUp_ ) ),
-                            x+1+26, y+70+1, 188, TYPE_MAIL_BOX, 34 );
+                            x+1+26, y+70+1, 188, 31, 34 );
                     }
                 }
             }
@@ -251,14 +251,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                 g.SetColor( main.AppData.ColorWhite );
                 if( mapchip_ != null )
                 {
-                    g.DrawString( MakeFloorStr( apdat_.map_, mapchip_.floor_, "B", "F" ), x2 + TYPE_PLATFORM_SELECT, y2+18 );
+                    g.DrawString( MakeFloorStr( apdat_.map_, mapchip_.floor_, "B", "F" ), x2 + 55, y2+18 );
                 }
                 g.DrawString( chipModel_.name_, x2+78, y2+18 );
                 if( building_ != null )
                 {
                     g.DrawString( LT( "#<0>", building_.GetBuildNo() ), x2+154, y2+18 );
                 }
-                g.DrawString( "レベルは最大です", x2+112, y2 + TYPE_PLATFORM_SELECT, 2 );
+                g.DrawString( "レベルは最大です", x2+112, y2 + 55, 2 );
             }
             g.PopFont();
 
@@ -269,9 +269,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         }
         else if( page_ == 1 )
         {
-            g.SetColor( TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD );
+            g.SetColor( 50, 50, 50 );
             g.DrawString( "周辺設備からの相性", winW_/2, 32, 2 );
-            x = 4; y = TYPE_ITEM_EQUIP;
+            x = 4; y = 48;
             ext.util.Lib.FillBox( g, x, y, 221, 174, new int[]{
                 ext.util.Lib.GetColorOfRGB( 255, 255, 255 ),
                 ext.util.Lib.GetColorOfRGB( 221, 221, 221 ),
@@ -280,18 +280,18 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         }
 
         x = winW_/2; y = 224;
-        g.SetColor( TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT );
+        g.SetColor( 45, 45, 45 );
         g.DrawString( chipModel_.explain_, x, y, 2 );
 
         if( detail )
         {
-            surface.GameView.AddTouch( g, 13, 226, TYPE_RESEARCH_MENU, 6, 195, 917504,
+            surface.GameView.AddTouch( g, 13, 226, 29, 6, 195, 917504,
                 kairo.unity.surface.TouchOption.Create( new int[]{ pagesNum_, 1, 917504 } ).Flag( 2 ) );
-            apdat_.resCom_.DrawSeb( g, winW_/2, -1, TYPE_HIGHSCORE, loopCounter_, 0 );
-            apdat_.resCom_.DrawSeb( g, winW_/2, winH_+1, TYPE_HIGHSCORE, loopCounter_, 1 );
-            surface.GameView.AddTouch( g, 6, winW_/2 - 14, -11, TYPE_RESEARCH, 11, 65553,
+            apdat_.resCom_.DrawSeb( g, winW_/2, -1, 49, loopCounter_, 0 );
+            apdat_.resCom_.DrawSeb( g, winW_/2, winH_+1, 49, loopCounter_, 1 );
+            surface.GameView.AddTouch( g, 6, winW_/2 - 14, -11, 28, 11, 65553,
                 kairo.unity.surface.TouchOption.Create( 2 ).Margin( 120, 120, 120, 10 ) );
-            surface.GameView.AddTouch( g, 6, winW_/2 - 14, winH_+1, TYPE_RESEARCH, 11, 65555,
+            surface.GameView.AddTouch( g, 6, winW_/2 - 14, winH_+1, 28, 11, 65555,
                 kairo.unity.surface.TouchOption.Create( 2 ).Margin( 120, 120, 10, 120 ) );
         }
 
@@ -331,7 +331,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             }
             textTable2_ = v.ToArray();
         }
-        scrollList_ = new ext.util.ScrollList( 1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, TYPE_ROUTE_SELECT, true )
+        scrollList_ = new ext.util.ScrollList( 1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, 27, true )
             .SetElementSize( 206, 9 )
             ;
         ScrollListElementRender = DrawCustomerPlan;
@@ -378,7 +378,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         DrawWindow( g, "お客さん情報", 1 );
 
-        int x = TYPE_TRAIN_SET_APPLY, y = TYPE_MAIL_BOX;
+        int x = 52, y = 31;
 
         g.SetColor( main.AppData.DEF_COLOR_BLACK );
         g.DrawString( LF( "9, +5, +2" ),
@@ -386,8 +386,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
             );
         
         int w = form.MyFormBase.Jp() ? 139 : 129;
-        y = TYPE_MAIL_BOX;
-        apdat_.resCom_.DrawSeb( g, w, y, TYPE_SEASON_EVENT_SELECT, chara_.generation_ );
+        y = 31;
+        apdat_.resCom_.DrawSeb( g, w, y, 58, chara_.generation_ );
 
         int plus = 14;
         string str = data.Character.GENERATION_STRS[ chara_.generation_ ];
@@ -402,8 +402,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         g.PushFont( 10 );
 
         // 左
-        x = TYPE_RECRUIT_SELECT; y = TYPE_ITEM_BOX;
-        int w2 = 181; int h = TYPE_SHOP_SELECT; 
+        x = 45; y = 47;
+        int w2 = 181; int h = 54; 
         ext.util.Lib.FillBox( g, x, y, w2, h, new int[]{
             ext.util.Lib.GetColorOfRGB( 255, 255, 255 ),
             ext.util.Lib.GetColorOfRGB( 211, 211, 211 ),
@@ -411,30 +411,30 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
         for( int i = 0; i < textTable_.Length; i++ )
         {
-            int x2 = x + 5 + i%2 * DLGID_RENEW_PAY;
+            int x2 = x + 5 + i%2 * 84;
             int y2 = y + 9 + (i/2) * 14;
             string[] t = textTable_[i];
 
-            g.SetColor( 0, TYPE_LOBI, 255 );
+            g.SetColor( 0, 60, 255 );
             g.DrawString( t[0], x2, y2 );
 
             int adj2 = Jp() && i == 0 ? 0 : 3;
 
             g.SetColor( main.AppData.DEF_COLOR_BLACK );
-            g.DrawString( t[1], ( i%2 == 0 )? x2 + adj2 + TYPE_MAP_LOAD : x2 + adj2 + 81, y2, (i%2 == 0)? 2 : 4 );
+            g.DrawString( t[1], ( i%2 == 0 )? x2 + adj2 + 50 : x2 + adj2 + 81, y2, (i%2 == 0)? 2 : 4 );
 
             if( i == 0 ) DrawAttributeIcon( g, chara_.attribute_, x2+23, y2-3 );
             else if( i == 1 ) apdat_.resCom_.DrawSeb( g, x2-14, y2-1, 122, 0);
             else if( i == 3 ) apdat_.resCom_.DrawSeb( g, x2-15, y2-1, 122, 1);
-            else if( i == 5 ) apdat_.resCom_.DrawSeb( g, x2-14, y2-1, TYPE_MAP_LOAD, 0, 0);
+            else if( i == 5 ) apdat_.resCom_.DrawSeb( g, x2-14, y2-1, 50, 0, 0);
         }
 
         // 右
-        x = 6; y = TYPE_ITEM_BOX;
+        x = 6; y = 47;
         DrawCustomerBox( g, x, y, chara_, 0 );
 
         // 予定
-        x = 6; y = BUILD_BUTTON_WIDTH;
+        x = 6; y = 104;
         w2 = 220; h = 120;
         ext.util.Lib.FillBox( g, x, y, w2, h, new int[]{
             ext.util.Lib.GetColorOfRGB( 171, 171, 171 ),
@@ -451,7 +451,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         int x4 = x + 4, y4 = y + 21;
         DrawScrollList( g, x4, y4 );
 
-        x = winW_/2; y = EventBgWidth;
+        x = winW_/2; y = 230;
         g.SetColor( main.AppData.DEF_COLOR_BLACK );
         g.DrawString2( LF(", , -5"), chara_.text_, x, y, 2 );
         g.PopFont();
@@ -461,14 +461,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
         if( decideChara )
         {
-            int x5 = maxed ? 123 : TYPE_ITEM_USE_NUM_SELECT;
+            int x5 = maxed ? 123 : 67;
             DrawButton( g, "ターゲット変更", x5, 241, 103, 5, 65561,
                 kairo.unity.surface.TouchOption.Create().Margin( 10, 10, 10, 10 ) );
         }
 
         if( maxed )
         {
-            int x6 = decideChara ? 10 : TYPE_ITEM_USE_NUM_SELECT;
+            int x6 = decideChara ? 10 : 67;
             DrawButton( g, "レベル上限アップ", x6, 241, 103, 5, 65562,
                 kairo.unity.surface.TouchOption.Create().Margin( 10, 10, 10, 10 ) );
         }
@@ -505,8 +505,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         ary1_ = apdat_.MakeLevelUnlockableCharacters( ext.util.Lib.VectorToArray<data.Character>( ary2_ ) );
 
         int size = aryList_[page_].Size();
-        scrollList_ = new ext.util.ScrollList( 2, 3, size, size, TYPE_RANKING_BONUS, 0, 131072, 0, true )
-            .SetElementSize( 109, TYPE_RANKING_BONUS )
+        scrollList_ = new ext.util.ScrollList( 2, 3, size, size, 56, 0, 131072, 0, true )
+            .SetElementSize( 109, 56 )
             .SetScrollBarOffset( 2 )
             ;
         ScrollListElementRender = DrawCustomerListBoxRender;
@@ -623,8 +623,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         DrawWindow( g, LT( "客一覧" ) + " " + (page_+1) + "/" + pagesNum_, 0 );
 
-        int x = winW_/2, y = TYPE_MAIL;
-        apdat_.resCom_.DrawSeb( g, x - TYPE_ITEM_BUY_NUM_SELECT, y, TYPE_SEASON_EVENT_SELECT, page_ );
+        int x = winW_/2, y = 32;
+        apdat_.resCom_.DrawSeb( g, x - 66, y, 58, page_ );
         g.SetColor( main.AppData.DEF_COLOR_BLACK );
         string str = data.Character.GENERATION_STRS[ page_ ];
         if( page_ != 3 )
@@ -640,17 +640,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         }
         else
         {
-            x = 6; y = TYPE_HIGHSCORE;
+            x = 6; y = 49;
             DrawScrollList( g, x, y );
         }
 
         g.SetColor( main.AppData.DEF_COLOR_BLACK );
-        x = TYPE_ITEM_BOX; y = 222;
+        x = 47; y = 222;
         g.DrawString( LF( ", -10" ), "発見", x, y );
-        g.DrawString( LF( ", +5" ), LT( "<0>人", value1_ ), x + TYPE_PLATFORM_SELECT, y, 4 );
+        g.DrawString( LF( ", +5" ), LT( "<0>人", value1_ ), x + 55, y, 4 );
         x = 119;
         g.DrawString( LF( ", +10" ), "滞在中", x, y );
-        g.DrawString( LT( "<0>人", value2_ ), x + TYPE_ITEM_USE_NUM_SELECT, y, 4 );
+        g.DrawString( LT( "<0>人", value2_ ), x + 67, y, 4 );
 
         DrawCharaLevelPackageUnlockButton( g, 71, 241, !ary1_.IsEmpty() );
     }

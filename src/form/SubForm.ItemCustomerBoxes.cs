@@ -94,7 +94,7 @@ namespace form
 			} else if (item.currency_ == 5) {
 				g.SetColor(255, 255, 255);
 				g.DrawString("無料", x + 55, y + 53, 34 );
-			} else if (item.currency_ == 6 && apdat_.sysSave_.ints[TYPE_TARGET_CUSTOMER_SELECT] == 1) {
+			} else if (item.currency_ == 6 && apdat_.sysSave_.ints[38] == 1) {
 				g.SetColor(255, 255, 255);
 				g.DrawString("無料", x + 55, y + 53, 34 );
 			}
@@ -122,7 +122,7 @@ namespace form
 					g.DrawString("ありがとうございます", x + 55, y + 54, 34 );
 					g.PopFont();
 				}
-			} else if (item.currency_ == 6 && apdat_.sysSave_.ints[TYPE_TARGET_CUSTOMER_SELECT] == 0) {
+			} else if (item.currency_ == 6 && apdat_.sysSave_.ints[38] == 0) {
 				// すでにコイン獲得済み？
 				g.PushFont(10);
 				g.SetColor(255, 255, 255);
@@ -342,7 +342,7 @@ namespace form
 				if (chara.IsMaxLevel()) {
 					if (loopCounter_ / 40 % 2 == 0) {
 						g.DrawString("Lv", x + 3, y + 5);
-						apdat_.resCom_.DrawSeb(g, x + 15, y + 5, DLGID_INVEST_UNLOCK);
+						apdat_.resCom_.DrawSeb(g, x + 15, y + 5, 83);
 					} else {
 						g.DrawString("Lv " + chara.level_, x + 20, y + 5, 2);
 					}
@@ -351,7 +351,7 @@ namespace form
 				}
 				g.PopFont();
 				if (chara.IsLevelLocked()) {
-					apdat_.resCom_.DrawSeb(g, x + 1, y + 1, TYPE_PAY_COST);
+					apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 62);
 					apdat_.resCom_.DrawSeb(g, x + 10, y + 3 + loopCounter_ / 10 % 2, 135);
 					// 上、下枠外なら抜ける
 					int tempHitX = x;
@@ -405,8 +405,8 @@ namespace form
 		private void DrawCustomerPlan(Graphics g, int index, int x, int y) {
 			string[] tempStrArray = textTable2_[index];
 
-			bool flag = (tempStrArray[0].Length > 0);
-			if (flag) {
+			bool achieved = (tempStrArray[0].Length > 0);
+			if (achieved) {
 				g.SetColor(main.AppData.ColorRed);
 				g.DrawString(tempStrArray[0], x, y);
 				g.SetRenderMode(1, 128);
@@ -415,7 +415,7 @@ namespace form
 			g.DrawString(LF(", +27"), tempStrArray[1], x + 34, y);
 			g.SetColor(main.AppData.ColorBlack);
 			g.DrawString(LF(", +7"), tempStrArray[2], x + 80, y);
-			if (flag) {
+			if (achieved) {
 				g.SetRenderMode();
 			}
 		}

@@ -27,11 +27,11 @@ namespace form
         /* 車モデル一つを描画する */
         void DrawCarModelBox(Graphics g, int x, int y, CarModel model)
         {
-            Lib.FillBox(g, x, y, 220, TYPE_LOBI, Color(167, 171, 163, 255), Color(231, 231, 231, 255));
+            Lib.FillBox(g, x, y, 220, 60, Color(167, 171, 163, 255), Color(231, 231, 231, 255));
 
             int a = x + 1, b = y + 1;
-            Lib.FillBox(g, a, b, 70, TYPE_SEASON_EVENT_SELECT, Color(141, 225, 122, 255));
-            apdat_.DrawCar(g, a + TYPE_ITEM_EQUIP, b + TYPE_TRADER_SELECT, model.seb_, 2, model);
+            Lib.FillBox(g, a, b, 70, 58, Color(141, 225, 122, 255));
+            apdat_.DrawCar(g, a + 48, b + 51, model.seb_, 2, model);
             if (model.new_)
                 apdat_.resCom_.DrawSeb(g, a, b, 65);
 
@@ -48,12 +48,12 @@ namespace form
         void DrawMapLevelUpBonusBox(Graphics g, String str, int x, int y, bool coin)
         {
             Lib.FillBox(g, x, y, 229, 22,
-                Color(121, 150, EventBgHeight, 255),
-                Color(TYPE_RESEARCH, TYPE_MAIL, TYPE_MAIL, 255));
+                Color(121, 150, 130, 255),
+                Color(28, 32, 32, 255));
 
             if (coin)
             {
-                apdat_.resCom_.DrawSeb(g, x + 20, y + 11, TYPE_ITEM_BUY);
+                apdat_.resCom_.DrawSeb(g, x + 20, y + 11, 46);
             }
             else
             {
@@ -71,17 +71,17 @@ namespace form
             if (offscreen_ != null)
                 offscreen_.Dispose();
 
-            int offW = view_.GetGameWidth() + TYPE_MAIL, offH = view_.GetGameHeight() + TYPE_MAIL;
+            int offW = view_.GetGameWidth() + 32, offH = view_.GetGameHeight() + 32;
             offscreen_
                 = Image.CreateImage(offW, offH, Image.Format.RGBA8888);
 
             // オフスクリーンの作成
             Offscreen.Render(offscreen_, (g, offscreen) =>
             {
-                int horzNum = offW / TYPE_RESEARCHER_LEVEL_UP + 1, vertNum = offH / TYPE_MAIL + 4;
+                int horzNum = offW / 33 + 1, vertNum = offH / 32 + 4;
                 for (int iy = 0; iy < vertNum; iy++)
                     for (int ix = 0; ix < horzNum; ix++)
-                        apdat_.resCom_.DrawSeb(g, ix * TYPE_MAIL, iy * TYPE_MAIL, 94);
+                        apdat_.resCom_.DrawSeb(g, ix * 32, iy * 32, 94);
 
                 return true;
             });
@@ -91,7 +91,7 @@ namespace form
         /* ランキング画面の背景画像を描画する */
         void DrawRankingBg(Graphics g)
         {
-            g.DrawImage(offscreen_, -(loopCounter_ % TYPE_MAIL), loopCounter_ % TYPE_MAIL - TYPE_MAIL);
+            g.DrawImage(offscreen_, -(loopCounter_ % 32), loopCounter_ % 32 - 32);
         }
 
 
@@ -100,7 +100,7 @@ namespace form
             Lib.FillBox(g, x, y, 222, 30,
                 Color(153, 169, 179, 255),
                 Color(255, 255, 255, 255),
-                Color(TYPE_RANKING_BONUS, 81, 238, 255));
+                Color(56, 81, 238, 255));
 
             // ランキングのタイトル
             g.SetColor(AppData.ColorWhite);
@@ -121,7 +121,7 @@ namespace form
             g.DrawString(num, x + 9, y + 7);
 
             // 名前
-            g.DrawString(name, x + (MyFormBase.Jp() ? TYPE_YEARLY_REPORT : TYPE_SEASON_EVENT_SELECT), y + 7);
+            g.DrawString(name, x + (MyFormBase.Jp() ? 43 : 58), y + 7);
 
             // 得点
             g.DrawString(score, x + 202, y + 7, 4);
@@ -169,7 +169,7 @@ namespace form
                 int ix = x - 1 - i, iy = y - 1 - i;
                 int w = 34 + i * 2, h = 34 + i * 2;
                 Lib.FillBox(g, ix, iy, w, h,
-                    Color(TYPE_ENTRANCE_LOAD, 140, 255, 255),
+                    Color(64, 140, 255, 255),
                     Color(148, 191, 255, 255), 0);
             }
         }
@@ -190,7 +190,7 @@ namespace form
             // 内側
             int ix = x + 2, iy = y + 3;
             Lib.FillBox(g, ix, iy, 213, 34,
-                Color(EventBgHeight, 190, 185, 255),
+                Color(130, 190, 185, 255),
                 Color(195, 247, 243, 255));
         }
 
@@ -251,7 +251,7 @@ namespace form
         // サービス評価の内訳を表示するためのボタン(ボックス)を描画
         void DrawHighscoreButton(Graphics g, String str, int x, int y, int index)
         {
-            Lib.FillBox(g, x, y, 74, TYPE_ITEM_BUY_NUM_SELECT,
+            Lib.FillBox(g, x, y, 74, 66,
                 Color(149, 163, 139, 255),
                 Color(238, 238, 238, 255),
                 Color(208, 236, 188, 255));
@@ -259,7 +259,7 @@ namespace form
             g.SetColor(AppData.ColorBlack);
             TextLayout.Draw(g, str, x, y, 74, 66, AppData.ColorBlack, 4, 34);
 
-            surface.GameView.AddTouch(g, 3, x, y, 74, TYPE_ITEM_BUY_NUM_SELECT, 131072 | index);
+            surface.GameView.AddTouch(g, 3, x, y, 74, 66, 131072 | index);
         }
 
         void DrawMapSelectBox(Graphics g, int x, int y, int index)
@@ -268,12 +268,12 @@ namespace form
             Map map = apdat_.maps_[0];
             if (!data.IsOpen())
             {
-                Lib.FillAlpha(g, Lib.BLACK, x, y, TYPE_LOBI, 85);
-                apdat_.resCom_.DrawSebAnchor(g, x + 30, y + TYPE_MAP_LEVEL_UP, TYPE_PAY_COST, 34);
+                Lib.FillAlpha(g, Lib.BLACK, x, y, 60, 85);
+                apdat_.resCom_.DrawSebAnchor(g, x + 30, y + 42, 62, 34);
             }
             else
             {
-                apdat_.resCom2_.DrawSebImg(g, x, y, TYPE_ENTRANCE_LOAD, data.imgId_, 0, -1);
+                apdat_.resCom2_.DrawSebImg(g, x, y, 64, data.imgId_, 0, -1);
 
                 bool exists = apdat_.SaveDataExists(index);
                 if (!exists)
@@ -284,14 +284,14 @@ namespace form
                 // 現在地点
                 if (map != null && map.dataId_ == data.id_)
                 {
-                    apdat_.resCom_.DrawSebAnchor(g, x + 30, y + 20, TYPE_ITEM_BUY_NUM_SELECT, 2);
+                    apdat_.resCom_.DrawSebAnchor(g, x + 30, y + 20, 66, 2);
                 }
 
                 if (exists)
                 {
                     Property p = apdat_.sysSave_.pros[index];
                     int rank = p.ints[5];
-                    String rankText = rank > SHOP_SELECT_MENU_SIZE ? "圏外" : LT("<0>位", rank);
+                    String rankText = rank > 100 ? "圏外" : LT("<0>位", rank);
                     g.SetColor(AppData.ColorWhite);
                     g.DrawString(LT("年間 <0>", rankText), x + 30, y + 73, 2);
                 }
@@ -301,13 +301,13 @@ namespace form
             if (index == select_)
             {
                 apdat_.resCom_.DrawSeb(g,
-                    x + TYPE_ROUTE_SELECT, y + 17 + loopCounter_ / 10 % 2, 0);
+                    x + 27, y + 17 + loopCounter_ / 10 % 2, 0);
             }
 
 
             TouchOption opt = TouchOption.Create().
                 Margin(0, 0, 0, 0);
-            GameView.AddTouch(g, 24, x, y, TYPE_LOBI, 85, 131072 | index, opt);
+            GameView.AddTouch(g, 24, x, y, 60, 85, 131072 | index, opt);
         }
 
 
@@ -371,13 +371,13 @@ namespace form
             // ボックス
             if (enabled)
             {
-                Lib.FillBox(g, x, y, 219, TYPE_CAMERA_MOVE,
+                Lib.FillBox(g, x, y, 219, 39,
                     AppData.ColorWhite,
                     Color(170, 223, 192, 255));
             }
             else
             {
-                Lib.FillBox(g, x, y, 219, TYPE_CAMERA_MOVE,
+                Lib.FillBox(g, x, y, 219, 39,
                     AppData.ColorWhite,
                     Color(114, 145, 135, 255));
             }
@@ -387,28 +387,28 @@ namespace form
             int ix = x + 1, iy = y + 1;
             if (enabled)
             {
-                Lib.FillBox(g, ix, iy, 34, TYPE_TOWN_DEVELOP_CONFIRM,
+                Lib.FillBox(g, ix, iy, 34, 37,
                     Color(184, 240, 142, 255),
-                    Color(153, 220, SHOP_SELECT_MENU_SIZE, 255));
+                    Color(153, 220, 100, 255));
             }
             else
             {
-                Lib.FillBox(g, ix, iy, 34, TYPE_TOWN_DEVELOP_CONFIRM,
+                Lib.FillBox(g, ix, iy, 34, 37,
                     Color(134, 134, 134, 255),
-                    Color(74, DLGID_RENEW, 84, 255));
+                    Color(74, 89, 84, 255));
             }
 
             Character chara = apdat_.characters_[trader.chara_];
             if (chara.imgId_ != -1)
             {
                 apdat_.DrawEventChara(g,
-                    ix + 17, iy + TYPE_TRAIN_DEVELOP_CONFIRM, chara, false);
+                    ix + 17, iy + 35, chara, false);
             }
             else
             {
                 int tradeLv = enabled ? 5 : 1;
                 apdat_.DrawHuman(g,
-                    ix + 17, iy + TYPE_TRAIN_DEVELOP_CONFIRM, tradeLv, loopCounter_, trader.chara_);
+                    ix + 17, iy + 35, tradeLv, loopCounter_, trader.chara_);
             }
             if(enabled)
             {
@@ -424,28 +424,28 @@ namespace form
 
             // 取引時補正
             g.SetColor(AppData.ColorBlack);
-            g.DrawString(TraderData.TYPE_NAMES[trader.type_], x + TYPE_CAMERA_MOVE, y + (MyFormBase.Jp() ? 5 : 3));
-            g.DrawString(trader.name_, x + (MyFormBase.Jp() ? DLGID_24H_AD : TYPE_CAMERA_MOVE), y + (MyFormBase.Jp() ? 5 : 13));
+            g.DrawString(TraderData.TYPE_NAMES[trader.type_], x + 39, y + (MyFormBase.Jp() ? 5 : 3));
+            g.DrawString(trader.name_, x + (MyFormBase.Jp() ? 87 : 39), y + (MyFormBase.Jp() ? 5 : 13));
             g.PopFont();
 
             if (enabled)
             {
-                g.SetColor(3, DLGID_EXIT, 227);
+                g.SetColor(3, 80, 227);
                 Vector<String[]> vec =
                     ary2_.ElementAt(index) as Vector<String[]>;
                 for (int pi = 0; pi < vec.Size(); pi++)
                 {
-                    int px = x + TYPE_CAMERA_MOVE + pi * 70, py = y + (MyFormBase.Jp() ? 22 : 23);
+                    int px = x + 39 + pi * 70, py = y + (MyFormBase.Jp() ? 22 : 23);
                     String[] str = vec.ElementAt(pi);
 				    g.DrawString(str[0], px, py);	// パラメータ名
-                    g.DrawString(str[1], px + (MyFormBase.Jp() ? 30 : TYPE_TRAIN_DEVELOP_CONFIRM), py);	// + 値
+                    g.DrawString(str[1], px + (MyFormBase.Jp() ? 30 : 35), py);	// + 値
                 }
             }
             else
             {
                 // 申請がありませんでした…
                 g.SetColor(AppData.ColorWhite);
-                g.DrawString("申請がありませんでした…", x + TYPE_CAMERA_MOVE, y + 22);
+                g.DrawString("申請がありませんでした…", x + 39, y + 22);
             }
 
             // 決定ボタン
@@ -466,7 +466,7 @@ namespace form
 
         void DrawSkillBox(Graphics g, int x, int y, Researcher researcher)
         {
-            Lib.FillBox(g, x, y, 224, TYPE_RESEARCHER_LEVEL_UP, AppData.ColorGray, AppData.ColorWhite);
+            Lib.FillBox(g, x, y, 224, 33, AppData.ColorGray, AppData.ColorWhite);
             g.PushFont(10);
             g.SetColor(AppData.ColorGray);
 
@@ -541,7 +541,7 @@ namespace form
         /* メインメニュー目標ボックスの描画 */
         void DrawMainMenuUnderBox(Graphics g, int x, int y)
         {
-            apdat_.resCom_.DrawSeb(g, x, y, DLGID_LAYOFF);
+            apdat_.resCom_.DrawSeb(g, x, y, 85);
             int id = MAIN_MENU[select_];
 
             if (id == 0)
@@ -551,11 +551,11 @@ namespace form
                 Lib.DrawTextBox(g, "次の目標", AppData.ColorWhite,
                     x + 82, y + 5, 76, 14,
                     Color(255, 175, 190, 255),
-                    Color(237, 69, DLGID_PURCHASE_HIGHSPEED_MODE, 255));
+                    Color(237, 69, 99, 255));
 
-                int pop = apdat_.save_.ints[18];
+                int pop = apdat_.save_.ints[AppData.SAVEI_POP];
                 int nextPop = apdat_.GetNextPopulation();
-                int gy = y + 23, sy = y + TYPE_TARGET_CUSTOMER_SELECT;
+                int gy = y + 23, sy = y + 38;
                 if (pop >= nextPop)
                 {
                     // 達成済み
@@ -615,7 +615,7 @@ namespace form
 
                 for (int i = 0; i < 6; i++)
                 {
-                    int dx = x + TYPE_RESEARCH_MENU + 9 + i * TYPE_MAIL, dy = y + TYPE_ITEM_BUY;
+                    int dx = x + 29 + 9 + i * 32, dy = y + 46;
                     int targetId = apdat_.GetTargetCustomerId(i);
                     if (targetId == -1)
                     {
@@ -637,19 +637,19 @@ namespace form
                         Lib.DrawGauge(g,
                             dx - 11, dy + 3, 22, 4,
                             chara.GetExpRate(),
-                            Color(TYPE_ROUTE_SELECT, 209, TYPE_MAP_LEVEL_UP, 255),
-                            Color(TYPE_ROUTE_SELECT, 209, TYPE_MAP_LEVEL_UP, 255));
+                            Color(27, 209, 42, 255),
+                            Color(27, 209, 42, 255));
 
 
                         // 住人マーク
                         if (chara.isResidents_)
-                            apdat_.resCom_.DrawSeb(g, dx - 14, dy - TYPE_RESEARCH, 114);
+                            apdat_.resCom_.DrawSeb(g, dx - 14, dy - 28, 114);
 
                         // 好きな季節タイプ
                         if (apdat_.IsSeason(chara.season_)
                             && loopCounter_ / 20 % 2 == 0)
                         {
-                            apdat_.resCom_.DrawSeb(g, dx + 1, dy - TYPE_MAIL_BOX,
+                            apdat_.resCom_.DrawSeb(g, dx + 1, dy - 31,
                                 119, chara.season_);
                         }
 
@@ -658,7 +658,7 @@ namespace form
                             && loopCounter_ / 10 % 2 == 0)
                         {
                             apdat_.resCom_.DrawSebAnchor(g,
-                                dx, dy - 8, TYPE_PAY_COST, 2);
+                                dx, dy - 8, 62, 2);
                         }
                     }
                 }
@@ -674,7 +674,7 @@ namespace form
                             apdat_.GetRealMonth() + "\t"
                             + apdat_.GetRealDay()),
                             x + 34, y + 7, AppData.ColorWhite, 4);
-                    g.DrawStringBold("今日のミッション", x + TYPE_CAMERA_MOVE, y + 7, AppData.ColorWhite);
+                    g.DrawStringBold("今日のミッション", x + 39, y + 7, AppData.ColorWhite);
 
                         MissionManager manager = MissionManager.GetInstance();
                         MissionData today = manager.GetTodayMission();
@@ -683,7 +683,7 @@ namespace form
                         {
                             // 達成メッセージ
                             g.SetColor(79, 79, 79);
-                            g.DrawString("また明日挑戦してね。", x + 120, y + TYPE_RESEARCH, 2);
+                            g.DrawString("また明日挑戦してね。", x + 120, y + 28, 2);
                             g.PopFont();
                         }
                         else if (today != null)
@@ -701,7 +701,7 @@ namespace form
 
                                 // 期間
                                 g.SetColor(AppData.ColorBlack);
-                                g.DrawString(manager.MakeTodayMissionTermText(), x + 120, y + TYPE_TARGET_CUSTOMER_SELECT, 2);
+                                g.DrawString(manager.MakeTodayMissionTermText(), x + 120, y + 38, 2);
                                 g.PopFont();
                             }
                             else
@@ -710,21 +710,21 @@ namespace form
 
                                 g.PopFont();
 
-                                int boxx = x + 77, boxy = y + TYPE_RESEARCH;
-                                int id_ = 129;
+                                int boxx = x + 77, boxy = y + 28;
+                                int buttonSebId = 129;
 
                                 // 挑戦する button
-                                apdat_.resCom_.DrawSeb(g, boxx, boxy, id_);
+                                apdat_.resCom_.DrawSeb(g, boxx, boxy, buttonSebId);
                                 g.SetColor(AppData.ColorWhite);
 
                                 String label = manager.IsSuspended()
                                     ? "再開する" : "挑戦する";
-                                g.DrawString(label, boxx + TYPE_YEARLY_REPORT, boxy + 11, 34);
+                                g.DrawString(label, boxx + 43, boxy + 11, 34);
 
                                 // ミッションカウント
-                                apdat_.DrawNumberCircle(g, boxx + DLGID_IOS_HIGHSPEED_MODE_BUY - 5, boxy, manager.GetTodayRemainingMissionNum());
+                                apdat_.DrawNumberCircle(g, boxx + 82 - 5, boxy, manager.GetTodayRemainingMissionNum());
 
-                                GameView.AddButton(g, 0, boxx, boxy, DLGID_IOS_HIGHSPEED_MODE_BUY, 23, 3, id_, 0, 0,
+                                GameView.AddButton(g, 0, boxx, boxy, 82, 23, 3, buttonSebId, 0, 0,
                                     33554432, null);
 
                                 TutorialManager tm = TutorialManager.GetInstance();
@@ -733,7 +733,7 @@ namespace form
                                 {
                                     // 挑戦するボタンチュートリアル中
                                     apdat_.resCom_.DrawSeb(g, 
-                                        boxx + DLGID_IOS_HIGHSPEED_MODE_BUY + 2 + loopCounter_ / 10 % 2, boxy + 2, 139);
+                                        boxx + 82 + 2 + loopCounter_ / 10 % 2, boxy + 2, 139);
                                 }
                                 
                             }
@@ -746,9 +746,9 @@ namespace form
 
                     int ix = x + 1, iy = y + 1;
                     Lib.DrawTextBox(g, "？？？？", AppData.ColorWhite,
-                        ix, iy, 234, TYPE_MESSAGE_BOX, Color(139, 138, 146, 255));
+                        ix, iy, 234, 53, Color(139, 138, 146, 255));
 
-                    GameView.AddTouch(g, 5, ix, iy, 234, TYPE_MESSAGE_BOX, 65561);
+                    GameView.AddTouch(g, 5, ix, iy, 234, 53, 65561);
                 }
             }
             else
@@ -758,39 +758,39 @@ namespace form
                 g.PushFont(MyFormBase.Jp() ? 10 : 9);
                 g.SetColor(AppData.ColorBlue);
                 MapData mapData = apdat_.map_.GetMapData();
-                g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 7, y);
-                g.DrawString(mapData.name_, x + TYPE_ITEM_BUY_NUM_SELECT, y, 2);
+                g.DrawString(LT("Lv<0>", apdat_.save_.ints[AppData.SAVEI_POP_EVENT_PROGPROP]), x + 7, y);
+                g.DrawString(mapData.name_, x + 66, y, 2);
                 g.DrawString(apdat_.GetStationName(mapData.id_), x + 136, y, 2);
                 int rank = apdat_.GetMapRank(mapData.id_);
-                String rankText = rank <= SHOP_SELECT_MENU_SIZE ? "" + rank : "---";
+                String rankText = rank <= 100 ? "" + rank : "---";
                 g.DrawString(LT("年/<0>位", rankText), x + 172, y);
 
                 y -= 5;
                 g.SetColor(AppData.ColorBlack);
                 g.DrawString("人口", x + 9, y + 17);
-                g.DrawString(LF(", +10"), ":", x + TYPE_TRAIN_SET_APPLY, y + 17);
-                g.DrawString(LF(", +8"), LT("<0>人", apdat_.save_.ints[18]), x + TYPE_SEASON_EVENT, y + 17);
+                g.DrawString(LF(", +10"), ":", x + 52, y + 17);
+                g.DrawString(LF(", +8"), LT("<0>人", apdat_.save_.ints[AppData.SAVEI_POP]), x + 59, y + 17);
 
-                g.DrawString("合計財産", x + 9, y + TYPE_RESEARCH_MENU);
-                g.DrawString(LF(", +10"), ":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_RESEARCH_MENU);
-                g.DrawString("<pic=money>" + YEN("万", value2_), x + (MyFormBase.Jp() ? TYPE_SEASON_EVENT : TYPE_ITEM_USE_NUM_SELECT), y + TYPE_RESEARCH_MENU);
+                g.DrawString("合計財産", x + 9, y + 29);
+                g.DrawString(LF(", +10"), ":", x + 52, y + 29);
+                g.DrawString("<pic=money>" + YEN("万", value2_), x + (MyFormBase.Jp() ? 59 : 67), y + 29);
 
-                g.DrawString("品質平均", x + 9, y + TYPE_BALANCE_REPORT);
-                g.DrawString(LF(", +10"), ":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_BALANCE_REPORT);
-                g.DrawString(LF(", +8"), LT("<0>", value3_), x + TYPE_SEASON_EVENT, y + TYPE_BALANCE_REPORT);
+                g.DrawString("品質平均", x + 9, y + 41);
+                g.DrawString(LF(", +10"), ":", x + 52, y + 41);
+                g.DrawString(LF(", +8"), LT("<0>", value3_), x + 59, y + 41);
 
                 x += 30;
-                g.DrawString("現在利用", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + 17);
+                g.DrawString("現在利用", x + 99, y + 17);
                 g.DrawString(LF(", +8"), ":", x + 142, y + 17);
                 g.DrawString(LF(", +6"), LT("<0>人", Comma(value1_)), x + 149, y + 17);
 
-                g.DrawString("今月利用", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_RESEARCH_MENU);
-                g.DrawString(LF(", +8"), ":", x + 142, y + TYPE_RESEARCH_MENU);
-                g.DrawString(LF(", +6"), LT("<0>人", Comma(apdat_.save_.ints[26])), x + 149, y + TYPE_RESEARCH_MENU);
+                g.DrawString("今月利用", x + 99, y + 29);
+                g.DrawString(LF(", +8"), ":", x + 142, y + 29);
+                g.DrawString(LF(", +6"), LT("<0>人", Comma(apdat_.save_.ints[26])), x + 149, y + 29);
 
-                g.DrawString("今月売上", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_BALANCE_REPORT);
-                g.DrawString(LF(", +8"), ":", x + 142, y + TYPE_BALANCE_REPORT);
-                g.DrawString("<pic=money>" + YEN("万", longValue1_), x + (MyFormBase.Jp() ? 149 : 155), y + TYPE_BALANCE_REPORT);
+                g.DrawString("今月売上", x + 99, y + 41);
+                g.DrawString(LF(", +8"), ":", x + 142, y + 41);
+                g.DrawString("<pic=money>" + YEN("万", longValue1_), x + (MyFormBase.Jp() ? 149 : 155), y + 41);
 
                 g.PopFont();
             }

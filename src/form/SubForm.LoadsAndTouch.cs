@@ -24,7 +24,7 @@ namespace form{
 
             AppData.SetOffsetPosCenter(g, 240, 140, offsetY);
             
-            Lib.FillBox(g, 0, 0, 240, 140, Color(TYPE_MAIL, 57, ItemShopBoxWidth, 255));
+            Lib.FillBox(g, 0, 0, 240, 140, Color(32, 57, 110, 255));
             resEvent_.DrawSeb(g, 5, 5, 1);
 
             g.ClipRect(5, 5, 230, 130);
@@ -38,11 +38,11 @@ namespace form{
                     deltaX2 = (EventBgWidth + deltaX) / 2 + 8;
 
                 int x = 250 - deltaX2 + i * 12;
-                int y = DLGID_LAYOFF;
+                int y = 85;
 
                 apdat_.DrawHuman(g, x, y, 6, loopCounter2_ + i, value2_);
                 if (i == 0){
-                    if (loopCounter2_ > 30 && loopCounter2_ < TYPE_LOBI){
+                    if (loopCounter2_ > 30 && loopCounter2_ < 60){
                         DrawFukidashi(g, "たのしみ", x, y-26+loopCounter2_%20/10, AppData.ColorBlack);
                     }
                 }
@@ -55,7 +55,7 @@ namespace form{
                         deltaX2 = 123;
 
                     int x = 250 - deltaX2;
-                    int y = DLGID_TRAIN_SET_CONFIRM;
+                    int y = 97;
 
                     apdat_.DrawHuman(g, x, y, 6, loopCounter2_, value4_);
                 }
@@ -64,18 +64,18 @@ namespace form{
             g.PopClip();
 
             Lib.FillBox(g, 18, 8, 204, 22, new int[]{
-              Color(71, 133, TYPE_TOWN_DEVELOP_COMPLETE, 255), 
-              Color(65, 250, TYPE_TOWN_DEVELOP_CONFIRM, 255)});
+              Color(71, 133, 61, 255), 
+              Color(65, 250, 37, 255)});
 
             textLay_.Draw(g, 18, 8);
 
             g.PushFont(Jp() ? FONT_12 : FONT_10);
 
-            Lib.FillBox(g, 18, 101, 204, TYPE_MAIL, new int[]{
-              Color(71, DLGID_24H_AD, 72, 255), 
+            Lib.FillBox(g, 18, 101, 204, 32, new int[]{
+              Color(71, 87, 72, 255), 
               Color(217, 254, 211, 255)});
 
-            int dx_ = Graph.Easing(0, value3_, 30, frame2_ - 10, SHOP_SELECT_MENU_SIZE);
+            int dx = Graph.Easing(0, value3_, 30, frame2_ - 10, 100);
             int dy = Graph.Easing(-32, 0, 30, frame2_, 0);
             g.ClipRect(19, 102, 202, 30);
             g.SetColor(AppData.ColorBlack);
@@ -85,7 +85,7 @@ namespace form{
             g.PopFont();
 
             if (frame2_ >= 40){
-                apdat_.resCom_.DrawSeb(g, 208, 124, TYPE_ITEM_BOX);
+                apdat_.resCom_.DrawSeb(g, 208, 124, 47);
             }
 
             g.SetRenderMode();
@@ -124,11 +124,11 @@ namespace form{
 			return new SubForm(TYPE_TOWN_DEVELOP_COMPLETE){value1_=propertyBonus, value2_=populationBonus, value3_=routePointBonus, value4_=oldPopulation};
 		}
 		private void InitTownDevelopComplete(){
-            int point = apdat_.save_.ints[18];
-            int population = apdat_.save_.ints[TYPE_RESEARCH_MENU];
+            int population = apdat_.save_.ints[AppData.SAVEI_POP];
+            int routePoint = apdat_.save_.ints[29];
 
-            array1_ = new int[]{value4_, population - value3_};
-            array2_ = new int[]{point, population};   
+            array1_ = new int[]{value4_, routePoint - value3_};
+            array2_ = new int[]{population, routePoint};   
 
             textAry_ = new string[]{"人口", "路線Pt"};   
             textAry2_ = new string[]{"<0>人", "<0>"};    
@@ -140,7 +140,7 @@ namespace form{
             int fast = (canvas_.CheckKeyState(Canvas.SELECT_PRESSED)) ? 4 : 1;
 
             for (int i = 0; i < fast; i++){
-                apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+                apdat_.resCom_.seb[47].Frame();
                 if (frame_ < 40){
                     frame_++;
                 } else if (canvas_.CheckKeyPulse(Canvas.SELECT_PRESSED)){
@@ -154,13 +154,13 @@ namespace form{
             DrawWindow(g, "研究完了", 0);            
 
             apdat_.resCom2_.DrawSeb(g, 3, 28, 141);
-            apdat_.DrawChara(g, TYPE_TARGET_CUSTOMER_SELECT, 146, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-            apdat_.DrawChara(g, 198, 146, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+            apdat_.DrawChara(g, 38, 146, 41, loopCounter_, 34, 200);
+            apdat_.DrawChara(g, 198, 146, 41, loopCounter_, 28, 200);
 
-            Lib.DrawTextBox(g, "周辺への投資完了!!", AppData.ColorWhite, TYPE_TOWN_DEVELOP_CONFIRM, 44, 161, 30, new int[]{
+            Lib.DrawTextBox(g, "周辺への投資完了!!", AppData.ColorWhite, 37, 44, 161, 30, new int[]{
                 Color(78, 78, 78, 255), 
                 AppData.ColorWhite, 
-                Color(TYPE_BACKGROUND_LOAD, 194, 251, 255)});
+                Color(63, 194, 251, 255)});
 
             Lib.FillBox(g, 4, 161, 228, 74, AppData.ColorWhite);
             
@@ -182,7 +182,7 @@ namespace form{
                 
 
             if (frame_ >= 40){
-                apdat_.resCom_.DrawSeb(g, 219, 227, TYPE_ITEM_BOX);
+                apdat_.resCom_.DrawSeb(g, 219, 227, 47);
             }
 
             if (frame_ < 40){
@@ -312,8 +312,8 @@ namespace form{
             }
 
             int size = ary1_.Size();
-            scrollList_ = new ScrollList(1, 4, size, size, TYPE_ENTRANCE_LOAD, 2, 131072, 0, true)
-                .SetElementSize(208, TYPE_ENTRANCE_LOAD)
+            scrollList_ = new ScrollList(1, 4, size, size, 64, 2, 131072, 0, true)
+                .SetElementSize(208, 64)
                 .SetListAreaHeightMax(206)
                 .SetScrollBarOffset(4);
 
@@ -333,8 +333,8 @@ namespace form{
             if (ary1_.IsEmpty()){
                 DrawAssistFukidashi(g, "相性はありません…", 40, 113, 164, 24, 34, 0);
             } else {
-                Lib.FillBox(g, 10, TYPE_RESEARCH, 210, 208, Color(235, 235, 235, 255));
-                DrawScrollList(g, 11, TYPE_RESEARCH_MENU);
+                Lib.FillBox(g, 10, 28, 210, 208, Color(235, 235, 235, 255));
+                DrawScrollList(g, 11, 29);
             }
         }
         #endregion
@@ -344,7 +344,7 @@ namespace form{
 			return new SubForm(TYPE_ITEM_BUY_NUM_SELECT){ item_ = item };
         }
         private void InitItemBuyNumSelect(){
-            value2_ = AppData.ClampMax(apdat_.GetPoint() / item_.GetPrice(), DLGID_PURCHASE_HIGHSPEED_MODE);
+            value2_ = AppData.ClampMax(apdat_.GetPoint() / item_.GetPrice(), 99);
             value1_ = AppData.ClampMax(1, value2_);
         }
 		private bool UpdateItemBuyNumSelect(){
@@ -388,23 +388,23 @@ namespace form{
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold(LT("<0> 所持<1>個", item_.name_ + "\t" + item_.GetStock()), 80, 21, AppData.ColorBlack, HCENTER);
 			g.DrawStringBold("いくつ買いますか?", 80, 41, AppData.ColorBlack, HCENTER);
-            apdat_.DrawNumImage(g, value1_, 26, 80, 83, 34, false, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawNumImage(g, value1_, 26, 80, 83, 34, false, 100);
             apdat_.resCom_.DrawSeb(g, 35, 83, 40, loopCounter_, 0);
             apdat_.resCom_.DrawSeb(g, 125, 83, 40, loopCounter_, 1);
 
-			GameView.AddTouch(g, 6, 22, 74, 13, 18, 65552, TouchOption.Create().Margin(30, TYPE_RECRUIT_SELECT, 30, 15));
-			GameView.AddTouch(g, 6, 125, 74, 13, 18, 65554, TouchOption.Create().Margin(TYPE_RECRUIT_SELECT, 30, 30, 15));
+			GameView.AddTouch(g, 6, 22, 74, 13, 18, 65552, TouchOption.Create().Margin(30, 45, 30, 15));
+			GameView.AddTouch(g, 6, 125, 74, 13, 18, 65554, TouchOption.Create().Margin(45, 30, 30, 15));
 
             int totalPrice = item_.GetPrice() * value1_;
             g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold("費用", 65, 105, AppData.ColorBlack, 4);            
             DrawCurrencyIcon(g, item_.currency_, 72, 103, 0);
-			apdat_.DrawNumImage(g, Comma(totalPrice), 26, DLGID_HIGHSPEED_MODE_RENTAL, ItemShopBoxWidth, 1, false, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawNumImage(g, Comma(totalPrice), 26, 81, 110, 1, false, 100);
 			
-            DrawTextButton(g, "購入", TYPE_RESEARCHER_LEVEL_UP, 131, Canvas.SELECT_PRESSED);
+            DrawTextButton(g, "購入", 33, 131, Canvas.SELECT_PRESSED);
 
-			apdat_.DrawChara(g, 17, 154, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara(g, 144, 154, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara(g, 17, 154, 38, loopCounter_, 37, 100 );
+			apdat_.DrawChara(g, 144, 154, 39, loopCounter_, 28, 100 );
             g.SetRenderMode(  );//通常に戻す
             
         }
@@ -452,17 +452,17 @@ namespace form{
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold(item_.name_, 80, 21, AppData.ColorBlack, HCENTER);
 			g.DrawStringBold("いくつ使いますか?", 80, 41, AppData.ColorBlack, HCENTER);
-            apdat_.DrawNumImage(g, value1_ + "/" + item_.GetStock(), 26, 80, 83, 34, false, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawNumImage(g, value1_ + "/" + item_.GetStock(), 26, 80, 83, 34, false, 100);
             apdat_.resCom_.DrawSeb(g, 35, 83, 40, loopCounter_, 0);
             apdat_.resCom_.DrawSeb(g, 125, 83, 40, loopCounter_, 1);
 
-			GameView.AddTouch(g, 6, 22, 74, 13, 18, 65552, TouchOption.Create().Margin(30, TYPE_RECRUIT_SELECT, 30, 15));
-			GameView.AddTouch(g, 6, 125, 74, 13, 18, 65554, TouchOption.Create().Margin(TYPE_RECRUIT_SELECT, 30, 30, 15));
+			GameView.AddTouch(g, 6, 22, 74, 13, 18, 65552, TouchOption.Create().Margin(30, 45, 30, 15));
+			GameView.AddTouch(g, 6, 125, 74, 13, 18, 65554, TouchOption.Create().Margin(45, 30, 30, 15));
 
-            DrawTextButton(g, "使う", TYPE_RESEARCHER_LEVEL_UP, 131, Canvas.SELECT_PRESSED);
+            DrawTextButton(g, "使う", 33, 131, Canvas.SELECT_PRESSED);
 
-			apdat_.DrawChara(g, 17, 154, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara(g, 144, 154, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara(g, 17, 154, 38, loopCounter_, 37, 100 );
+			apdat_.DrawChara(g, 144, 154, 39, loopCounter_, 28, 100 );
             g.SetRenderMode(  );//通常に戻す
         }
         #endregion
@@ -487,8 +487,8 @@ namespace form{
             }
             pagesNum_ = ary1_.Size();
             int size = ary1_.IsEmpty() ? 0 : (ary1_.FirstElement() as Vector<Building>).Size();
-            scrollList_ = new ScrollList(1, 5, size, size, TYPE_TOWN_DEVELOP, 1, 131072, 0, true)
-                .SetElementSize(216, TYPE_TOWN_DEVELOP);
+            scrollList_ = new ScrollList(1, 5, size, size, 36, 1, 131072, 0, true)
+                .SetElementSize(216, 36);
 
             ScrollListElementRender = FacilityListBoxRender;
         }
@@ -550,7 +550,7 @@ namespace form{
 
                 string str = (mode_ == 0) ? LT("全 <0>", apdat_.map_.facilities_.Size()) : LT("合計 <0>万", Comma(value1_));
                 g.DrawString(str, winW_ / 2, 34, Graphics.HCENTER);
-                DrawScrollList(g, 9, TYPE_TRADER_SELECT);
+                DrawScrollList(g, 9, 51);
             }
         }
         #endregion
@@ -581,13 +581,13 @@ namespace form{
                 } else if (type_ == TYPE_ITEM_BOX){
                     textAry_ = MakeItemParamStrs(ary1_.ElementAt(select_) as ItemData);
                 } else if (type_ == TYPE_MAIL_BOX){
-                    frame2_ = TYPE_MAP_LOAD;
+                    frame2_ = 50;
                 } else if (type_ == TYPE_SEASON_EVENT_SELECT){
                     bool1_ = false;
                 } else if (type_ == 24){//car model
                     CarModel model = ary1_.ElementAt(select_) as CarModel;
                     if (model.Check(1)){
-                        apdat_.ExecEvent(TYPE_MAP_LOAD, null, string.Empty, -1);
+                        apdat_.ExecEvent(50, null, string.Empty, -1);
                     }
                 }
                 break;
@@ -599,14 +599,14 @@ namespace form{
                     model.deleteNew_ = true;
                     if (chipId == apdat_.destructChip_){
                         apdat_.ExecEvent(84, null, string.Empty, -1);
-                    } else if (model.id_ == TYPE_TRADER_SELECT){
-                        apdat_.ExecEvent(DLGID_HIGHSPEED_MODE_RENTAL, null, string.Empty, -1);
+                    } else if (model.id_ == 51){
+                        apdat_.ExecEvent(81, null, string.Empty, -1);
                     } else if (model.type_ == 6 && !model.Check(262144)){
-                        apdat_.ExecEvent(DLGID_RENEW_PAY, null, string.Empty, -1);
+                        apdat_.ExecEvent(84, null, string.Empty, -1);
                     } else if (model.type_ == 6 && model.Check(262144)){
-                        apdat_.ExecEvent(DLGID_RENEW, null, string.Empty, -1);
+                        apdat_.ExecEvent(89, null, string.Empty, -1);
                     } else if (model.type_ == 8){
-                        apdat_.ExecEvent(DLGID_CHARA_LEVEL_UNLOCK, null, string.Empty, -1);
+                        apdat_.ExecEvent(90, null, string.Empty, -1);
                     }
                 }
                 break;

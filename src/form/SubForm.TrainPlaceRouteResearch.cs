@@ -376,8 +376,8 @@ namespace form
                 sets[i] = TrainManager.GetInstance().SearchTrainSet(platform.platformNo_);
             }
             this.array1_ = MakeTrainSetUpperUnderAffinities(sets);
-            int num = ary1_.Size();
-            this.scrollList_ = new ScrollList(1, 3, num, num, 60, 1,
+            int size = ary1_.Size();
+            this.scrollList_ = new ScrollList(1, 3, size, size, 60, 1,
                                               131072, 0, true)
                                .SetElementSize(220, 60).SetScrollBarOffset(2).SetListAreaHeightMax(131);
             this.ScrollListElementRender = DrawTrainPlaceListBoxRender;
@@ -453,8 +453,8 @@ namespace form
                 ary1_.Add(route);
             }
             this.bool1_ = (this.platform_ != null);
-            int num = ary1_.Size();
-            this.scrollList_ = new ScrollList(1, 5, num, num, 40, 1,
+            int size = ary1_.Size();
+            this.scrollList_ = new ScrollList(1, 5, size, size, 40, 1,
                                               131072, 0, true)
                                .SetElementSize(218, 40);
             this.ScrollListElementRender = DrawRouteSelectListBoxRender;

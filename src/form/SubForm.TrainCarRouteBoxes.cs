@@ -62,8 +62,8 @@ namespace form
 					{
 						RouteData route = apdat_.routeData_[platform.Route];
 						int frame = game.TrainManager.GetInstance().GetTrainAppearanceIntervalFrame(trainSet, route);
-						int num = Lib.ConvertFrameToTime(frame);
-						int min = Lib.ConvertTimeToMinute(num);
+						int time = Lib.ConvertFrameToTime(frame);
+						int min = Lib.ConvertTimeToMinute(time);
 						min = main.AppData.ClampMin(min, 40);
 						g.PushFont(10);
 						g.SetColor(main.AppData.ColorBlack);
@@ -96,7 +96,7 @@ namespace form
 					game.Map map = apdat_.maps_[0];
 					g.SetColor(main.AppData.ColorBlack);
 					g.DrawString(LF("8, , +3"), apdat_.MakeFloorStr(map, trainSet.floor_, "B", "F"), px + 3, py + 5);
-					g.DrawString(LF("8, , +3"), LT("<0>番線", (long) (trainSet.platformNo_ + 1)), px + 20, py + 5);
+					g.DrawString(LF("8, , +3"), LT("<0>番線", trainSet.platformNo_ + 1), px + 20, py + 5);
 				}
 				
 				g.SetColor(main.AppData.ColorBlack);
@@ -203,11 +203,11 @@ namespace form
 			g.SetColor(52, 133, 255);
 			g.DrawString("速度", x, y);
 			g.SetColor(main.AppData.ColorBlack);
-			g.DrawString((long) maxSpeed, x + 44 + (Jp()?0:13), y, 4);
+			g.DrawString(maxSpeed, x + 44 + (Jp()?0:13), y, 4);
 			g.SetColor(52, 133, 255);
 			g.DrawString("最大乗客数", x + 60 + (Jp()?0:5), y);
 			g.SetColor(main.AppData.ColorBlack);
-			g.DrawString(LT("<0>人", (long) maxCapacity), x + 60 + 80, y, 4);
+			g.DrawString(LT("<0>人", maxCapacity), x + 60 + 80, y, 4);
 			g.SetColor(52, 133, 255);
 			g.DrawString("相性", x, y + 12);
 			int ax = x + 22;
@@ -279,8 +279,8 @@ namespace form
 			bool repButton = size >= value2_;
 			if (repButton)
 			{
-				CarModel model2 = (CarModel) ary1_.LastElement();
-				if (model2.id_ == CarModel.IdDummy)
+				CarModel lastModel = (CarModel) ary1_.LastElement();
+				if (lastModel.id_ == CarModel.IdDummy)
 				{
 					repButton = false;
 				}
@@ -357,7 +357,7 @@ namespace form
 			}
 			else
 			{
-				int priceWidth = apdat_.DrawNumImage(g, YEN("万", (long) model.GetPrice(), false), 77, x + 46, y + 42, 4, false, 100);
+				int priceWidth = apdat_.DrawNumImage(g, YEN("万", model.GetPrice(), false), 77, x + 46, y + 42, 4, false, 100);
 				apdat_.resCom_.DrawSebAnchor(g, x + 46 - priceWidth - 2, y + 37, 34, 4);
 			}
 			
@@ -449,7 +449,7 @@ namespace form
 			g.SetColor(main.AppData.ColorBlack);
 			game.Map map = apdat_.maps_[0];
 			g.DrawString(apdat_.MakeFloorStr(map, platform.floor_, "B", "F"), px + 3, py + 5);
-			g.DrawString(LT("<0>番線", (long) (platform.platformNo_ + 1)), px + 20, py + 5);
+			g.DrawString(LT("<0>番線", platform.platformNo_ + 1), px + 20, py + 5);
 			if (platform.Route == - 1)
 			{
 				g.SetColor(76, 76, 76);
@@ -528,13 +528,13 @@ namespace form
 				{
 					for (int k = rates[j].Length - 1; k >= 0; k--)
 					{
-						int num = rates[j][k];
-						if (num == 0)
+						int rate = rates[j][k];
+						if (rate == 0)
 						{
 							continue;
 						}
 						
-						int ptr = main.AppData.ClampMin(num / 25, 1);
+						int ptr = main.AppData.ClampMin(rate / 25, 1);
 						DrawGenerationRate(g, cx, cy, j, k, ptr, i);
 						cx -= (main.AppData.ClampMax(ptr, 2) * 11);
 					}
@@ -556,8 +556,8 @@ namespace form
 				Lib.FillAlpha(g, ext.util.Lib.BLACK, x, y, 218, 40);
 				apdat_.resCom_.DrawSeb(g, x + 3 + 16, y + 21 + (loopCounter_ / 10 % 2), 128, groundUnderAffinity);
 				g.SetColor(main.AppData.ColorWhite);
-				g.DrawStringBold(LF("10"), LT("<0>か月目", (long) (route.GetPeriodMonth() + 1)), x + 29, y + 23, main.AppData.ColorBlack, 2);
-				g.DrawStringBold(LT("<0>番線で運行中", (long) (platno + 1)), x + 109, y + 20, main.AppData.ColorBlack, 34);
+				g.DrawStringBold(LF("10"), LT("<0>か月目", route.GetPeriodMonth() + 1), x + 29, y + 23, main.AppData.ColorBlack, 2);
+				g.DrawStringBold(LT("<0>番線で運行中", platno + 1), x + 109, y + 20, main.AppData.ColorBlack, 34);
 			}
 			
 			route.deleteNew_ = true;
@@ -588,7 +588,7 @@ namespace form
 			g.SetColor(main.AppData.ColorWhite);
 			g.DrawString("？？？？", x + 15, y + 20, 32);
 			int mapId = apdat_.map_.GetMapData().id_;
-			g.DrawString(LT("路線ﾎﾟｲﾝﾄ <0>で発見", (long) route.foundRoutePoints_[mapId]), x + 122, y + 20, 32);
+			g.DrawString(LT("路線ﾎﾟｲﾝﾄ <0>で発見", route.foundRoutePoints_[mapId]), x + 122, y + 20, 32);
 			g.PopFont();
 		}
 		

@@ -598,8 +598,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
         else if( canvas_.CheckKeyPulse( 67108864 ) )
         {
             if( ary1_.IsEmpty() ) return true;
-            int value = ary1_.Select(c => ((data.Character)c).level_).Sum(data.Character.GetLevelUnlockCost);
-            return Push( MakeDialog( LT( "<0>人の上限をUPします。\n費用 <pic=lamp><1>", ary1_.Size() + "\t" + value ), "了解", 0, "メッセージ" ), (result) => {
+            int totalCost = ary1_.Select(c => ((data.Character)c).level_).Sum(data.Character.GetLevelUnlockCost);
+            return Push( MakeDialog( LT( "<0>人の上限をUPします。\n費用 <pic=lamp><1>", ary1_.Size() + "\t" + totalCost ), "了解", 0, "メッセージ" ), (result) => {
                 if(result == 0)
                 {
                     ary1_.Select(c => ((data.Character)c).id_)

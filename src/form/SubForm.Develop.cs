@@ -32,11 +32,11 @@ namespace form
 			if (processStep_ == 1) {
 				// 最初の処理段階なら使用するアイテムを選択するUIを描画する
 				x = 4;
-				y = TYPE_RESEARCH_MENU;
-				Lib.FillBox(g, x, y, 228, TYPE_TARGET_CUSTOMER_SELECT, AppData.ColorGray);
+				y = 29;
+				Lib.FillBox(g, x, y, 228, 38, AppData.ColorGray);
 				x = x + 26;
 				y = y + 3;
-				int xw = TYPE_TOWN_DEVELOP;
+				int xw = 36;
 				for (int i = 0; i < array1_.Length; i++) {
 					int xx = x + i * xw;
 					int yy = y;
@@ -55,13 +55,13 @@ namespace form
 
 				// 表示フレーム
 				x = 8;
-				y = TYPE_TOWN_DEVELOP_CONFIRM;
+				y = 37;
 				Lib.FillBox(g, x, y, 220, 170, new int[] {
 												Color(207, 207, 207, 255), AppData.ColorWhite
 											});
 
 				int x2 = x + 3, y2 = y + 2;
-				Lib.FillGradationRect2(g, x2, y2, DialogBoxWidth, 80,
+				Lib.FillGradationRect2(g, x2, y2, 206, 80,
 									   Color(149, 177, 219), Color(165, 199, 248), Color(229, 239, 255));
 
 				apdat_.DrawHuman(g, x2 + 107, y2 + 71, 1, loopCounter_, chara_, 200);
@@ -78,31 +78,31 @@ namespace form
 				}
 
 				if (processStep_ == 6) {
-					int left = Graph.Easing(0, SHOP_SELECT_MENU_SIZE, 10, frame_, -100);
-					int dh = DialogBoxHeight * left / SHOP_SELECT_MENU_SIZE;
-					apdat_.resCom2_.DrawSebScale(g, x2 + 107 - dh, y2 + 34, DLGID_24H_AD,
+					int left = Graph.Easing(0, 100, 10, frame_, -100);
+					int dh = 74 * left / 100;
+					apdat_.resCom2_.DrawSebScale(g, x2 + 107 - dh, y2 + 34, 87,
 												 0, left);
 				}
 
 				// 右ページ：キャラクター情報
-				g.SetColor(TYPE_TARGET_CUSTOMER_SELECT, DLGID_HIGHSPEED_MODE_RENTAL, 196);
-				g.DrawString(chara_.name_, x + DLGID_SPEED_UP, y + DLGID_RENEW_PAY, Graphics.HCENTER);
+				g.SetColor(38, 81, 196);
+				g.DrawString(chara_.name_, x + 86, y + 84, Graphics.HCENTER);
 
 				// レベル表記
 				bool isMax = researcher_.IsLevelMax();
-				g.DrawString("Lv", x + 150, y + DLGID_RENEW_PAY);
-				g.SetColor(isMax ? AppData.ColorRed : Color(TYPE_TARGET_CUSTOMER_SELECT, DLGID_HIGHSPEED_MODE_RENTAL, 196, 255));
-				g.DrawString(isMax ? "MAX" : "" + researcher_.GetLevel(), x + 163, y + DLGID_RENEW_PAY);
+				g.DrawString("Lv", x + 150, y + 84);
+				g.SetColor(isMax ? AppData.ColorRed : Color(38, 81, 196, 255));
+				g.DrawString(isMax ? "MAX" : "" + researcher_.GetLevel(), x + 163, y + 84);
 
 				// 経験値ゲージ
-				apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 57, y + 107, researcher_.GetExpRate());
+				apdat_.DrawHorizontalMeter(g, 81, x + 57, y + 107, researcher_.GetExpRate());
 
 				// 経験値ゲージ用のきらきら
 				if (frame2_ >= 0) {
 					Seb firework = apdat_.resCom_.seb[125];
 					int max = firework.GetMaxFrame();
 					if (frame2_ < max - 1) {
-						apdat_.resCom_.DrawSeb(g, x + 160, y + DLGID_LAYOFF, 125, frame2_);
+						apdat_.resCom_.DrawSeb(g, x + 160, y + 85, 125, frame2_);
 					}
 				}
 
@@ -135,7 +135,7 @@ namespace form
 						g.PushFont(10);
 						g.ClipRect(x + 4, y + 1, 22 * 10 - 2, 168);
 						for (int i = 0; i < array1_.Length; i++) {
-							int xx = ax + i * TYPE_TOWN_DEVELOP_CONFIRM;
+							int xx = ax + i * 37;
 							int yy = ay;
 
 							int yy2_next = array2_[i];
@@ -145,14 +145,14 @@ namespace form
 									continue;
 								}
 								int frame3 = frame_ - i * 3;
-								xx = x + DLGID_LAYOFF;
+								xx = x + 85;
 								if (frame3 > 5) {
 									continue;
 								}
 							}
 							DrawResearcherLevelUpItemIcon(g, xx, yy + yy2_next, array1_[i], doTouch);
 							if (doTouch) {
-								GameView.AddTouch(g, 11, xx, yy, TYPE_MAIL, TYPE_MAIL,
+								GameView.AddTouch(g, 11, xx, yy, 32, 32,
 										 0x20000 | i,
 										 TouchOption.Create().Margin(0, 0, 0, 0));	// タッチの余白を0にしたい
 							}
@@ -162,7 +162,7 @@ namespace form
 					// シークバー用アニメーション
 					if (processStep_ == 4) {
 						for (int i = 0; i < value5_; i++) {
-							int xx = x + DLGID_LAYOFF;
+							int xx = x + 85;
 							int yy = ay;
 							int yy2_next = array2_[i];
 							int frame3 = frame_ - i * 3;
@@ -184,8 +184,8 @@ namespace form
 								int frame3 = frame_ - i * 3;
 								array2_[i] = Graph.Easing(-157, -96, 5, frame3, -50);
 							}
-							apdat_.resCom_.DrawSeb(g, x2 + TYPE_ITEM_USE_NUM_SELECT, y2 + 7, DLGID_IOS_HIGHSPEED_MODE_BUY);
-							apdat_.DrawNumImage(g, value1_, TYPE_TRAIN_SET_APPLY, x2 + DLGID_SPEED_UP, y2 - 2, 1, false, 200);
+							apdat_.resCom_.DrawSeb(g, x2 + 67, y2 + 7, 82);
+							apdat_.DrawNumImage(g, value1_, 52, x2 + 86, y2 - 2, 1, false, 200);
 						}
 					}
 				}
@@ -233,9 +233,9 @@ namespace form
 
 			int num = ary1_.Size();
 			scrollList_ = new ScrollList(1, 5, num, num,
-										 TYPE_TOWN_DEVELOP, 1, 0x20000, 0,
+										 36, 1, 0x20000, 0,
 										 true)
-				.SetElementSize(216, TYPE_TOWN_DEVELOP);
+				.SetElementSize(216, 36);
 
 			ScrollListElementRender = TrainDevelopListBoxRender;
 
@@ -304,11 +304,11 @@ namespace form
 			DrawWindow(g, "車両の開発");
 
 			if (page_ == 0 && ary1_.IsEmpty()) {
-				DrawNoInvestFukidashi(g, 8, ItemShopBoxWidth);
+				DrawNoInvestFukidashi(g, 8, 110);
 			} else {
 				// スクロールリスト
 				x = 8;
-				y = TYPE_CAMERA_MOVE;
+				y = 39;
 				DrawScrollList(g, x, y);
 			}
 
@@ -403,7 +403,7 @@ namespace form
 			// 新しい車
 			//================================
 			x = 6;
-			y = TYPE_MAIL;
+			y = 32;
 			Lib.FillBox(g, x, y, 224, 177,
 						new int[] {
 										Color(197, 197, 197, 255), AppData.ColorWhite
@@ -420,7 +420,7 @@ namespace form
 
 			// コスト
 			int c1 = apdat_.CheckPoint(research_.cost_) ? 26 : 112;
-			int w1 = apdat_.DrawNumImage(g, Comma(research_.cost_), c1, x1 + 206, y1 + 23, Graphics.RIGHT, false, SHOP_SELECT_MENU_SIZE);
+			int w1 = apdat_.DrawNumImage(g, Comma(research_.cost_), c1, x1 + 206, y1 + 23, Graphics.RIGHT, false, 100);
 			DrawCurrencyIcon(g, research_.currency_, x1 + 206 - w1 - 2, y1 + 22, Graphics.RIGHT);
 
 			//================================
@@ -429,23 +429,23 @@ namespace form
 
 			// 四季ﾊﾟﾈﾙ
 			int x2 = x + 2, y2 = y + 44;
-			Lib.FillGradationRect2(g, x2, y2, 220, DLGID_24H_AD,
+			Lib.FillGradationRect2(g, x2, y2, 220, 87,
 								   Color(161, 180, 213), Color(190, 215, 255), Color(119, 171, 255));
 
 			// 右側の車
 			g.ClipRect(x2 + 1, y2 + 1, 218, 85);
 			CarModel cm = apdat_.carModels_[research_.dataId_];
-			apdat_.DrawCar(g, x2 + 140, y2 + 84, cm.seb_, 2, cm, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawCar(g, x2 + 140, y2 + 84, cm.seb_, 2, cm, 100);
 
 			g.PopClip();
 
 			// キャラ
-			apdat_.DrawChara(g, x2 + 18, y2 + 83, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x2 + 18 + 185, y2 + 83, TYPE_CAMERA_MOVE, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x2 + 18, y2 + 83, 38, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, x2 + 18 + 185, y2 + 83, 39, loopCounter_, 34, 100);
 
 			// 車の性能
-			int x3 = x + TYPE_TARGET_CUSTOMER_SELECT, y3 = y + 133;
-			Lib.FillBox(g, x3, y3, 147, TYPE_BALANCE_REPORT,
+			int x3 = x + 38, y3 = y + 133;
+			Lib.FillBox(g, x3, y3, 147, 41,
 						new int[] {
 										Color(189, 189, 189, 255), Color(231, 231, 231, 255)
 									});
@@ -473,15 +473,15 @@ namespace form
 			ary2_ = rm.GetLockedResearchList(2);
 			textTables_ = rm.MakeTermTexts(2);
 			int num = page_ == 0 ? ary1_.Size() : ary2_.Size();
-			int num2 = page_ == 0 ? 3 : 5;
+			int rowCount = page_ == 0 ? 3 : 5;
 			int h = page_ == 0 ? 101 : 184;
-			scrollList_ = new ScrollList(1, num2, num, num,
-										 TYPE_TOWN_DEVELOP, 1, 0x20000, 0,
+			scrollList_ = new ScrollList(1, rowCount, num, num,
+										 36, 1, 0x20000, 0,
 										 true)
-				.SetElementSize(216, TYPE_TOWN_DEVELOP)
+				.SetElementSize(216, 36)
 				.SetListAreaHeightMax(h);
 			ScrollListElementRender = TownDevelopListBoxRender;
-			apdat_.ExecEvent(TYPE_SEASON_EVENT);
+			apdat_.ExecEvent(59);
 		}
 
 		private bool UpdateTownDevelop()
@@ -553,17 +553,17 @@ namespace form
 			g.SetColor(AppData.ColorBlack);
 			game.Map map = apdat_.maps_[0];
 			data.MapData md = map.GetMapData();
-			g.DrawString(md.name_, x + 10, y + TYPE_MAIL_BOX);
-			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + TYPE_MAIL_BOX);
+			g.DrawString(md.name_, x + 10, y + 31);
+			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + 31);
 
 			if (page_ == 0) {
 				x = 8;
-				y = TYPE_ITEM_EQUIP;
-				apdat_.resCom2_.DrawSebImg(g, x, y, DLGID_RENEW, md.imgId_, 0, -1);
+				y = 48;
+				apdat_.resCom2_.DrawSebImg(g, x, y, 89, md.imgId_, 0, -1);
 
 				int boxw = Jp() ? 165 : 175;
-				int x2 = x + (Jp() ? TYPE_TRAIN_SET_APPLY : TYPE_MAP_LEVEL_UP), y2 = y + 1;
-				Lib.FillBox(g, x2, y2, boxw, TYPE_ITEM_USE_NUM_SELECT,
+				int x2 = x + (Jp() ? 52 : 42), y2 = y + 1;
+				Lib.FillBox(g, x2, y2, boxw, 67,
 							new int[] { Color(255, 255, 255, 128), Color(128, 128, 128, 128) });
 
 				string[] values = new string[] {
@@ -578,9 +578,9 @@ namespace form
 					if (i == 0) {
 						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), xx + 76, yy, Graphics.HCENTER);
 					} else if (i == 1) {
-						apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, xx - 12, yy, apdat_.GetPopulationRate());
+						apdat_.DrawHorizontalMeter(g, 81, xx - 12, yy, apdat_.GetPopulationRate());
 						if (Jp()) {
-							apdat_.resCom_.DrawSeb(g, xx + DLGID_SPEED_UP, yy + 2, 84);
+							apdat_.resCom_.DrawSeb(g, xx + 86, yy + 2, 84);
 						}
 						g.PushFont(10);
 						g.DrawString(LF(", -14"), LT("<0>人", apdat_.GetPopulationToTownLevelUp()), xx + 96 + 14, yy + 2);
@@ -589,8 +589,8 @@ namespace form
 						g.DrawString(LT("<0>路線", apdat_.map_.GetRoutesNum()), xx + 76, yy, Graphics.HCENTER);
 					} else if (i == 3) {
 						for (int j = 1; j < 7; ++j) {
-							DrawAttributeIcon(g, j, xx + (Jp() ? 76 : SHOP_SELECT_MENU_SIZE) - TYPE_HIGHSCORE + (j - 1) * 17, yy - 1);
-							apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, xx + (Jp() ? 76 : SHOP_SELECT_MENU_SIZE) - TYPE_ITEM_EQUIP + 15 + (j - 1) * 17, yy - 1 + 9, Graphics.RIGHT, false, SHOP_SELECT_MENU_SIZE);
+							DrawAttributeIcon(g, j, xx + (Jp() ? 76 : 100) - 49 + (j - 1) * 17, yy - 1);
+							apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, xx + (Jp() ? 76 : 100) - 48 + 15 + (j - 1) * 17, yy - 1 + 9, Graphics.RIGHT, false, 100);
 						}
 					}
 				}
@@ -605,7 +605,7 @@ namespace form
 				x = 8;
 				y = 135;
 				if (page_ == 1) {
-					y = TYPE_HIGHSCORE;
+					y = 49;
 				}
 				DrawScrollList(g, x, y);
 			}
@@ -715,15 +715,15 @@ namespace form
 			DrawWindow(g, "周辺の開発");
 
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(apdat_.map_.GetMapData().name_, x + 10, y + TYPE_MAIL_BOX);
-			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + TYPE_MAIL_BOX);
-			apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 124, y + TYPE_MAIL_BOX, apdat_.GetPopulationRate());
+			g.DrawString(apdat_.map_.GetMapData().name_, x + 10, y + 31);
+			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + 31);
+			apdat_.DrawHorizontalMeter(g, 81, x + 124, y + 31, apdat_.GetPopulationRate());
 
 			//================================
 			// 開発された周辺
 			//================================
 			x = 6;
-			y = TYPE_ITEM_BUY;
+			y = 46;
 			Lib.FillBox(g, x, y, 224, 161,
 						new int[] {
 										Color(197, 197, 197, 255), AppData.ColorWhite
@@ -733,7 +733,7 @@ namespace form
 			//================================
 			// 説明文
 			//================================
-			int x2 = x + 4, y2 = y + TYPE_YEARLY_REPORT;
+			int x2 = x + 4, y2 = y + 43;
 			int w = 224 - 4 * 2, h = 78;
 			g.SetColor(200, 200, 200);
 			g.DrawRect2(x2, y2, w, h);

@@ -31,26 +31,26 @@ namespace form
 			this.apdat_.resCom_.seb[107].Frame();
 			if (this.dialog_ != null)
 			{
-				SubForm subForm = this.dialog_;
+				SubForm dialog = this.dialog_;
 				this.dialog_ = null;
-				if (subForm.dialogId_ == DLGID_PURCHASE_HIGHSPEED_MODE)
+				if (dialog.dialogId_ == DLGID_PURCHASE_HIGHSPEED_MODE)
 				{
-					if (subForm.result_ == 0)
+					if (dialog.result_ == 0)
 					{
-						this.dialog_ = MakeDialog(1, "ゲームを再起動するまで\n高速モードをレンタルします。\n※ｹﾞｰﾑ中断で効果が切れます。", MyFormBase.LT("[c<0>]レンタル", (long)this.apdat_.GetHighspeedModeRentalPrice()), 0, "確認", null);
+						this.dialog_ = MakeDialog(1, "ゲームを再起動するまで\n高速モードをレンタルします。\n※ｹﾞｰﾑ中断で効果が切れます。", MyFormBase.LT("[c<0>]レンタル", this.apdat_.GetHighspeedModeRentalPrice()), 0, "確認", null);
 						this.dialog_.dialogId_ = DLGID_HIGHSPEED_MODE_RENTAL;
 						this.dialog_.fontSize_ = 10;
 						return base.Push(this.dialog_);
 					}
-					if (subForm.result_ == 1)
+					if (dialog.result_ == 1)
 					{
 						MyFormBase target = null;
 						if (Config.APPLI_TYPE == 2)
 						{
-							MyBilling instance = MyBilling.GetInstance();
+							MyBilling myBilling = MyBilling.GetInstance();
 							target = new BillingForm(3)
 							{
-								item_ = instance.GetItem(1)
+								item_ = myBilling.GetItem(1)
 							};
 							this.bool1_ = true;
 						}
@@ -71,9 +71,9 @@ namespace form
 				}
 				else
 				{
-					if (subForm.dialogId_ == DLGID_HIGHSPEED_MODE_RENTAL)
+					if (dialog.dialogId_ == DLGID_HIGHSPEED_MODE_RENTAL)
 					{
-						if (subForm.result_ == 0)
+						if (dialog.result_ == 0)
 						{
 							this.apdat_.PayCost(this.apdat_.GetHighspeedModeRentalPrice(), 2, delegate(bool paid)
 							{
@@ -84,13 +84,13 @@ namespace form
 					}
 					else
 					{
-						if (subForm.dialogId_ == DLGID_IOS_HIGHSPEED_MODE_BUY)
+						if (dialog.dialogId_ == DLGID_IOS_HIGHSPEED_MODE_BUY)
 						{
-							if (subForm.result_ == 1)
+							if (dialog.result_ == 1)
 							{
 								this.apdat_.PayCost(500, 2, delegate(bool paid)
 								{
-									this.apdat_.sysSave_.ints[TYPE_CAMERA_MOVE] = 0;
+									this.apdat_.sysSave_.ints[39] = 0;
 									this.apdat_.ExecEvent(121, null, string.Empty);
 									this.apdat_.OnSaveGame(true);
 								});
@@ -99,7 +99,7 @@ namespace form
 						}
 						else
 						{
-							if (subForm.dialogId_ == DLGID_EXIT && subForm.result_ == 1)
+							if (dialog.dialogId_ == DLGID_EXIT && dialog.result_ == 1)
 							{
 								this.apdat_.OnSaveGame(true);
 								return this.formMan_.RemoveAllForms();
@@ -113,8 +113,8 @@ namespace form
 				this.bool1_ = false;
 				try
 				{
-					BillingManager instance3 = BillingManager.GetInstance();
-					instance3.UpdateApplyTask(true);
+					BillingManager billingMan = BillingManager.GetInstance();
+					billingMan.UpdateApplyTask(true);
 				}
 				catch (System.Exception exception)
 				{
@@ -141,25 +141,25 @@ namespace form
 			int result2 = this.scrollList_.Update(true);
 			if (this.canvas_.CheckKeyPulse(1048576))
 			{
-				int num = this.subMenus_[this.select2_];
-				if (!this.apdat_.IsMenuOpen(num))
+				int subMenu = this.subMenus_[this.select2_];
+				if (!this.apdat_.IsMenuOpen(subMenu))
 				{
 					this.apdat_.ExecEvent(13, null, string.Empty);
 				}
 				else
 				{
-					if (num != 13 && num != 14)
+					if (subMenu != 13 && subMenu != 14)
 					{
-						this.apdat_.DeleteSubMenuNew(num);
+						this.apdat_.DeleteSubMenuNew(subMenu);
 					}
 					if (this.select_ == 0)
 					{
-						if (num == 4)
+						if (subMenu == 4)
 						{
 							this.Pop();
-							return base.Push(new SubForm(12));
+							return base.Push(new SubForm(TYPE_BUILD));
 						}
-						if (num == 5)
+						if (subMenu == 5)
 						{
 							if (this.apdat_.map_.GetExpandableAreaNum() == 0)
 							{
@@ -169,13 +169,13 @@ namespace form
 							{
 								this.apdat_.ExecEvent(40, null, string.Empty);
 								this.apdat_.frmGame_.ExpandMode(0);
-								game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "場所を選んでください", true, string.Empty, new object[0]);
+								game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "場所を選んでください", true, string.Empty, new object[0]);
 								return this.Pop();
 							}
 						}
 						else
 						{
-							if (num == 6)
+							if (subMenu == 6)
 							{
 								game.Area youngestAddableArea = this.apdat_.map_.GetYoungestAddableArea();
 								if (youngestAddableArea == null)
@@ -193,8 +193,8 @@ namespace form
 									int[] areaCenter = this.apdat_.map_.GetAreaCenter(youngestAddableArea.floor_, youngestAddableArea.rect_);
 									this.apdat_.Push(MyFormBase.CreateCameraMove(areaCenter, delegate
 									{
-										this.apdat_.ExecEvent(TYPE_MAP_LEVEL_UP, null, string.Empty);
-										game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, "場所を選んでください", true, string.Empty, new object[0]);
+										this.apdat_.ExecEvent(42, null, string.Empty);
+										game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, "場所を選んでください", true, string.Empty, new object[0]);
 									}));
 								}
 							}
@@ -204,19 +204,19 @@ namespace form
 					{
 						if (this.select_ == 1)
 						{
-							if (num == 7)
+							if (subMenu == 7)
 							{
 								return base.Push(new SubForm(TYPE_RESEARCH));
 							}
-							if (num == 8)
+							if (subMenu == 8)
 							{
 								return base.Push(new SubForm(23));
 							}
-							if (num == 9)
+							if (subMenu == 9)
 							{
 								return base.Push(SubForm.CreateRouteSelect(null));
 							}
-							if (num == 10)
+							if (subMenu == 10)
 							{
 								return base.Push(new SubForm(TYPE_TARGET_CUSTOMER_SELECT));
 							}
@@ -225,35 +225,35 @@ namespace form
 						{
 							if (this.select_ == 2)
 							{
-								if (num == 11)
+								if (subMenu == 11)
 								{
 									return base.Push(SubForm.CreateItemBox(0));
 								}
-								if (num == 12)
+								if (subMenu == 12)
 								{
 									return base.Push(new SubForm(TYPE_SHOP_SELECT));
 								}
-								if (num == 13)
+								if (subMenu == 13)
 								{
-									this.apdat_.ExecEvent(TYPE_FACILITY_LIST, null, string.Empty);
+									this.apdat_.ExecEvent(68, null, string.Empty);
 									if (BririlinPlugin.IsInstalledApplication(kairo.unity.system.KairoClub.PACKAGE_NAME))
 									{
-										this.apdat_.DeleteSubMenuNew(num);
+										this.apdat_.DeleteSubMenuNew(subMenu);
 									}
 									return base.Push(new system.form.InstallForm(0));
 								}
-								if (num == 14)
+								if (subMenu == 14)
 								{
 									this.apdat_.ExecEvent(69, null, string.Empty);
 									if (BririlinPlugin.IsInstalledApplication(kairo.unity.system.KairoClub.PACKAGE_NAME))
 									{
-										this.apdat_.DeleteSubMenuNew(num);
+										this.apdat_.DeleteSubMenuNew(subMenu);
 									}
 									return base.Push(SubForm.CreateLobi(0, MyLobi.CHAT_NUMBER_GENERAL));
 								}
-								if (num == 21)
+								if (subMenu == 21)
 								{
-									this.apdat_.sysSave_.ints[TYPE_RESEARCH] = 1;
+									this.apdat_.sysSave_.ints[28] = 1;
 									return base.Push(new SubForm(TYPE_HIGHSCORE));
 								}
 							}
@@ -261,41 +261,41 @@ namespace form
 							{
 								if (this.select_ == 3)
 								{
-									if (num == 15)
+									if (subMenu == 15)
 									{
 										return base.Push(new SubForm(20));
 									}
-									if (num == 16)
+									if (subMenu == 16)
 									{
 										return base.Push(new SubForm(40));
 									}
-									if (num == 25)
+									if (subMenu == 25)
 									{
 										return base.Push(new SubForm(TYPE_FACILITY_LIST));
 									}
-									if (num == 17)
+									if (subMenu == 17)
 									{
 										return base.Push(new SubForm(TYPE_BALANCE_REPORT));
 									}
-									if (num == 18)
+									if (subMenu == 18)
 									{
 										return base.Push(new SubForm(6));
 									}
-									if (num == 19)
+									if (subMenu == 19)
 									{
 										return base.Push(new SubForm(4));
 									}
-									if (num == 20)
+									if (subMenu == 20)
 									{
 										return base.Push(new SubForm(5));
 									}
-									if (num == 22)
+									if (subMenu == 22)
 									{
 										this.apdat_.OnSaveGame(true);
 										this.apdat_.reservedAllInit_ = true;
 										return this.formMan_.ChangeCurrentForm(this.apdat_.frmTitle_);
 									}
-									if (num == 23)
+									if (subMenu == 23)
 									{
 										this.dialog_ = MakeDialog("ゲームを終了します", ButtonHaiIIe, 0, "メッセージ");
 										this.dialog_.dialogId_ = DLGID_EXIT;
@@ -317,15 +317,15 @@ namespace form
 					}
 					else
 					{
-						game.MissionManager instance4 = game.MissionManager.GetInstance();
-						if (instance4.IsSuspended())
+						game.MissionManager missionMan = game.MissionManager.GetInstance();
+						if (missionMan.IsSuspended())
 						{
-							instance4.ResumeMission();
+							missionMan.ResumeMission();
 						}
 						else
 						{
-							this.apdat_.ExecEvent(SHOP_SELECT_MENU_SIZE, null, string.Empty);
-							instance4.StartMission();
+							this.apdat_.ExecEvent(100, null, string.Empty);
+							missionMan.StartMission();
 						}
 					}
 				}
@@ -367,7 +367,7 @@ namespace form
 		}
 		private void UpdateSoftLabel()
 		{
-			if (this.type_ == 2)
+			if (this.type_ == TYPE_MENU)
 			{
 				if (SubForm.MAIN_MENU[this.select_] == 3)
 				{
@@ -381,130 +381,130 @@ namespace form
 		{
 			this.apdat_.DrawMailIcon(g, true);
 
-			int[] array = main.AppData.SetOffsetPos(g, 0, 264, 0, this.view_.GetGameHeight(), ext.util.Lib.ANCHOR_HEIGHT_CENTER);
-			if (array[1] < TYPE_TRAIN_DEVELOP_CONFIRM)
+			int[] offsetPos = main.AppData.SetOffsetPos(g, 0, 264, 0, this.view_.GetGameHeight(), ext.util.Lib.ANCHOR_HEIGHT_CENTER);
+			if (offsetPos[1] < 35)
 			{
-				g.SetOrigin(array[0], TYPE_TRAIN_DEVELOP_CONFIRM);
+				g.SetOrigin(offsetPos[0], 35);
 			}
 			int[] sprite = this.apdat_.resCom_.seb[14].GetSprite(0, 0);
-			int num = sprite[4];
+			int menuBgWidth = sprite[4];
 			sprite = this.apdat_.resCom_.seb[15].GetSprite(0, 0);
-			int num2 = sprite[4];
-			int num3 = sprite[5];
+			int tabW = sprite[4];
+			int tabH = sprite[5];
 			sprite = this.apdat_.resCom_.seb[13].GetSprite(0, 0);
-			int num4 = sprite[4];
-			int num5 = sprite[5];
+			int iconW = sprite[4];
+			int iconH = sprite[5];
 			sprite = this.apdat_.resCom_.seb[12].GetSprite(0, 0);
-			int num6 = sprite[4];
-			int num7 = sprite[5];
+			int buttonW = sprite[4];
+			int buttonH = sprite[5];
 			this.apdat_.resCom_.DrawSeb(g, 0f, 0f, 14);
-			this.apdat_.resCom_.DrawSeb(g, (float)(num - 1), 0f, 11);
-			int num8 = TYPE_ITEM_EQUIP;
-			this.apdat_.resCom_.DrawSeb(g, 0f, (float)(this.select_ * num8), 15);
-			game.TutorialManager instance = game.TutorialManager.GetInstance();
+			this.apdat_.resCom_.DrawSeb(g, menuBgWidth - 1, 0f, 11);
+			int tabPitch = 48;
+			this.apdat_.resCom_.DrawSeb(g, 0f, this.select_ * tabPitch, 15);
+			game.TutorialManager tutorial = game.TutorialManager.GetInstance();
 			for (int i = 0; i < this.menus_.Length; i++)
 			{
-				int num9 = 0;
-				int num10 = i * num8;
-				int num11 = this.menus_[i];
+				int tabX = 0;
+				int tabY = i * tabPitch;
+				int menu = this.menus_[i];
 				if (i == this.select_)
 				{
 					g.SetColor(main.AppData.DEF_COLOR_BLACK);
-					g.DrawString(MyFormBase.LF(", +10, , 2"), SubForm.MENU_STR[num11], (float)(num9 + TYPE_RESEARCHER_LEVEL_UP), num10 + 21f);
+					g.DrawString(MyFormBase.LF(", +10, , 2"), SubForm.MENU_STR[menu], tabX + 33, tabY + 21f);
 				}
 				else
 				{
 					g.SetColor(main.AppData.DEF_COLOR_WHITE);
-					g.DrawStringBold(MyFormBase.LF(", +10, , 2"), SubForm.MENU_STR[num11], num9 + 30f, num10 + 21f, ext.util.Lib.GetColorOfRGB(70, 70, 70));
+					g.DrawStringBold(MyFormBase.LF(", +10, , 2"), SubForm.MENU_STR[menu], tabX + 30f, tabY + 21f, ext.util.Lib.GetColorOfRGB(70, 70, 70));
 				}
-				this.apdat_.DrawSebScale(g, num9, num10 + 12, this.apdat_.resCom_.seb[13], i, num4 / 2, num5 / 2);
+				this.apdat_.DrawSebScale(g, tabX, tabY + 12, this.apdat_.resCom_.seb[13], i, iconW / 2, iconH / 2);
 				int subMenuNewNum = this.apdat_.GetSubMenuNewNum(i);
 				if (subMenuNewNum > 0)
 				{
-					this.apdat_.DrawNumberCircle(g, num9 + 1, num10 + 8, subMenuNewNum);
+					this.apdat_.DrawNumberCircle(g, tabX + 1, tabY + 8, subMenuNewNum);
 				}
 				if (this.apdat_.IsMainMenuNew(i))
 				{
-					this.apdat_.resCom_.DrawSeb(g, (float)(num9 + 1), (float)(num10 + TYPE_TOWN_DEVELOP), 65);
+					this.apdat_.resCom_.DrawSeb(g, tabX + 1, tabY + 36, 65);
 				}
-				surface.GameView.AddTouch(g, 3, num9, num10, num2, num3, 131072 | i, kairo.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
+				surface.GameView.AddTouch(g, 3, tabX, tabY, tabW, tabH, 131072 | i, kairo.unity.surface.TouchOption.Create().Margin(0, 0, 0, 0));
 			}
-			int num14 = num + 9;
-			int num15 = 9;
+			int listX = menuBgWidth + 9;
+			int listY = 9;
 			int elementHeight = this.scrollList_.GetElementHeight();
-			int num16 = num6;
-			this.scrollList_.DrawScrollBar(g, num14 + num16 + 2, num15);
-			this.scrollList_.AddAreaTouch(g, num14, num15, num16);
-			this.scrollList_.ClipRect(g, num14, num15, num16);
+			int listWidth = buttonW;
+			this.scrollList_.DrawScrollBar(g, listX + listWidth + 2, listY);
+			this.scrollList_.AddAreaTouch(g, listX, listY, listWidth);
+			this.scrollList_.ClipRect(g, listX, listY, listWidth);
 			int scroll = this.scrollList_.GetScroll();
 			int width = this.scrollList_.GetWidth();
 			int areaHeight = this.scrollList_.GetAreaHeight();
 			for (int j = 0; j < this.subMenus_.Length; j++)
 			{
-				int num17 = num14;
-				int num18 = num15 + elementHeight * (j / width) + scroll;
-				if (num18 + elementHeight >= num15)
+				int buttonX = listX;
+				int buttonY = listY + elementHeight * (j / width) + scroll;
+				if (buttonY + elementHeight >= listY)
 				{
-					if (num18 <= num15 + areaHeight)
+					if (buttonY <= listY + areaHeight)
 					{
-						int num19 = this.subMenus_[j];
-						this.apdat_.resCom_.DrawSeb(g, (float)num17, (float)num18, 12);
-						if (!this.apdat_.IsMenuOpen(num19))
+						int subMenu = this.subMenus_[j];
+						this.apdat_.resCom_.DrawSeb(g, buttonX, buttonY, 12);
+						if (!this.apdat_.IsMenuOpen(subMenu))
 						{
-							ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, num17, num18, num6, num7);
+							ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, buttonX, buttonY, buttonW, buttonH);
 							g.SetColor(201, 218, 255);
-							g.DrawString("? ? ? ?", (float)(num17 + num6 / 2), (float)(num18 + num7 / 2), 34);
+							g.DrawString("? ? ? ?", buttonX + buttonW / 2, buttonY + buttonH / 2, 34);
 						}
 						else
 						{
-							g.SetColor(TYPE_SHOP_SELECT, TYPE_SHOP_SELECT, TYPE_SHOP_SELECT);
-							if (num19 == 5 || num19 == 6)
+							g.SetColor(54, 54, 54);
+							if (subMenu == 5 || subMenu == 6)
 							{
-								g.DrawString(SubForm.MENU_STR[num19], (float)(num17 + ((!MyFormBase.Jp()) ? 3 : 20)), (float)(num18 + num7 / 2), TYPE_MAIL);
-								int cost2;
-								if (num19 == 5)
+								g.DrawString(SubForm.MENU_STR[subMenu], buttonX + ((!MyFormBase.Jp()) ? 3 : 20), buttonY + buttonH / 2, 32);
+								int cost;
+								if (subMenu == 5)
 								{
-									cost2 = this.apdat_.map_.GetExpandCost();
+									cost = this.apdat_.map_.GetExpandCost();
 								}
 								else
 								{
-									cost2 = this.apdat_.map_.GetAddAreaCost();
+									cost = this.apdat_.map_.GetAddAreaCost();
 								}
-								int num20 = this.apdat_.DrawNumImage(g, MyFormBase.YEN("万", (long)cost2) + "～", 26, num17 + num6 - ((!MyFormBase.Jp()) ? 4 : 6), num18 + num7 / 2, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-								this.apdat_.resCom_.DrawSebAnchor(g, (float)(num17 + num6 - num20 - ((!MyFormBase.Jp()) ? 6 : 8)), (float)(num18 + num7 / 2), 34, TYPE_TOWN_DEVELOP);
-								if (num19 == 5 && this.apdat_.map_.GetExpandableAreaNum() == 0)
+								int costWidth = this.apdat_.DrawNumImage(g, MyFormBase.YEN("万", cost) + "～", 26, buttonX + buttonW - ((!MyFormBase.Jp()) ? 4 : 6), buttonY + buttonH / 2, 36, false, 100);
+								this.apdat_.resCom_.DrawSebAnchor(g, buttonX + buttonW - costWidth - ((!MyFormBase.Jp()) ? 6 : 8), buttonY + buttonH / 2, 34, 36);
+								if (subMenu == 5 && this.apdat_.map_.GetExpandableAreaNum() == 0)
 								{
-									ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, num17, num18, 152, TYPE_TOWN_DEVELOP);
+									ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, buttonX, buttonY, 152, 36);
 								}
 								else
 								{
-									if (num19 == 6 && this.apdat_.map_.GetAddableAreaNum() == 0)
+									if (subMenu == 6 && this.apdat_.map_.GetAddableAreaNum() == 0)
 									{
-										ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, num17, num18, 152, TYPE_TOWN_DEVELOP);
+										ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, buttonX, buttonY, 152, 36);
 									}
 								}
 							}
 							else
 							{
-								if (num19 == 7)
+								if (subMenu == 7)
 								{
 									if (MyFormBase.Jp())
 									{
-										g.DrawString(SubForm.MENU_STR[num19], (float)(num17 + 5), (float)(num18 + num7 / 2), TYPE_MAIL);
+										g.DrawString(SubForm.MENU_STR[subMenu], buttonX + 5, buttonY + buttonH / 2, 32);
 									}
 									else
 									{
-										this.apdat_.resCom_.DrawSebAnchor(g, (float)(num17 + 1), (float)(num18 + num7 / 2), 149, TYPE_MAIL);
+										this.apdat_.resCom_.DrawSebAnchor(g, buttonX + 1, buttonY + buttonH / 2, 149, 32);
 									}
-									this.DrawMiniResearcherList(g, num17 + ((!MyFormBase.Jp()) ? 34 : TYPE_MAIL), num18 + 3);
+									this.DrawMiniResearcherList(g, buttonX + ((!MyFormBase.Jp()) ? 34 : 32), buttonY + 3);
 								}
 								else
 								{
-									g.DrawString(SubForm.MENU_STR[num19], (float)(num17 + num6 / 2), (float)(num18 + num7 / 2), 34);
+									g.DrawString(SubForm.MENU_STR[subMenu], buttonX + buttonW / 2, buttonY + buttonH / 2, 34);
 								}
 							}
-							int num21 = 0;
-							if (num19 == 11)
+							int badgeNum = 0;
+							if (subMenu == 11)
 							{
 								foreach (data.ItemData itemData in this.apdat_.itemData_)
 								{
@@ -512,14 +512,14 @@ namespace form
 									{
 										if (itemData.GetStock() > 0)
 										{
-											num21++;
+											badgeNum++;
 										}
 									}
 								}
 							}
 							else
 							{
-								if (num19 == 13)
+								if (subMenu == 13)
 								{
 									system.install.MyInstall install = system.install.MyInstall.GetInstance();
 									long lastReceivedTimeMillis_ = install.lastReceivedTimeMillis_;
@@ -527,39 +527,39 @@ namespace form
 									int realDay2 = this.apdat_.GetRealDay();
 									if (lastReceivedTimeMillis_ == 0L || realDay2 != realDay)
 									{
-										num21 = 1;
+										badgeNum = 1;
 									}
 								}
 								else
 								{
-									if (num19 == 21)
+									if (subMenu == 21)
 									{
-										if (this.apdat_.sysSave_.ints[TYPE_RESEARCH] == 0)
+										if (this.apdat_.sysSave_.ints[28] == 0)
 										{
-											num21 = 1;
+											badgeNum = 1;
 										}
 									}
 									else
 									{
-										if (num19 == 15)
+										if (subMenu == 15)
 										{
 											foreach (data.Character character in this.apdat_.characters_)
 											{
 												if (character.state_ == 1 && character.type_ == 1 && character.new_)
 												{
-													num21++;
+													badgeNum++;
 												}
 											}
 										}
 										else
 										{
-											if (num19 == 16)
+											if (subMenu == 16)
 											{
 												foreach (data.CarModel carModel in this.apdat_.carModels_)
 												{
 													if (carModel.state_ == 1 && carModel.new_)
 													{
-														num21++;
+														badgeNum++;
 													}
 												}
 											}
@@ -567,40 +567,40 @@ namespace form
 									}
 								}
 							}
-							if (num21 > 0)
+							if (badgeNum > 0)
 							{
-								this.apdat_.DrawNumberCircle(g, num17 + 123, num18 + 6, num21);
+								this.apdat_.DrawNumberCircle(g, buttonX + 123, buttonY + 6, badgeNum);
 							}
-							if (this.apdat_.IsSubMenuNew(num19))
+							if (this.apdat_.IsSubMenuNew(subMenu))
 							{
-								this.apdat_.resCom_.DrawSeb(g, (float)(num17 + 1), (float)(num18 + 1), 65);
+								this.apdat_.resCom_.DrawSeb(g, buttonX + 1, buttonY + 1, 65);
 							}
-							if (this.apdat_.IsSubMenuSale(num19))
+							if (this.apdat_.IsSubMenuSale(subMenu))
 							{
-								this.apdat_.resCom_.DrawSeb(g, (float)(num17 + 109), (float)(num18 - 1), 107);
+								this.apdat_.resCom_.DrawSeb(g, buttonX + 109, buttonY - 1, 107);
 							}
 							game.TutorialManager instance2 = game.TutorialManager.GetInstance();
-							if (instance2.IsTutoring() && num19 == instance2.GetTargetMenu())
+							if (instance2.IsTutoring() && subMenu == instance2.GetTargetMenu())
 							{
-								this.apdat_.resCom_.DrawSeb(g, (float)(num17 + 119 + this.loopCounter_ / 10 % 2), (float)(num18 + 9), 139);
+								this.apdat_.resCom_.DrawSeb(g, buttonX + 119 + this.loopCounter_ / 10 % 2, buttonY + 9, 139);
 							}
 						}
-						this.scrollList_.AddElementTouch(g, num17, num18, num6, num7, num15, areaHeight, j, 1);
+						this.scrollList_.AddElementTouch(g, buttonX, buttonY, buttonW, buttonH, listY, areaHeight, j, 1);
 					}
 				}
 			}
 			this.scrollList_.PopClip(g);
-			if (instance.IsTutoring())
+			if (tutorial.IsTutoring())
 			{
-				int mainMenu = this.apdat_.GetMainMenu(instance.GetTargetMenu());
+				int mainMenu = this.apdat_.GetMainMenu(tutorial.GetTargetMenu());
 				if (mainMenu != -1)
 				{
-					int num22 = 0;
-					int num23 = mainMenu * num8;
-					int num24 = this.menus_[mainMenu];
-					if (mainMenu != this.select_ && num24 == mainMenu)
+					int arrowX = 0;
+					int arrowY = mainMenu * tabPitch;
+					int targetMenu = this.menus_[mainMenu];
+					if (mainMenu != this.select_ && targetMenu == mainMenu)
 					{
-						this.apdat_.resCom_.DrawSeb(g, (float)(num22 + 57 + this.loopCounter_ / 10 % 2), (float)(num23 + 18), 139);
+						this.apdat_.resCom_.DrawSeb(g, arrowX + 57 + this.loopCounter_ / 10 % 2, arrowY + 18, 139);
 					}
 				}
 			}
@@ -620,8 +620,8 @@ namespace form
 			{
 				if (cm != null && cm.state_ != 0 && cm.Check(2048))
 				{
-					var i = cm.category_;
-					if (i < 0 || i >= 4)
+					var category = cm.category_;
+					if (category < 0 || category >= 4)
 					{
 						Log.Println("[SubForm.InitBuild] チップモデルのカテゴリが不正です。 id = " + cm.id_ + ", name = " + cm.name_);
 					}
@@ -635,32 +635,32 @@ namespace form
 			{
 				return this.apdat_.chipModels_[x].new_;
 			}) > 0).ToArray<bool>();
-			var j = ((java.util.Vector<object>)this.aryList_[this.select_]).Size();
-			this.scrollList_ = new ScrollList(2, 4, j, j, 57, 1, 786432, 6, true).SetElementSize(BUILD_BUTTON_WIDTH, 57).SetListAreaHeightMax(186).SetTouchOptionFlag(17);
+			var chipCount = ((java.util.Vector<object>)this.aryList_[this.select_]).Size();
+			this.scrollList_ = new ScrollList(2, 4, chipCount, chipCount, 57, 1, 786432, 6, true).SetElementSize(BUILD_BUTTON_WIDTH, 57).SetListAreaHeightMax(186).SetTouchOptionFlag(17);
 			this.ScrollListElementRender = new SubForm.ScrollListElementRenderMethod(this.DrawBuildListBoxRender);
-			var flag = true;
+			var noStock = true;
 			foreach (Vector vector in this.aryList_)
 			{
 				foreach (object obj in vector)
 				{
-					int num = (int)obj;
-					if (this.apdat_.chipModels_[num].GetBuildStock() > 0)
+					int chipId = (int)obj;
+					if (this.apdat_.chipModels_[chipId].GetBuildStock() > 0)
 					{
-						flag = false;
+						noStock = false;
 						break;
 					}
 				}
-				if (!flag)
+				if (!noStock)
 				{
 					break;
 				}
 			}
-			if (flag)
+			if (noStock)
 			{
 				this.apdat_.ExecEvent(116, null, string.Empty);
 				return;
 			}
-			this.apdat_.ExecEvent(TYPE_TRAIN_DEVELOP_CONFIRM, null, string.Empty);
+			this.apdat_.ExecEvent(35, null, string.Empty);
 		}
 		private bool UpdateBuild()
 		{
@@ -669,35 +669,35 @@ namespace form
 			this.scrollList_.Update(true);
 			if (this.canvas_.CheckKeyPulse(1048576) && !((java.util.Vector<object>)this.aryList_[this.select_]).IsEmpty())	// 「まだ発見されていません」のタブでは選べない
 			{
-				int num = (int)((java.util.Vector<object>)this.aryList_[this.select_]).ElementAt(this.select2_);
-				data.ChipModel chipModel = this.apdat_.chipModels_[num];
+				int chipId = (int)((java.util.Vector<object>)this.aryList_[this.select_]).ElementAt(this.select2_);
+				data.ChipModel chipModel = this.apdat_.chipModels_[chipId];
 				chipModel.new_ = false;
-				if (num == this.apdat_.destructChip_)
+				if (chipId == this.apdat_.destructChip_)
 				{
 					this.apdat_.frmGame_.DestructMode();
 				}
 				else
 				{
-					this.apdat_.frmGame_.BuildMode(num);
+					this.apdat_.frmGame_.BuildMode(chipId);
 					this.apdat_.frmGame_.ShowBuildingInfo();
 					if (chipModel.sizeWidth_ == 1 && chipModel.sizeHeight_ == 1)
 					{
-						this.apdat_.ExecEvent(DLGID_IOS_HIGHSPEED_MODE_BUY, null, string.Empty);
+						this.apdat_.ExecEvent(82, null, string.Empty);
 					}
 					else
 					{
 						if (chipModel.sizeWidth_ == 2 && chipModel.sizeHeight_ == 2)
 						{
-							this.apdat_.ExecEvent(DLGID_24H_AD, null, string.Empty);
+							this.apdat_.ExecEvent(87, null, string.Empty);
 						}
 					}
 				}
-				if (num == TYPE_TRADER_SELECT)
+				if (chipId == 51)
 				{
 					this.apdat_.ExecEvent(6, null, string.Empty);
 				}
 				this.formMan_.PushTmpStack(this);
-				game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, TYPE_RESEARCH, chipModel.explain_, false, string.Empty, new object[0]);
+				game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, chipModel.explain_, false, string.Empty, new object[0]);
 				return this.Pop();
 			}
 			if (this.apdat_.IsPushSoftLabel(19))
@@ -708,7 +708,7 @@ namespace form
 			{
 				if (this.apdat_.IsPushSoftLabel(3))
 				{
-					if (this.apdat_.sysSave_.ints[TYPE_TOWN_DEVELOP] == 0)
+					if (this.apdat_.sysSave_.ints[36] == 0)
 					{
 						this.apdat_.OnSaveGame(true);
 					}
@@ -724,14 +724,14 @@ namespace form
 			{
 				this.DrawSeb(g, 4, 5, 3, 107);
 			}
-			this.DrawBuildTabs(g, TYPE_RESEARCH, TYPE_RESEARCH);
+			this.DrawBuildTabs(g, 28, 28);
 			if (((java.util.Vector<object>)this.aryList_[this.select_]).IsEmpty())
 			{
 				this.DrawAssistFukidashi(g, "まだ発見されていません…", 40, 113, 164, 24, 34, 0);
 			}
 			else
 			{
-				this.DrawScrollList(g, 12, TYPE_ITEM_EQUIP);
+				this.DrawScrollList(g, 12, 48);
 			}
 			if (this.apdat_.IsSeason(0))
 			{
@@ -758,17 +758,17 @@ namespace form
 		{
 			if (this.dialog_ != null)
 			{
-				SubForm subForm = this.dialog_;
+				SubForm dialog = this.dialog_;
 				this.dialog_ = null;
-				if (subForm.result_ == 0 && this.select_ == 1)
+				if (dialog.result_ == 0 && this.select_ == 1)
 				{
 					game.Map map = this.apdat_.maps_[0];
-					int num = map.GetAddAreaCost();
+					int cost = map.GetAddAreaCost();
 					if (this.bool1_)
 					{
-						num += map.GetAddFloorCost();
+						cost += map.GetAddFloorCost();
 					}
-					this.apdat_.PayCost(num, 1, delegate(bool paid)
+					this.apdat_.PayCost(cost, 1, delegate(bool paid)
 					{
 						if (this.bool1_)
 						{
@@ -817,7 +817,7 @@ namespace form
 				{
 					if (this.select_ == 1)
 					{
-						this.dialog_ = MakeDialog(MyFormBase.LT("フロアを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)(map.GetAddAreaCost() + (this.bool1_ ? map.GetAddFloorCost() : 0))), "決定", 0, "確認");
+						this.dialog_ = MakeDialog(MyFormBase.LT("フロアを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", map.GetAddAreaCost() + (this.bool1_ ? map.GetAddFloorCost() : 0)), "決定", 0, "確認");
 						return base.Push(this.dialog_);
 					}
 				}
@@ -849,46 +849,46 @@ namespace form
 		private void DrawExpand(kairo.unity.ui.Graphics g)
 		{
 			this.DrawWindow(g, "駅の拡張", 0);
-			int num = 6;
-			int num2 = TYPE_RESEARCHER_LEVEL_UP;
-			ext.util.Lib.FillBox(g, num, num2, 224, TYPE_TRAIN_SET_APPLY, new int[]
+			int x = 6;
+			int y = 33;
+			ext.util.Lib.FillBox(g, x, y, 224, 52, new int[]
 			{
 				ext.util.Lib.GetColorOfRGB(174, 173, 172),
 				ext.util.Lib.GetColorOfRGB(234, 234, 234)
 			});
-			this.apdat_.DrawFukidashi(g, "駅を拡張しましょう。\nどちらの拡張工事を行いますか？", ext.util.Lib.GetColorOfRGB(DialogBoxHeight, DialogBoxHeight, DialogBoxHeight), num + 2, num2 - 4, 220, TYPE_BALANCE_REPORT, 203, TYPE_MAIL, false, 0);
-			this.apdat_.DrawChara(g, num + 212, num2 + TYPE_MAP_LOAD, TYPE_CAMERA_MOVE, this.frame_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			this.apdat_.DrawFukidashi(g, "駅を拡張しましょう。\nどちらの拡張工事を行いますか？", ext.util.Lib.GetColorOfRGB(74, 74, 74), x + 2, y - 4, 220, 41, 203, 32, false, 0);
+			this.apdat_.DrawChara(g, x + 212, y + 50, 39, this.frame_, 28, 100);
 			game.Map map = this.apdat_.maps_[0];
-			num = 14;
-			num2 = DLGID_RENEW_PAY;
+			x = 14;
+			y = 84;
 			for (int i = 0; i < 2; i++)
 			{
-				int num3 = num + 108 * i;
-				int num4 = num2;
-			    ext.util.Lib.FillBox(g, num3, num4, SHOP_SELECT_MENU_SIZE, 70, new int[]
+				int boxX = x + 108 * i;
+				int boxY = y;
+			    ext.util.Lib.FillBox(g, boxX, boxY, 100, 70, new int[]
 				{
 					ext.util.Lib.GetColorOfRGB(241, 242, 242),
 					ext.util.Lib.GetColorOfRGB(132, 132, 132)
 				});
-				this.apdat_.resCom2_.DrawSeb(g, (float)(num3 + 2), (float)(num4 + 2), TYPE_ROUTE_SELECT, i);
-				ext.util.Lib.FillBox(g, num3 + 1, num4 + 70 - 16 - 1, DLGID_EXIT, 16, ext.util.Lib.GetColorOfRGB(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD));
+				this.apdat_.resCom2_.DrawSeb(g, boxX + 2, boxY + 2, 27, i);
+				ext.util.Lib.FillBox(g, boxX + 1, boxY + 70 - 16 - 1, 80, 16, ext.util.Lib.GetColorOfRGB(50, 50, 50));
 				g.SetColor(main.AppData.DEF_COLOR_WHITE);
-				g.DrawString(SubForm.EXPAND_TYPE_NAMES[i], num3 + TYPE_MAP_LOAD, num4 + 70 - 16 - 1 + 8, 34);
+				g.DrawString(SubForm.EXPAND_TYPE_NAMES[i], boxX + 50, boxY + 70 - 16 - 1 + 8, 34);
 				if (i == this.select_)
 				{
-					this.apdat_.DrawCursorRect(g, num3, num4, SHOP_SELECT_MENU_SIZE, 70, this.frame_);
+					this.apdat_.DrawCursorRect(g, boxX, boxY, 100, 70, this.frame_);
 				}
-				int num5 = map.expandableAreas_.Size();
+				int areaNum = map.expandableAreas_.Size();
 				if (i == 0)
 				{
-					num5 = map.GetAddablePlatformNum();
+					areaNum = map.GetAddablePlatformNum();
 				}
-				this.apdat_.DrawNumberCircle(g, num3 - 7, num4 - 7, num5);
-				surface.GameView.AddTouch(g, 3, num3, num4, SHOP_SELECT_MENU_SIZE, 70, 131072 | i);
+				this.apdat_.DrawNumberCircle(g, boxX - 7, boxY - 7, areaNum);
+				surface.GameView.AddTouch(g, 3, boxX, boxY, 100, 70, 131072 | i);
 			}
-			num = 6;
-			num2 = 163;
-			ext.util.Lib.FillBox(g, num, num2, 224, 71, new int[]
+			x = 6;
+			y = 163;
+			ext.util.Lib.FillBox(g, x, y, 224, 71, new int[]
 			{
 				ext.util.Lib.GetColorOfRGB(174, 174, 174),
 			    ext.util.Lib.GetColorOfRGB(231, 231, 231),
@@ -899,13 +899,13 @@ namespace form
 			{
 				MyFormBase.LT("費用"),
 				": <pic=money>",
-				MyFormBase.YEN("万", (long)(map.GetAddAreaCost() + (this.bool1_ ? map.GetAddFloorCost() : 0)))
-			}), num + 112, num2 + 11, 2);
-			int num6 = num + 3;
-			int num7 = num2 + TYPE_RESEARCHER_LEVEL_UP;
-			ext.util.Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], num6, num7, 218, TYPE_TRAIN_DEVELOP_CONFIRM);
+				MyFormBase.YEN("万", map.GetAddAreaCost() + (this.bool1_ ? map.GetAddFloorCost() : 0))
+			}), x + 112, y + 11, 2);
+			int textX = x + 3;
+			int textY = y + 33;
+			ext.util.Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], textX, textY, 218, 35);
 			g.SetColor(main.AppData.DEF_COLOR_WHITE);
-			ext.util.Lib.DrawString2(g, SubForm.EXPAND_EXPLAINS[this.select_], num6, num7, 218, TYPE_TRAIN_DEVELOP_CONFIRM, 34, 4);
+			ext.util.Lib.DrawString2(g, SubForm.EXPAND_EXPLAINS[this.select_], textX, textY, 218, 35, 34, 4);
 		}
 		public static SubForm CreateAddFloor(int mode)
 		{

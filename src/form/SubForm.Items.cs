@@ -33,7 +33,7 @@ namespace form {
             DrawWindow(g, LT("研究員") + " " + (page_ + 1) + "/" + pagesNum_, 0);
 
             int x = 3;
-            int y = TYPE_RESEARCH;
+            int y = 28;
 
             Character character = ary1_.ElementAt(page_) as data.Character;
             if (ary1_.Size() > 1)
@@ -41,31 +41,31 @@ namespace form {
                 DrawArrowLR(g, 14, 178, 18, 16, 16, 18, 0x00);
             }
 
-            apdat_.resCom2_.DrawSeb(g, x, y, DLGID_EXIT);
+            apdat_.resCom2_.DrawSeb(g, x, y, 80);
 
             g.PushFont(10);
-            apdat_.DrawFukidashi(g, character.text_, MyFormBase.Color(65, 109, 166, 255), x + 6, y, 219, 34, 125, TYPE_MAIL, true, 0);
+            apdat_.DrawFukidashi(g, character.text_, MyFormBase.Color(65, 109, 166, 255), x + 6, y, 219, 34, 125, 32, true, 0);
             g.PopFont();
 
-            apdat_.DrawHuman(g, x + 117, y + DLGID_IOS_HIGHSPEED_MODE_BUY, 1, loopCounter_, character, 200, -1);
+            apdat_.DrawHuman(g, x + 117, y + 82, 1, loopCounter_, character, 200, -1);
 
             // 採用費
-            x = TYPE_ENTRANCE_LOAD;
-            y = ItemShopBoxWidth;
+            x = 64;
+            y = 110;
             Lib.FillBox(g, x, y, 113, 18, new int[]{ AppData.ColorWhite, MyFormBase.Color(5, 9, 128, 255) });
             g.PushFont(10);
             g.SetColor(AppData.ColorWhite);
-            g.DrawString("獲得", x + 7, y + 9, TYPE_MAIL);
+            g.DrawString("獲得", x + 7, y + 9, 32);
             g.PopFont();
-            int costWidth = apdat_.DrawNumImage(g, YEN("万", character.recruitCost_), 26, x + 107, y + 9, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-            apdat_.resCom_.DrawSebAnchor(g, x + 107 - costWidth - 3, y + 9, 34, TYPE_TOWN_DEVELOP);
+            int costWidth = apdat_.DrawNumImage(g, YEN("万", character.recruitCost_), 26, x + 107, y + 9, 36, false, 100);
+            apdat_.resCom_.DrawSebAnchor(g, x + 107 - costWidth - 3, y + 9, 34, 36);
 
             x = 11;
             y = 129;
-            Lib.FillBox(g, x, y, DialogBoxWidth, 80, new int[]{ MyFormBase.Color(121, 142, 158, 255), AppData.ColorWhite });
+            Lib.FillBox(g, x, y, 206, 80, new int[]{ MyFormBase.Color(121, 142, 158, 255), AppData.ColorWhite });
 
             // 名前
-            g.SetColor(TYPE_ITEM_USE_NUM_SELECT, CoinShopBoxWidth, 167);
+            g.SetColor(67, 112, 167);
             DrawString(g, character.name_, x + 7, y + 5, 0);
 
             // New
@@ -81,14 +81,14 @@ namespace form {
             DrawString(g, str, x + 209, y + 5, 4);
 
             // スキル情報
-            DrawString(g, "得意", x + TYPE_ITEM_BUY, y + TYPE_RESEARCH, 0);
-            DrawString(g, character.GetSkill().name_, x + 120, y + TYPE_RESEARCH, 2);   
-            DrawString(g, LT("Lv<0>", character.level_), x + TYPE_ITEM_BUY, y + 44, 0);
+            DrawString(g, "得意", x + 46, y + 28, 0);
+            DrawString(g, character.GetSkill().name_, x + 120, y + 28, 2);   
+            DrawString(g, LT("Lv<0>", character.level_), x + 46, y + 44, 0);
 
             // Lvメーター
-            apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 72, y + 44, Researcher.GetExpRate(character));
+            apdat_.DrawHorizontalMeter(g, 81, x + 72, y + 44, Researcher.GetExpRate(character));
             g.PushFont(10);
-            g.DrawString(character.GetSkill().explain_, x + 107, y + TYPE_TOWN_DEVELOP_COMPLETE, 2);
+            g.DrawString(character.GetSkill().explain_, x + 107, y + 61, 2);
             g.PopFont();
 
             // ボタン
@@ -101,7 +101,7 @@ namespace form {
             {
                 Researcher subject = ResearchManager.GetInstance().GetResearcher(value1_);
                 Character subCharacter = subject.GetCharacter();
-                DrawButtonWithChara(g, LT("<0>と入替", subCharacter.name_), TYPE_RESEARCH, y, 175, subCharacter, 3, 0, null);                
+                DrawButtonWithChara(g, LT("<0>と入替", subCharacter.name_), 28, y, 175, subCharacter, 3, 0, null);                
             }
         }
 
@@ -152,7 +152,7 @@ namespace form {
 
         private void DrawItemBuy(Graphics g)
         {
-            AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+            AppData.SetOffsetPosCenter(g, 225, 48);
 
             int x = 0;
             int alpha = 255;
@@ -169,7 +169,7 @@ namespace form {
 
             g.SetRenderMode(1, alpha);
 
-            Lib.FillBox(g, 0, x, 225, TYPE_ITEM_EQUIP, new int[]{ MyFormBase.Color(EventBgHeight, 154, 255, 255), AppData.ColorWhite, MyFormBase.Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255) });
+            Lib.FillBox(g, 0, x, 225, 48, new int[]{ MyFormBase.Color(130, 154, 255, 255), AppData.ColorWhite, MyFormBase.Color(48, 97, 199, 255) });
 
             // 文字
             g.SetColor(AppData.ColorWhite);
@@ -197,7 +197,7 @@ namespace form {
                 textAry_ = MakeItemParamStrs(ary1_.FirstElement() as ItemData);
             }
 
-            scrollList_ = new ScrollList(6, 4, ary1_.Size(), ary1_.Size(), 40, 1, 131072, 3, true).SetElementSize(TYPE_MAIL, TYPE_MAIL).SetScrollBarOffset(8).SetListAreaOffsetX(-5).SetListAreaOffsetY(-4).SetListAreaWidthMax(217).SetListAreaHeightMax(163);
+            scrollList_ = new ScrollList(6, 4, ary1_.Size(), ary1_.Size(), 40, 1, 131072, 3, true).SetElementSize(32, 32).SetScrollBarOffset(8).SetListAreaOffsetX(-5).SetListAreaOffsetY(-4).SetListAreaWidthMax(217).SetListAreaHeightMax(163);
             ScrollListElementRender += ItemBoxListBgRender;
             ScrollListElementRender += ItemBoxListRender;
 
@@ -231,7 +231,7 @@ namespace form {
                                 int stockMax = building.GetStockMax();
                                 if (stockMax > 0)
                                 {
-                                    building.AddStock(stockMax * rate / SHOP_SELECT_MENU_SIZE);
+                                    building.AddStock(stockMax * rate / 100);
                                 }
                             }
 
@@ -296,7 +296,7 @@ namespace form {
                     {
                         if (apdat_.map_.facilities_.IsEmpty())
                         {
-                            apdat_.ExecEvent(TYPE_MAIL_BOX, null);
+                            apdat_.ExecEvent(31, null);
                             return true;
                         }
 
@@ -308,7 +308,7 @@ namespace form {
                     {
                         if (apdat_.map_.facilities_.IsEmpty())
                         {
-                            apdat_.ExecEvent(TYPE_MAIL_BOX, null);
+                            apdat_.ExecEvent(31, null);
                             return true;
                         }
 
@@ -320,7 +320,7 @@ namespace form {
                             int stockMax = building.GetStockMax();
                             if (stockMax > 0)
                             {
-                                building.AddStock(stockMax * rate / SHOP_SELECT_MENU_SIZE);
+                                building.AddStock(stockMax * rate / 100);
                             }
                         }
 
@@ -330,7 +330,7 @@ namespace form {
                     else if (itemData.type_ == 3)
                     {
                         apdat_.frmGame_.ChipSelectMode(itemData);
-                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "オススメする施設をタッチしてください");
+                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "オススメする施設をタッチしてください");
 
                         apdat_.PopAllSubForms();
                         apdat_.ExecEvent(24, null);
@@ -341,7 +341,7 @@ namespace form {
                     else if (itemData.type_ == 4)
                     {    
                         apdat_.frmGame_.ChipSelectMode(itemData);
-                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "在庫∞にする施設をタッチしてください");
+                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "在庫∞にする施設をタッチしてください");
 
                         apdat_.PopAllSubForms();
                         apdat_.ExecEvent(26, null);
@@ -352,10 +352,10 @@ namespace form {
                     else if (itemData.type_ == 5)
                     {
                         apdat_.frmGame_.ChipSelectMode(itemData);
-                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "満足UPする施設をタッチしてください");
+                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "満足UPする施設をタッチしてください");
 
                         apdat_.PopAllSubForms();
-                        apdat_.ExecEvent(TYPE_RESEARCH, null);
+                        apdat_.ExecEvent(28, null);
 
                         return true;
                     }
@@ -363,7 +363,7 @@ namespace form {
                     else if (itemData.type_ == 6)
                     {
                         apdat_.frmGame_.ChipSelectMode(itemData);
-                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "レベルアップする施設をタッチしてください");
+                        PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "レベルアップする施設をタッチしてください");
 
                         return apdat_.PopAllSubForms();
                     }
@@ -404,7 +404,7 @@ namespace form {
                                     carModel.AddStock(1);
                                 }
 
-                                apdat_.ExecEvent(EventBgHeight, null);
+                                apdat_.ExecEvent(130, null);
                             }
                             else
                             {
@@ -577,7 +577,7 @@ namespace form {
                             int usedItemNum = 0;
                             int totalRate = 0;
 
-                            int feverRateNeeded = SHOP_SELECT_MENU_SIZE - apdat_.game_.GetFeverGaugeRate();
+                            int feverRateNeeded = 100 - apdat_.game_.GetFeverGaugeRate();
 
                             for (int i = 0; i < useNum; i++)
                             {
@@ -643,7 +643,7 @@ namespace form {
             DrawWindow(g, LT("アイテム") + " " + LT("全<0>種", ary1_.Size()), 0);
 
             int x = 12;
-            int y = TYPE_TRAIN_DEVELOP_CONFIRM;
+            int y = 35;
 
             if (ary1_.IsEmpty())
             {
@@ -793,7 +793,7 @@ namespace form {
 
         private void DrawItemEquip(Graphics g)
         {
-            AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+            AppData.SetOffsetPosCenter(g, 225, 48);
 
             int x = 0;
             int alpha = 255;
@@ -810,7 +810,7 @@ namespace form {
 
             g.SetRenderMode(1, alpha);
 
-            Lib.FillBox(g, 0, x, 225, TYPE_ITEM_EQUIP, new int[] { MyFormBase.Color(EventBgHeight, 154, 255, 255), AppData.ColorWhite, MyFormBase.Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255) });
+            Lib.FillBox(g, 0, x, 225, 48, new int[] { MyFormBase.Color(130, 154, 255, 255), AppData.ColorWhite, MyFormBase.Color(48, 97, 199, 255) });
 
             // 文字
             g.SetColor(AppData.ColorWhite);
@@ -834,7 +834,7 @@ namespace form {
                     for (int i = 0; i < size; i++)
                     {
                         String[] item = items.ElementAt(i) as String[];
-                        int xx = 112 - (size - 1) * DLGID_RENEW / 2 + i * DLGID_RENEW - i * 10;
+                        int xx = 112 - (size - 1) * 89 / 2 + i * 89 - i * 10;
                         int yy = x + 25;
                         g.SetColor(AppData.ColorWhite);
                         g.DrawStringBold(item[0], xx, yy, AppData.ColorBlack, 4);
@@ -860,7 +860,7 @@ namespace form {
                 if (select_ == 0)
                 {
                     // リザルト終了音（スコア）
-                    apdat_.ExecEvent(DLGID_PURCHASE_HIGHSPEED_MODE, null);
+                    apdat_.ExecEvent(99, null);
 
                     // 送信ウィンドウのみ残し
                     Push(new SubForm(6));
@@ -886,28 +886,28 @@ namespace form {
             DrawWindow(g, "ハイスコア", 0);
 
             int x = 3;
-            int y = TYPE_RESEARCH_MENU;
+            int y = 29;
 
             apdat_.resCom2_.DrawSeb(g, x, y, 103);
 
             int xx = x + 18;
             int yy = y + 20;
-            Lib.FillBox(g, xx, yy, 194, TYPE_ITEM_EQUIP, new int[]{ MyFormBase.Color(170, 170, 170, 192), MyFormBase.Color(255, 255, 255, 192) });
+            Lib.FillBox(g, xx, yy, 194, 48, new int[]{ MyFormBase.Color(170, 170, 170, 192), MyFormBase.Color(255, 255, 255, 192) });
             g.SetColor(AppData.ColorYellow);
-            g.DrawStringBold("年間スコア", xx + DLGID_TRAIN_SET_CONFIRM, yy + 5, AppData.ColorDarkGray, 2);
+            g.DrawStringBold("年間スコア", xx + 97, yy + 5, AppData.ColorDarkGray, 2);
             g.PushFont(16);
             g.SetColor(AppData.ColorBlack);
-            g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), xx + DLGID_TRAIN_SET_CONFIRM, yy + 25, 2);
+            g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), xx + 97, yy + 25, 2);
             g.PopFont();
 
             // キャラクター
-            apdat_.DrawChara(g, x + 24, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + TYPE_ITEM_BUY, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + 182, y + 115, 44, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, x + 204, y + 115, 44, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 24, y + 115, 38, loopCounter_, 34, 100);
+            apdat_.DrawChara(g, x + 46, y + 115, 38, loopCounter_, 34, 100);
+            apdat_.DrawChara(g, x + 182, y + 115, 44, loopCounter_, 37, 100);
+            apdat_.DrawChara(g, x + 204, y + 115, 44, loopCounter_, 38, 100);
 
             // ボタン
-            x = TYPE_BALANCE_REPORT;
+            x = 41;
             y = 165;
             if (kairo.common.cfg.Config.APPLI_TYPE == 2)
             {

@@ -16,9 +16,9 @@ namespace form
     {
         private void InitTargetCustomerSelect()
         {
-            scrollList_ = new ext.util.ScrollList(2, 3, 6, 6, TYPE_RANKING_BONUS, 0, 131072, 0, true).SetElementSize(109, TYPE_RANKING_BONUS).SetDrawsScrollBar(false);
+            scrollList_ = new ext.util.ScrollList(2, 3, 6, 6, 56, 0, 131072, 0, true).SetElementSize(109, 56).SetDrawsScrollBar(false);
             ScrollListElementRender = new ScrollListElementRenderMethod(DrawTargetCustomerSelectListRender);
-            apdat_.ExecEvent(TYPE_ENTRANCE_LOAD);
+            apdat_.ExecEvent(64);
             for (int i = 0; i < 6; i++)
             {
                 int charaIndex = apdat_.GetTargetCustomerId(i);
@@ -151,7 +151,7 @@ namespace form
                     }
                     else if (apdat_.IsPushSoftLabel(3))
                     {
-                        if (apdat_.sysSave_.ints[TYPE_TOWN_DEVELOP] == 0)
+                        if (apdat_.sysSave_.ints[36] == 0)
                         {
                             apdat_.OnSaveGame(true);
                         }
@@ -168,14 +168,14 @@ namespace form
             int py1_ = 0;
             DrawWindow(g, "動向調査ターゲット");
             px1_ = 6;
-            py1_ = TYPE_ROUTE_SELECT;
+            py1_ = 27;
             g.PushFont(text.TextMan.ID.M);
             apdat_.DrawFukidashi(g, "設定したターゲットの心をつかみやすくなります。\nさらにレベルが上昇するようになります。",
-                main.AppData.ColorBlack, px1_, py1_, 222, TYPE_MAIL_BOX, 201, 34, false);
+                main.AppData.ColorBlack, px1_, py1_, 222, 31, 201, 34, false);
             g.PopFont();
-            apdat_.DrawChara(g, px1_ + 209, py1_ + TYPE_ITEM_BOX, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, px1_ + 209, py1_ + 47, 39, loopCounter_, 28, 100);
             px1_ = 9;
-            py1_ = TYPE_ITEM_USE_NUM_SELECT;
+            py1_ = 67;
             DrawScrollList(g, px1_, py1_);
             px1_ = (view_.GetGameWidth() - 94) / 2;
             py1_ = 241;
@@ -254,8 +254,8 @@ namespace form
             value2_ = game.TrainManager.GetInstance().CountRunningCarTypes();
 
             int size = aryList_[0].Size();
-            scrollList_ = new ext.util.ScrollList(1, 3, size, size, TYPE_SEASON_EVENT, 0, 131072, 0, true)
-                .SetElementSize(220, TYPE_SEASON_EVENT).SetScrollBarOffset(2);
+            scrollList_ = new ext.util.ScrollList(1, 3, size, size, 59, 0, 131072, 0, true)
+                .SetElementSize(220, 59).SetScrollBarOffset(2);
             ScrollListElementRender = new ScrollListElementRenderMethod(CarPictureBookListRender);
 
             apdat_.ExecEvent(71);
@@ -304,7 +304,7 @@ namespace form
             }
             else
             {
-                DrawScrollList(g, 5, TYPE_ITEM_BUY);
+                DrawScrollList(g, 5, 46);
             }
 
             g.PushFont(text.TextMan.ID.M);
@@ -373,17 +373,17 @@ namespace form
             DrawWindow(g, MyFormBase.LT("収支一覧") + " " + (page_ + 1) + "/" + pagesNum_);
             DrawArrowLR(g, 14, 178, 18, 16, 16, 18, 0);
             px1_ = 8;
-            py1_ = TYPE_MAIL;
-            Lib.FillBox(g, px1_, py1_, 220, 163, main.AppData.ColorWhite, MyFormBase.Color(DialogBoxWidth, DialogBoxWidth, DialogBoxWidth, 255));
+            py1_ = 32;
+            Lib.FillBox(g, px1_, py1_, 220, 163, main.AppData.ColorWhite, MyFormBase.Color(206, 206, 206, 255));
             g.SetColor(182, 185, 193);
             g.DrawLine(px1_ + 1, py1_ + 20, px1_ + 1 + 220 - 2, py1_ + 20);
             g.DrawLine(px1_ + 1, py1_ + 142, px1_ + 1 + 220 - 2, py1_ + 142);
             g.DrawLine(px1_ + 44, py1_ + 1, px1_ + 44, py1_ + 1 + 163 - 2);
-            g.DrawLine(px1_ + EventBgHeight, py1_ + 1, px1_ + EventBgHeight, py1_ + 1 + 142 - 2);
+            g.DrawLine(px1_ + 130, py1_ + 1, px1_ + 130, py1_ + 1 + 142 - 2);
             g.SetColor(main.AppData.ColorWhite);
             g.DrawStringBold(PERIOD_NAMES[page_ + 1], px1_ + 9, py1_ + 4, main.AppData.ColorBlack);
             g.SetColor(13, 78, 241);
-            g.DrawString("収入", px1_ + DLGID_24H_AD, py1_ + 4, 2);
+            g.DrawString("収入", px1_ + 87, py1_ + 4, 2);
             g.SetColor(255, 30, 19);
             g.DrawString("支出", px1_ + 175, py1_ + 4, 2);
             DrawStringArray(g, BALANCE_RECORD_NAMES, px1_ + 21, py1_ + 25, 20, main.AppData.ColorBlack, 2, 12);
@@ -400,19 +400,19 @@ namespace form
             {
                 g.SetColor(255, 30, 19);
             }
-            g.DrawString(MyFormBase.YEN("万", value), px1_ + DialogBoxWidth, py1_ + 145, 4);
+            g.DrawString(MyFormBase.YEN("万", value), px1_ + 206, py1_ + 145, 4);
 
             px1_ = 8;
             py1_ = 197;
-            Lib.FillBox(g, px1_, py1_, 220, TYPE_CAMERA_MOVE, main.AppData.ColorWhite, MyFormBase.Color(187, 244, 212, 255));
+            Lib.FillBox(g, px1_, py1_, 220, 39, main.AppData.ColorWhite, MyFormBase.Color(187, 244, 212, 255));
             g.SetColor(main.AppData.ColorWhite);
             g.DrawLine(px1_ + 1, py1_ + 20, px1_ + 1 + 220 - 2, py1_ + 20);
-            g.DrawLine(px1_ + 44, py1_ + 1, px1_ + 44, py1_ + 1 + TYPE_CAMERA_MOVE - 2);
-            g.DrawLine(px1_ + EventBgHeight, py1_ + 1, px1_ + EventBgHeight, py1_ + 1 + TYPE_CAMERA_MOVE - 2);
-            apdat_.resCom_.DrawSeb(g, px1_ + 15, py1_ + 2, TYPE_PLATFORM_SELECT);
-            apdat_.resCom_.DrawSeb(g, px1_ + 15, py1_ + 23, TYPE_MAP_LOAD);
+            g.DrawLine(px1_ + 44, py1_ + 1, px1_ + 44, py1_ + 1 + 39 - 2);
+            g.DrawLine(px1_ + 130, py1_ + 1, px1_ + 130, py1_ + 1 + 39 - 2);
+            apdat_.resCom_.DrawSeb(g, px1_ + 15, py1_ + 2, 55);
+            apdat_.resCom_.DrawSeb(g, px1_ + 15, py1_ + 23, 50);
             g.SetColor(13, 78, 241);
-            DrawValueStrArray(g, new long[] { 100L, 500L }, "<0>", px1_ + DLGID_RENEW_PAY, py1_ + 4, 19, MyFormBase.Color(13, 78, 241, 255), MyFormBase.Color(13, 78, 241, 255), 2);
+            DrawValueStrArray(g, new long[] { 100L, 500L }, "<0>", px1_ + 84, py1_ + 4, 19, MyFormBase.Color(13, 78, 241, 255), MyFormBase.Color(13, 78, 241, 255), 2);
             g.SetColor(255, 30, 19);
             DrawValueStrArray(g, new long[] { 100L, 500L }, "<0>", px1_ + 175, py1_ + 4, 19, MyFormBase.Color(255, 30, 19, 255), MyFormBase.Color(255, 30, 19, 255), 2);
         }
@@ -457,7 +457,7 @@ namespace form
             Lib.FillGradationRectV(g, px1_, py1_, 240, 111, MyFormBase.Color(255, 255, 245, 255), MyFormBase.Color(255, 239, 158, 255), 2);
             int px2 = px1_ + 10;
             int py2 = py1_ + 6;
-            apdat_.resCom2_.DrawSeb(g, px2, py2, DLGID_RENEW, value1_);
+            apdat_.resCom2_.DrawSeb(g, px2, py2, 89, value1_);
             int px3 = px2 + 25;
             int py3 = py2 + 24;
             Lib.FillBox(g, px3, py3, 170, 34, MyFormBase.Color(255, 255, 255, 192), MyFormBase.Color(192, 192, 192, 224));
@@ -467,10 +467,10 @@ namespace form
             game.Map map = apdat_.maps_[0];
             g.DrawString(map.GetMapData().name_, px3 + 85, py3 + 4, 2);
             g.DrawString(MyFormBase.LT("人口<0>人達成", addValue), px3 + 85, py3 + 19, 2);
-            apdat_.DrawChara(g, px2 + 22, py2 + 80, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-            apdat_.DrawChara(g, px2 + 199, py2 + 80, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
-            g.DrawString(MyFormBase.LT("Lv<0>", result), px1_ + 120, py1_ + DLGID_SPEED_UP, 2);
-            apdat_.resCom2_.DrawSebAnchor(g, px1_ + 120, py1_ - 13, DLGID_24H_AD, 2);
+            apdat_.DrawChara(g, px2 + 22, py2 + 80, 41, loopCounter_, 34, 100);
+            apdat_.DrawChara(g, px2 + 199, py2 + 80, 41, loopCounter_, 28, 100);
+            g.DrawString(MyFormBase.LT("Lv<0>", result), px1_ + 120, py1_ + 86, 2);
+            apdat_.resCom2_.DrawSebAnchor(g, px1_ + 120, py1_ - 13, 87, 2);
             px1_ = 5;
             py1_ = 114;
             if (value3_ > 0)
@@ -508,11 +508,11 @@ namespace form
                 0, 
                 (int)profit,
                 0, 
-                (int)main.AppData.ClampMin(persons / 10, 1), 
-                (int)main.AppData.ClampMin(addPopulations / 1, 1),
+                main.AppData.ClampMin(persons / 10, 1), 
+                main.AppData.ClampMin(addPopulations / 1, 1),
                 0,
-                (int)main.AppData.ClampMin(maxSatisfaction / SHOP_SELECT_MENU_SIZE, 1),
-                (int)main.AppData.ClampMin(maxAssets / SHOP_SELECT_MENU_SIZE, 1)
+                main.AppData.ClampMin(maxSatisfaction / 100, 1),
+                main.AppData.ClampMin(maxAssets / 100, 1)
             };
 
             value1_ = Lib.Sum(values);
@@ -536,7 +536,7 @@ namespace form
                 if (value1_ > apdat_.GetHighScore())
                 {
                     apdat_.SetHighScore(value1_);
-                    apdat_.sysSave_.ints[TYPE_RESEARCH] = 0;
+                    apdat_.sysSave_.ints[28] = 0;
                 }
             }
 
@@ -575,12 +575,12 @@ namespace form
             view_.EndWindow();
             DrawRankingBg(g);
             view_.BeginWindow(g);
-            DrawRankingTitleBox(g, MyFormBase.LT("<0>年目の年間報告書", apdat_.GetYear()), 9, TYPE_TOWN_DEVELOP_CONFIRM);
+            DrawRankingTitleBox(g, MyFormBase.LT("<0>年目の年間報告書", apdat_.GetYear()), 9, 37);
             Lib.FillBox(g, 4, 70, 232, 200, MyFormBase.Color(140, 140, 140, 255), MyFormBase.Color(255, 255, 255, 255));
             int numLines = textTable_[0].Length;
-            DrawLines(g, numLines, 5, DLGID_HIGHSPEED_MODE_RENTAL, EventBgWidth, 16, MyFormBase.Color(213, 245, 255, 255));
+            DrawLines(g, numLines, 5, 81, 230, 16, MyFormBase.Color(213, 245, 255, 255));
             DrawStringArray(g, textTable_[0], 10, 76, 16, main.AppData.ColorBlue, 1, 10);
-            DrawStringArray(g, textTable_[1], 174, DialogBoxHeight, 16, array1_, 4, 12);
+            DrawStringArray(g, textTable_[1], 174, 74, 16, array1_, 4, 12);
             for (int i = 0; i < numLines; i++)
             {
                 if (textTable_[2][i].Length == 0)
@@ -589,7 +589,7 @@ namespace form
                 }
                 int tx = 176;
                 int ty = 72 + i * 16;
-                Lib.FillBox(g, tx, ty, TYPE_SEASON_EVENT, 15, MyFormBase.Color(TYPE_LOBI, TYPE_LOBI, TYPE_LOBI, 255));
+                Lib.FillBox(g, tx, ty, 59, 15, MyFormBase.Color(60, 60, 60, 255));
             }
             DrawStringArray(g, textTable_[2], DLGW - 13, 74, 16, MyFormBase.Color(255, 198, 44, 255), 4, 12);
             Lib.FillBox(g, 6, 234, 228, 34, MyFormBase.Color(220, 224, 175, 255), MyFormBase.Color(248, 255, 182, 255));
@@ -598,11 +598,11 @@ namespace form
             g.DrawString("合計ポイント", 10f, 253f);
             g.PopFont();
             g.PushFont(text.TextMan.ID.L);
-            g.SetColor(83, 246, TYPE_PAY_COST);
+            g.SetColor(83, 246, 62);
             g.DrawStringBold(MyFormBase.LT("<0>pt", value1_), DLGW - 11, 246, main.AppData.ColorBlack, 4);
             g.PopFont();
-            apdat_.DrawFukidashi(g, "今年もおつかれさまでした。", main.AppData.ColorBlack, 9, view_.GetGameHeight() - TYPE_MAP_LEVEL_UP, 222, 25, 210, 34, false);
-            apdat_.DrawChara(g, DLGW - 13, view_.GetGameHeight() - 2, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawFukidashi(g, "今年もおつかれさまでした。", main.AppData.ColorBlack, 9, view_.GetGameHeight() - 42, 222, 25, 210, 34, false);
+            apdat_.DrawChara(g, DLGW - 13, view_.GetGameHeight() - 2, 39, loopCounter_, 28, 100);
             surface.GameView.AddTouch(2);
             g.PopOrigin();
         }
@@ -667,7 +667,7 @@ namespace form
 
         private bool UpdateNationalRanking()
         {
-            apdat_.resCom_.seb[DLGID_SPEED_UP].Frame();
+            apdat_.resCom_.seb[86].Frame();
             scrollList_.Update();
 
             if (apdat_.IsPushSoftLabel(21))
@@ -690,21 +690,21 @@ namespace form
             DrawRankingBg(g);
             view_.BeginWindow(g);
             DrawRankingTitleBox(g, "年間全国ランキング", 9, 7);
-            DrawScrollList(g, 14, TYPE_CAMERA_MOVE);
+            DrawScrollList(g, 14, 39);
 
             int px1_ = 0;
             int py1_ = view_.GetGameHeight() - 25;
-            apdat_.DrawSebScale(g, px1_, py1_, apdat_.resCom2_.seb[DLGID_TRAIN_SET_CONFIRM], 0, view_.GetGameWidth(), 25);
+            apdat_.DrawSebScale(g, px1_, py1_, apdat_.resCom2_.seb[97], 0, view_.GetGameWidth(), 25);
             g.PushFont(text.TextMan.ID.M);
             g.SetColor(main.AppData.ColorYellow);
             g.DrawString(textAry_[0], px1_ + 10, py1_ + 7);
-            g.DrawString(textAry_[1], px1_ + TYPE_MESSAGE_BOX, py1_ + 7);
-            g.DrawString(textAry_[2], px1_ + EventBgWidth, py1_ + 7, 4);
+            g.DrawString(textAry_[1], px1_ + 53, py1_ + 7);
+            g.DrawString(textAry_[2], px1_ + 230, py1_ + 7, 4);
             g.PopFont();
 
             if (bool1_ == true)
             {
-                apdat_.resCom_.DrawSeb(g, px1_ + 4, py1_ - 8, DLGID_SPEED_UP);
+                apdat_.resCom_.DrawSeb(g, px1_ + 4, py1_ - 8, 86);
             }
             g.PopOrigin();
         }
@@ -755,11 +755,11 @@ namespace form
 
             if (mode_ == 0)
             {
-                apdat_.ExecEvent(TYPE_PLATFORM_SELECT);
+                apdat_.ExecEvent(55);
             }
             else if (mode_ == 1)
             {
-                apdat_.ExecEvent(TYPE_TOWN_DEVELOP_COMPLETE);
+                apdat_.ExecEvent(61);
             }
         }
 

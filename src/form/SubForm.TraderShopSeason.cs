@@ -30,9 +30,9 @@ namespace form
         }
       }
       MakeTraderParamStrs();
-      int num = ary1_.Size();
-      scrollList_ = new ScrollList(1, 3, num, num, TYPE_CAMERA_MOVE, 1, 131072, 0, true).
-        SetElementSize(219, TYPE_CAMERA_MOVE).
+      int count = ary1_.Size();
+      scrollList_ = new ScrollList(1, 3, count, count, 39, 1, 131072, 0, true).
+        SetElementSize(219, 39).
         SetScrollBarOffset(1);
       ScrollListElementRender += TraderSelectListRender;
       apdat_.ExecEvent(38);
@@ -59,15 +59,15 @@ namespace form
     void DrawTraderSelect(Graphics g) {
       DrawWindow(g, "業者の選択", 1);
       int x = 3;
-      int y = TYPE_RESEARCH_MENU;
-      ext.util.Lib.FillBox(g, x, y, EventBgWidth, 85, new int[]{ 
+      int y = 29;
+      ext.util.Lib.FillBox(g, x, y, 230, 85, new int[]{ 
         MyFormBase.Color(169,169,157,255),
         MyFormBase.Color(235,234,215,255)});
       int w, h;
       data.ChipModel cm = building_.model_;
       g.ClipRect(x + 1, y + 1, 228, 83, true);
-      int size = cm.sizeWidth_ == 1 ? SHOP_SELECT_MENU_SIZE : TYPE_MAP_LOAD;
-      DrawScaledChipModel(g, cm, x + 115 - 15, y + TYPE_SEASON_EVENT_SELECT, size);
+      int size = cm.sizeWidth_ == 1 ? 100 : 50;
+      DrawScaledChipModel(g, cm, x + 115 - 15, y + 58, size);
       g.PopClip();
       g.SetColor(AppData.ColorWhite);
       g.DrawStringBold(cm.name_, x + 115, y + 5, AppData.ColorBlack, 2);
@@ -104,7 +104,7 @@ namespace form
       return true;
     }
     void DrawTrainSetApply(Graphics g) {
-      AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+      AppData.SetOffsetPosCenter(g, 225, 48);
       int w, h;
       int y = 0;
       int alpha = 255;
@@ -116,7 +116,7 @@ namespace form
         alpha = Graph.Easing(255, 0, 3, frame_, -100);
       }
       g.SetRenderMode(1, alpha);
-      ext.util.Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP, new int[]{
+      ext.util.Lib.FillBox(g, 0, y, 225, 48, new int[]{
 				MyFormBase.Color(130,154,255,255),
 				AppData.ColorWhite,
 				MyFormBase.Color(48,97,199,255)
@@ -165,7 +165,7 @@ namespace form
       return true;
     }
     void DrawMessageBox(Graphics g) {
-      AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+      AppData.SetOffsetPosCenter(g, 225, 48);
       int w, h;
       int x = 0;
       int y = 0;
@@ -178,7 +178,7 @@ namespace form
         alpha = Graph.Easing(255, 0, 3, frame_, -100);
       }
       g.SetRenderMode(1, alpha);
-      ext.util.Lib.FillBox(g, 0, y, 225, TYPE_ITEM_EQUIP, new int[]{
+      ext.util.Lib.FillBox(g, 0, y, 225, 48, new int[]{
 				MyFormBase.Color(130,154,255,255),
 				AppData.ColorWhite,
 				MyFormBase.Color(48,97,199,255)
@@ -219,7 +219,7 @@ namespace form
     void DrawShopSelect(Graphics g) {
       DrawWindow(g, "ショップへいく", 1);
       int x = 13;
-      int y = TYPE_TRAIN_DEVELOP_CONFIRM;
+      int y = 35;
       int w, h;
       for (int i = 0; i < 2; i++) {
         int offsetX = x + i * (SHOP_SELECT_MENU_SIZE + 4);
@@ -269,11 +269,11 @@ namespace form
         trainSets[i] = game.TrainManager.GetInstance().SearchTrainSet(pf.platformNo_);
       }
       array1_ = MakeTrainSetUpperUnderAffinities(trainSets);
-      int num = ary1_.Size();
-      scrollList_ = new ScrollList(1, 3, num, num, TYPE_LOBI, 1, 131072, 0, true).
-        SetElementSize(220, TYPE_LOBI).SetScrollBarOffset(2).SetListAreaHeightMax(199);
+      int count = ary1_.Size();
+      scrollList_ = new ScrollList(1, 3, count, count, 60, 1, 131072, 0, true).
+        SetElementSize(220, 60).SetScrollBarOffset(2).SetListAreaHeightMax(199);
       ScrollListElementRender = DrawTrainPlaceListBoxRender;
-      apdat_.ExecEvent(ItemShopBoxWidth);  // セリフ・・・
+      apdat_.ExecEvent(110);  // セリフ・・・
     }
     bool UpdatePlatformSelect() {
       scrollList_.Update(true);
@@ -293,7 +293,7 @@ namespace form
       int y = 0;
 
       DrawWindow(g, "番線の選択", 0);
-      x = 5; y = TYPE_RESEARCH_MENU;
+      x = 5; y = 29;
       DrawScrollList(g, x, y);
       // 吹き出し
       x = 18; y = 242;
@@ -301,7 +301,7 @@ namespace form
         Color(117,116,116,255),
         x, y, 202, 19, 158, 34, false,0);
       // キャラ
-      apdat_.DrawChara(g, x + 166, y + TYPE_BALANCE_REPORT, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+      apdat_.DrawChara(g, x + 166, y + 41, 39, loopCounter_, 28, 100);
     }
 
     // ランキングボーナス
@@ -313,7 +313,7 @@ namespace form
     		Pop();
     		return;
     	}
-    	value2_ = TYPE_TOWN_DEVELOP_CONFIRM;
+    	value2_ = 37;
     	doubleArray_ = new int[][]{
       		new int[]{ 2, ranking_.coin_ },
 					new int[]{ 0, ranking_.prize_ },
@@ -329,8 +329,8 @@ namespace form
     	frame_++; 
     	if (frame_ >= maxFrame) {
 				frame_ = maxFrame;
-				if (value2_ != TYPE_MAP_LEVEL_UP) {
-					value2_ = TYPE_MAP_LEVEL_UP;
+				if (value2_ != 42) {
+					value2_ = 42;
 					loopCounter_ = 0;
 				}
 				if (canvas_.CheckKeyPulse(1048576)) {
@@ -392,7 +392,7 @@ namespace form
         int fra = frame_ - i * 5;
         int ofsX = Graph.Easing(169, 0, 10, fra, 80);
         int x2 = 49 + ofsX;
-        int y2 = 11 + i * TYPE_MAIL;
+        int y2 = 11 + i * 32;
         int[] IDs = doubleArray_[i];
         int type = IDs[0];
         int n = IDs[1];
@@ -408,8 +408,8 @@ namespace form
 			apdat_.DrawChara(g, 14, 223, value2_ + 1, loopCounter_, 37, 100);
 			apdat_.DrawChara(g, 33, 223, value2_ + 1, loopCounter_, 34, 100);
 			apdat_.DrawChara(g, 186, 223, value2_ + 2, loopCounter_, 38, 100);
-			apdat_.DrawChara(g, 205, 223, value2_ + 2, loopCounter_, TYPE_RESEARCH, 100);
-			if (value2_ == TYPE_MAP_LEVEL_UP) {
+			apdat_.DrawChara(g, 205, 223, value2_ + 2, loopCounter_, 28, 100);
+			if (value2_ == 42) {
 				g.SetColor(AppData.ColorWhite);
 				g.DrawString("来年もがんばりましょう", 110, 215 - 8, 2);
 				surface.GameView.AddTouch(2);
@@ -427,8 +427,8 @@ namespace form
       ary1_.List.Sort( (a,b)=> {
       	return apdat_.GetMapLastProfits((int)b) - apdat_.GetMapLastProfits((int)a);
       } );
-      int num = ary1_.Size();
-      scrollList_ = new ScrollList(1, 5, num, num, 44, 1, 131072, 0, true).
+      int count = ary1_.Size();
+      scrollList_ = new ScrollList(1, 5, count, count, 44, 1, 131072, 0, true).
         SetElementSize(200, 44).SetListAreaHeightMax(190).SetScrollBarOffset(7);
       ScrollListElementRender = StationProfitsListRender;
     }
@@ -441,7 +441,7 @@ namespace form
     }
     void DrawStationProfits(Graphics g) {
       DrawWindow(g, "他の駅の売上", 1);
-      DrawScrollList(g, 18, TYPE_RESEARCH_MENU);
+      DrawScrollList(g, 18, 29);
       // ふきだし
       g.PushFont( MyFormBase.Jp() ? 12 : 9 );
       g.SetColor(AppData.ColorBlack);
@@ -449,7 +449,7 @@ namespace form
       g.PopFont();
       // キャラ
       g.ClipRect(203, 220, 25, 18, true);
-      apdat_.DrawChara(g, 213, 246, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+      apdat_.DrawChara(g, 213, 246, 39, loopCounter_, 28, 100);
       g.PopClip();
     }
 
@@ -528,30 +528,30 @@ namespace form
       
       data.SeasonEventData sed = ary1_.ElementAt(select_) as data.SeasonEventData;
       int w, h;
-			int x = (winW_ - DialogBoxWidth)/2;
-			int y = TYPE_MAIL_BOX;
-			ext.util.Lib.FillBox(g, x, y, DialogBoxWidth,TYPE_BACKGROUND_LOAD,  new int[]{
+			int x = (winW_ - 206)/2;
+			int y = 31;
+			ext.util.Lib.FillBox(g, x, y, 206,63,  new int[]{
 				MyFormBase.Color(119,119,119,255),
 				MyFormBase.Color(255,255,255,192)
 			 });
 			 g.PushFont(10);
-			 g.SetColor(DLGID_TRAIN_SET_CONFIRM,DLGID_TRAIN_SET_CONFIRM,DLGID_TRAIN_SET_CONFIRM);
+			 g.SetColor(97,97,97);
 			 if (sed.state_ == 0) {
-    			g.DrawString("まだ発見されていません…", x + 214 / 2, y + TYPE_MAIL_BOX, 34);
+    			g.DrawString("まだ発見されていません…", x + 214 / 2, y + 31, 34);
     		} else {
 					g.DrawString("説明", x + 214 / 2, y + (MyFormBase.Jp()? 6:3), 2);
-					TextLayout.Draw(g, sed.explain_, x+(MyFormBase.Jp()? 0:25), y + (MyFormBase.Jp()? 16:8), DialogBoxWidth+(MyFormBase.Jp()? 0:-50), TYPE_BACKGROUND_LOAD - (MyFormBase.Jp()? 16:6) , MyFormBase.Color(DLGID_TRAIN_SET_CONFIRM,DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, 255), 4, 34);
+					TextLayout.Draw(g, sed.explain_, x+(MyFormBase.Jp()? 0:25), y + (MyFormBase.Jp()? 16:8), 206+(MyFormBase.Jp()? 0:-50), 63 - (MyFormBase.Jp()? 16:6) , MyFormBase.Color(97,97, 97, 255), 4, 34);
 			}
 			g.PopFont();
-			apdat_.DrawChara(g, x + (MyFormBase.Jp()? 198: 200), y + TYPE_TOWN_DEVELOP_COMPLETE, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + (MyFormBase.Jp()? 198: 200), y + 61, 39, loopCounter_, 28, 100);
 			
 
-			x = (winW_ - DialogBoxWidth)/2;
-			y = DLGID_PURCHASE_HIGHSPEED_MODE;
-			ext.util.Lib.FillBox(g, x, y, DialogBoxWidth,116,  AppData.ColorWhite);
+			x = (winW_ - 206)/2;
+			y = 99;
+			ext.util.Lib.FillBox(g, x, y, 206,116,  AppData.ColorWhite);
 			for (int i = 0; i < ary1_.Size(); i++) {
 				int x2 = x + 1;
-				int y2 = y + 1 + i * TYPE_TARGET_CUSTOMER_SELECT;
+				int y2 = y + 1 + i * 38;
 				DrawSeasonEventSelectListBox(g, x2, y2, i);
 			} 
 			g.SetColor(AppData.ColorBlack);

@@ -637,12 +637,12 @@ namespace form
 			if (menus == null) {
 				menus = new int[0];
 			}
-			int[] array = new int[menus.Length + 1];
+			int[] newMenus = new int[menus.Length + 1];
 			if (menus.Length > 0) {
-				java.lang.JSystem.Arraycopy(menus, 0, array, 0, menus.Length);
+				java.lang.JSystem.Arraycopy(menus, 0, newMenus, 0, menus.Length);
 			}
-			array[menus.Length] = menuId;
-			menus = array;
+			newMenus[menus.Length] = menuId;
+			menus = newMenus;
 		}
 
 		private void InitMainMenu()

@@ -22,24 +22,24 @@ namespace form
 			this.frame_ = (this.frame_ + 1) % 2147483647;
 			if (this.dialog_ != null)
 			{
-				SubForm subForm = this.dialog_;
+				SubForm dialog = this.dialog_;
 				this.dialog_ = null;
-				if (subForm.result_ == 0)
+				if (dialog.result_ == 0)
 				{
-					int num = this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_;
-					return base.Push(CreateExpand(num, 0, true));
+					int floor = this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_;
+					return base.Push(CreateExpand(floor, 0, true));
 				}
 			}
 			if (this.canvas_.CheckKeyPulse(1048576))
 			{
-				int num2 = this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_;
-				int floorState = this.apdat_.map_.GetFloorState(num2);
+				int floor = this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_;
+				int floorState = this.apdat_.map_.GetFloorState(floor);
 				if (this.mode_ == 0)
 				{
 					if (floorState == 1)
 					{
-						string msg = form.MyFormBase.MakeFloorStr2(num2);
-						this.dialog_ = MakeDialog(1, form.MyFormBase.LT("<0>を追加します", msg) + "\n" + form.MyFormBase.LT("費用") + " <pic=money>" + form.MyFormBase.YEN("万", ((long)this.apdat_.map_.GetAddFloorCost())), "決定", 0, "確認", null);
+						string msg = form.MyFormBase.MakeFloorStr2(floor);
+						this.dialog_ = MakeDialog(1, form.MyFormBase.LT("<0>を追加します", msg) + "\n" + form.MyFormBase.LT("費用") + " <pic=money>" + form.MyFormBase.YEN("万", this.apdat_.map_.GetAddFloorCost()), "決定", 0, "確認", null);
 						return base.Push(this.dialog_);
 					}
 				}
@@ -47,7 +47,7 @@ namespace form
 				{
 					if (this.mode_ == 1 && floorState == 2)
 					{
-						this.value1_ = num2;
+						this.value1_ = floor;
 						return Pop(0);
 					}
 				}
@@ -69,101 +69,98 @@ namespace form
 		private void DrawAddFloor(Graphics g)
 		{
 			this.DrawWindow(g, SubForm.ADD_FLOOR_TITLES[this.mode_], 0);
-			int num = 14;
-			int num2 = 30;
-			int num3 = num;
-			int num4 = num2;
-			int num5 = 208;
-			int num6 = 27;
+			int listX = 14;
+			int listY = 30;
+			int x = listX;
+			int y = listY;
+			int listWidth = 208;
+			int rowPitch = 27;
 			TouchOption option = TouchOption.Create().Margin(0, 0, 0, 0);
 			for (int i = 0; i < this.apdat_.map_.floor_.Length; i++)
 			{
-				int num8 = num3;
-				int num9 = num4 + i * num6;
-				int num10 = this.apdat_.map_.GetFloorsMaxNum() - 1 - i;
-				int floorState = this.apdat_.map_.GetFloorState(num10);
-				int num11 = num5;
-				int num12 = 26;
-				int[] num13 = SubForm.AddFloorListBoxColors[floorState];
-				Lib.FillBox(g, num8, num9, num11, num12, num13);
+				int rowX = x;
+				int rowY = y + i * rowPitch;
+				int floorIndex = this.apdat_.map_.GetFloorsMaxNum() - 1 - i;
+				int floorState = this.apdat_.map_.GetFloorState(floorIndex);
+				int rowW = listWidth;
+				int rowH = 26;
+				int[] colors = SubForm.AddFloorListBoxColors[floorState];
+				Lib.FillBox(g, rowX, rowY, rowW, rowH, colors);
 				if (floorState == 0)
 				{
 					continue;
 				}
 				g.SetColor(SubForm.AddFloorStrColors[floorState]);
-				string msg = form.MyFormBase.MakeFloorStr(this.apdat_.map_, num10, "B", "F");
-				int num14 = num8 + 25;
-				int num15 = num9 + 7;
-				int anc = 2;
-				g.DrawString(msg, (float)num14, (float)num15, anc);
+				string msg = form.MyFormBase.MakeFloorStr(this.apdat_.map_, floorIndex, "B", "F");
+				g.DrawString(msg, rowX + 25, rowY + 7, 2);
 				if (floorState == 1)
 				{
 					if (this.mode_ == 0)
 					{
-						if (this.apdat_.map_.GetFloorState(num10 + 1) == 2 || this.apdat_.map_.GetFloorState(num10 - 1) == 2)
+						if (this.apdat_.map_.GetFloorState(floorIndex + 1) == 2 || this.apdat_.map_.GetFloorState(floorIndex - 1) == 2)
 						{
-							int num16 = num8 + 104 + 1;
-							int num17 = num9 + 1;
-							this.apdat_.resCom2_.DrawSebAnchor(g, (float)num16, (float)num17, 35, 3, 2);
+							int labelX = rowX + 104 + 1;
+							int labelY = rowY + 1;
+							this.apdat_.resCom2_.DrawSebAnchor(g, labelX, labelY, 35, 3, 2);
 							g.SetColor(47, 47, 47);
-							int num18 = num8 + 104 + 1;
-							int num19 = num9 + 13 - 1;
+							int buttonTextX = rowX + 104 + 1;
+							int buttonTextY = rowY + 13 - 1;
 							int font = 34;
-							g.DrawStringBold("拡張する", (float)num18, (float)num19, Lib.GetColorOfRGB(255, 255, 255), font);
-							int num20 = num8 + 184;
-							int num21 = num9 + 2;
-							this.apdat_.resCom_.DrawSeb(g, (float)num20, (float)num21, 36);
-							surface.GameView.AddTouch(g, 11, num8, num9, num11, num12, 131072 | i, option);
+							g.DrawStringBold("拡張する", buttonTextX, buttonTextY, Lib.GetColorOfRGB(255, 255, 255), font);
+							int arrowX = rowX + 184;
+							int arrowY = rowY + 2;
+							this.apdat_.resCom_.DrawSeb(g, arrowX, arrowY, 36);
+							surface.GameView.AddTouch(g, 11, rowX, rowY, rowW, rowH, 131072 | i, option);
 						}
 						else
 						{
-							Lib.FillAlpha(g, form.MyFormBase.Color(64, 64, 64, 255), num8 + 1, num9 + 1, 206, 24);
-							this.DrawString(g, "まだできません", num8, num9, 208, 26, 34, form.MyFormBase.Color(70, 71, 104, 255));
+							Lib.FillAlpha(g, form.MyFormBase.Color(64, 64, 64, 255), rowX + 1, rowY + 1, 206, 24);
+							this.DrawString(g, "まだできません", rowX, rowY, 208, 26, 34, form.MyFormBase.Color(70, 71, 104, 255));
 						}
 					}
 				}
 				else
 				{
 					MapData mapData = this.apdat_.mapList_[this.apdat_.map_.dataId_];
-					int num22 = mapData.topFloor_;
-					int num23 = num22 + 1 - i;
-					int a;
+					int topFloor = mapData.topFloor_;
+					int num23 = topFloor + 1 - i;
+					int labelFrame;
 					if (num23 >= 2)
 					{
-						a = 0;
+						labelFrame = 0;
 					}
 					else
 					{
 						if (num23 == 1)
 						{
-							a = 1;
+							labelFrame = 1;
 						}
 						else
 						{
-							a = 2;
+							labelFrame = 2;
 						}
 					}
-					int num24 = num8 + 104 + 1;
-					int num25 = num9 + 1;
-					this.apdat_.resCom2_.DrawSebAnchor(g, (float)num24, (float)num25, 35, a, 2);
+					int labelX = rowX + 104 + 1;
+					int labelY = rowY + 1;
+					this.apdat_.resCom2_.DrawSebAnchor(g, labelX, labelY, 35, labelFrame, 2);
 					if (this.mode_ == 1)
 					{
-						surface.GameView.AddTouch(g, 11, num8, num9, num11, num12, 131072 | i, option);
+						surface.GameView.AddTouch(g, 11, rowX, rowY, rowW, rowH, 131072 | i, option);
 					}
 				}
 				if (!this.bool1_)
 				{
 					if (i == this.select_)
 					{
-						int num26 = num8 - 4;
-						int num27 = num9 + 12;
-						this.apdat_.resCom_.DrawSeb(g, (float)num26, (float)num27, 4);
+						int cursorX = rowX - 4;
+						int cursorY = rowY + 12;
+						this.apdat_.resCom_.DrawSeb(g, cursorX, cursorY, 4);
 					}
 				}
 			}
-			num3 = 6;
-			num4 = 166;
-			Lib.FillBox(g, num3, num4, 224, 71, new int[]
+			x = 6;
+			y = 166;
+			Lib.FillBox(g, x, y, 224, 71, new int[]
 			{
 				Lib.GetColorOfRGB(174, 174, 174),
 				Lib.GetColorOfRGB(231, 231, 231),
@@ -174,11 +171,8 @@ namespace form
 				if (this.bool1_)
 				{
 					g.SetColor(AppData.ColorBlack);
-					string str = this.apdat_.map_.GetMapData().name_;
-					int num28 = num3 + 112;
-					int num29 = num4 + 11;
-					int anc = 2;
-					g.DrawString(str, (float)num28, (float)num29, anc);
+					string mapName = this.apdat_.map_.GetMapData().name_;
+					g.DrawString(mapName, x + 112, y + 11, 2);
 				}
 				else
 				{
@@ -192,45 +186,42 @@ namespace form
 					{
 						g.SetColor(AppData.ColorRed);
 					}
-					int num30 = num3 + 112;
-					int num31 = num4 + 11;
-					int anc = 2;
 					g.DrawString(string.Concat(new string[]
 					{
 						form.MyFormBase.LT("費用"),
 						": <pic=money>",
-						form.MyFormBase.YEN("万", (long)addFloorCost),
+						form.MyFormBase.YEN("万", addFloorCost),
 						"+",
 						form.MyFormBase.LT("増設"),
 						": <pic=money>",
-						form.MyFormBase.YEN("万", (long)addAreaCost)
-					}), (float)num30, (float)num31, anc);
+						form.MyFormBase.YEN("万", addAreaCost)
+					}), x + 112, y + 11, 2);
 				}
 			}
-			this.apdat_.DrawChara(g, num3 + 16, num4 + 31, 38, this.frame_, 34, 100);
-			this.apdat_.DrawChara(g, num3 + 208, num4 + 31, 39, this.frame_, 34, 100);
-			int num32 = num3 + 3;
-			int num33 = num4 + 33;
-			Lib.DrawRepeatSeb(g, this.apdat_.resCom_.seb[30], num32, num33, 218, 35);
-			string msg2 = form.MyFormBase.MakeFloorStr2(this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_);
-			string str2;
+			this.apdat_.DrawChara(g, x + 16, y + 31, 38, this.frame_, 34, 100);
+			this.apdat_.DrawChara(g, x + 208, y + 31, 39, this.frame_, 34, 100);
+			int explainX = x + 3;
+			int explainY = y + 33;
+			Lib.DrawRepeatSeb(g, this.apdat_.resCom_.seb[30], explainX, explainY, 218, 35);
+			string floorName = form.MyFormBase.MakeFloorStr2(this.apdat_.map_.GetFloorsMaxNum() - 1 - this.select_);
+			string explain;
 			if (this.mode_ == 0)
 			{
 				if (this.bool1_)
 				{
-					str2 = "全ての階を追加しました。\n他のマップも経営してみてね。";
+					explain = "全ての階を追加しました。\n他のマップも経営してみてね。";
 				}
 				else
 				{
-					str2 = form.MyFormBase.LT("<0>を追加します", msg2);
+					explain = form.MyFormBase.LT("<0>を追加します", floorName);
 				}
 			}
 			else
 			{
-				str2 = form.MyFormBase.LT("<0>の施設の在庫を回復します", msg2);
+				explain = form.MyFormBase.LT("<0>の施設の在庫を回復します", floorName);
 			}
 			g.SetColor(AppData.DEF_COLOR_WHITE);
-			Lib.DrawString2(g, str2, num32, num33, 218, 35, 34, 4);
+			Lib.DrawString2(g, explain, explainX, explainY, 218, 35, 34, 4);
 		}
 
 		private void InitItemShop()
@@ -296,40 +287,40 @@ namespace form
 			{
 				this.DrawSeb(g, 4, 5, 3, 107);
 			}
-			int num = 7;
-			int num2 = 31;
-			int num3 = num;
-			int num4 = num2;
-			int num5 = 106;
-			int num6 = 34;
-			int num7 = 1;
-			int num8 = num5 + num7;
+			int startX = 7;
+			int startY = 31;
+			int x = startX;
+			int y = startY;
+			int boxW = 106;
+			int boxH = 34;
+			int boxSpace = 1;
+			int boxPitch = boxW + boxSpace;
 			int elementHeight = this.scrollList_.GetElementHeight();
 			int width = this.scrollList_.GetWidth();
-			int num9 = num8 * width - num7 + 4;
+			int listWidth = boxPitch * width - boxSpace + 4;
 			int areaHeight = this.scrollList_.GetAreaHeight();
-			this.scrollList_.DrawScrollBar(g, num3 + num9 + 3, num4);
-			this.scrollList_.AddAreaTouch(g, num3, num4, num9);
-			this.scrollList_.ClipRect(g, num3, num4, num9);
+			this.scrollList_.DrawScrollBar(g, x + listWidth + 3, y);
+			this.scrollList_.AddAreaTouch(g, x, y, listWidth);
+			this.scrollList_.ClipRect(g, x, y, listWidth);
 			int scroll = this.scrollList_.GetScroll();
 			for (int i = 0; i < this.itemList_.Size(); i++)
 			{
-				int num11 = num3 + i % width * num8;
-				int num12 = num4 + i / width * elementHeight + scroll;
-				if (num12 + elementHeight >= num4)
+				int boxX = x + i % width * boxPitch;
+				int boxY = y + i / width * elementHeight + scroll;
+				if (boxY + elementHeight >= y)
 				{
-					if (num12 <= num4 + areaHeight)
+					if (boxY <= y + areaHeight)
 					{
 						if (i % 2 == 0)
 						{
-							Lib.FillBox(g, num11, num12, 217, 40, Lib.GetColorOfRGB(235, 241, 241));
+							Lib.FillBox(g, boxX, boxY, 217, 40, Lib.GetColorOfRGB(235, 241, 241));
 						}
-						this.DrawItemShopBox(g, this.itemList_.ElementAt(i), num11 + 2, num12 + 3);
+						this.DrawItemShopBox(g, this.itemList_.ElementAt(i), boxX + 2, boxY + 3);
 						if (i == this.select_)
 						{
-							this.DrawCursorRect(g, num11 + 2, num12 + 3, num5, num6);
+							this.DrawCursorRect(g, boxX + 2, boxY + 3, boxW, boxH);
 						}
-						this.scrollList_.AddElementTouch(g, num11, num12, num5, num6, num4, areaHeight, i, 17);
+						this.scrollList_.AddElementTouch(g, boxX, boxY, boxW, boxH, y, areaHeight, i, 17);
 					}
 				}
 			}
@@ -338,19 +329,14 @@ namespace form
 			{
 				this.DrawItemExpainBox(g, 7, 196, this.itemList_.ElementAt(this.select_));
 			}
-			bool flag = this.apdat_.IsSeason(1);
-			if (flag)
+			bool isSale = this.apdat_.IsSeason(1);
+			if (isSale)
 			{
 				this.DrawSaleBox(g, 7, 241);
 			}
-			int num13 = flag ? 266 : 241;
-			int num14 = num13;
-			int num15 = 10;
-			int num16 = 10;
-			int num17 = 10;
-			int num18 = 10;
-			TouchOption option = TouchOption.Create().Margin(num15, num16, num17, num18);
-			DrawButton(g, "買う", 70, num14, 96, 5, 65556, option);
+			int buttonY = isSale ? 266 : 241;
+			TouchOption option = TouchOption.Create().Margin(10, 10, 10, 10);
+			DrawButton(g, "買う", 70, buttonY, 96, 5, 65556, option);
 		}
 
 		private void InitCoinShop()
@@ -600,32 +586,32 @@ namespace form
 			{
 				this.DrawSeb(g, 4, 5, 3, 107);
 			}
-			int num = 4;
-			int num2 = 34;
-			int num3 = num;
-			int num4 = num2;
-			int num5 = 110;
-			int num6 = 65;
-			int num7 = 1;
-			int num8 = num5 + num7;
+			int startX = 4;
+			int startY = 34;
+			int x = startX;
+			int y = startY;
+			int boxW = 110;
+			int boxH = 65;
+			int boxSpace = 1;
+			int boxPitch = boxW + boxSpace;
 			int elementHeight = this.scrollList_.GetElementHeight();
 			int width = this.scrollList_.GetWidth();
-			int num9 = num8 * width - num7;
+			int listWidth = boxPitch * width - boxSpace;
 			int areaHeight = this.scrollList_.GetAreaHeight();
-			this.scrollList_.DrawScrollBar(g, num3 + num9 + 2, num4);
-			this.scrollList_.AddAreaTouch(g, num3, num4, num9);
-			this.scrollList_.ClipRect(g, num3, num4, num9);
+			this.scrollList_.DrawScrollBar(g, x + listWidth + 2, y);
+			this.scrollList_.AddAreaTouch(g, x, y, listWidth);
+			this.scrollList_.ClipRect(g, x, y, listWidth);
 			int scroll = this.scrollList_.GetScroll();
 			for (int i = 0; i < this.itemList_.Size(); i++)
 			{
-				int num11 = num3 + i % width * num8;
-				int num12 = num4 + i / width * elementHeight + scroll;
-				if (num12 + elementHeight >= num4)
+				int boxX = x + i % width * boxPitch;
+				int boxY = y + i / width * elementHeight + scroll;
+				if (boxY + elementHeight >= y)
 				{
-					if (num12 <= num4 + areaHeight)
+					if (boxY <= y + areaHeight)
 					{
-						this.DrawCoinShopBox(g, this.itemList_.ElementAt(i), num11, num12);
-						this.scrollList_.AddElementTouch(g, num11, num12, num5, num6, num4, areaHeight, i, 17);
+						this.DrawCoinShopBox(g, this.itemList_.ElementAt(i), boxX, boxY);
+						this.scrollList_.AddElementTouch(g, boxX, boxY, boxW, boxH, y, areaHeight, i, 17);
 					}
 				}
 			}
@@ -643,16 +629,16 @@ namespace form
 
 		public static SubForm CreateBuildInfo(MapChip chip)
 		{
-			SubForm subForm = new SubForm(18);
-			subForm.mapchip_ = chip;
-			return subForm;
+			SubForm buildInfo = new SubForm(18);
+			buildInfo.mapchip_ = chip;
+			return buildInfo;
 		}
 
 		public static SubForm CreateBuildInfo(ChipModel model)
 		{
-			SubForm subForm = new SubForm(18);
-			subForm.chipModel_ = model;
-			return subForm;
+			SubForm buildInfo = new SubForm(18);
+			buildInfo.chipModel_ = model;
+			return buildInfo;
 		}
 
 		private void InitBuildInfo()
@@ -675,11 +661,11 @@ namespace form
 		{
 			if (this.dialog_ != null)
 			{
-				SubForm subForm = this.dialog_;
+				SubForm dialog = this.dialog_;
 				this.dialog_ = null;
-				if (subForm.result_ != -1)
+				if (dialog.result_ != -1)
 				{
-					int result_ = subForm.result_;
+					int itemId = dialog.result_;
 					int[] oldValues = new int[]
 					{
 						this.building_.GetQuality(true),
@@ -690,8 +676,8 @@ namespace form
 						this.building_.GetRent()
 					};
 					int attributeValue = this.building_.GetAttributeValue();
-					this.building_.EquipItem(this.select_, result_);
-					ItemData itemData = this.apdat_.itemData_[result_];
+					this.building_.EquipItem(this.select_, itemId);
+					ItemData itemData = this.apdat_.itemData_[itemId];
 					itemData.SubStock(1);
 					this.UpdateBuildInfoEquipmentParamStrs();
 					this.apdat_.ExecEvent(107, null, string.Empty, -1);
@@ -700,10 +686,10 @@ namespace form
 			}
 			if (this.chipModel_.Check(16))
 			{
-				int num = this.page_;
-				if (num != 0)
+				int page = this.page_;
+				if (page != 0)
 				{
-					if (num == 1)
+					if (page == 1)
 					{
 						this.scrollList_.Update(false);
 					}
@@ -731,15 +717,15 @@ namespace form
 				{
 					if (this.building_ != null)
 					{
-						int num2 = this.building_.equipmentSlots_[this.select_];
-						if (num2 == -1)
+						int slotItemId = this.building_.equipmentSlots_[this.select_];
+						if (slotItemId == -1)
 						{
 							this.item_ = null;
 							this.dialog_ = CreateItemBox(1);
 							base.SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[3], null, null);
 							return base.Push(this.dialog_);
 						}
-						this.item_ = this.apdat_.itemData_[num2];
+						this.item_ = this.apdat_.itemData_[slotItemId];
 						this.UpdateItemParamStrs(this.item_);
 						base.SetSoftLabel(AppData.softLabels_[18], AppData.softLabels_[3], null, null);
 					}
@@ -748,8 +734,8 @@ namespace form
 				{
 					if (this.canvas_.CheckKeyPulse(33554432) && this.building_ != null && this.building_.IsRent() && !this.building_.IsWanted() && !this.building_.IsConstructing())
 					{
-						java.util.Vector<int> vector = this.apdat_.MakeAppliedTraderIds(this.building_);
-						if (vector.Size() <= 1)
+						java.util.Vector<int> traderIds = this.apdat_.MakeAppliedTraderIds(this.building_);
+						if (traderIds.Size() <= 1)
 						{
 							this.apdat_.ExecEvent(128, null, string.Empty, -1);
 						}
@@ -766,11 +752,11 @@ namespace form
 				}
 				if (this.apdat_.IsPushSoftLabel(18))
 				{
-					int num3 = this.building_.equipmentSlots_[this.select_];
-					if (num3 != -1)
+					int slotItemId = this.building_.equipmentSlots_[this.select_];
+					if (slotItemId != -1)
 					{
 						this.building_.RemoveItem(this.select_);
-						this.apdat_.itemData_[num3].AddStock(1);
+						this.apdat_.itemData_[slotItemId].AddStock(1);
 						this.UpdateBuildInfoEquipmentParamStrs();
 						this.item_ = null;
 					}

@@ -430,12 +430,12 @@ namespace form
 				return this.formMan_.Push(new DebugForm());
 			}
 			PlayBgm();
-			int num = 1;
+			int updateCount = 1;
 			if (this.apdat_.IsHighspeedModeOpen() && this.apdat_.sysSave_.ints[23] == 1) {
-				num = 3;
+				updateCount = 3;
 			}
 			if (kairo.common.cfg.Config.DEBUG && (this.canvas_.CheckKeyState(0x10) || this.canvas_.CheckKeyState(0x40))) {
-				num = kairo.common.cfg.Config.PTW ? 5 : 50;
+				updateCount = kairo.common.cfg.Config.PTW ? 5 : 50;
 			}
 			this.errFunc_ = 1;
 			this.errLine_ = 0;
@@ -470,12 +470,12 @@ namespace form
 				this.miniMenuSelect_ = -1;
 				return true;
 			}
-			if (num == 1 || num == 3) {
+			if (updateCount == 1 || updateCount == 3) {
 				this.CheckFpsBoost();
 				this.frameSkipCount_ = (this.frameSkipCount_ + 1) % this.frameSkipList_.Length;
-				num *= this.frameSkipList_[this.frameSkipCount_];
+				updateCount *= this.frameSkipList_[this.frameSkipCount_];
 			}
-			for (int i = 0; i < num; i++) {
+			for (int i = 0; i < updateCount; i++) {
 				if (!this.apdat_.IsTopForm(this)) {
 					break;
 				}
@@ -496,19 +496,19 @@ namespace form
 			this.dynamicMapChips_.RemoveAllElements();
 			this.staticMapChips_.RemoveAllElements();
 			Map map = this.apdat_.map_;
-			int num = map.floor_.Length;
-			bool flag = this.IsBackColorChangeTimeZone();
-			for (int i = 0; i < num; i++) {
+			int floorCount = map.floor_.Length;
+			bool isBackColorChange = this.IsBackColorChangeTimeZone();
+			for (int i = 0; i < floorCount; i++) {
 				if (this.visibleFloor_[i]) {
 					int widthNum = map.GetWidthNum(i);
 					int heightNum = map.GetHeightNum(i);
 					MapChip[][] mapChips = map.GetMapChips(i);
-					int num2 = 0;
-					while (num2 < heightNum) {
+					int yi = 0;
+					while (yi < heightNum) {
 						for (int j = 0; j < widthNum; j++) {
-							MapChip item = mapChips[num2][j];
+							MapChip item = mapChips[yi][j];
 							if (!item.IsEmptyChip()) {
-								if (this.apdat_.sysSave_.ints[35] == 0 || item.drawDynamic_ || (item.Check(65536) && flag)) {
+								if (this.apdat_.sysSave_.ints[35] == 0 || item.drawDynamic_ || (item.Check(65536) && isBackColorChange)) {
 									this.dynamicMapChips_.Add(item);
 								}
 								else {
@@ -516,7 +516,7 @@ namespace form
 								}
 							}
 						}
-						num2++;
+						yi++;
 					}
 				}
 			}
@@ -524,13 +524,13 @@ namespace form
 
 		public void SetCursor(int x, int y) {
 			Map map = this.apdat_.maps_[0];
-			int num = map.viewX_ + map.viewW_;
-			int num2 = map.viewY_ + map.viewH_;
-			this.apdat_.save_.ints[1] = AppData.Clamp(x, map.viewX_, num - 6);
-			this.apdat_.save_.ints[2] = AppData.Clamp(y, map.viewY_, num2 - 6);
-			this.camX_ = AppData.Clamp(this.apdat_.save_.ints[1] - this.GetGameWidth() / 2, map.viewX_, num - this.GetGameWidth());
+			int viewRight = map.viewX_ + map.viewW_;
+			int viewBottom = map.viewY_ + map.viewH_;
+			this.apdat_.save_.ints[1] = AppData.Clamp(x, map.viewX_, viewRight - 6);
+			this.apdat_.save_.ints[2] = AppData.Clamp(y, map.viewY_, viewBottom - 6);
+			this.camX_ = AppData.Clamp(this.apdat_.save_.ints[1] - this.GetGameWidth() / 2, map.viewX_, viewRight - this.GetGameWidth());
 			this.camY_ = AppData.ClampMin(this.apdat_.save_.ints[2] - this.GetGameHeight() / 2, map.viewY_);
-			this.camY_ = AppData.ClampMax(this.camY_, num2 - this.GetGameHeight());
+			this.camY_ = AppData.ClampMax(this.camY_, viewBottom - this.GetGameHeight());
 			this.UpdateStaticRender();
 		}
 
@@ -546,7 +546,7 @@ namespace form
 				}
 				SubForm dlg = this.dialog_;
 				this.dialog_ = null;
-				if (dlg.dialogId_ == 95)
+				if (dlg.dialogId_ == DLGID_EXPAND_PLATFORM)
 				{
 					if (dlg.result_ == 0)
 					{
@@ -555,15 +555,15 @@ namespace form
 						this.apdat_.PayCost(a.GetExpandCost(), 1, delegate(bool paid)
 						{
 							Platform platform = dlg.platform_;
-							int num = platform.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
-							chip.map_.ExpandArea(platform, num);
+							int dir = platform.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
+							chip.map_.ExpandArea(platform, dir);
 							this.apdat_.save_.ints[23]++;
 							this.ChangeState(0);
 						});
 						return true;
 					}
 				}
-				else if (dlg.dialogId_ == 94)
+				else if (dlg.dialogId_ == DLGID_EXPAND_FLOOR_AREA)
 				{
 					if (dlg.result_ == 0)
 					{
@@ -572,25 +572,25 @@ namespace form
 						this.apdat_.PayCost(b.GetExpandCost(), 1, delegate(bool paid)
 						{
 							ExpandableArea expandableArea = dlg.expandableArea_;
-							int num = expandableArea.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
-							chip.map_.ExpandArea(expandableArea, num);
+							int dir = expandableArea.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
+							chip.map_.ExpandArea(expandableArea, dir);
 							this.apdat_.save_.ints[23]++;
 							this.ChangeState(0);
 						});
 						return true;
 					}
 				}
-				else if (dlg.dialogId_ == 96)
+				else if (dlg.dialogId_ == DLGID_ADD_PLATFORM)
 				{
 					Map map = this.apdat_.maps_[0];
 					if (dlg.result_ == 0)
 					{
-						int num = map.GetAddAreaCost();
+						int cost = map.GetAddAreaCost();
 						if (this.platformAddFloor_)
 						{
-							num += map.GetAddFloorCost();
+							cost += map.GetAddFloorCost();
 						}
-						this.apdat_.PayCost(num, 1, delegate(bool paid)
+						this.apdat_.PayCost(cost, 1, delegate(bool paid)
 						{
 							if (this.platformAddFloor_)
 							{
@@ -598,16 +598,16 @@ namespace form
 							}
 							ext.util.Rect rect = this.platformArea_.rect_;
 							int x = rect.x;
-							int num2 = rect.y;
+							int y = rect.y;
 							int width = rect.width;
 							int height = rect.height - 1;
 							if (this.platformDir_ == 2)
 							{
-								num2--;
+								y--;
 							}
 							ext.util.Rect rect2 = new ext.util.Rect(rect.x - rect.width + 1, rect.y - rect.height + 1, rect.width, rect.height);
 							map.ViewFlagOff(this.platformArea_.floor_, rect2, 1, new int[0]);
-							ConstructArea constructArea = map.AddPlatform(this.platformArea_.id_, this.platformArea_.floor_, x, num2, width, height, this.platformDir_);
+							ConstructArea constructArea = map.AddPlatform(this.platformArea_.id_, this.platformArea_.floor_, x, y, width, height, this.platformDir_);
 							this.visibleFloor_[this.platformArea_.floor_] = true;
 							this.apdat_.save_.ints[24]++;
 							if (this.platformAddFloor_)
@@ -628,33 +628,33 @@ namespace form
 						return true;
 					}
 				}
-				else if (dlg.dialogId_ != 93)
+				else if (dlg.dialogId_ != DLGID_BUILD_COIN)
 				{
-					if (dlg.dialogId_ == 92)
+					if (dlg.dialogId_ == DLGID_EXPAND_SPEED_UP)
 					{
 						if (dlg.result_ == 0)
 						{
 							int[] array = dlg.arg_ as int[];
-							int num;
+							int coinCost;
 							if (array[0] == 0)
 							{
-								num = this.apdat_.map_.GetMapData().addAreaCostSkipCoinCost_;
+								coinCost = this.apdat_.map_.GetMapData().addAreaCostSkipCoinCost_;
 							}
 							else
 							{
-								num = this.apdat_.map_.GetMapData().expandCostSkipCoinCost_;
+								coinCost = this.apdat_.map_.GetMapData().expandCostSkipCoinCost_;
 							}
-							if (this.apdat_.PayCost(num, 2))
+							if (this.apdat_.PayCost(coinCost, 2))
 							{
-								int num2 = array[1];
-								int x = array[2];
-								int y = array[3];
-								int floorNum = array[4];
-								this.apdat_.map_.CompleteExpandConstruct(num2, x, y, floorNum);
+								int areaType = array[1];
+								int floor = array[2];
+								int areaId = array[3];
+								int dir = array[4];
+								this.apdat_.map_.CompleteExpandConstruct(areaType, floor, areaId, dir);
 							}
 						}
 					}
-					else if (dlg.dialogId_ == 91 && dlg.result_ == 0)
+					else if (dlg.dialogId_ == DLGID_MISSION_SUSPEND && dlg.result_ == 0)
 					{
 						MissionManager.GetInstance().SuspendMission();
 					}
@@ -682,21 +682,21 @@ namespace form
 			}
 			if (this.state_ == 4 || this.isBuildTrack_)
 			{
-				int num3 = 0;
-				int num4 = 0;
+				int cursorX = 0;
+				int cursorY = 0;
 				if (this.catchHuman_ != null)
 				{
-					num3 = (int)this.catchHuman_.x_;
-					num4 = (int)this.catchHuman_.y_ - this.catchHuman_.GetHeight() - 10;
+					cursorX = (int)this.catchHuman_.x_;
+					cursorY = (int)this.catchHuman_.y_ - this.catchHuman_.GetHeight() - 10;
 				}
 				else
 				{
-					num3 = this.catchMapChip_.drawX_ + 30;
-					num4 = this.catchMapChip_.drawY_ + 15;
+					cursorX = this.catchMapChip_.drawX_ + 30;
+					cursorY = this.catchMapChip_.drawY_ + 15;
 				}
-				num3 = Graph.Easing(this.catchStartCursorX_, num3, 5, this.catchFrame_, 0);
-				num4 = Graph.Easing(this.catchStartCursorY_, num4, 5, this.catchFrame_, 0);
-				this.SetCursor(num3, num4);
+				cursorX = Graph.Easing(this.catchStartCursorX_, cursorX, 5, this.catchFrame_, 0);
+				cursorY = Graph.Easing(this.catchStartCursorY_, cursorY, 5, this.catchFrame_, 0);
+				this.SetCursor(cursorX, cursorY);
 				this.cursorHideWait_ = 40;
 				if (++this.catchFrame_ >= 6)
 				{
@@ -861,7 +861,7 @@ namespace form
 								return base.Push(this.dialog_);
 							}
 						}
-						else if (this.expandMode_ == 1 && modelId == this.apdat_.expandableChip_ && cursorChip4.expandableAreaId_ < map.floor_[(int)cursorChip4.floor_].openedAreasNum_)
+						else if (this.expandMode_ == 1 && modelId == this.apdat_.expandableChip_ && cursorChip4.expandableAreaId_ < map.floor_[cursorChip4.floor_].openedAreasNum_)
 						{
 							return base.Push(SubForm.CreateExpand(cursorChip4));
 						}
@@ -884,8 +884,8 @@ namespace form
 				else if (this.canvas_.CheckKeyPulse(1048576))
 				{
 					Map map3 = this.apdat_.maps_[0];
-					this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("ホームを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", (long)(map3.GetAddAreaCost() + (this.platformAddFloor_ ? map3.GetAddFloorCost() : 0))), "決定", 0, "確認");
-					this.dialog_.dialogId_ = 96;
+					this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("ホームを追加します") + "\n" + MyFormBase.LT("費用") + " <pic=money>" + MyFormBase.YEN("万", map3.GetAddAreaCost() + (this.platformAddFloor_ ? map3.GetAddFloorCost() : 0)), "決定", 0, "確認");
+					this.dialog_.dialogId_ = DLGID_ADD_PLATFORM;
 					base.Push(this.dialog_);
 					return false;
 				}
@@ -924,23 +924,23 @@ namespace form
 		private void CheckPlatformDir() {
 			Map map = this.apdat_.map_;
 			if (map.IsFirstArea(this.platformArea_) || map.IsLastArea(this.platformArea_)) {
-				bool flag = false;
+				bool cannotConnectStairs = false;
 				int floor = this.platformArea_.floor_;
 				int groundFloorIndex = map.GetGroundFloorIndex();
 				if (floor == groundFloorIndex + 1 || floor == groundFloorIndex - 1) {
 					Platform platform = map.GetPlatform(this.platformArea_.id_, groundFloorIndex);
 					if (platform != null && platform.dir_ != this.platformDir_) {
-						flag = true;
+						cannotConnectStairs = true;
 					} else {
 						ConstructArea constructArea = map.SearchConstructArea(0, groundFloorIndex, this.platformArea_.id_, 0);
 						if (constructArea != null && this.platformDir_ == 2) {
-							flag = true;
+							cannotConnectStairs = true;
 						}
 					}
 				}
 				string text = "この向きは1Fと階段がつながりません…";
 				PopupSystem instance = PopupSystem.GetInstance();
-				if (flag) {
+				if (cannotConnectStairs) {
 					instance.CreatePopup(Popup.Type.Assist, 28, text, false, string.Empty, new object[0]);
 				} else {
 					instance.RemovePopup(text);

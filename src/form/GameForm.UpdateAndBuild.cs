@@ -72,7 +72,7 @@ namespace form
 			}
 		
 			// カーソル
-			bool sneakCursor = MoveCursor();
+			bool cursorMoved = MoveCursor();
 			
 			// カメラ
 
@@ -228,7 +228,7 @@ namespace form
 					
 					item_.SubStock(1);
 					
-					apdat_.ExecEvent(KEYID_BUILDING_MOVE_BUTTON, null, string.Empty, -1); // スキル習得
+					apdat_.ExecEvent(25, null, string.Empty, -1); // スキル習得
 					ChangeState(0);
 				} else if (item_.type_ == 4) {
 					// 時間加速装置付加
@@ -236,7 +236,7 @@ namespace form
 					
 					item_.SubStock(1);
 					
-					apdat_.ExecEvent(KEYID_GAME_SPEED_BUTTON, null, string.Empty, -1); // スキル習得
+					apdat_.ExecEvent(27, null, string.Empty, -1); // スキル習得
 					ChangeState(0);
 				} else if (item_.type_ == 5) {
 					// ポイント付加
@@ -288,7 +288,7 @@ namespace form
 					apdat_.SubMoney(model.GetPrice(), false);
 				} else {
 					dialog_ = SubForm.MakeDialog(LT("<0>が足りません\nコインで支払いますか?", "お金"), "[c" + main.AppData.GetBuildCoinPrice(model.GetPrice()) + "]" + main.AppData.LT("建てる"), 0, "メッセージ");
-					dialog_.dialogId_ = 93;
+					dialog_.dialogId_ = DLGID_BUILD_COIN;
 				
 					Push(dialog_);
 					return false;
@@ -331,7 +331,7 @@ namespace form
 					apdat_.SubMoney(cost, false);
 				} else {
 					dialog_ = SubForm.MakeDialog(LT("<0>が足りません\nコインで支払いますか?", "お金"), "[c" + main.AppData.GetBuildCoinPrice(cost) + "]" + LT("建てる"), 0, "メッセージ");
-					dialog_.dialogId_ = 93;
+					dialog_.dialogId_ = DLGID_BUILD_COIN;
 				
 					Push(dialog_);
 					return false;
@@ -862,7 +862,7 @@ namespace form
 					if (apdat_.GetYear() < 1) {
 						apdat_.ExecEvent(74, null, string.Empty, -1); // 年度報告説明1
 					} else {
-						apdat_.ExecEvent(DLGID_EXPAND_SPEED_UP, null, string.Empty, -1); // 年度報告説明2
+						apdat_.ExecEvent(92, null, string.Empty, -1); // 年度報告説明2
 					}
 
 					Push(SubForm.CreateMapSelect(true, false));
@@ -917,7 +917,7 @@ namespace form
 						apdat_.ExecEvent(101, null, string.Empty, -1); // オーナーの紹介
 					}
 
-					Push(new SubForm(58));
+					Push(new SubForm(SubForm.TYPE_SEASON_EVENT_SELECT));
 				}
 			
 				if (hourNew == 15 && apdat_.IsMenuOpen(7))

@@ -440,7 +440,7 @@ namespace form
 			this.errFunc_ = 1;
 			this.errLine_ = 0;
 			if (this.apdat_.IsPushSoftLabel(8)) {
-				return base.Push(new SubForm(2));
+				return base.Push(new SubForm(SubForm.TYPE_MENU));
 			}
 			if (this.apdat_.IsPushSoftLabel(7)) {
 				return base.Push(new SubForm(6));
@@ -460,12 +460,12 @@ namespace form
 			this.UpdateMiniMenu();
 			if (this.miniMenuSelect_ != -1) {
 				if (this.miniMenuSelect_ < 4) {
-					SubForm subForm = new SubForm(2);
-					subForm.select_ = this.miniMenuSelect_;
-					base.Push(subForm);
+					SubForm menuForm = new SubForm(SubForm.TYPE_MENU);
+					menuForm.select_ = this.miniMenuSelect_;
+					base.Push(menuForm);
 				}
 				else {
-					base.Push(new SubForm(31));
+					base.Push(new SubForm(SubForm.TYPE_MAIL_BOX));
 				}
 				this.miniMenuSelect_ = -1;
 				return true;

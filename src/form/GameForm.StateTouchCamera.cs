@@ -26,27 +26,27 @@ namespace form {
                 return;
             }
             ChipModel model = building.model_;
-            int num = x + 30;
-            int num2 = ((y - 20) - (13 * (model.sizeHeight_ - 1))) + (loopCounter_ / 10) % 2;
-            int num3;
+            int labelX = x + 30;
+            int labelY = ((y - 20) - (13 * (model.sizeHeight_ - 1))) + (loopCounter_ / 10) % 2;
+            int iconFrame;
             if (attachedItem.type_ == 3) {
-                num3 = 0;
+                iconFrame = 0;
             } else if (attachedItem.type_ == 5) {
-                num3 = 1;
+                iconFrame = 1;
             } else if (attachedItem.type_ == 4) {
-                num3 = 2;
+                iconFrame = 2;
             } else {
                 return;
             }
-            int num4 = building.GetAttachedItemTime();
-            if (num4 <= Lib.ConvertMinuteToTime(10)) {
+            int itemTime = building.GetAttachedItemTime();
+            if (itemTime <= Lib.ConvertMinuteToTime(10)) {
                 if ((loopCounter_ % 2) == 0) {
                     return;
                 }
-            } else if ((num4 <= Lib.ConvertMinuteToTime(30)) && (((loopCounter_ / 5) % 2) == 0)) {
+            } else if ((itemTime <= Lib.ConvertMinuteToTime(30)) && (((loopCounter_ / 5) % 2) == 0)) {
                 return;
             }
-            apdat_.InsertZSortObject(0, 9, chip.depth_ + 993, 0x31, num3, num, num2);
+            apdat_.InsertZSortObject(0, 9, chip.depth_ + 993, 0x31, iconFrame, labelX, labelY);
         }
 
         private void DrawRewardGauge(MapChip chip, int x, int y) {
@@ -54,23 +54,23 @@ namespace form {
                 return;
             }
             ChipModel model = chip.GetModel();
-            int num = x + 7 + 3;
-            int num2 = (y - 45) - (13 * (model.sizeHeight_ - 1));
+            int gaugeX = x + 7 + 3;
+            int gaugeY = (y - 45) - (13 * (model.sizeHeight_ - 1));
             if (model.Check(131072)) {
-                num2 -= 13;
+                gaugeY -= 13;
             }
             Building building = chip.building_;
             int rewardType = building.GetRewardType();
-            apdat_.InsertZSortGauge(0, 9, chip.depth_ + 0x3e2, 0x23, num, num2, building.GetRewardGaugeRate(), true);
-            apdat_.InsertZSortObject(0, 9, chip.depth_ + 0x3e4, 0x24, rewardType, num + 3, num2 + 1);
+            apdat_.InsertZSortGauge(0, 9, chip.depth_ + 0x3e2, 0x23, gaugeX, gaugeY, building.GetRewardGaugeRate(), true);
+            apdat_.InsertZSortObject(0, 9, chip.depth_ + 0x3e4, 0x24, rewardType, gaugeX + 3, gaugeY + 1);
             if ((rewardType == 4) && (apdat_.save_.ints[0x12] >= apdat_.GetNextPopulation())) {
-                apdat_.InsertZSortObject(0, 9, chip.depth_ + 0x3e5, 0x41, 0, num + 0x12, num2 + 1);
+                apdat_.InsertZSortObject(0, 9, chip.depth_ + 0x3e5, 0x41, 0, gaugeX + 0x12, gaugeY + 1);
             } else {
                 int val = (rewardType == 3) ? 0 : building.GetRewardNum();
-                apdat_.InsertZSortNum(0, 3, chip.depth_ + 0x3e5, KEYID_BUILDING_INFO_BUTTON, num + 0x2c, num2 + 4, string.Empty + val, 4);
+                apdat_.InsertZSortNum(0, 3, chip.depth_ + 0x3e5, 26, gaugeX + 0x2c, gaugeY + 4, string.Empty + val, 4);
             }
             if (building.GetRewardValue() > 0) {
-                apdat_.InsertZSortNum(0, 3, chip.depth_ + 0x3e5, DLGID_GET_TIME_FAILED, num + 0x2c, num2 + VISIBLE_FLOOR_BUTTON_STEP, "+" + building.GetRewardValue(), 4);
+                apdat_.InsertZSortNum(0, 3, chip.depth_ + 0x3e5, 99, gaugeX + 0x2c, gaugeY + 14, "+" + building.GetRewardValue(), 4);
             }
         }
 
@@ -141,14 +141,14 @@ namespace form {
             int[] numArray = softLabels_[state];
             if (numArray != null) {
                 int index = numArray[0];
-                int num2 = numArray[1];
+                int rightIndex = numArray[1];
                 if (state == 1) {
                     ChipModel model = apdat_.chipModels_[buildNo_];
                     if (model.Check(0x2000)) {
                         index = 0;
                     }
                 }
-                SetSoftLabel(main.AppData.softLabels_[index], main.AppData.softLabels_[num2], null, null);
+                SetSoftLabel(main.AppData.softLabels_[index], main.AppData.softLabels_[rightIndex], null, null);
             }
         }
 
@@ -190,11 +190,11 @@ namespace form {
             Map map = apdat_.maps_[0];
             for (int i = map.floor_.Length - 1; i >= 0; i--) {
                 if (this.visibleFloor_[i]) {
-                    int num2 = x;
-                    int num3 = y + Map.GetFloorHeight(i);
-                    int[] numArray = map.GetCellLocation(num2, num3);
-                    if (map.CheckDataRange(i, numArray[0], numArray[1])) {
-                        MapChip chip = map.floor_[i].mapchips_[numArray[1]][numArray[0]];
+                    int pointX = x;
+                    int pointY = y + Map.GetFloorHeight(i);
+                    int[] cell = map.GetCellLocation(pointX, pointY);
+                    if (map.CheckDataRange(i, cell[0], cell[1])) {
+                        MapChip chip = map.floor_[i].mapchips_[cell[1]][cell[0]];
                         if (chip != null) {
                             if (chip.IsEmptyChip()) {
                                 continue;
@@ -236,7 +236,7 @@ namespace form {
                 if (chip != null) {
                     Human human = apdat_.CreateHuman(map);
                     if (human != null) {
-                        int[] numArray = chip.GetCenter();
+                        int[] center = chip.GetCenter();
                         int direction;
                         if (chip.xi_ == 0) {
                             direction = 1;
@@ -249,27 +249,27 @@ namespace form {
                         }
                         human.floor_ = chip.floor_;
                         human.flag_ = BitUtil.On(human.flag_, 0x10);
-                        human.SetPosition(numArray[0], numArray[1], direction);
-                        Vector<Building> source = map.ticketMachines_.Where<Building>(b => b.mapchip_.landId_ == chip.landId_);
-                        Building building = source.Random<Building>();
+                        human.SetPosition(center[0], center[1], direction);
+                        Vector<Building> ticketMachines = map.ticketMachines_.Where<Building>(b => b.mapchip_.landId_ == chip.landId_);
+                        Building building = ticketMachines.Random<Building>();
                         if (building == null) {
-                            Vector<MapChip> vector2 = map.humanAppearChips_.Where<MapChip>(c => (c.landId_ == chip.landId_) && (c.xi_ != chip.xi_));
-                            MapChip chip2 = vector2.Random<MapChip>();
-                            if (chip2 == null) {
+                            Vector<MapChip> otherAppearChips = map.humanAppearChips_.Where<MapChip>(c => (c.landId_ == chip.landId_) && (c.xi_ != chip.xi_));
+                            MapChip exitChip = otherAppearChips.Random<MapChip>();
+                            if (exitChip == null) {
                                 human.AddCommandRemove();
                             } else {
-                                human.AddCommandMoveRoute(map.GetCellCenter(chip2.xi_, chip2.yi_));
+                                human.AddCommandMoveRoute(map.GetCellCenter(exitChip.xi_, exitChip.yi_));
                                 human.AddCommandRemove();
                                 human.BitOn(0x100);
                             }
                         } else {
-                            MapChip chip3 = building.mapchip_;
-                            if (chip3 == null) {
+                            MapChip machineChip = building.mapchip_;
+                            if (machineChip == null) {
                                 human.AddCommandRemove();
                             } else {
-                                human.SetTarget(map, chip3.floor_, chip3.xi_, chip3.yi_, 0);
-                                Vector<Platform> vector3 = map.GetConnectedPlatforms(chip);
-                                Platform platform = vector3.Where<Platform>(p => p.Route != -1).Random<Platform>();
+                                human.SetTarget(map, machineChip.floor_, machineChip.xi_, machineChip.yi_, 0);
+                                Vector<Platform> platforms = map.GetConnectedPlatforms(chip);
+                                Platform platform = platforms.Where<Platform>(p => p.Route != -1).Random<Platform>();
                                 if (platform == null) {
                                     human.AddCommandRemove();
                                 } else {
@@ -324,24 +324,24 @@ namespace form {
             TouchComponent component = e.component;
             int id = component.id;
             int type = e.type;
-            int num3 = component.value;
+            int value = component.value;
             if (id == 0x13) {
-                this.OnTouchCamera(type, num3, e);
+                this.OnTouchCamera(type, value, e);
                 return false;
             }
             if (id == 3) {
-                if ((num3 & -65536) == 0x170000) {
+                if ((value & -65536) == 0x170000) {
                     if (type == 5) {
-                        this.ChangeFloorVisible(num3 & 0xffff, false);
+                        this.ChangeFloorVisible(value & 0xffff, false);
                     }
                     return false;
                 }
-                if ((num3 & -65536) == 0x1b0000) {
+                if ((value & -65536) == 0x1b0000) {
                     if (type == 5) {
-                        int num4 = num3 & 0xffff;
-                        int num5 = num4 % 0x3e8;
-                        int floor = num4 / 0x3e8;
-                        Platform platform = apdat_.maps_[0].SearchPlatform(floor, num5);
+                        int platformValue = value & 0xffff;
+                        int areaId = platformValue % 0x3e8;
+                        int floor = platformValue / 0x3e8;
+                        Platform platform = apdat_.maps_[0].SearchPlatform(floor, areaId);
                         if (platform != null) {
                             delayForms_.Add(SubForm.CreateRouteSelect(platform));
                             return false;
@@ -349,7 +349,7 @@ namespace form {
                     }
                     return false;
                 }
-                if (((num3 & -65536) == 0x1c0000) && (type == 2)) {
+                if (((value & -65536) == 0x1c0000) && (type == 2)) {
                     int[] args = component.option.args;
                     if ((args != null) && (args.Length == 3)) {
                         int x = args[0];
@@ -366,14 +366,14 @@ namespace form {
             else if (id == 5) {
                 main.Shortcut.OnTouchEvent(e);
                 if (type == 5) {
-                    int num6 = num3 & 0xffff;
-                    if (num6 == 0x1d) {
-                        int[] numArray3 = component.option.args;
-                        int num7 = numArray3[0];
-                        int num8 = (num7 == 0) ? apdat_.map_.GetMapData().addAreaCostSkipCoinCost_ : apdat_.map_.GetMapData().expandCostSkipCoinCost_;
-                        dialog_ = SubForm.MakeDialog("工事をすぐ完了しますか?", "[c" + num8 + "]" + main.AppData.LT("すぐ完了"), 0, "メッセージ");
+                    int buttonId = value & 0xffff;
+                    if (buttonId == 0x1d) {
+                        int[] constructArgs = component.option.args;
+                        int areaType = constructArgs[0];
+                        int coinCost = (areaType == 0) ? apdat_.map_.GetMapData().addAreaCostSkipCoinCost_ : apdat_.map_.GetMapData().expandCostSkipCoinCost_;
+                        dialog_ = SubForm.MakeDialog("工事をすぐ完了しますか?", "[c" + coinCost + "]" + main.AppData.LT("すぐ完了"), 0, "メッセージ");
                         dialog_.dialogId_ = DLGID_EXPAND_SPEED_UP;
-                        dialog_.arg_ = numArray3;
+                        dialog_.arg_ = constructArgs;
                         Push(dialog_);
                         return false;
                     }
@@ -390,16 +390,16 @@ namespace form {
                 }
             }
             else if ((id == 0x27) && (type == 5)) {
-                int num9 = component.value & 0xffff;
-                if (num9 == 0) {
+                int buttonIndex = component.value & 0xffff;
+                if (buttonIndex == 0) {
                     dialog_ = SubForm.MakeDialog("今日のミッションを中断しますか？", "はい\tいいえ", 1, "メッセージ");
                     dialog_.dialogId_ = DLGID_MISSION_SUSPEND;
                     Push(dialog_);
-                } else if (num9 == 1) {
+                } else if (buttonIndex == 1) {
                     Push(new SubForm(0x39));
-                } else if (num9 == 2) {
+                } else if (buttonIndex == 2) {
                     apdat_.sysSave_.ints[0x1d] = (apdat_.sysSave_.ints[0x1d] + 1) % 2;
-                } else if (num9 == 3) {
+                } else if (buttonIndex == 3) {
                     if (focus_ == null) {
                         Human human = apdat_.map_.SearchVip();
                         if (human != null) {
@@ -407,7 +407,7 @@ namespace form {
                             this.StartCatch(human);
                         }
                     }
-                } else if (num9 == 4) {
+                } else if (buttonIndex == 4) {
                     this.isFrontCut_ = !this.isFrontCut_;
                     UpdateStaticRender();
                 }
@@ -420,16 +420,16 @@ namespace form {
         }
 
         public void ChangeFloorVisible(int floor, bool auto = true) {
-            bool flag = this.visibleFloor_[floor];
-            int num = Lib.Count<bool>(this.visibleFloor_, true, 0, -1);
-            if ((num <= 1) && flag) {
+            bool wasVisible = this.visibleFloor_[floor];
+            int visibleCount = Lib.Count<bool>(this.visibleFloor_, true, 0, -1);
+            if ((visibleCount <= 1) && wasVisible) {
                 return;
             }
             Map map = apdat_.maps_[0];
             int length = map.floor_.Length;
             int index = map.GetGroundFloorIndex();
-            bool flag2 = Lib.Count<bool>(this.visibleFloor_, true, 0, index) > 0;
-            if (flag2) {
+            bool anyUndergroundVisible = Lib.Count<bool>(this.visibleFloor_, true, 0, index) > 0;
+            if (anyUndergroundVisible) {
                 if (floor >= index) {
                     for (int i = 0; i < length; i++) {
                         if (i < index) {
@@ -446,7 +446,7 @@ namespace form {
                 return;
             }
             if (floor >= index) {
-                this.SetVisible(floor, !flag, auto);
+                this.SetVisible(floor, !wasVisible, auto);
             }
             else {
                 for (int k = 0; k < length; k++) {
@@ -487,8 +487,8 @@ namespace form {
             int[] point = null;
             int x = (this.camX_ + ((e.x * 100) / this.scale_));
             int y = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
-            float num3 = (e.dx * 100) / this.scale_;
-            float num4 = (e.dy * 100) / this.scale_;
+            float dx = (e.dx * 100) / this.scale_;
+            float dy = (e.dy * 100) / this.scale_;
             switch (type) {
                 case 0:
                     this.touchCameraPoint_.RemoveAllElements();
@@ -529,23 +529,23 @@ namespace form {
                     }
                     else if (((((this.state_ == 1) || (this.state_ == 2)) || (this.state_ == 3)) || (this.state_ == 5)) || ((this.state_ == 7) || (this.state_ == 8))) {
                         this.touchBuildDrag_ = false;
-                        MapChip chip3 = this.GetChip(x, y, true);
-                        if (chip3 != null) {
-                            int xi = chip3.xi_;
-                            int yi = chip3.yi_;
-                            bool flag = false;
+                        MapChip downChip = this.GetChip(x, y, true);
+                        if (downChip != null) {
+                            int xi = downChip.xi_;
+                            int yi = downChip.yi_;
+                            bool touchedRoadEnd = false;
                             int[][] buildRoadLastLocation = this.GetBuildRoadLastLocation();
                             if (buildRoadLastLocation != null) {
-                                foreach (int[] numArray3 in buildRoadLastLocation) {
-                                    if (((xi == numArray3[0]) && (yi == numArray3[1])) || this.CheckTouchCell(numArray3[2], numArray3[0], numArray3[1], x, y)) {
-                                        flag = true;
-                                        this.touchOffsetXi_ = buildRoadLastLocation[0][0] - numArray3[0];
-                                        this.touchOffsetYi_ = buildRoadLastLocation[0][1] - numArray3[1];
+                                foreach (int[] location in buildRoadLastLocation) {
+                                    if (((xi == location[0]) && (yi == location[1])) || this.CheckTouchCell(location[2], location[0], location[1], x, y)) {
+                                        touchedRoadEnd = true;
+                                        this.touchOffsetXi_ = buildRoadLastLocation[0][0] - location[0];
+                                        this.touchOffsetYi_ = buildRoadLastLocation[0][1] - location[1];
                                         break;
                                     }
                                 }
                             }
-                            if (flag) {
+                            if (touchedRoadEnd) {
                                 this.touchBuildDrag_ = true;
                                 this.touchDragCamera_ = false;
                             }
@@ -555,8 +555,8 @@ namespace form {
 
                 case 1:
                     if ((this.touchCameraPoint_.Size() > 0) && this.touchDragCamera_) {
-                        int[] numArray4 = this.touchCameraPoint_.FirstElement();
-                        this.touchCameraSpeed_.Set((float)(((int)num3) - numArray4[0]), 0f, (float)(((int)num4) - numArray4[1]));
+                        int[] firstPoint = this.touchCameraPoint_.FirstElement();
+                        this.touchCameraSpeed_.Set(((int)dx) - firstPoint[0], 0f, ((int)dy) - firstPoint[1]);
                         this.touchCameraDecimal_.Set(0f, 0f, 0f);
                     }
                     this.touchDragCamera_ = false;
@@ -570,11 +570,11 @@ namespace form {
                         if (this.state_ == 0) {
                             if (this.focus_ != null) {
                                 if (this.trackingFocus_) {
-                                    int num5 = (this.camX_ + ((e.x * 100) / this.scale_));
-                                    int num6 = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
-                                    int num7 = KEYID_BUILDING_INFO_BUTTON;
-                                    int num8 = 0x26;
-                                    if (BririlinMath.CheckHitPointRect(num5, num6, ((int)this.focus_.x_) - (num7 / 2), (int)(this.focus_.y_ - num8 - this.focus_.GetHeight()), num7, num8)) {
+                                    int touchX = (this.camX_ + ((e.x * 100) / this.scale_));
+                                    int touchY = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
+                                    int hitWidth = 26;
+                                    int hitHeight = 0x26;
+                                    if (BririlinMath.CheckHitPointRect(touchX, touchY, ((int)this.focus_.x_) - (hitWidth / 2), (int)(this.focus_.y_ - hitHeight - this.focus_.GetHeight()), hitWidth, hitHeight)) {
                                         this.canvas_.KeyClick(0x100000);
                                     }
                                 } else {
@@ -598,40 +598,40 @@ namespace form {
                                 effect2.arg_ = new int[] { mc.xi_, mc.yi_, this.buildNo_, mc.floor_, this.buildDir_, mc.GetModel(false).height_ };
                             }
                         } else if ((this.state_ == 3) || (this.state_ == 8)) {
-                            int num11 = (this.camX_ + ((e.x * 100) / this.scale_));
-                            int num12 = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
-                            MapChip chip4 = this.GetChip(num11, num12, true);
-                            if (chip4 != null) {
+                            int touchX = (this.camX_ + ((e.x * 100) / this.scale_));
+                            int touchY = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
+                            MapChip touchChip = this.GetChip(touchX, touchY, true);
+                            if (touchChip != null) {
                                 apdat_.save_.ints[1] = this.camX_ + (this.GetGameWidth() / 2);
                                 apdat_.save_.ints[2] = this.camY_ + (this.GetGameHeight() / 2);
-                                this.StartCatch2(chip4);
+                                this.StartCatch2(touchChip);
                             }
                         } else if (this.state_ == 5) {
-                            int num13 = (this.camX_ + ((e.x * 100) / this.scale_));
-                            int num14 = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
-                            MapChip chip5 = this.GetChip(num13, num14, false);
-                            if (chip5 != null) {
-                                Map map2 = chip5.map_;
-                                int modelId = chip5.GetModelId(false);
-                                if (map2.IsExpandableArea(chip5.expandableAreaId_, chip5.floor_) && (map2.GetFloorState(chip5.floor_) != 0)) {
+                            int touchX = (this.camX_ + ((e.x * 100) / this.scale_));
+                            int touchY = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
+                            MapChip touchChip = this.GetChip(touchX, touchY, false);
+                            if (touchChip != null) {
+                                Map map2 = touchChip.map_;
+                                int modelId = touchChip.GetModelId(false);
+                                if (map2.IsExpandableArea(touchChip.expandableAreaId_, touchChip.floor_) && (map2.GetFloorState(touchChip.floor_) != 0)) {
                                     ext.util.Rect rect;
                                     if ((this.expandMode_ == 0) && modelId.IsAny(new int[] { apdat_.hideChip_, 0x36 })) {
-                                        Platform platform = map2.LookUpPlatformInExpandableRect(chip5);
+                                        Platform platform = map2.LookUpPlatformInExpandableRect(touchChip);
                                         if (platform != null) {
-                                            ext.util.Rect rect2 = platform.GetExpandableRect(chip5.xi_, chip5.yi_);
-                                            rect = new ext.util.Rect((rect2.x + rect2.width) - 1, (rect2.y + rect2.height) - 1, rect2.width, rect2.height);
+                                            ext.util.Rect expandableRect = platform.GetExpandableRect(touchChip.xi_, touchChip.yi_);
+                                            rect = new ext.util.Rect((expandableRect.x + expandableRect.width) - 1, (expandableRect.y + expandableRect.height) - 1, expandableRect.width, expandableRect.height);
                                             int[] areaCenter = map2.GetAreaCenter(platform.floor_, rect);
                                             Push(SubForm.CreateCameraMove(areaCenter[0], areaCenter[1], null));
-                                            this.dialog_ = MakeExpandPlatformDialog(platform, chip5);
+                                            this.dialog_ = MakeExpandPlatformDialog(platform, touchChip);
                                             Push(this.dialog_);
                                         } else {
-                                            ExpandableArea area = map2.LookUpFloorAreaInExpandableRect(chip5);
+                                            ExpandableArea area = map2.LookUpFloorAreaInExpandableRect(touchChip);
                                             if (area != null) {
-                                                ext.util.Rect rect3 = area.GetExpandableRect(chip5.xi_, chip5.yi_);
-                                                rect = new ext.util.Rect((rect3.x + rect3.width) - 1, (rect3.y + rect3.height) - 1, rect3.width, rect3.height);
-                                                int[] numArray6 = map2.GetAreaCenter(area.floor_, rect);
-                                                Push(SubForm.CreateCameraMove(numArray6[0], numArray6[1], null));
-                                                this.dialog_ = MakeExpandFloorAreaDialog(area, chip5);
+                                                ext.util.Rect expandableRect = area.GetExpandableRect(touchChip.xi_, touchChip.yi_);
+                                                rect = new ext.util.Rect((expandableRect.x + expandableRect.width) - 1, (expandableRect.y + expandableRect.height) - 1, expandableRect.width, expandableRect.height);
+                                                int[] areaCenter = map2.GetAreaCenter(area.floor_, rect);
+                                                Push(SubForm.CreateCameraMove(areaCenter[0], areaCenter[1], null));
+                                                this.dialog_ = MakeExpandFloorAreaDialog(area, touchChip);
                                                 Push(this.dialog_);
                                             }
                                         }
@@ -639,10 +639,10 @@ namespace form {
                                     else if ((this.expandMode_ == 1) && (modelId == apdat_.expandableChip_)) {
                                         apdat_.save_.ints[1] = this.camX_ + (this.GetGameWidth() / 2);
                                         apdat_.save_.ints[2] = this.camY_ + (this.GetGameHeight() / 2);
-                                        Area area3 = map2.SearchExpandableArea(chip5.expandableAreaId_, chip5.floor_);
-                                        int[] numArray7 = map2.GetAreaCenter(area3.floor_, area3.rect_);
-                                        Push(SubForm.CreateCameraMove(numArray7[0], numArray7[1], null));
-                                        Push(SubForm.CreateExpand(chip5));
+                                        Area expandableArea = map2.SearchExpandableArea(touchChip.expandableAreaId_, touchChip.floor_);
+                                        int[] areaCenter = map2.GetAreaCenter(expandableArea.floor_, expandableArea.rect_);
+                                        Push(SubForm.CreateCameraMove(areaCenter[0], areaCenter[1], null));
+                                        Push(SubForm.CreateExpand(touchChip));
                                     }
                                 }
                             }
@@ -653,7 +653,7 @@ namespace form {
 
                 case 8:
                     if (Input.touchCount < 2) {
-                        if (this.buildLock_ && (Math.Abs((int)(this.buildDownX_ - e.x)) < 4) && (Math.Abs((int)(this.buildDownY_ - e.y)) < 4)) {
+                        if (this.buildLock_ && (Math.Abs(this.buildDownX_ - e.x) < 4) && (Math.Abs(this.buildDownY_ - e.y) < 4)) {
                             break;
                         }
                         this.buildLock_ = false;
@@ -662,15 +662,15 @@ namespace form {
                                 this.SetCursor(this.camX_ + (this.GetGameWidth() / 2), this.camY_ + (this.GetGameHeight() / 2));
                                 this.touchCursorRevision_ = false;
                             }
-                            if (((num3 * num3) + (num4 * num4)) > 625f) {
+                            if (((dx * dx) + (dy * dy)) > 625f) {
                                 this.touchSkip_ = true;
                             }
                             this.cursorHideWait_ = 0;
                             if (((((this.state_ == 1) || (this.state_ == 2)) || (this.state_ == 3)) || (this.state_ == 5)) || ((this.state_ == 7) || (this.state_ == 8))) {
-                                this.SetCursor(apdat_.save_.ints[1] - ((int)num3), apdat_.save_.ints[2] - ((int)num4));
+                                this.SetCursor(apdat_.save_.ints[1] - ((int)dx), apdat_.save_.ints[2] - ((int)dy));
                             }
                             else {
-                                this.SetCameraPosition(this.camX_ - ((int)num3), this.camY_ - ((int)num4));
+                                this.SetCameraPosition(this.camX_ - ((int)dx), this.camY_ - ((int)dy));
                             }
                         }
                         if (this.touchBuildDrag_) {
@@ -686,11 +686,11 @@ namespace form {
                         }
                         point = null;
                         if (this.touchCameraPoint_.Size() < 5) {
-                            point = new int[] { (int)num3, (int)num4 };
+                            point = new int[] { (int)dx, (int)dy };
                         } else {
                             point = this.touchCameraPoint_.LastElement();
-                            point[0] = (int)num3;
-                            point[1] = (int)num4;
+                            point[0] = (int)dx;
+                            point[1] = (int)dy;
                             this.touchCameraPoint_.RemoveElementAt(this.touchCameraPoint_.Size() - 1);
                         }
                         this.touchCameraPoint_.InsertElementAt(point, 0);
@@ -714,11 +714,11 @@ namespace form {
 
         public void SetCameraPosition(int x, int y) {
             Map map = apdat_.maps_[0];
-            int num = map.viewX_ + map.viewW_;
-            int num2 = map.viewY_ + map.viewH_;
-            this.camX_ = AppData.Clamp(x, map.viewX_, num - this.GetGameWidth());
+            int viewRight = map.viewX_ + map.viewW_;
+            int viewBottom = map.viewY_ + map.viewH_;
+            this.camX_ = AppData.Clamp(x, map.viewX_, viewRight - this.GetGameWidth());
             this.camY_ = AppData.ClampMin(y, map.viewY_);
-            this.camY_ = AppData.ClampMax(this.camY_, num2 - this.GetGameHeight());
+            this.camY_ = AppData.ClampMax(this.camY_, viewBottom - this.GetGameHeight());
             apdat_.save_.ints[1] = this.camX_ + (this.GetGameWidth() / 2);
             apdat_.save_.ints[2] = this.camY_ + (this.GetGameHeight() / 2);
             this.UpdateStaticRender();
@@ -744,17 +744,17 @@ namespace form {
         }
 
         private int GetScaleMin() {
-            if (view_.GetGameWidth() > BUILDING_INFO_FRAME_LENGTH) {
+            if (view_.GetGameWidth() > 240) {
                 if (apdat_.map_ == null) {
                     return 0x4b;
                 }
                 return apdat_.map_.GetMapData().pinchScaleMin_;
             }
             if (Config.UNITY_EDITOR) {
-                return MINI_MENU_W;
+                return 50;
             }
             if (apdat_.map_ == null) {
-                return MINI_MENU_W;
+                return 50;
             }
             return apdat_.map_.GetMapData().pinchScaleMin_;
         }
@@ -780,22 +780,22 @@ namespace form {
         }
 
         internal Human GetHuman(int x, int y, int px, int py) {
-            int num = 0x10 + px;
-            int num2 = 0x1c + py;
+            int hitWidth = 0x10 + px;
+            int hitHeight = 0x1c + py;
             Human human = null;
-            int num3 = 0x7fffffff;
+            int minDistance = 0x7fffffff;
             Map map = apdat_.maps_[0];
-            foreach (Human human2 in map.allHumans_) {
-                int num4 = ((int)human2.x_) - (num / 2);
-                int num5 = ((int)human2.y_) - human2.GetHeight() - num2;
-                bool flag = ((((num4 < x) && (x < (num4 + num))) && (num5 < y)) && (y < (num5 + num2))) ? true : false;
-                if (flag && human2.Visible()) {
-                    int num6 = (int)(human2.x_ - x);
-                    int num7 = (int)((human2.y_ - 15f) - y);
-                    int num8 = (num6 * num6) + (num7 * num7);
-                    if (num8 < num3) {
-                        human = human2;
-                        num3 = num8;
+            foreach (Human candidate in map.allHumans_) {
+                int left = ((int)candidate.x_) - (hitWidth / 2);
+                int top = ((int)candidate.y_) - candidate.GetHeight() - hitHeight;
+                bool hit = ((((left < x) && (x < (left + hitWidth))) && (top < y)) && (y < (top + hitHeight))) ? true : false;
+                if (hit && candidate.Visible()) {
+                    int dx = (int)(candidate.x_ - x);
+                    int dy = (int)((candidate.y_ - 15f) - y);
+                    int distance = (dx * dx) + (dy * dy);
+                    if (distance < minDistance) {
+                        human = candidate;
+                        minDistance = distance;
                     }
                 }
             }
@@ -803,38 +803,38 @@ namespace form {
         }
 
         private int[] GetCurCellLocation() {
-            int[] numArray = this.GetCellLocation(apdat_.save_.ints[1], apdat_.save_.ints[2]);
-            this.getCurCellLocation_tmp[0] = numArray[0];
-            this.getCurCellLocation_tmp[1] = numArray[1];
+            int[] cell = this.GetCellLocation(apdat_.save_.ints[1], apdat_.save_.ints[2]);
+            this.getCurCellLocation_tmp[0] = cell[0];
+            this.getCurCellLocation_tmp[1] = cell[1];
             return this.getCurCellLocation_tmp;
         }
 
         private int[] GetCellLocation(int x, int y) {
             Map map = apdat_.maps_[0];
-            int[] numArray = apdat_.GetCellLocation(x, y - Map.GetFloorHeight(0));
-            int num = numArray[0];
-            int num2 = numArray[1];
+            int[] cell = apdat_.GetCellLocation(x, y - Map.GetFloorHeight(0));
+            int cellX = cell[0];
+            int cellY = cell[1];
             bool found = false;
             for (int i = map.floor_.Length - 1; (i >= 0) && !found; i--) {
-                numArray = apdat_.GetCellLocation(x, y - Map.GetFloorHeight(i));
-                num = numArray[0];
-                num2 = numArray[1];
+                cell = apdat_.GetCellLocation(x, y - Map.GetFloorHeight(i));
+                cellX = cell[0];
+                cellY = cell[1];
                 for (int j = 0; j < CHECK.Length; j++) {
-                    int num4 = num + CHECK[j][0];
-                    int num5 = num2 + CHECK[j][1];
-                    if (map.CheckLot(i, num4, num5)) {
-                        numArray = apdat_.GetCellLocation(x, y);
-                        if ((numArray[0] != num) || (numArray[1] != num2)) {
-                            num = numArray[0];
-                            num2 = numArray[1];
+                    int checkX = cellX + CHECK[j][0];
+                    int checkY = cellY + CHECK[j][1];
+                    if (map.CheckLot(i, checkX, checkY)) {
+                        cell = apdat_.GetCellLocation(x, y);
+                        if ((cell[0] != cellX) || (cell[1] != cellY)) {
+                            cellX = cell[0];
+                            cellY = cell[1];
                             found = true;
                             break;
                         }
                     }
                 }
             }
-            this.getCellLocation_tmp[0] = num;
-            this.getCellLocation_tmp[1] = num2;
+            this.getCellLocation_tmp[0] = cellX;
+            this.getCellLocation_tmp[1] = cellY;
             return this.getCellLocation_tmp;
         }
 

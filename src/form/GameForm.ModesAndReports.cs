@@ -405,7 +405,7 @@ namespace form {
 			if (buildRoadStartX_ == -1) {
 				return null;
 			}
-			if (buildRoadStartFloor_ != (int)selChip.floor_) {
+			if (buildRoadStartFloor_ != selChip.floor_) {
 				return null;
 			}
 			int deltaXTouch = Math.Abs (selChip.xi_ - buildRoadStartX_);
@@ -480,8 +480,8 @@ namespace form {
 			int oldOx = g.GetOriginX ();
 			int oldOy = g.GetOriginY ();
 			int[] anchorPos = AppData.SetOffsetPos (g, 0, 204, 12, view_.GetGameHeight(), Lib.ANCHOR_HEIGHT_CENTER);
-			if (anchorPos [1] < MINI_MENU_W) {
-				g.SetOrigin (anchorPos [0], MINI_MENU_W);
+			if (anchorPos [1] < 50) {
+				g.SetOrigin (anchorPos [0], 50);
 			}
 			int[] boxPos = arrowSeb.GetSprite (0, 0);
 			int boxW = boxPos[4];
@@ -575,7 +575,7 @@ namespace form {
 						barGraph_.Flush ();
 					}
 				}
-				if (monthlyReportFrame_ > MINI_MENU_W) {
+				if (monthlyReportFrame_ > 50) {
 					barGraph_.Update ();
 				}
 				monthlyReportFrame_ ++;
@@ -625,7 +625,7 @@ namespace form {
 				g.SetColor(AppData.ColorWhite);
 				int month = apdat_.save_.ints[10];
 				month = month == 0 ? 12 : month;
-				g.DrawString (LT ("<0>月の報告", (long)month), boxX + 95, boxY - 9, 2);
+				g.DrawString (LT ("<0>月の報告", month), boxX + 95, boxY - 9, 2);
 				var rsale = monthlyReports_ [0];
 				var rpay = monthlyReports_ [1];
 				var rgrow = monthlyReports_ [2];
@@ -638,7 +638,7 @@ namespace form {
 				g.SetColor(AppData.ColorBlue);
 				g.DrawString("売上", boxX + 11, boxY + 9 + iOffsetY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString("<pic=money>" + MyFormBase.YEN("万", (long)iPriceAmt),
+				g.DrawString("<pic=money>" + MyFormBase.YEN("万", iPriceAmt),
 					boxX + 181, boxY + 9 + iOffsetY,
 					4);
 				// レンダ戻す
@@ -652,7 +652,7 @@ namespace form {
 				g.SetColor(AppData.ColorBlue);
 				g.DrawString ("研究員月給", boxX + 11, boxY + 25 + iOffsetY);
 				g.SetColor(AppData.ColorBlack);
-				g.DrawString ("<pic=money>" + MyFormBase.YEN("万", (long)iPriceAmt), 
+				g.DrawString ("<pic=money>" + MyFormBase.YEN("万", iPriceAmt), 
 					boxX + 181, boxY + 25 + iOffsetY, 
 					4);
 				g.SetRenderMode ();
@@ -760,11 +760,11 @@ namespace form {
 				,1
 				, new int[] { MyFormBase.Color(11, 164, 172, 255), MyFormBase.Color(42, 213, 222, 255) });
 			g.PopFont ();
-            var profitOth = MyFormBase.YEN("万", (long)profitsOth);
+            var profitOth = MyFormBase.YEN("万", profitsOth);
 			var width = 16 + apdat_.GetNumImageWidth(profitOth, 26, 100);
-			apdat_.DrawNumImage(g, profitOth, 26, x + DLGID_EXPAND_PLATFORM + width / 2, y + 26,
+			apdat_.DrawNumImage(g, profitOth, 26, x + 95 + width / 2, y + 26,
 				2, false, 100);
-			apdat_.resCom_.DrawSeb (g, x + DLGID_EXPAND_PLATFORM - width / 2, y + 25, 34);
+			apdat_.resCom_.DrawSeb (g, x + 95 - width / 2, y + 25, 34);
 		}
 
 		void ShowBuildingInfo(MapChip chip) {

@@ -167,7 +167,7 @@ namespace form
 				int drawX = apdat_.GetIsometricX(x, y) + offX;
 				int drawY = apdat_.GetIsometricY(x, y) + offY - e.GetHeight();
 				apdat_.InsertZSortObject(
-					(int)mc.landId_,
+					mc.landId_,
 					4,
 					mc.depth_ + 3,
 					mm.seb_,
@@ -384,8 +384,8 @@ namespace form
 			int py	//param pixel Y
 		)
 		{
-			int num = dynamicMapChips_.Size();
-			for(int i = 0;i < num;i++)
+			int chipCount = dynamicMapChips_.Size();
+			for(int i = 0;i < chipCount;i++)
 			{
 				MapChip mc = dynamicMapChips_.ElementAt(i);
 				if(mc.building_ == null || mc.CheckChild())
@@ -397,8 +397,8 @@ namespace form
 				DrawBuildingChipInfo(g, mc, x, y, mc.GetFrame(), mc.depth_ + 2);
 			}
 
-			num = staticMapChips_.Size();
-			for(int i = 0;i < num;i++)
+			chipCount = staticMapChips_.Size();
+			for(int i = 0;i < chipCount;i++)
 			{
 				MapChip mc = staticMapChips_.ElementAt(i);
 				if(mc.building_ == null || mc.CheckChild())

@@ -14,20 +14,20 @@ public partial class GameForm : MyFormBase
 {
     public void MakeZMapChips(Graphics g, global::game.Map map, bool @dynamic)
     {
-        int num = (@dynamic ? (VIEW_X - camX_) : 0);
-        int num2 = (@dynamic ? (VIEW_Y - camY_) : 0);
-        int num3 = VIEW_X - camX_;
-        int num4 = VIEW_Y - camY_;
-        int num5 = 0;
-        int num6 = 0;
-        int num7 = num5 + GetGameWidth();
-        int num8 = num6 + GetGameHeight();
-        global::java.util.Vector<global::game.MapChip> vector = (@dynamic ? dynamicMapChips_ : staticMapChips_);
+        int offX = (@dynamic ? (VIEW_X - camX_) : 0);
+        int offY = (@dynamic ? (VIEW_Y - camY_) : 0);
+        int viewOffX = VIEW_X - camX_;
+        int viewOffY = VIEW_Y - camY_;
+        int screenLeft = 0;
+        int screenTop = 0;
+        int screenRight = screenLeft + GetGameWidth();
+        int screenBottom = screenTop + GetGameHeight();
+        global::java.util.Vector<global::game.MapChip> sourceChips = (@dynamic ? dynamicMapChips_ : staticMapChips_);
         viewMapChips_.RemoveAllElements();
         int num10;
-        for (int i = 0; i < vector.Size(); i++)
+        for (int i = 0; i < sourceChips.Size(); i++)
         {
-            global::game.MapChip mapChip = vector.ElementAt(i);
+            global::game.MapChip mapChip = sourceChips.ElementAt(i);
             if (mapChip.Check(16384) && (state_ == 0 || state_ == 4 || state_ == 6 || state_ == 9))
             {
                 continue;
@@ -38,42 +38,42 @@ public partial class GameForm : MyFormBase
             }
             global::data.ChipModel chipModel;
             Seb seb;
-            int num9 = num3 + mapChip.drawX_;
-            num10 = num4 + mapChip.drawY_;
-            int num11;
-            int num12;
-            int num13;
-            int num14;
+            int chipX = viewOffX + mapChip.drawX_;
+            num10 = viewOffY + mapChip.drawY_;
+            int left;
+            int top;
+            int width;
+            int height;
             if (mapChip.building_ == null)
             {
                 chipModel = mapChip.GetModel();
                 seb = apdat_.resChip_.seb[chipModel.seb_];
-                int[] bRectSeb = apdat_.GetBRectSeb(seb, num9, num10, mapChip.GetFrame());
-                num11 = bRectSeb[0];
-                num12 = bRectSeb[1];
-                num13 = bRectSeb[2];
-                num14 = bRectSeb[3];
+                int[] bRectSeb = apdat_.GetBRectSeb(seb, chipX, num10, mapChip.GetFrame());
+                left = bRectSeb[0];
+                top = bRectSeb[1];
+                width = bRectSeb[2];
+                height = bRectSeb[3];
             }
             else
             {
                 chipModel = mapChip.GetModel();
                 seb = apdat_.resChip_.seb[chipModel.seb_];
-                int[] bRectSeb2 = apdat_.GetBRectSeb(seb, num9, num10, mapChip.GetFrame());
-                num11 = bRectSeb2[0];
-                num12 = bRectSeb2[1];
-                num13 = bRectSeb2[2];
-                num14 = bRectSeb2[3];
+                int[] bRectSeb2 = apdat_.GetBRectSeb(seb, chipX, num10, mapChip.GetFrame());
+                left = bRectSeb2[0];
+                top = bRectSeb2[1];
+                width = bRectSeb2[2];
+                height = bRectSeb2[3];
                 if (mapChip.groundModel_ != -1)
                 {
                     chipModel = apdat_.chipModels_[mapChip.groundModel_];
                     seb = apdat_.resChip_.seb[chipModel.seb_];
-                    bRectSeb2 = apdat_.GetBRectSeb(seb, num9, num10, mapChip.groundFrame_);
-                    num14 += bRectSeb2[3];
+                    bRectSeb2 = apdat_.GetBRectSeb(seb, chipX, num10, mapChip.groundFrame_);
+                    height += bRectSeb2[3];
                 }
             }
-            num12 -= 44;
-            num14 += 44;
-            if (num11 <= num7 && num11 + num13 >= num5 && num12 <= num8 && num12 + num14 >= num6)
+            top -= 44;
+            height += 44;
+            if (left <= screenRight && left + width >= screenLeft && top <= screenBottom && top + height >= screenTop)
             {
                 viewMapChips_.Add(mapChip);
             }
@@ -94,22 +94,22 @@ public partial class GameForm : MyFormBase
             {
                 continue;
             }
-            global::game.MapChip mapChip2;
+            global::game.MapChip endChip;
             if (model.Check(262144))
             {
                 switch (stair.dir_)
                 {
                     case 0:
-                        mapChip2 = stair.downStairEndChip_;
+                        endChip = stair.downStairEndChip_;
                         break;
                     case 1:
-                        mapChip2 = stair.downStairEndChip_;
+                        endChip = stair.downStairEndChip_;
                         break;
                     case 2:
-                        mapChip2 = map.GetNeighborChip(stair.downStairEndChip_, 1, 0);
+                        endChip = map.GetNeighborChip(stair.downStairEndChip_, 1, 0);
                         break;
                     case 3:
-                        mapChip2 = map.GetNeighborChip(stair.downStairEndChip_, 0, 1);
+                        endChip = map.GetNeighborChip(stair.downStairEndChip_, 0, 1);
                         break;
                     default:
                         continue;
@@ -120,44 +120,44 @@ public partial class GameForm : MyFormBase
                 switch (stair.dir_)
                 {
                     case 0:
-                        mapChip2 = stair.downStairEndChip_;
+                        endChip = stair.downStairEndChip_;
                         break;
                     case 1:
-                        mapChip2 = map.GetNeighborChip(stair.downStairEndChip_, stair.dir_);
+                        endChip = map.GetNeighborChip(stair.downStairEndChip_, stair.dir_);
                         break;
                     case 2:
-                        mapChip2 = map.GetNeighborChip(stair.downStairEndChip_, 1, 1);
+                        endChip = map.GetNeighborChip(stair.downStairEndChip_, 1, 1);
                         break;
                     case 3:
-                        mapChip2 = map.GetNeighborChip(stair.downStairEndChip_, 0, 1);
+                        endChip = map.GetNeighborChip(stair.downStairEndChip_, 0, 1);
                         break;
                     default:
                         continue;
                 }
             }
-            if (mapChip2 == null)
+            if (endChip == null)
             {
                 continue;
             }
-            int floor_ = mapChipAt.floor_;
-            num10 = mapChip2.floor_;
-            if (visibleFloor_[floor_] || visibleFloor_[num10])
+            int stairFloor = mapChipAt.floor_;
+            num10 = endChip.floor_;
+            if (visibleFloor_[stairFloor] || visibleFloor_[num10])
             {
                 if (!viewMapChips_.Contains(mapChipAt))
                 {
                     viewMapChips_.Add(mapChipAt);
                 }
-                if (!viewMapChips_.Contains(mapChip2))
+                if (!viewMapChips_.Contains(endChip))
                 {
-                    viewMapChips_.Add(mapChip2);
+                    viewMapChips_.Add(endChip);
                 }
             }
         }
         if (state_ == 1 || state_ == 7)
         {
-            global::data.ChipModel arg = apdat_.chipModels_[buildNo_];
-            int type_ = arg.type_;
-            if (type_ == 6 || type_ == 8)
+            global::data.ChipModel buildModel = apdat_.chipModels_[buildNo_];
+            int buildType = buildModel.type_;
+            if (buildType == 6 || buildType == 8)
             {
                 DrawUpperFloorBackChips(GetCursorChip(ignoreViewFlag: true), viewMapChips_);
             }
@@ -165,304 +165,304 @@ public partial class GameForm : MyFormBase
         num10 = viewMapChips_.Size();
         for (int j = 0; j < num10; j++)
         {
-            global::game.MapChip mapChip3 = viewMapChips_.ElementAt(j);
-            int num15 = num + mapChip3.drawX_;
-            int num16 = num2 + mapChip3.drawY_;
-            int alpha_ = 255;
-            global::data.ChipModel model2 = mapChip3.GetModel(building: false);
-            bool flag = map.IsUnderground(mapChip3.floor_);
-            int num17 = -1;
-            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsBuildPossibleOn(mapChip3, buildNo_, null, -1, isUpperFloor: false) || (state_ == 0 && mapChip3.CheckView(2)))
+            global::game.MapChip viewChip = viewMapChips_.ElementAt(j);
+            int drawX = offX + viewChip.drawX_;
+            int drawY = offY + viewChip.drawY_;
+            int alpha = 255;
+            global::data.ChipModel groundModel = viewChip.GetModel(building: false);
+            bool isUnderground = map.IsUnderground(viewChip.floor_);
+            int tint = -1;
+            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsBuildPossibleOn(viewChip, buildNo_, null, -1, isUpperFloor: false) || (state_ == 0 && viewChip.CheckView(2)))
             {
-                alpha_ = 128;
+                alpha = 128;
             }
-            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsVisible(mapChip3.floor_))
+            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsVisible(viewChip.floor_))
             {
-                num17 = Lib.GetColorOfRGB(160, 160, 160);
+                tint = Lib.GetColorOfRGB(160, 160, 160);
             }
-            if (apdat_.GetPriority() == 0 && (state_ == 0 || state_ == 9) && model2.Check(65536) && !flag)
+            if (apdat_.GetPriority() == 0 && (state_ == 0 || state_ == 9) && groundModel.Check(65536) && !isUnderground)
             {
-                num17 = timeZoneColors_[0];
+                tint = timeZoneColors_[0];
             }
-            if (mapChip3.color_ != 0)
+            if (viewChip.color_ != 0)
             {
-                num17 = mapChip3.color_;
+                tint = viewChip.color_;
             }
-            bool flag2 = !model2.IsEmptyChip();
-            if (!IsVisible(mapChip3.floor_) && mapChip3.GetModelType() == 6)
+            bool hasGround = !groundModel.IsEmptyChip();
+            if (!IsVisible(viewChip.floor_) && viewChip.GetModelType() == 6)
             {
-                flag2 = false;
+                hasGround = false;
             }
-            if (flag2)
+            if (hasGround)
             {
-                int floor_2 = mapChip3.floor_;
-                int num18 = model2.seb_;
-                int num19 = mapChip3.GetFrame(building: false);
-                bool flag3 = true;
-                bool flag4 = state_ == 5 && mapChip3.CheckView(1) && ((expandMode_ == 1 && model2.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (model2.id_ == apdat_.hideChip_ || model2.id_ == 54 || model2.id_ == 59)));
-                if (flag4)
+                int chipFloor = viewChip.floor_;
+                int groundSeb = groundModel.seb_;
+                int groundFrame = viewChip.GetFrame(building: false);
+                bool drawsGroundLight = true;
+                bool isExpandTarget = state_ == 5 && viewChip.CheckView(1) && ((expandMode_ == 1 && groundModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (groundModel.id_ == apdat_.hideChip_ || groundModel.id_ == 54 || groundModel.id_ == 59)));
+                if (isExpandTarget)
                 {
-                    global::data.ChipModel chipModel2 = apdat_.chipModels_[apdat_.hideChip_];
-                    num18 = chipModel2.seb_;
-                    num19 = 0;
+                    global::data.ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
+                    groundSeb = hideModel.seb_;
+                    groundFrame = 0;
                 }
-                else if (model2.id_ == apdat_.hideChip_ || model2.id_ == apdat_.expandableChip_)
+                else if (groundModel.id_ == apdat_.hideChip_ || groundModel.id_ == apdat_.expandableChip_)
                 {
-                    if (floor_2 == map.GetGroundFloorIndex())
+                    if (chipFloor == map.GetGroundFloorIndex())
                     {
-                        global::data.ChipModel chipModel3 = apdat_.chipModels_[apdat_.wildChip_];
-                        num18 = chipModel3.seb_;
-                        num19 = (mapChip3.xi_ + mapChip3.yi_) % 3;
+                        global::data.ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
+                        groundSeb = wildModel.seb_;
+                        groundFrame = (viewChip.xi_ + viewChip.yi_) % 3;
                     }
                     else
                     {
-                        if (floor_2 >= map.GetGroundFloorIndex())
+                        if (chipFloor >= map.GetGroundFloorIndex())
                         {
                             continue;
                         }
-                        global::data.ChipModel chipModel4 = apdat_.chipModels_[10];
-                        num18 = chipModel4.seb_;
+                        global::data.ChipModel undergroundModel = apdat_.chipModels_[10];
+                        groundSeb = undergroundModel.seb_;
                     }
                 }
-                else if (model2.id_ == 54 && !map.IsExpandedArea(mapChip3.expandableAreaId_, floor_2))
+                else if (groundModel.id_ == 54 && !map.IsExpandedArea(viewChip.expandableAreaId_, chipFloor))
                 {
-                    global::data.ChipModel chipModel5 = apdat_.chipModels_[apdat_.wildChip_];
-                    num18 = chipModel5.seb_;
-                    num19 = (mapChip3.xi_ + mapChip3.yi_) % 3;
-                    flag3 = false;
+                    global::data.ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
+                    groundSeb = wildModel.seb_;
+                    groundFrame = (viewChip.xi_ + viewChip.yi_) % 3;
+                    drawsGroundLight = false;
                 }
-                if (mapChip3.Check(1024) && mapChip3.building_ == null)
+                if (viewChip.Check(1024) && viewChip.building_ == null)
                 {
-                    num19 = frame_ % apdat_.resChip_.seb[num18].GetMaxFrame();
+                    groundFrame = frame_ % apdat_.resChip_.seb[groundSeb].GetMaxFrame();
                 }
                 if (global::kairo.common.cfg.Config.DEBUG && MyConfig.DEBUG_GAME_FORM)
                 {
-                    apdat_.InsertZSortObject((int)mapChip3.landId_, 3, mapChip3.depth_ + 1, 77, (int)mapChip3.landId_, num15 + 30, num16 - 15, 0, alpha_, num17);
-                    if (BitUtil.Check(mapChip3.flag_, 2))
+                    apdat_.InsertZSortObject(viewChip.landId_, 3, viewChip.depth_ + 1, 77, viewChip.landId_, drawX + 30, drawY - 15, 0, alpha, tint);
+                    if (BitUtil.Check(viewChip.flag_, 2))
                     {
-                        num17 = Color(255, 0, 0, 255);
+                        tint = Color(255, 0, 0, 255);
                     }
                 }
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_, num18, num19, num15, num16, 0, alpha_, num17);
-                if (apdat_.GetPriority() == 0 && flag3 && model2.sebLight_ != -1 && lightAlpha_ > 0)
+                apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_, groundSeb, groundFrame, drawX, drawY, 0, alpha, tint);
+                if (apdat_.GetPriority() == 0 && drawsGroundLight && groundModel.sebLight_ != -1 && lightAlpha_ > 0)
                 {
-                    apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, model2.sebLight_, num19, num15, num16, 0, lightAlpha_ + 1000);
+                    apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, groundModel.sebLight_, groundFrame, drawX, drawY, 0, lightAlpha_ + 1000);
                 }
-                global::game.MapChip[][] mapChips = map.floor_[floor_2].mapchips_;
+                global::game.MapChip[][] mapChips = map.floor_[chipFloor].mapchips_;
                 if (apdat_.save_.ints[47] == 0)
                 {
-                    if (Extensions.IsAny(model2.type_, new int[] { 7, 2 }))
+                    if (Extensions.IsAny(groundModel.type_, new int[] { 7, 2 }))
                     {
-                        int num20 = (flag ? 301 : 300);
-                        global::game.MapChip mapChipAt2 = map.GetMapChipAt(floor_2, mapChip3.xi_, mapChip3.yi_ - 1);
-                        if (apdat_.CheckWall(mapChip3, mapChipAt2, 0))
+                        int wallSeb = (isUnderground ? 301 : 300);
+                        global::game.MapChip neighbor = map.GetMapChipAt(chipFloor, viewChip.xi_, viewChip.yi_ - 1);
+                        if (apdat_.CheckWall(viewChip, neighbor, 0))
                         {
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, num20, 0, num15, num16, 0, 255, num17);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, wallSeb, 0, drawX, drawY, 0, 255, tint);
                         }
-                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (neighbor.GetModelId(building: false) == 0 && neighbor.GetModelType() == 6)
                         {
-                            int num21 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int wallDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num21 = mapChip3.GetParent().depth_;
+                                wallDepth = viewChip.GetParent().depth_;
                             }
-                            if (mapChipAt2.GetParent().xi_ - 1 == mapChip3.xi_)
+                            if (neighbor.GetParent().xi_ - 1 == viewChip.xi_)
                             {
-                                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num21 + 1, num20, 8, num15, num16, 0, 255, num17);
+                                apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 1, wallSeb, 8, drawX, drawY, 0, 255, tint);
                             }
                             else
                             {
-                                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num21 + 1, num20, 9, num15, num16, 0, 255, num17);
+                                apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 1, wallSeb, 9, drawX, drawY, 0, 255, tint);
                             }
                         }
-                        mapChipAt2 = map.GetMapChipAt(floor_2, mapChip3.xi_ - 1, mapChip3.yi_);
-                        if (apdat_.CheckWall(mapChip3, mapChipAt2, 3))
+                        neighbor = map.GetMapChipAt(chipFloor, viewChip.xi_ - 1, viewChip.yi_);
+                        if (apdat_.CheckWall(viewChip, neighbor, 3))
                         {
-                            int num22 = 1;
-                            if (mapChipAt2.GetModelType() == 15)
+                            int wallFrame = 1;
+                            if (neighbor.GetModelType() == 15)
                             {
-                                num22 = 16;
+                                wallFrame = 16;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, num20, num22, num15, num16, 0, 255, num17);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, wallSeb, wallFrame, drawX, drawY, 0, 255, tint);
                         }
-                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (neighbor.GetModelId(building: false) == 0 && neighbor.GetModelType() == 6)
                         {
-                            int num24;
-                            if (mapChipAt2.GetParent().yi_ == mapChip3.yi_)
+                            int wallFrame;
+                            if (neighbor.GetParent().yi_ == viewChip.yi_)
                             {
-                                num24 = 10;
+                                wallFrame = 10;
                             }
                             else
                             {
-                                num24 = 11;
+                                wallFrame = 11;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, num20, num24, num15, num16, 0, 255, num17);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, wallSeb, wallFrame, drawX, drawY, 0, 255, tint);
                         }
-                        mapChipAt2 = map.GetMapChipAt(floor_2, mapChip3.xi_, mapChip3.yi_ + 1);
-                        if (apdat_.CheckWall(mapChip3, mapChipAt2, 2))
+                        neighbor = map.GetMapChipAt(chipFloor, viewChip.xi_, viewChip.yi_ + 1);
+                        if (apdat_.CheckWall(viewChip, neighbor, 2))
                         {
-                            int num25 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int wallDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num25 = mapChip3.GetParent().depth_;
+                                wallDepth = viewChip.GetParent().depth_;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num25 + 999, num20, 2, num15, num16, 0, 255, num17);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 999, wallSeb, 2, drawX, drawY, 0, 255, tint);
                         }
-                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (neighbor.GetModelId(building: false) == 0 && neighbor.GetModelType() == 6)
                         {
-                            int num26 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int wallDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num26 = mapChip3.GetParent().depth_;
+                                wallDepth = viewChip.GetParent().depth_;
                             }
-                            if (mapChipAt2.GetParent().xi_ - 1 == mapChip3.xi_)
+                            if (neighbor.GetParent().xi_ - 1 == viewChip.xi_)
                             {
-                                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num26 + 999, num20, 12, num15, num16, 0, 255, num17);
+                                apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 999, wallSeb, 12, drawX, drawY, 0, 255, tint);
                             }
                             else
                             {
-                                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num26 + 999, num20, 13, num15, num16, 0, 255, num17);
+                                apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 999, wallSeb, 13, drawX, drawY, 0, 255, tint);
                             }
                         }
-                        mapChipAt2 = map.GetMapChipAt(floor_2, mapChip3.xi_ + 1, mapChip3.yi_);
-                        if (apdat_.CheckWall(mapChip3, mapChipAt2, 1))
+                        neighbor = map.GetMapChipAt(chipFloor, viewChip.xi_ + 1, viewChip.yi_);
+                        if (apdat_.CheckWall(viewChip, neighbor, 1))
                         {
-                            int num27 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int wallDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num27 = mapChip3.GetParent().depth_;
+                                wallDepth = viewChip.GetParent().depth_;
                             }
-                            int num28 = 3;
-                            if (mapChipAt2.GetModelType() == 15)
+                            int wallFrame = 3;
+                            if (neighbor.GetModelType() == 15)
                             {
-                                num28 = 16;
+                                wallFrame = 16;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num27 + 999, num20, num28, num15, num16, 0, 255, num17);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 999, wallSeb, wallFrame, drawX, drawY, 0, 255, tint);
                         }
-                        else if (mapChipAt2.GetModelId(building: false) == 0 && mapChipAt2.GetModelType() == 6)
+                        else if (neighbor.GetModelId(building: false) == 0 && neighbor.GetModelType() == 6)
                         {
-                            int num29 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int wallDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num29 = mapChip3.GetParent().depth_;
+                                wallDepth = viewChip.GetParent().depth_;
                             }
-                            int num24;
-                            if (mapChipAt2.GetParent().yi_ == mapChip3.yi_)
+                            int wallFrame;
+                            if (neighbor.GetParent().yi_ == viewChip.yi_)
                             {
-                                num24 = 14;
+                                wallFrame = 14;
                             }
                             else
                             {
-                                num24 = 15;
+                                wallFrame = 15;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num29 + 999, num20, num24, num15, num16, 0, 255, num17);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, wallDepth + 999, wallSeb, wallFrame, drawX, drawY, 0, 255, tint);
                         }
                     }
-                    if (model2.type_ == 2)
+                    if (groundModel.type_ == 2)
                     {
-                        global::game.MapChip mapChipAt2 = map.GetMapChipAt(floor_2, mapChip3.xi_ + 1, mapChip3.yi_);
-                        if (CheckPlatformFence(mapChipAt2))
+                        global::game.MapChip neighbor = map.GetMapChipAt(chipFloor, viewChip.xi_ + 1, viewChip.yi_);
+                        if (CheckPlatformFence(neighbor))
                         {
-                            int num30 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int fenceDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num30 = mapChip3.GetParent().depth_;
+                                fenceDepth = viewChip.GetParent().depth_;
                             }
-                            int num31 = (flag ? 304 : 302);
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num30 + 998, num31, 1, num15, num16, 0, 255, num17);
+                            int fenceSeb = (isUnderground ? 304 : 302);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, fenceDepth + 998, fenceSeb, 1, drawX, drawY, 0, 255, tint);
                         }
-                        mapChipAt2 = map.GetMapChipAt(floor_2, mapChip3.xi_ - 1, mapChip3.yi_);
-                        if (CheckPlatformFence(mapChipAt2))
+                        neighbor = map.GetMapChipAt(chipFloor, viewChip.xi_ - 1, viewChip.yi_);
+                        if (CheckPlatformFence(neighbor))
                         {
-                            int num31 = (flag ? 304 : 302);
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, num31, 3, num15, num16, 0, 255, num17);
+                            int fenceSeb = (isUnderground ? 304 : 302);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, fenceSeb, 3, drawX, drawY, 0, 255, tint);
                         }
                     }
-                    if (model2.Check(4) && model2.Check(32))
+                    if (groundModel.Check(4) && groundModel.Check(32))
                     {
                         int id = 25;
-                        if (num19 == 1)
+                        if (groundFrame == 1)
                         {
                             id = 306;
                         }
-                        global::game.MapChip neighborChip = map.GetNeighborChip(mapChip3, 0);
-                        global::game.MapChip neighborChip2 = map.GetNeighborChip(mapChip3, 1);
-                        global::game.MapChip neighborChip3 = map.GetNeighborChip(mapChip3, 2);
-                        global::game.MapChip neighborChip4 = map.GetNeighborChip(mapChip3, 3);
+                        global::game.MapChip neighborChip = map.GetNeighborChip(viewChip, 0);
+                        global::game.MapChip neighborChip2 = map.GetNeighborChip(viewChip, 1);
+                        global::game.MapChip neighborChip3 = map.GetNeighborChip(viewChip, 2);
+                        global::game.MapChip neighborChip4 = map.GetNeighborChip(viewChip, 3);
                         if (neighborChip == null || (!neighborChip.GetModel(building: false).Check(32) && neighborChip.GetModelType(building: false) != 7))
                         {
-                            int num32 = 0;
+                            int edgeFrame = 0;
                             if (neighborChip2 == null || !neighborChip2.GetModel(building: false).Check(32))
                             {
-                                num32 = 4;
+                                edgeFrame = 4;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, id, num32, num15, num16);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, id, edgeFrame, drawX, drawY);
                         }
                         if (neighborChip2 == null || !neighborChip2.GetModel(building: false).Check(32))
                         {
-                            int num33 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int edgeDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num33 = mapChip3.GetParent().depth_;
+                                edgeDepth = viewChip.GetParent().depth_;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num33 + 998, id, 1, num15, num16);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, edgeDepth + 998, id, 1, drawX, drawY);
                         }
                         if (neighborChip3 == null || (!neighborChip3.GetModel(building: false).Check(32) && neighborChip3.GetModelType(building: false) != 7))
                         {
-                            int num34 = mapChip3.depth_;
-                            if (mapChip3.CheckChild())
+                            int edgeDepth = viewChip.depth_;
+                            if (viewChip.CheckChild())
                             {
-                                num34 = mapChip3.GetParent().depth_;
+                                edgeDepth = viewChip.GetParent().depth_;
                             }
-                            int num35 = 2;
+                            int edgeFrame = 2;
                             if (neighborChip4 == null || !neighborChip4.GetModel(building: false).Check(32))
                             {
-                                num35 = 6;
+                                edgeFrame = 6;
                             }
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num34 + 997, id, num35, num15, num16);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, edgeDepth + 997, id, edgeFrame, drawX, drawY);
                         }
                         if (neighborChip4 == null || !neighborChip4.GetModel(building: false).Check(32))
                         {
-                            apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 2, id, 3, num15, num16);
+                            apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 2, id, 3, drawX, drawY);
                         }
                     }
                 }
             }
-            if (mapChip3.CheckChild() || mapChip3.building_ == null)
+            if (viewChip.CheckChild() || viewChip.building_ == null)
             {
                 continue;
             }
-            global::data.ChipModel chipModel = mapChip3.GetModel();
+            global::data.ChipModel chipModel = viewChip.GetModel();
             if (isFrontCut_ && (state_ == 1 || state_ == 2 || state_ == 7 || state_ == 3))
             {
                 global::game.MapChip cursorChip = GetCursorChip(ignoreViewFlag: true);
                 if (cursorChip != null)
                 {
-                    global::game.MapChip mapChip4 = mapChip3.building_.mapchips_[0][0];
-                    if (cursorChip.floor_ == mapChip3.floor_ && (mapChip4.xi_ > cursorChip.xi_ || mapChip4.yi_ > cursorChip.yi_))
+                    global::game.MapChip firstChip = viewChip.building_.mapchips_[0][0];
+                    if (cursorChip.floor_ == viewChip.floor_ && (firstChip.xi_ > cursorChip.xi_ || firstChip.yi_ > cursorChip.yi_))
                     {
                         continue;
                     }
                 }
             }
-            if (mapChip3.IsConstructing())
+            if (viewChip.IsConstructing())
             {
-                int buildFrame = mapChip3.GetBuildFrame();
+                int buildFrame = viewChip.GetBuildFrame();
                 for (int k = 0; k < chipModel.sizeHeight_; k++)
                 {
                     for (int l = 0; l < chipModel.sizeWidth_; l++)
                     {
-                        global::game.MapChip mapChip5 = mapChip3.map_.floor_[mapChip3.floor_].mapchips_[mapChip3.yi_ - (chipModel.sizeHeight_ - 1) + k][mapChip3.xi_ - (chipModel.sizeWidth_ - 1) + l];
-                        num15 = mapChip5.drawX_ + num;
-                        num16 = mapChip5.drawY_ + num2 - model2.height_;
-                        apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + k * 10 + l + 2 - 1, 400, buildFrame, num15, num16);
-                        apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + k * 10 + l + 2, 400, buildFrame, num15, num16, 1);
-                        apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + k * 10 + l + 2 + 1, 400, buildFrame, num15, num16, 2);
+                        global::game.MapChip partChip = viewChip.map_.floor_[viewChip.floor_].mapchips_[viewChip.yi_ - (chipModel.sizeHeight_ - 1) + k][viewChip.xi_ - (chipModel.sizeWidth_ - 1) + l];
+                        drawX = partChip.drawX_ + offX;
+                        drawY = partChip.drawY_ + offY - groundModel.height_;
+                        apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + k * 10 + l + 2 - 1, 400, buildFrame, drawX, drawY);
+                        apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + k * 10 + l + 2, 400, buildFrame, drawX, drawY, 1);
+                        apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + k * 10 + l + 2 + 1, 400, buildFrame, drawX, drawY, 2);
                     }
                 }
                 continue;
             }
-            if (mapChip3.IsWanted())
+            if (viewChip.IsWanted())
             {
                 if (chipModel.sizeWidth_ == 2)
                 {
@@ -476,116 +476,116 @@ public partial class GameForm : MyFormBase
                     }
                     chipModel = apdat_.chipModels_[402];
                 }
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, mapChip3.depth_ + 1, chipModel.seb_, 0, num15, num16, 0, alpha_, num17);
+                apdat_.InsertZSortObject(viewChip.landId_, 4, viewChip.depth_ + 1, chipModel.seb_, 0, drawX, drawY, 0, alpha, tint);
                 continue;
             }
-            num16 -= model2.height_;
-            int num36 = mapChip3.depth_ + 2;
-            int num37 = chipModel.seb_;
-            int num38 = mapChip3.GetFrame();
-            bool flag5 = true;
-            if (state_ == 5 && expandMode_ == 0 && mapChip3.CheckView(1))
+            drawY -= groundModel.height_;
+            int depth = viewChip.depth_ + 2;
+            int sebId = chipModel.seb_;
+            int frame = viewChip.GetFrame();
+            bool drawsLight = true;
+            if (state_ == 5 && expandMode_ == 0 && viewChip.CheckView(1))
             {
-                global::data.ChipModel chipModel6 = apdat_.chipModels_[apdat_.hideChip_];
-                num37 = chipModel6.seb_;
-                num38 = 0;
-                flag5 = false;
+                global::data.ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
+                sebId = hideModel.seb_;
+                frame = 0;
+                drawsLight = false;
             }
-            else if (chipModel.id_ == 59 && !map.IsExpandedArea(mapChip3.expandableAreaId_, mapChip3.floor_))
+            else if (chipModel.id_ == 59 && !map.IsExpandedArea(viewChip.expandableAreaId_, viewChip.floor_))
             {
-                global::data.ChipModel chipModel7 = apdat_.chipModels_[apdat_.wildChip_];
-                num37 = chipModel7.seb_;
-                num38 = (mapChip3.xi_ + mapChip3.yi_) % 3;
-                flag5 = false;
+                global::data.ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
+                sebId = wildModel.seb_;
+                frame = (viewChip.xi_ + viewChip.yi_) % 3;
+                drawsLight = false;
             }
-            if (!Extensions.IsAny(chipModel.type_, new int[] { 10, 9, 6 }) && chipModel.id_ != 120 && (num38 == 0 || num38 == 3))
+            if (!Extensions.IsAny(chipModel.type_, new int[] { 10, 9, 6 }) && chipModel.id_ != 120 && (frame == 0 || frame == 3))
             {
-                num36 += 990;
+                depth += 990;
             }
-            if (mapChip3.Check(1024))
+            if (viewChip.Check(1024))
             {
-                num38 = frame_ % apdat_.resChip_.seb[num37].GetMaxFrame();
+                frame = frame_ % apdat_.resChip_.seb[sebId].GetMaxFrame();
             }
-            global::game.Building building = mapChip3.building_;
+            global::game.Building building = viewChip.building_;
             if (building.sebFrame_ != -1)
             {
-                num38 = building.sebFrame_;
+                frame = building.sebFrame_;
             }
             if (chipModel.Check(16) && building.GetStockMax() > 0 && building.GetStock() <= 0)
             {
-                num17 = Color(128, 128, 128, 255);
+                tint = Color(128, 128, 128, 255);
             }
             if (state_ == 1 || state_ == 3 || state_ == 7)
             {
                 if (chipModel.type_ == 6)
                 {
-                    alpha_ = 1064;
+                    alpha = 1064;
                 }
             }
-            int num39 = 0;
+            int layer = 0;
             if (chipModel.Check(262144))
             {
-                int num40 = num38 / 2;
-                num39 = ((num40 != 2) ? (frame_ / 2 % 4) : (3 - frame_ / 2 % 4));
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36 + 500, num37, num38, num15, num16, 4, alpha_, num17);
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36 + 996, num37, num38, num15, num16, 5, alpha_, num17);
+                int stairDir = frame / 2;
+                layer = ((stairDir != 2) ? (frame_ / 2 % 4) : (3 - frame_ / 2 % 4));
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth + 500, sebId, frame, drawX, drawY, 4, alpha, tint);
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth + 996, sebId, frame, drawX, drawY, 5, alpha, tint);
             }
             if (chipModel.type_ == 8)
             {
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36++, num37, num38, num15, num16, 0, alpha_, num17);
-                num36++;
-                int num41 = num38;
-                int num42 = 0;
-                int num43 = 352 + num41 * 2;
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth++, sebId, frame, drawX, drawY, 0, alpha, tint);
+                depth++;
+                int elevatorFrame = frame;
+                int carFrame = 0;
+                int carSeb = 352 + elevatorFrame * 2;
                 global::game.Elevator elevator = building.elevator_;
                 if (elevator != null)
                 {
-                    num42 = elevator.GetFrame();
+                    carFrame = elevator.GetFrame();
                     switch (elevator.GetState())
                     {
                         case 0:
-                            num43 = 352 + num41 * 2;
+                            carSeb = 352 + elevatorFrame * 2;
                             break;
                         case 1:
-                            num43 = -1;
+                            carSeb = -1;
                             break;
                         case 2:
-                            num43 = 353 + num41 * 2;
+                            carSeb = 353 + elevatorFrame * 2;
                             break;
                     }
                 }
-                if (num43 != -1)
+                if (carSeb != -1)
                 {
-                    apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36++, num43, num42, num15, num16, num39, alpha_, num17);
+                    apdat_.InsertZSortObject(viewChip.landId_, 4, depth++, carSeb, carFrame, drawX, drawY, layer, alpha, tint);
                 }
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36++, num37, num38, num15, num16, 2, alpha_, num17);
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36, num37, num38, num15, num16, 3, alpha_, num17);
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth++, sebId, frame, drawX, drawY, 2, alpha, tint);
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth, sebId, frame, drawX, drawY, 3, alpha, tint);
             }
             else
             {
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36, num37, num38, num15, num16, num39, alpha_, num17);
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth, sebId, frame, drawX, drawY, layer, alpha, tint);
             }
             if (chipModel.type_ == 14)
             {
-                if (num38 == 0 || num38 == 3)
+                if (frame == 0 || frame == 3)
                 {
-                    apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36 + 4, 303, num38, num15, num16, 0, alpha_, num17);
+                    apdat_.InsertZSortObject(viewChip.landId_, 4, depth + 4, 303, frame, drawX, drawY, 0, alpha, tint);
                 }
             }
             if (chipModel.id_ == 60)
             {
                 foreach (global::game.Platform platform in map.platforms_)
                 {
-                    if (platform.floor_ == mapChip3.floor_ && platform.RectLeftUpBase.Contains(mapChip3.xi_, mapChip3.yi_))
+                    if (platform.floor_ == viewChip.floor_ && platform.RectLeftUpBase.Contains(viewChip.xi_, viewChip.yi_))
                     {
-                        apdat_.InsertZSortObject((int)mapChip3.landId_, 9, num36 + 1, 34, platform.platformNo_ + 1, num15 + 23, num16 - 12, 0, alpha_, num17);
+                        apdat_.InsertZSortObject(viewChip.landId_, 9, depth + 1, 34, platform.platformNo_ + 1, drawX + 23, drawY - 12, 0, alpha, tint);
                         break;
                     }
                 }
             }
-            if (apdat_.GetPriority() == 0 && flag5 && chipModel.sebLight_ != -1 && lightAlpha_ > 0)
+            if (apdat_.GetPriority() == 0 && drawsLight && chipModel.sebLight_ != -1 && lightAlpha_ > 0)
             {
-                apdat_.InsertZSortObject((int)mapChip3.landId_, 4, num36 + 3, chipModel.sebLight_, num38, num15, num16, 0, lightAlpha_ + 1000);
+                apdat_.InsertZSortObject(viewChip.landId_, 4, depth + 3, chipModel.sebLight_, frame, drawX, drawY, 0, lightAlpha_ + 1000);
             }
         }
     }
@@ -612,14 +612,14 @@ public partial class GameForm : MyFormBase
         {
             return;
         }
-        int num = 46;
-        Seb seb = apdat_.resBody_.seb[num];
+        int sebIndex = 46;
+        Seb seb = apdat_.resBody_.seb[sebIndex];
         int maxFrame = seb.GetMaxFrame();
-        int num2 = ((frame == 2) ? 70 : (-10));
-        int num3 = -54;
+        int offsetX = ((frame == 2) ? 70 : (-10));
+        int offsetY = -54;
         for (int i = 0; i < seb.GetLayersNum(); i++)
         {
-            apdat_.InsertZSortObject(chip.building_.eventCornerChara_, 5, depth + 1 + i, 46, frame_ % maxFrame, x + num2, y + num3, i);
+            apdat_.InsertZSortObject(chip.building_.eventCornerChara_, 5, depth + 1 + i, 46, frame_ % maxFrame, x + offsetX, y + offsetY, i);
         }
     }
 
@@ -628,17 +628,17 @@ public partial class GameForm : MyFormBase
         if (chip.IsWanted())
         {
             global::game.Building building = chip.building_;
-            int x2 = x - 11;
-            int num = y - 36 - 18 * (building.model_.sizeHeight_ - 1);
+            int iconX = x - 11;
+            int iconY = y - 36 - 18 * (building.model_.sizeHeight_ - 1);
             if (building.applyFrame_ >= 0)
             {
-                apdat_.InsertZSortGauge(0, 9, chip.depth_ + 2, 38, x2 + 21, num + 10, building.GetWantedProgressRate(), horizontal: true);
+                apdat_.InsertZSortGauge(0, 9, chip.depth_ + 2, 38, iconX + 21, iconY + 10, building.GetWantedProgressRate(), horizontal: true);
             }
             if (building.GetAppliedNum() > 0)
             {
-                num += loopCounter_ / 10 % 2;
-                apdat_.InsertZSortObject(0, 3, chip.depth_ + 2, 109, 0, x2, num);
-                apdat_.InsertZSortNum(0, 3, chip.depth_ + 3, 26, x2 + (Jp() ? 48 : 62), num + (Jp() ? 5 : 4), "" + building.GetAppliedNum(), 2);
+                iconY += loopCounter_ / 10 % 2;
+                apdat_.InsertZSortObject(0, 3, chip.depth_ + 2, 109, 0, iconX, iconY);
+                apdat_.InsertZSortNum(0, 3, chip.depth_ + 3, 26, iconX + (Jp() ? 48 : 62), iconY + (Jp() ? 5 : 4), "" + building.GetAppliedNum(), 2);
             }
         }
     }
@@ -648,15 +648,15 @@ public partial class GameForm : MyFormBase
         if (chip.building_.present_ != -1)
         {
             ChipModel model = chip.GetModel();
-            int num = x + 30;
-            int num2 = y - 20 - 13 * (model.sizeHeight_ - 1) + (int)(FastMath.Sin(loopCounter_ * 6) * 6f);
+            int iconX = x + 30;
+            int iconY = y - 20 - 13 * (model.sizeHeight_ - 1) + (int)(FastMath.Sin(loopCounter_ * 6) * 6f);
             if (apdat_.GetPriority() == 0)
             {
-                apdat_.InsertZSortObject(0, 9, chip.depth_ + 998, 10, 0, num, num2);
+                apdat_.InsertZSortObject(0, 9, chip.depth_ + 998, 10, 0, iconX, iconY);
             }
-            apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 8, 0, num, num2);
+            apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 8, 0, iconX, iconY);
             global::game.MapChip mapChip = chip.building_.mapchip_;
-            AddTouch(g, 3, num - 16, num2 - 16, 32, 32, 1835008, TouchOption.Create(new int[] { mapChip.floor_, mapChip.xi_, mapChip.yi_ }).Flag(4));
+            AddTouch(g, 3, iconX - 16, iconY - 16, 32, 32, 1835008, TouchOption.Create(new int[] { mapChip.floor_, mapChip.xi_, mapChip.yi_ }).Flag(4));
         }
     }
 
@@ -666,9 +666,9 @@ public partial class GameForm : MyFormBase
         if (building.Check(2) && apdat_.save_.ints[50] != 1)
         {
             global::data.ChipModel model = building.model_;
-            int num = x + 30;
-            int num2 = y - 8 - 13 * (model.sizeHeight_ - 1) + loopCounter_ / 10 % 2;
-            apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 56, model.goodLocation_, num, num2);
+            int markX = x + 30;
+            int markY = y - 8 - 13 * (model.sizeHeight_ - 1) + loopCounter_ / 10 % 2;
+            apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 56, model.goodLocation_, markX, markY);
         }
     }
 
@@ -678,13 +678,13 @@ public partial class GameForm : MyFormBase
         if (building.Check(1) && apdat_.save_.ints[50] != 1)
         {
             global::data.ChipModel model = building.model_;
-            int num = x + 30;
-            int num2 = y - 8 - 13 * (model.sizeHeight_ - 1) + loopCounter_ / 10 % 2;
+            int markX = x + 30;
+            int markY = y - 8 - 13 * (model.sizeHeight_ - 1) + loopCounter_ / 10 % 2;
             if (building.Check(2))
             {
-                num2 -= 20;
+                markY -= 20;
             }
-            apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 42, 0, num, num2);
+            apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 42, 0, markX, markY);
         }
     }
 
@@ -716,39 +716,39 @@ public partial class GameForm : MyFormBase
         }
         global::game.Map map = apdat_.map_;
         global::game.MapChip parent = chip.GetParent();
-        int num = parent.floor_ + 1;
-        if (num >= map.GetFloorsNum() || IsVisible(num))
+        int upperFloor = parent.floor_ + 1;
+        if (upperFloor >= map.GetFloorsNum() || IsVisible(upperFloor))
         {
             return;
         }
-        global::data.ChipModel chipModel3 = apdat_.chipModels_[buildNo_];
-        int[] upFloorStairOffset = global::game.Map.GetUpFloorStairOffset(chipModel3, buildDir_);
-        int num4 = parent.xi_ + upFloorStairOffset[0];
-        int num5 = parent.yi_ + upFloorStairOffset[1];
-        int num2 = 0;
-        int num3 = 0;
-        switch (chipModel3.type_)
+        global::data.ChipModel buildModel = apdat_.chipModels_[buildNo_];
+        int[] upFloorStairOffset = global::game.Map.GetUpFloorStairOffset(buildModel, buildDir_);
+        int stairXi = parent.xi_ + upFloorStairOffset[0];
+        int stairYi = parent.yi_ + upFloorStairOffset[1];
+        int endXi = 0;
+        int endYi = 0;
+        switch (buildModel.type_)
         {
             case 6:
-                if (chipModel3.Check(262144))
+                if (buildModel.Check(262144))
                 {
                     switch (buildDir_)
                     {
                         case 0:
-                            num2 = num4 + 2;
-                            num3 = num5 + 3;
+                            endXi = stairXi + 2;
+                            endYi = stairYi + 3;
                             break;
                         case 1:
-                            num2 = num4 + 2;
-                            num3 = num5 + 2;
+                            endXi = stairXi + 2;
+                            endYi = stairYi + 2;
                             break;
                         case 2:
-                            num2 = num4 + 2;
-                            num3 = num5 + 2;
+                            endXi = stairXi + 2;
+                            endYi = stairYi + 2;
                             break;
                         case 3:
-                            num2 = num4 + 3;
-                            num3 = num5 + 2;
+                            endXi = stairXi + 3;
+                            endYi = stairYi + 2;
                             break;
                     }
                 }
@@ -757,34 +757,34 @@ public partial class GameForm : MyFormBase
                     switch (buildDir_)
                     {
                         case 0:
-                            num2 = num4 + 2;
-                            num3 = num5 + 3;
+                            endXi = stairXi + 2;
+                            endYi = stairYi + 3;
                             break;
                         case 1:
-                            num2 = num4 + 2;
-                            num3 = num5 + 2;
+                            endXi = stairXi + 2;
+                            endYi = stairYi + 2;
                             break;
                         case 2:
-                            num2 = num4 + 2;
-                            num3 = num5 + 2;
+                            endXi = stairXi + 2;
+                            endYi = stairYi + 2;
                             break;
                         case 3:
-                            num2 = num4 + 3;
-                            num3 = num5 + 2;
+                            endXi = stairXi + 3;
+                            endYi = stairYi + 2;
                             break;
                     }
                 }
                 break;
             case 8:
-                num2 = num4 + 2;
-                num3 = num5 + 2;
+                endXi = stairXi + 2;
+                endYi = stairYi + 2;
                 break;
         }
-        for (int i = 0; i < num3; i++)
+        for (int i = 0; i < endYi; i++)
         {
-            for (int j = 0; j < num2; j++)
+            for (int j = 0; j < endXi; j++)
             {
-                global::game.MapChip mapChipAt = map.GetMapChipAt(num, j, i);
+                global::game.MapChip mapChipAt = map.GetMapChipAt(upperFloor, j, i);
                 if (IsInScreen(mapChipAt))
                 {
                     viewMapChips.Add(mapChipAt);
@@ -799,54 +799,54 @@ public partial class GameForm : MyFormBase
         {
             return false;
         }
-        int num = VIEW_X - camX_;
-        int num2 = VIEW_Y - camY_;
-        int num3 = 0;
-        int num4 = 0;
-        int num5 = num3 + GetGameWidth();
-        int num6 = num4 + GetGameHeight();
-        int floor_ = chip.floor_;
+        int viewOffX = VIEW_X - camX_;
+        int viewOffY = VIEW_Y - camY_;
+        int screenLeft = 0;
+        int screenTop = 0;
+        int screenRight = screenLeft + GetGameWidth();
+        int screenBottom = screenTop + GetGameHeight();
+        int floor = chip.floor_;
         global::game.Map map = apdat_.map_;
-        map.GetWidthNum(floor_);
-        map.GetHeightNum(floor_);
-        map.GetMapChips(floor_);
-        int num7 = num + chip.drawX_;
-        int num8 = num2 + chip.drawY_;
-        int[] array;
-        int num9;
-        int num10;
-        int num11;
-        int num12;
+        map.GetWidthNum(floor);
+        map.GetHeightNum(floor);
+        map.GetMapChips(floor);
+        int chipX = viewOffX + chip.drawX_;
+        int chipY = viewOffY + chip.drawY_;
+        int[] bRect;
+        int left;
+        int top;
+        int width;
+        int height;
         if (chip.building_ == null)
         {
             ChipModel chipModel = chip.GetModel();
             Seb seb = apdat_.resChip_.seb[chipModel.seb_];
-            array = apdat_.GetBRectSeb(seb, num7, num8, chip.GetFrame());
-            num9 = array[0];
-            num10 = array[1];
-            num11 = array[2];
-            num12 = array[3];
+            bRect = apdat_.GetBRectSeb(seb, chipX, chipY, chip.GetFrame());
+            left = bRect[0];
+            top = bRect[1];
+            width = bRect[2];
+            height = bRect[3];
         }
         else
         {
             ChipModel chipModel = chip.GetModel();
             Seb seb = apdat_.resChip_.seb[chipModel.seb_];
-            array = apdat_.GetBRectSeb(seb, num7, num8, chip.GetFrame());
-            num9 = array[0];
-            num10 = array[1];
-            num11 = array[2];
-            num12 = array[3];
+            bRect = apdat_.GetBRectSeb(seb, chipX, chipY, chip.GetFrame());
+            left = bRect[0];
+            top = bRect[1];
+            width = bRect[2];
+            height = bRect[3];
             if (chip.groundModel_ != -1)
             {
                 chipModel = apdat_.chipModels_[chip.groundModel_];
                 seb = apdat_.resChip_.seb[chipModel.seb_];
-                array = apdat_.GetBRectSeb(seb, num7, num8, chip.groundFrame_);
-                num12 += array[3];
+                bRect = apdat_.GetBRectSeb(seb, chipX, chipY, chip.groundFrame_);
+                height += bRect[3];
             }
         }
-        num10 -= 44;
-        num12 += 44;
-        if (num9 <= num5 && num9 + num11 >= num3 && num10 <= num6 && num10 + num12 >= num4)
+        top -= 44;
+        height += 44;
+        if (left <= screenRight && left + width >= screenLeft && top <= screenBottom && top + height >= screenTop)
         {
             return true;
         }
@@ -859,34 +859,34 @@ public partial class GameForm : MyFormBase
         {
             return;
         }
-        int num = chip.GetModel().capacity_;
-        if (num <= 0)
+        int capacity = chip.GetModel().capacity_;
+        if (capacity <= 0)
         {
             return;
         }
-        int num2 = chip.building_.CountVisitingHumans();
-        if (num2 <= 0)
+        int visitorCount = chip.building_.CountVisitingHumans();
+        if (visitorCount <= 0)
         {
             return;
         }
-        int num3 = 4;
-        int num4 = -50;
-        int frame_ = 0;
-        if (num > 4)
+        int listX = 4;
+        int listY = -50;
+        int panelFrame = 0;
+        if (capacity > 4)
         {
-            num3 = -13;
-            num4 = -73;
-            frame_ = 1;
+            listX = -13;
+            listY = -73;
+            panelFrame = 1;
         }
         Vector<int> visitingHumanIndices = chip.building_.GetVisitingHumanIndices();
-        int num5 = -1;
-        for (int i = 0; i < num2; i++)
+        int slot = -1;
+        for (int i = 0; i < visitorCount; i++)
         {
-            int characterIndex_ = visitingHumanIndices.ElementAt(i);
+            int humanId = visitingHumanIndices.ElementAt(i);
             global::game.Human human = null;
             foreach (global::game.Human allHuman in apdat_.map_.allHumans_)
             {
-                if (allHuman.id_ == characterIndex_)
+                if (allHuman.id_ == humanId)
                 {
                     human = allHuman;
                     break;
@@ -894,15 +894,15 @@ public partial class GameForm : MyFormBase
             }
             if (human != null && human.Check(8))
             {
-                num5++;
-                int num6 = x + num3 + num5 % 6 * 14;
-                int num7 = y + num4 + num5 / 6 * 19;
-                apdat_.InsertZSortObject(human.characterIndex_, 5, chip.depth_ + 996, 14, 0, num6, num7);
+                slot++;
+                int iconX = x + listX + slot % 6 * 14;
+                int iconY = y + listY + slot / 6 * 19;
+                apdat_.InsertZSortObject(human.characterIndex_, 5, chip.depth_ + 996, 14, 0, iconX, iconY);
             }
         }
-        if (num5 >= 0)
+        if (slot >= 0)
         {
-            apdat_.InsertZSortObject(0, 9, chip.depth_ + 995, 21, frame_, x, y);
+            apdat_.InsertZSortObject(0, 9, chip.depth_ + 995, 21, panelFrame, x, y);
         }
     }
 }

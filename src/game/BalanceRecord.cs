@@ -57,7 +57,7 @@ namespace game
 			for (int i = 0; i < incomesNum; ++i)
 			{
 				long income = StreamUtil.ReadLong(stream);
-				incomes_.Add((BalanceRecordType)(long)i, income);
+				incomes_.Add((BalanceRecordType)i, income);
 			}
 			
 			// expenses_
@@ -66,7 +66,7 @@ namespace game
 			for (int i = 0; i < expensesNum; ++i)
 			{
 				long expense = StreamUtil.ReadLong(stream);
-				expenses_.Add((BalanceRecordType)(long)i, expense);
+				expenses_.Add((BalanceRecordType)i, expense);
 			}
 		}
 	}

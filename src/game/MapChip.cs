@@ -621,7 +621,7 @@ namespace game
 			{
 				short us_id = (short)sa.GetInt();
 				short us_frame = (short)sa.GetInt();
-				AddUnderStack((int)us_id, (int)us_frame);
+				AddUnderStack(us_id, us_frame);
 			}
 			expandableAreaId_ = sa.GetInt();
 			if (id == 54 || id == 42)

@@ -269,7 +269,7 @@ namespace game
 			}
 			if (mission_.type_ == 2 || mission_.type_ == 3)
 			{
-				return AppData.LT(data.MissionData.TERM_TEXTS[mission_.type_], (long)targetValue_);
+				return AppData.LT(data.MissionData.TERM_TEXTS[mission_.type_], targetValue_);
 			}
 			string name = string.Empty;
 			if (mission_.type_ == 0)

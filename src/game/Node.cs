@@ -34,14 +34,14 @@ namespace game
 		{
 			if (this.parent_ != null)
 			{
-				int distance = JMath.Abs((int)(this.xi_ - this.parent_.xi_)) + JMath.Abs((int)(this.yi_ - this.parent_.yi_));
+				int distance = JMath.Abs(this.xi_ - this.parent_.xi_) + JMath.Abs(this.yi_ - this.parent_.yi_);
 				this.g_ = this.cost_ + this.parent_.g_ + distance;
 			}
 			else
 			{
 				this.g_ = this.cost_;
 			}
-			this.h_ = JMath.Abs((int)this.xi_ - (int)goal.xi_) + JMath.Abs((int)this.yi_ - (int)goal.yi_);
+			this.h_ = JMath.Abs(this.xi_ - goal.xi_) + JMath.Abs(this.yi_ - goal.yi_);
 		}
 	}
 }

@@ -231,13 +231,13 @@ namespace game {
 		}
 
 		private bool Move() {
-			float mvovlp = speed_ / 2.236f;
+			float diagonalStep = speed_ / 2.236f;
 			if (dir_ == 1) {
-				x_ += 2 * mvovlp;
-				y_ += 1 * mvovlp;
+				x_ += 2 * diagonalStep;
+				y_ += 1 * diagonalStep;
 			} else if (dir_ == 3) {
-				x_ -= 2 * mvovlp;
-				y_ -= 1 * mvovlp;
+				x_ -= 2 * diagonalStep;
+				y_ -= 1 * diagonalStep;
 			}
 			if (state_ == STATE_SPEED_UP) {
 				if (cars_.FirstElement().GetMapChip() == null && cars_.LastElement().GetMapChip() == null) {

@@ -91,7 +91,7 @@ namespace game
 			Train train2 = CreateTrain(trainSet);
 			int[] center = tac.GetCenter();
 			int dir = SelectTrainDir(platform.dir_);
-			train2.SetPosition((int)center[0], (int)center[1], (int)dir);
+			train2.SetPosition(center[0], center[1], dir);
 			int x;
 			if (train2.dir_ == 1)
 				x = platform.GetXi();
@@ -299,8 +299,8 @@ namespace game
 			if (x <= form.GameForm.VIEW_X + form.GameForm.VIEW_W && x + 80 >= form.GameForm.VIEW_X &&
 				y <= form.GameForm.VIEW_Y + form.GameForm.VIEW_H && y + 31 >= form.GameForm.VIEW_Y) {
 				apdat_.InsertZSortObject(0, 9, depth, 19, 0, x, y);
-				apdat_.InsertZSortNum(0, 3, depth+1, 26, x + 40, y + 13, main.AppData.LT("<0>人", (long)train.CountPassengers()), 2);
-				apdat_.InsertZSortNum(0, 3, depth+10, 77, x + 75, y + 2, main.AppData.LT("<0>%", (long)train.ComputePassengerRate()), 4);
+				apdat_.InsertZSortNum(0, 3, depth+1, 26, x + 40, y + 13, main.AppData.LT("<0>人", train.CountPassengers()), 2);
+				apdat_.InsertZSortNum(0, 3, depth+10, 77, x + 75, y + 2, main.AppData.LT("<0>%", train.ComputePassengerRate()), 4);
 			}
 		}
 	

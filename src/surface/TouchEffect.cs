@@ -70,8 +70,8 @@ public class TouchEffect
 		float bvx = vx_;
 		float bvy = vy_;
 		double dt = (JSystem.CurrentTimeMillis() - lastFrameTime_) / 1000.0;
-		x_ += (float)((float)(vx_ * dt));
-		y_ += (float)((float)(vy_ * dt));
+		x_ += (float)(vx_ * dt);
+		y_ += (float)(vy_ * dt);
 		vx_ += (float)(ax_ * dt);
 		vy_ += (float)(ay_ * dt);
 		if ((bvx >= 0 && vx_ < 0) || (vx_ >= 0 && bvx < 0))

@@ -709,9 +709,9 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 		int h = height + 6 + frame / 10 % 2 * 2;
 		g.SetColor(200, 255, 195);
 		g.DrawRect2(x1, y1, w, h);
-		g.SetColor(93, 255, RESCOM_SEB_NUM_S_02_BLUE_X2);
+		g.SetColor(93, 255, 255);
 		g.DrawRect2(x1 + 1, y1 + 1, w - 2, h - 2);
-		g.SetColor(93, 255, RESCOM_SEB_NUM_S_02_BLUE_X2);
+		g.SetColor(93, 255, 255);
 		g.DrawRect2(x1 + 2, y1 + 2, w - 4, h - 4);
 		g.SetColor(200, 255, 195);
 		g.DrawRect2(x1 + 3, y1 + 3, w - 6, h - 6);

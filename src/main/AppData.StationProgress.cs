@@ -441,8 +441,8 @@ namespace main
 					numIndex = 4;
 				}
 				int padWidth = 16 + Lib.MeasureNumImageWidth(numstr, 26);
-				InsertZSortObject(0, 9, mc.depth_+RESCOM_SEB_NUM18,  36, numIndex, drawX - padWidth/2 - 1, drawY - 21);
-				InsertZSortNum(0,   3,  mc.depth_+RESCOM_SEB_NUM18,  26, drawX + padWidth/2, drawY - 19, numstr, 4);
+				InsertZSortObject(0, 9, mc.depth_+999,  36, numIndex, drawX - padWidth/2 - 1, drawY - 21);
+				InsertZSortNum(0,   3,  mc.depth_+999,  26, drawX + padWidth/2, drawY - 19, numstr, 4);
 			}
 		}
 

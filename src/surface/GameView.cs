@@ -856,22 +856,22 @@ namespace surface
                 {
                     if (CheckTouch(id, value))
                     {
-                        DrawImage(g, x + w - ID_VSCROLLBAR2, y + h / 2, TEX_MINUS_L);
+                        DrawImage(g, x + w - 15, y + h / 2, TEX_MINUS_L);
                     }
                     else
                     {
-                        DrawImage(g, x + w - ID_VSCROLLBAR2, y + h / 2, TEX_MINUS);
+                        DrawImage(g, x + w - 15, y + h / 2, TEX_MINUS);
                     }
                 }
                 else if (id == ID_PLUS)
                 {
                     if (CheckTouch(id, value))
                     {
-                        DrawImage(g, x + ID_VSCROLLBAR2, y + h / 2, TEX_PLUS_L);
+                        DrawImage(g, x + 15, y + h / 2, TEX_PLUS_L);
                     }
                     else
                     {
-                        DrawImage(g, x + ID_VSCROLLBAR2, y + h / 2, TEX_PLUS);
+                        DrawImage(g, x + 15, y + h / 2, TEX_PLUS);
                     }
                 }
                 else if (id == ID_MINUS2)
@@ -904,7 +904,7 @@ namespace surface
                     g.FillRect(x, y1 + 1, w, 2);
                     int xx = (w - 2) / (opt.dragCell[4] - 1);
                     DrawImage(g, x + Get(value) * xx, y1 + 2, TEX_TRACK_BAR);
-                    x = x + Get(value) * xx - ID_VSCROLLBAR2;
+                    x = x + Get(value) * xx - 15;
                     w = 32;
                 }
                 else if (id == ID_VSCROLLBAR || id == ID_VSCROLLBAR2

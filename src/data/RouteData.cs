@@ -147,13 +147,13 @@ namespace data
 				this.fareRange_[1] = this.initialFare_ + 100;
 				return null;
 			}
-			int num = platformByRoute.TotalFare();
-			int num2 = 0;
+			int platformFare = platformByRoute.TotalFare();
+			int facilityFare = 0;
 			foreach (Building current in map.facilities_)
 			{
 				if (current.model_.Check(67108864))
 				{
-					num2 += current.GetFare();
+					facilityFare += current.GetFare();
 				}
 			}
 			int farePoint = 0;
@@ -162,15 +162,15 @@ namespace data
 			{
 				farePoint = trainSet.TotalFarePoint();
 			}
-			this.fareRange_[1] = this.fareRange_[0] + 100 + num + num2 + RouteData.GetFare(farePoint);
+			this.fareRange_[1] = this.fareRange_[0] + 100 + platformFare + facilityFare + RouteData.GetFare(farePoint);
 			this.fareRange_[1] = AppData.Clamp(this.fareRange_[1] / 10 * 10, this.fareRange_[0] + 100, this.fareMax_);
-			int num3 = this.fareRange_[1] - fareMax;
-			if (num3 > 0)
+			int fareRise = this.fareRange_[1] - fareMax;
+			if (fareRise > 0)
 			{
 				return new int[]
 				{
 					platformByRoute.platformNo_,
-					num3
+					fareRise
 				};
 			}
 			return null;

@@ -208,34 +208,34 @@ namespace data
 
 		private static string GetGenerationAndGenderStr(SkillData skill)
 		{
-			int num = skill.targets_[0];
-			int num2 = skill.targets_[1];
-			if (num2 == -1)
+			int generation = skill.targets_[0];
+			int gender = skill.targets_[1];
+			if (gender == -1)
 			{
-				return Character.GENERATION_STRS[num];
+				return Character.GENERATION_STRS[generation];
 			}
-			if (num == -1)
+			if (generation == -1)
 			{
-				return Character.GENDER_STRS[num2];
+				return Character.GENDER_STRS[gender];
 			}
-			return AppData.LT(Character.GENERATION_STRS[num]) + "/" + AppData.LT(Character.GENDER_STRS[num2]);
+			return AppData.LT(Character.GENERATION_STRS[generation]) + "/" + AppData.LT(Character.GENDER_STRS[gender]);
 		}
 
 		public static string GetEffectChangeText(SkillData skill, int oldValue, int newValue)
 		{
-			int num = skill.type_;
-			int num2 = SkillData.BASE_RATES[num];
-			if (num == 10)
+			int skillType = skill.type_;
+			int baseRate = SkillData.BASE_RATES[skillType];
+			if (skillType == 10)
 			{
-				int[] targets_ = skill.targets_;
-				if (targets_[1] == 6)
+				int[] targets = skill.targets_;
+				if (targets[1] == 6)
 				{
-					num2 = 100;
+					baseRate = 100;
 				}
 			}
-			oldValue = Math.Abs(oldValue - num2);
-			newValue = Math.Abs(newValue - num2);
-			return AppData.LT(SkillData.EFFECT_CHANGE_FORMATS[num], oldValue + "\t" + newValue);
+			oldValue = Math.Abs(oldValue - baseRate);
+			newValue = Math.Abs(newValue - baseRate);
+			return AppData.LT(SkillData.EFFECT_CHANGE_FORMATS[skillType], oldValue + "\t" + newValue);
 		}
 	}
 }

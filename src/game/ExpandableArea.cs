@@ -43,7 +43,7 @@ namespace game
 		{
 			this.area_ = new Area();
 			this.rect_ = new Rect();
-			this.expandableRects_ = new Rect[EXPAND_WIDTH];
+			this.expandableRects_ = new Rect[4];
 			for (int i=0; i<this.expandableRects_.Length; i++) {
 				this.expandableRects_[i] = new  Rect();
 			}
@@ -54,7 +54,7 @@ namespace game
 		{
 			this.area_ = new Area(id, floor, xi, yi, width, height);
 			this.rect_ = new Rect();
-			this.expandableRects_ = new Rect[EXPAND_WIDTH];
+			this.expandableRects_ = new Rect[4];
 			for (int i=0; i<this.expandableRects_.Length; i++) {
 				this.expandableRects_[i] = new  Rect();
 			}
@@ -105,7 +105,7 @@ namespace game
 			this.expandableRects_[GameObject.DIR_LEFT].width = EXPAND_WIDTH;
 			this.expandableRects_[GameObject.DIR_LEFT].height = this.height_;
 
-			for (int i=0; i<EXPAND_WIDTH; i++) {
+			for (int i=0; i<4; i++) {
 				this.ClampWidth(map, i);
 			}
 		}
@@ -186,7 +186,7 @@ namespace game
 
 		public int LookUpDirInExpandableRect(int xi, int yi)
 		{
-			for (int dir=0; dir<EXPAND_WIDTH; dir++) {
+			for (int dir=0; dir<4; dir++) {
 				if (this.expandableRects_[dir].Contains(xi, yi)) {
 					return dir;
 				}

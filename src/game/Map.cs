@@ -101,11 +101,11 @@ namespace game
 		public void Create(MapData md)
 		{
 			dataId_ = md.id_;
-			int num = AppData.Clamp(md.topFloor_ - md.bottomFloor_ + 1, 1, MapLayout.FLOOR_MAX);
-			groundFloorIndex_ = AppData.Clamp(-md.bottomFloor_, 0, num - 1);
-			floor_ = new Floor[num];
-			floorStates_ = new int[num];
-			for (int f = 0; f < num; f++)
+			int floorNum = AppData.Clamp(md.topFloor_ - md.bottomFloor_ + 1, 1, MapLayout.FLOOR_MAX);
+			groundFloorIndex_ = AppData.Clamp(-md.bottomFloor_, 0, floorNum - 1);
+			floor_ = new Floor[floorNum];
+			floorStates_ = new int[floorNum];
+			for (int f = 0; f < floorNum; f++)
 			{
 				Floor floor = new Floor(this, f, MapLayout.WIDTH, MapLayout.HEIGHT);
 				floor.lotLeft_ = 1;
@@ -999,15 +999,15 @@ namespace game
 		/// この駅で見つかっている路線の数
 		public int GetRoutesNum()
 		{
-			int num = 0;
+			int count = 0;
 			foreach (RouteData route in apdat_.routeData_)
 			{
 				if (route != null && route.state_ == RouteData.STATE_FINDED)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		/// 運賃の幅を更新する。上がった路線の {ホーム番号, 上がった額} の一覧
@@ -1092,25 +1092,25 @@ namespace game
 
 		public int GetAddableAreaNum(int floor)
 		{
-			int num = 0;
+			int count = 0;
 			foreach (Area area in expandableAreas_)
 			{
 				if (area.floor_ == floor && IsAddable(area))
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public int GetAddableAreaNum()
 		{
-			int num = 0;
+			int count = 0;
 			for (int f = 0; f < floor_.Length; f++)
 			{
-				num += GetAddableAreaNum(f);
+				count += GetAddableAreaNum(f);
 			}
-			return num;
+			return count;
 		}
 
 		/// 1 階に近いフロアから、追加できる一番若いエリア
@@ -1135,15 +1135,15 @@ namespace game
 		/// あといくつホームを追加できるか（工事中のものも数える）
 		public int GetAddablePlatformNum()
 		{
-			int num = MapLayout.PLATFORM_MAX - platforms_.Size();
+			int count = MapLayout.PLATFORM_MAX - platforms_.Size();
 			foreach (ConstructArea ca in constructAreas_)
 			{
 				if (ca.type_ == ConstructArea.TYPE_ADD && ca.areaType_ == ExpandableArea.TYPE_PLATFORM)
 				{
-					num--;
+					count--;
 				}
 			}
-			return JMax(0, num);
+			return JMax(0, count);
 		}
 
 		private bool CanExpand(ExpandableArea area, int dir)
@@ -1154,35 +1154,35 @@ namespace game
 
 		public int GetExpandableAreaNum(int floor)
 		{
-			int num = 0;
-			for (int dir = 0; dir < ExpandableArea.EXPAND_WIDTH; dir++)
+			int count = 0;
+			for (int dir = 0; dir < 4; dir++)
 			{
 				foreach (Platform platform in platforms_)
 				{
 					if (platform.floor_ == floor && CanExpand(platform, dir))
 					{
-						num++;
+						count++;
 					}
 				}
 				foreach (FloorArea area in floorAreas_)
 				{
 					if (area.floor_ == floor && CanExpand(area, dir))
 					{
-						num++;
+						count++;
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public int GetExpandableAreaNum()
 		{
-			int num = 0;
+			int count = 0;
 			for (int f = 0; f < floor_.Length; f++)
 			{
-				num += GetExpandableAreaNum(f);
+				count += GetExpandableAreaNum(f);
 			}
-			return num;
+			return count;
 		}
 
 		public Platform LookUpPlatformInExpandableRect(MapChip chip)
@@ -1379,7 +1379,7 @@ namespace game
 			left.y = area.yi_ - area.height_ + 1;
 			left.width = ExpandableArea.EXPAND_WIDTH;
 			left.height = area.height_;
-			for (int dir = 0; dir < ExpandableArea.EXPAND_WIDTH; dir++)
+			for (int dir = 0; dir < 4; dir++)
 			{
 				area.ClampWidth(this, dir);
 			}
@@ -1531,8 +1531,8 @@ namespace game
 		private void UpdateEntrances()
 		{
 			Floor ground = floor_[groundFloorIndex_];
-			int num = GetEntranceNum();
-			for (int i = 0; i < num; i++)
+			int entranceNum = GetEntranceNum();
+			for (int i = 0; i < entranceNum; i++)
 			{
 				int xi = MapLayout.ENTRANCE_POS[i][0];
 				int yi = MapLayout.ENTRANCE_POS[i][1];
@@ -1579,15 +1579,15 @@ namespace game
 		/// 駅にいるお客（通り抜けと降りた人を除く）
 		public int TotalCustomers()
 		{
-			int num = 0;
+			int count = 0;
 			foreach (Human human in allHumans_)
 			{
 				if (!human.Check(Human.FLAG_THROUGH) && !human.Check(Human.FLAG_ARRIVED))
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public Human SearchVip()
@@ -1709,7 +1709,7 @@ namespace game
 					SetViewFlag(area.floor_, rect.x, rect.y, rect.width, rect.height, MapChip.VIEWFLAG_EXPANDABLE);
 				}
 			}
-			for (int dir = 0; dir < ExpandableArea.EXPAND_WIDTH; dir++)
+			for (int dir = 0; dir < 4; dir++)
 			{
 				foreach (Platform platform in platforms_)
 				{
@@ -1942,10 +1942,10 @@ namespace game
 			init_ = false;
 			dataId_ = StreamUtil.ReadInt(stream);
 			groundFloorIndex_ = StreamUtil.ReadInt(stream);
-			int num = StreamUtil.ReadInt(stream);
-			floor_ = new Floor[num];
-			floorStates_ = new int[num];
-			for (int f = 0; f < num; f++)
+			int floorNum = StreamUtil.ReadInt(stream);
+			floor_ = new Floor[floorNum];
+			floorStates_ = new int[floorNum];
+			for (int f = 0; f < floorNum; f++)
 			{
 				floorStates_[f] = StreamUtil.ReadInt(stream);
 				floor_[f] = new Floor(this, f);

@@ -88,26 +88,26 @@ namespace game
 				if (apdat_.map_.TotalCustomers() <= 0) return;
 			}
 			// 位置と向きを決める
-			Train train2 = CreateTrain(trainSet);
+			Train newTrain = CreateTrain(trainSet);
 			int[] center = tac.GetCenter();
 			int dir = SelectTrainDir(platform.dir_);
-			train2.SetPosition(center[0], center[1], dir);
+			newTrain.SetPosition(center[0], center[1], dir);
 			int x;
-			if (train2.dir_ == 1)
+			if (newTrain.dir_ == 1)
 				x = platform.GetXi();
 			else 
 				x = platform.GetXi() - platform.GetLength() + 1 + 2;
 			int y;
 			if (platform.dir_ == 0)
-				y = (int)(platform.yi_ - platform.height_);
+				y = platform.yi_ - platform.height_;
 			else 
 				y = platform.yi_ + 1;
-			train2.SetTargetChip(x, y);
-			train2.state_ = 1;
-			train2.Reset();
-			train2.PreapreAppearance();
+			newTrain.SetTargetChip(x, y);
+			newTrain.state_ = 1;
+			newTrain.Reset();
+			newTrain.PreapreAppearance();
 			//イベント通知
-			SeasonEventManager.GetInstance().OnTrainAppeared(train2);
+			SeasonEventManager.GetInstance().OnTrainAppeared(newTrain);
 		}
 
 		private int SelectTrainDir(int platformDir){

@@ -232,17 +232,17 @@ namespace main
 
 		public void BitOn(int flag)
 		{
-			save_.ints[(int)(7)] = BitUtil.On(save_.ints[(int)(7)], flag);
+			save_.ints[7] = BitUtil.On(save_.ints[7], flag);
 		}
 
 		public void BitOff(int flag)
 		{
-			save_.ints[(int)(7)] = BitUtil.Off(save_.ints[(int)(7)], flag);
+			save_.ints[7] = BitUtil.Off(save_.ints[7], flag);
 		}
 
 		public bool Check(int flag)
 		{
-			return BitUtil.Check(save_.ints[(int)(7)], flag);
+			return BitUtil.Check(save_.ints[7], flag);
 		}
 
 		public void DrawWindow(Graphics g, int type, string title, int ofy = 0, int alpha = 255, int flag = 0)
@@ -532,7 +532,7 @@ namespace main
 						int num = (int)((((long)newAff[i][j]) * 100) / sum);
 						for (int k = 0; k < num; k++)
 						{
-							table[(sebles++)] = (int)(i * 2 + j);
+							table[(sebles++)] = i * 2 + j;
 							if (sebles >= table.Length)
 							{
 								break;

@@ -107,7 +107,7 @@ public class TouchEffect
 			Image image = (Image) temp[0];
 			float [] param = (float []) temp[1];
 
-			int a = 160 -  (int)(18 * blink_num);
+			int a = 160 -  18 * blink_num;
 			if (a <= 0)
 			{
 				return;
@@ -142,7 +142,7 @@ public class TouchEffect
 			AppData apdat = AppData.GetInstance();
 			int [] param = apdat.resCom_.seb[17].GetSprite(0, 0);
 
-			int a = 180 -  (int)(20 * blink_num);
+			int a = 180 -  20 * blink_num;
 			if (a <= 0)
 			{
 				return;
@@ -169,7 +169,7 @@ public class TouchEffect
 				return;
 			}
 
-			int a = 128 -  (int)(15 * blink_num);
+			int a = 128 -  15 * blink_num;
 			if (a <= 0)
 			{
 				return;
@@ -245,7 +245,7 @@ public class TouchEffect
 			int cursorY = drawScY + 15 + (-(model.sizeWidth_-1) - (model.sizeHeight_-1))*15 / 2 -mapchip.GetHeight();
 			
 			
-			int a = 128 -  (int)(15 * blink_num);
+			int a = 128 -  15 * blink_num;
 			if (a <= 0)
 			{
 				return;

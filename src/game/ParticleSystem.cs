@@ -118,9 +118,9 @@ namespace game
 			for (int i = 0; i < visibleCount; i++)
 			{
 				Particle p = visibleParticles_[i];
-				matrix.SetRotate((float)p.rotation_, 0f, 0f);
+				matrix.SetRotate(p.rotation_, 0f, 0f);
 				g.PushMatrix(matrix);
-				apdat_.GetResourceManager(p.res_).DrawSeb(g, (float)p.x_, (float)p.y_, p.seb_, p.frame_);
+				apdat_.GetResourceManager(p.res_).DrawSeb(g, p.x_, p.y_, p.seb_, p.frame_);
 				g.PopMatrix();
 			}
 		}

@@ -184,14 +184,14 @@ namespace game
 		public void Draw(Graphics g, int x, int y)
 		{
 			apdat_.resGame_.DrawSeb(g, x, y, 66);
-			textLay_.Draw(g, (float)x, (float)y);
+			textLay_.Draw(g, x, y);
 		}
 		
 		public static void Draw(Graphics g, data.TutorialData tutorial, int x, int y)
 		{
 			apdat_.resGame_.DrawSeb(g, x, y, 66);
 			g.PushFont(10);
-			TextLayout.Draw(g, tutorial.explain_, (float)x, (float)y,(float)219.0f,(float)19.0f,AppData.ColorBlack,0,34);
+			TextLayout.Draw(g, tutorial.explain_, x, y,219.0f,19.0f,AppData.ColorBlack,0,34);
 			g.PopFont();
 		}
 	}

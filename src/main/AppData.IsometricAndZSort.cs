@@ -524,26 +524,26 @@ namespace main
 				}
 				int sum = Lib.SumIntDoubleArray(newAff);
 				int[] table = new int[100];
-				int sebles = 0;
+				int filledCount = 0;
 				for (int i = 0; i < 3; i++)
 				{
 					for (int j = 0; j < 2; j++)
 					{
-						int num = (int)((((long)newAff[i][j]) * 100) / sum);
-						for (int k = 0; k < num; k++)
+						int slotCount = (int)((((long)newAff[i][j]) * 100) / sum);
+						for (int k = 0; k < slotCount; k++)
 						{
-							table[(sebles++)] = i * 2 + j;
-							if (sebles >= table.Length)
+							table[(filledCount++)] = i * 2 + j;
+							if (filledCount >= table.Length)
 							{
 								break;
 							}
 						}
-						if (sebles >= table.Length)
+						if (filledCount >= table.Length)
 						{
 							break;
 						}
 					}
-					if (sebles >= table.Length)
+					if (filledCount >= table.Length)
 					{
 						break;
 					}

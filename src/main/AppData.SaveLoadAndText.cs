@@ -439,11 +439,11 @@ public partial class AppData : SaveRecorder {
 			sysSave_.lngs[SYSSAVEL_TOTAL_PLAY_TIME] += t - sysSave_.lngs[SYSSAVEL_PLAY_START_TIME];
 			sysSave_.lngs[SYSSAVEL_PLAY_START_TIME] = t;
 			Log.Info("save data version = " + save_.ints[SAVEI_VERSION]);
-			byte[] data2 = save_.ToByteArray();
+			byte[] saveData = save_.ToByteArray();
 			file = RecordStore.OpenRecordStore(RecordStore.FILE_SYSTEM);
-			file.WriteRecord(1 + currentSaveSlot_, data2);
-			file.WriteRecord(RecordStore.INDEX_SYSTEM_ROLLBACK + 1 + currentSaveSlot_, data2);
-			BririlinPlugin.PutPreference("save" + currentSaveSlot_, data2);
+			file.WriteRecord(1 + currentSaveSlot_, saveData);
+			file.WriteRecord(RecordStore.INDEX_SYSTEM_ROLLBACK + 1 + currentSaveSlot_, saveData);
+			BririlinPlugin.PutPreference("save" + currentSaveSlot_, saveData);
 
 			saveLine_++;
 
@@ -717,21 +717,21 @@ public partial class AppData : SaveRecorder {
 	/// <returns>単位付きにした文字列</returns>
 	public static string Unit(long value, bool cs) {
 		bool minus = value < 0;
-		string str9999 = JString.ValueOf(JMath.Abs(value));
+		string result = JString.ValueOf(JMath.Abs(value));
 		if (cs) {
-			string org = str9999;
-			str9999 = "";
+			string org = result;
+			result = "";
 			for (int i = 0, j = org.Length - 1; j >= 0; --j, ++i) {
 				if (i > 0 && (i % 3) == 0) {
-					str9999 = ',' + str9999;
+					result = ',' + result;
 				}
-				str9999 = org.CharAt(j) + str9999;
+				result = org.CharAt(j) + result;
 			}
 		}
 		if (minus) {
-			str9999 = "-" + str9999;
+			result = "-" + result;
 		}
-		return str9999;
+		return result;
 	}
 
 	// ゲーム名、スコア、報酬を送信

@@ -370,11 +370,11 @@ namespace game {
 		}
 
 		public int CountPassengers() {
-			int num = 0;
+			int count = 0;
 			foreach (Car car in cars_) {
-				num += car.GetPassengersNum();
+				count += car.GetPassengersNum();
 			}
-			return num;
+			return count;
 		}
 
 		public int SumCapacity() {
@@ -399,11 +399,11 @@ namespace game {
 		}
 
 		private int GetPassengersNumMax() {
-			int num = 0;
+			int capacity = 0;
 			foreach (Car car in cars_) {
-				num += car.GetCapacity();
+				capacity += car.GetCapacity();
 			}
-			return AppData.ClampMax(num, GetRoute().population_);
+			return AppData.ClampMax(capacity, GetRoute().population_);
 		}
 
 		public int GetPassengersNum() {

@@ -522,9 +522,9 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 			int frame = mapChip.GetFrame();
 			int[][][] nodePoint = model.nodePoint_;
 			if(ext.util.Lib.CheckLength(nodePoint, frame) && nodePoint[frame].Length > 0) {
-				int[] nodePoint2 = nodePoint[frame][0];
+				int[] nodePos = nodePoint[frame][0];
 				if(model.id_ == 114)	//温泉宿
-					nodePoint2 = nodePoint[frame][human.GetCharacter().gender_];
+					nodePos = nodePoint[frame][human.GetCharacter().gender_];
 					
 				if(model.type_ == 10) {	//通路
 					int adjacent;
@@ -532,13 +532,13 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 					if(chip.GetModelId() == 63) adjacent = 0;	//ずんだ店
 					else adjacent = 2;
 					if(adjacent == 0)
-						nodePoint2 = nodePoint[frame][0];
+						nodePos = nodePoint[frame][0];
 					else if(adjacent == 2)
-						nodePoint2 = nodePoint[frame][1];
+						nodePos = nodePoint[frame][1];
 				} 
 				
-				center[0] += nodePoint2[0] - 30;
-				center[1] += nodePoint2[1] - 15;
+				center[0] += nodePos[0] - 30;
+				center[1] += nodePos[1] - 15;
 			}
 			index = Clamp(index, 0, 2);
 			if(model.type_ != 10 && model.type_ != 13) index = 0;

@@ -509,8 +509,8 @@ public partial class AppData : SaveRecorder {
 			}
 			ByteArrayInputStream bais = new ByteArrayInputStream(property.bins[savebin]);
 			try {
-                int num = StreamUtil.ReadShort(bais);
-				for (int i = 0; i < num; ++i) {
+                int entryCount = StreamUtil.ReadShort(bais);
+				for (int i = 0; i < entryCount; ++i) {
 					int idl = StreamUtil.ReadShort(bais);
 					int lenl = StreamUtil.ReadInt(bais);
 
@@ -579,9 +579,9 @@ public partial class AppData : SaveRecorder {
 	private byte[] SerializeImageAtlas() {
 		ByteArrayOutputStream baos = new ByteArrayOutputStream();
 		ImageAtlasManager manager = ImageAtlasManager.GetInstance();
-		int num = manager.GetAtlasCount();
-		StreamUtil.WriteInt(baos, num);
-		for(int i = 0; i < num; ++i) {
+		int atlasCount = manager.GetAtlasCount();
+		StreamUtil.WriteInt(baos, atlasCount);
+		for(int i = 0; i < atlasCount; ++i) {
 			ImageAtlas info = manager.GetAtlas(i);
 			// どことなく冗長なのは今後色んな拡張する予定で
 			StreamUtil.WriteInt(baos, i);

@@ -452,13 +452,13 @@ namespace main
 		//-------------------------------------------------------------------------------
 		public int GetFoundRouteNum(int mapDataId)
 		{
-			int num = 0;
+			int count = 0;
 			foreach (RouteData r in routeData_) {
 				if(r.state_ == 1){
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		//-------------------------------------------------------------------------------

@@ -140,12 +140,12 @@ namespace data
 
 		public static string GetEffectText(SkillData skill)
 		{
-			int type_ = skill.type_;
-			if (type_ == 0)
+			int skillType = skill.type_;
+			if (skillType == 0)
 			{
 				return string.Empty;
 			}
-			switch (type_)
+			switch (skillType)
 			{
 			case 1:
 				return AppData.LT("研究速度");

@@ -29,11 +29,11 @@ namespace main
 				{
 					for (int k = quality; k >= 0; k--)
 					{
-						float sin_ = FastMath.Sin(angle - k * 2);
-						float cos_ = FastMath.Cos(angle - k * 2);
+						float sin = FastMath.Sin(angle - k * 2);
+						float cos = FastMath.Cos(angle - k * 2);
 						g.DrawImage(image, 
-                            (float)(dx + (int)(((j - (width / 2)) * cos_) - ((i - (height / 2)) * sin_))), 
-                            (float)(dy + (int)(((j - (width / 2)) * sin_) + ((i - (height / 2)) * cos_))), 
+                            (float)(dx + (int)(((j - (width / 2)) * cos) - ((i - (height / 2)) * sin))), 
+                            (float)(dy + (int)(((j - (width / 2)) * sin) + ((i - (height / 2)) * cos))), 
                             sx + j, sy + i, 1, 1);
 					}
 				}

@@ -731,7 +731,7 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	public void DrawFukidashi(Graphics g,int x,int y,int width,int height,int edge,int textAnchor, bool flipEdge = false, int textLeftMargin = 0) {
 		int drawSprite = 28;
 
-		Seb seb_ = resCom_.seb[drawSprite];
+		Seb seb = resCom_.seb[drawSprite];
 		int[][] fukidashiSprites = GetFukidashiSprites();
 		int upLeftWidth = fukidashiSprites[0][4];
 		int upRightWidth = fukidashiSprites[2][4];
@@ -741,15 +741,15 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 		int centerHeight = height - upLeftHeight - downLeftHeigth;
 
 		resCom_.DrawSeb(g, x, y, drawSprite, 0);
-		DrawSebScale(g, x + upLeftWidth, y, seb_, 1, centerWidth + 1, upLeftHeight);
+		DrawSebScale(g, x + upLeftWidth, y, seb, 1, centerWidth + 1, upLeftHeight);
 		resCom_.DrawSeb(g, x + upLeftWidth + centerWidth, y, drawSprite, 2);
 
-		DrawSebScale(g, x , y+upLeftHeight, seb_, 3, upLeftWidth, centerHeight);
-		DrawSebScale(g, x + upLeftWidth, y + upLeftHeight, seb_, 4, centerWidth + 1, centerHeight);
-		DrawSebScale(g, x + upLeftWidth + centerWidth, y + upLeftHeight, seb_, 5, upRightWidth, centerHeight);
+		DrawSebScale(g, x , y+upLeftHeight, seb, 3, upLeftWidth, centerHeight);
+		DrawSebScale(g, x + upLeftWidth, y + upLeftHeight, seb, 4, centerWidth + 1, centerHeight);
+		DrawSebScale(g, x + upLeftWidth + centerWidth, y + upLeftHeight, seb, 5, upRightWidth, centerHeight);
 
 		resCom_.DrawSeb(g, x, y + upLeftHeight + centerHeight, drawSprite,  6);
-		DrawSebScale(g, x + upLeftWidth, y + upLeftHeight + centerHeight, seb_, 7, centerWidth + 1, downLeftHeigth);
+		DrawSebScale(g, x + upLeftWidth, y + upLeftHeight + centerHeight, seb, 7, centerWidth + 1, downLeftHeigth);
 		resCom_.DrawSeb(g, x + upLeftWidth + centerWidth, y + upLeftHeight + centerHeight, drawSprite, 8);
 
 		resCom_.DrawSeb(g, x + edge - 9, y + height - 3, drawSprite, flipEdge ? 10 : 9);
@@ -777,11 +777,11 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	private int[][] GetFukidashiSprites() {
 		if(fukidashiSprites_ != null) return fukidashiSprites_;
 		int drawSprite = 28;
-		Seb seb_ = resCom_.seb[drawSprite];
-		fukidashiSprites_ = new int[seb_.GetMaxFrame()][];
+		Seb seb = resCom_.seb[drawSprite];
+		fukidashiSprites_ = new int[seb.GetMaxFrame()][];
 
 		for (int i = 0; i < fukidashiSprites_.Length; i++) {
-			int[] sp = seb_.GetSprite(i, 0);
+			int[] sp = seb.GetSprite(i, 0);
 			fukidashiSprites_[i] = new int[12];
 			Array.Copy(sp, fukidashiSprites_[i], sp.Length);
 		}
@@ -813,8 +813,8 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <param name="imgId">Image identifier.</param>
 	/// <param name="scale">Scale.</param>
 	public void DrawChara(Graphics g,int x,int y,int sebId,int frame,int imgId, int scale = 100) {
-		Seb seb_ = apdat_.resCom2_.seb[sebId];
-		int[] sp = seb_.GetSprite(frame % seb_.GetMaxFrame(),0);
+		Seb seb = apdat_.resCom2_.seb[sebId];
+		int[] sp = seb.GetSprite(frame % seb.GetMaxFrame(),0);
 		
 		Image img = apdat_.resCom2_.img[imgId];
 		if(sp[8] != 0) g.SetFlipMode(1);
@@ -875,8 +875,8 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <param name="scale">Scale.</param>
 	/// <param name="gadgetId">Gadget identifier.</param>
 	public void DrawHumanImg(Graphics g,int x,int y,int sebId,int frame,int imgId, int scale = 100, int gadgetId = -1) {
-		Seb seb_ = resBody_.seb[sebId];
-		int[][] sps = seb_.GetSprites(frame % seb_.GetMaxFrame());
+		Seb seb = resBody_.seb[sebId];
+		int[][] sps = seb.GetSprites(frame % seb.GetMaxFrame());
 		foreach(int[] sp in sps) {
 			Image img = resBody_.img[imgId];
 			if(sp[1] >= 0 && sp[1] < 1) {
@@ -912,8 +912,8 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <param name="chara">Chara.</param>
 	/// <param name="flip">If set to <c>true</c> flip.</param>
 	public void DrawEventChara(Graphics g,int x,int y,data.Character chara, bool flip = false) {
-		Seb seb_ = resCom2_.seb[RESCOM_SEB_EVENT_CHARAS];
-		int[] sp = seb_.GetSprite(0,0);
+		Seb seb = resCom2_.seb[RESCOM_SEB_EVENT_CHARAS];
+		int[] sp = seb.GetSprite(0,0);
 		int xofs = sp[6];
 		int yofs = sp[7];
 		int w = sp[4];
@@ -954,8 +954,8 @@ public partial class AppData:kairo.unity.ui.SaveRecorder{
 	/// <param name="car">Car.</param>
 	/// <param name="scale">Scale.</param>
 	public void DrawCar(Graphics g,int x,int y,int sebId,int frame,data.CarModel car, int scale = 100) {
-		Seb seb_ = resTrain_.seb[sebId];
-		int[] sp = seb_.GetSprite(frame % seb_.GetMaxFrame(),0);
+		Seb seb = resTrain_.seb[sebId];
+		int[] sp = seb.GetSprite(frame % seb.GetMaxFrame(),0);
 		
 		Image img = resTrain_.img[car.imgBody_];
 		if(sp[8] != 0) g.SetFlipMode(1);

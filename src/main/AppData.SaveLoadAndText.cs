@@ -107,10 +107,10 @@ public partial class AppData : SaveRecorder {
 			try {
 				file = RecordStore.OpenRecordStore(RecordStore.FILE_SYSTEM);
 				try {
-					byte[] data_ = file.ReadRecord(RecordStore.INDEX_SYSTEM);
+					byte[] savedSystem = file.ReadRecord(RecordStore.INDEX_SYSTEM);
 					Property savePro = new Property(defSysSaveP_, defSysSaveI_, defSysSaveL_, defSysSaveS_, defSysSaveB_);
-					savePro.Load(data_);
-					file.WriteRecord(RecordStore.INDEX_SYSTEM_BACKUP, data_);
+					savePro.Load(savedSystem);
+					file.WriteRecord(RecordStore.INDEX_SYSTEM_BACKUP, savedSystem);
 				} catch (Exception) {
 				}
 				system.BririlinService service = system.BririlinService.GetInstance();

@@ -101,31 +101,31 @@ namespace game
 			            else
 			            {
 			                int half = frame / 2;
-			                MapChip[][] mapchips2 = mapchip.building_.mapchips_;
+			                MapChip[][] buildingChips = mapchip.building_.mapchips_;
 			                if (half == 0)
 			                {
-			                    if (mapchip == mapchips2[0][0] || mapchip == mapchips2[1][0])
+			                    if (mapchip == buildingChips[0][0] || mapchip == buildingChips[1][0])
 			                    {
 			                        node.cost_ = 5000;
 			                    }
 			                }
 			                else if (half == 1)
 			                {
-			                    if (mapchip == mapchips2[0][0] || mapchip == mapchips2[0][1])
+			                    if (mapchip == buildingChips[0][0] || mapchip == buildingChips[0][1])
 			                    {
 			                        node.cost_ = 5000;
 			                    }
 			                }
 			                else if (half == 2)
 			                {
-			                    if (mapchip == mapchips2[0][0] || mapchip == mapchips2[1][0])
+			                    if (mapchip == buildingChips[0][0] || mapchip == buildingChips[1][0])
 			                    {
 			                        node.cost_ = 5000;
 			                    }
 			                }
 			                else if (half == 3)
 			                {
-			                    if (mapchip == mapchips2[0][0] || mapchip == mapchips2[0][1])
+			                    if (mapchip == buildingChips[0][0] || mapchip == buildingChips[0][1])
 			                    {
 			                        node.cost_ = 5000;
 			                    }
@@ -144,8 +144,8 @@ namespace game
 			                {
 			                    /// 2x2以上のブロック
 
-			                    MapChip[][] mapchips2 = mapchip.building_.mapchips_;
-			                    MapChip baseMapchip = mapchips2[0][0];
+			                    MapChip[][] buildingChips = mapchip.building_.mapchips_;
+			                    MapChip baseMapchip = buildingChips[0][0];
 
 			                    if (sizeWidth == 2 && sizeHeight == 2)
 			                    {
@@ -441,8 +441,8 @@ namespace game
 			        }
 
 			        // そもそもノードが存在しない（壁）の場合は見ない
-			        Node node2 = GetNode(floor, xi2, yi2);
-			        if (node2 == null) continue;
+			        Node neighbor = GetNode(floor, xi2, yi2);
+			        if (neighbor == null) continue;
 
 			        // マップチップがなければ見ない
 			        MapChip mapchip = mapchips[yi2][xi2];
@@ -464,13 +464,13 @@ namespace game
 			        Building building = mapchip.building_;
 			        if (building != null)
 			        {
-			            MapChip[][] mapchips2 = building.mapchips_;
+			            MapChip[][] buildingChips = building.mapchips_;
 			            if (chipModel.type_ == 6)
 			            {
 			            }
 			        }
 			        
-			        temp_.Add(node2);
+			        temp_.Add(neighbor);
 			    }
 			}
 

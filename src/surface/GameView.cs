@@ -2343,9 +2343,9 @@ namespace surface
                     tex[T_U] * imgScale, tex[T_V] * imgScale,
                     tex[T_W] * imgScale, tex[T_H] * imgScale}
             };
-            TouchEffect eff2 = effMan_.AddEffect(this, id, x + tex[T_X] * scale,
+            TouchEffect effect = effMan_.AddEffect(this, id, x + tex[T_X] * scale,
                 y + tex[T_Y] * scale, c, arg);
-            return eff2;
+            return effect;
         }
 
         public TouchEffect AddButtonEffect(TouchComponent c, Seb seb, int frame, int layer)
@@ -2430,10 +2430,10 @@ namespace surface
 
         private void AddDelayPaintBuffer(Graphics g, int[] paint)
         {
-            int[] paint2 = new int[paint.Length + 1];
-            System.Array.Copy(paint, 0, paint2, 0, paint.Length);
-            paint2[paint2.Length - 1] = (int)(g.GetScale() * 100); // スケール
-            delayPaintBuffer_.Add(paint2);
+            int[] paintWithScale = new int[paint.Length + 1];
+            System.Array.Copy(paint, 0, paintWithScale, 0, paint.Length);
+            paintWithScale[paintWithScale.Length - 1] = (int)(g.GetScale() * 100); // スケール
+            delayPaintBuffer_.Add(paintWithScale);
         }
     }
 }

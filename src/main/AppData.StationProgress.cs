@@ -1099,12 +1099,12 @@ namespace main
 
 			//季節ボーナス
 			if(popEvent.Check(1)){
-				Push(new SubForm(63));
+				Push(new SubForm(SubForm.TYPE_BACKGROUND_LOAD));
 			}
 
 			//新行き先
 			if(popEvent.Check(2)){
-				Push(new SubForm(64));
+				Push(new SubForm(SubForm.TYPE_ENTRANCE_LOAD));
 			}
 
 			Push(SubForm.CreateMapLevelUp(mapDataId, popEvent.id_, stock));

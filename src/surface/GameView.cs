@@ -1729,7 +1729,7 @@ namespace surface
             for (int i = 0; i < formMan_.GetFormsNum(); i++)
             {
                 kairo.unity.form.FormBase fb = formMan_.GetForm(i);
-                if (fb.GetId() == 4 && ((form.SubForm)fb).type_ == 2)
+                if (fb.GetId() == 4 && ((form.SubForm)fb).type_ == form.SubForm.TYPE_MENU)
                 {
                     subdlg = fb;
                     break;

@@ -92,9 +92,9 @@ namespace game
 			}
 			
 			int _value = value;
-			int _frame_ = 0;
+			int frame = 0;
 			// 現在足されている値と、すでに値足しされていくまで時間のかかる値を足す
-			this.valueBuffer_.Add(new int[]{ value, _value, _frame_ });
+			this.valueBuffer_.Add(new int[]{ value, _value, frame });
 		}
 		
 		/// <summary>

@@ -1207,14 +1207,14 @@ namespace surface
 
                 tc.SetPaint(pX, pY);
 
-                int a1 = 0;
+                int newBits = 0;
                 if (TOUCHPARAMS[id][TPARAM_COLLISION] == 1)
                 {
-                    a1 |= 1 << (id & 0xff);
+                    newBits |= 1 << (id & 0xff);
                 }
                 if (opt != null)
                 {
-                    a1 |= opt.collisionBits;
+                    newBits |= opt.collisionBits;
                 }
                 for (int i = GetComponentLength(), j = 0; j < i; j++)
                 {
@@ -1223,16 +1223,16 @@ namespace surface
                     {
                         continue;
                     }
-                    int a2 = 0;
+                    int otherBits = 0;
                     if (TOUCHPARAMS[c.id][TPARAM_COLLISION] == 1)
                     {
-                        a2 |= 1 << (c.id & 0xff);
+                        otherBits |= 1 << (c.id & 0xff);
                     }
                     if (c.option != null)
                     {
-                        a2 |= c.option.collisionBits;
+                        otherBits |= c.option.collisionBits;
                     }
-                    if ((a2 & (1 << tc.id)) != 0 || (a1 & (1 << c.id)) != 0)
+                    if ((otherBits & (1 << tc.id)) != 0 || (newBits & (1 << c.id)) != 0)
                     {
                         if (tc.GetPriority() == c.GetPriority() && CheckHitRect(tc.x, tc.y, tc.width, tc.height, c.x, c.y, c.width, c.height))
                         { // 衝突
@@ -2284,41 +2284,41 @@ namespace surface
             {
                 return null;
             }
-            int color1;
-            int color2;
+            int outerColor;
+            int innerColor;
             if (type == 0)
             {
                 if (touch)
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37); //	新デザイン対応に変更
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37); //	新デザイン対応に変更
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
                 }
                 else
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37);
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37);
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
                 }
             }
             else if (type == 1)
             {
                 if (touch)
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
                 }
                 else
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
                 }
             }
             else
             {
-                color1 = color2 = 0;
+                outerColor = innerColor = 0;
             }
-            g.SetColor(color1);
+            g.SetColor(outerColor);
             g.DrawRect2(x + 1, baseY + 1, w - 2, baseH - 1);
-            g.SetColor(color2);
+            g.SetColor(innerColor);
             g.DrawRect2(x + 2, baseY + 2, w - 4, baseH - 3);
             drawVerticalScroll_tmp[0] = baseY;
             drawVerticalScroll_tmp[1] = baseH;

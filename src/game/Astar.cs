@@ -236,9 +236,9 @@ namespace game
         			{
 				        if (ni+3 < route_.Size())
 				        {
-    				        Node node3 = route_.ElementAt(ni+3);
-    				        if (node3.xi_ == prev.xi_ && node3.xi_ == next.xi_
-    				            || node3.yi_ == prev.yi_ && node3.yi_ == next.yi_)
+    				        Node afterNext = route_.ElementAt(ni+3);
+    				        if (afterNext.xi_ == prev.xi_ && afterNext.xi_ == next.xi_
+    				            || afterNext.yi_ == prev.yi_ && afterNext.yi_ == next.yi_)
     				        {
     				            route_.RemoveElementAt(ni+1);
 							    ni--;

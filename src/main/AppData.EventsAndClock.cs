@@ -696,32 +696,32 @@ namespace main {
 						}
 					}
 				}
-				int wi1 = Graph.Easing( 107, 43, 10, buf[INDEX_WAIT] - 41, 100);
+				int slideX = Graph.Easing( 107, 43, 10, buf[INDEX_WAIT] - 41, 100);
 				g.ClipRect( x + 29, y + 16, 78, 29, true);		// 記事背景を切り取る。
-				apdat_.resCom_.DrawSeb( g, x + wi1, y + 19, (int)AssetId.MAP122, 0);		// 記事背景。
-				apdat_.resCom_.DrawSeb( g, x + 11 + wi1, y + 19, (int)AssetId.MAP122, 1);
-				apdat_.resGame_.DrawSeb( g, x + 24 + wi1, y + 23, 51);
-				wi1 = Graph.Easing( 107, 36, 10, buf[INDEX_WAIT] - 41 - 20, 100);
+				apdat_.resCom_.DrawSeb( g, x + slideX, y + 19, (int)AssetId.MAP122, 0);		// 記事背景。
+				apdat_.resCom_.DrawSeb( g, x + 11 + slideX, y + 19, (int)AssetId.MAP122, 1);
+				apdat_.resGame_.DrawSeb( g, x + 24 + slideX, y + 23, 51);
+				slideX = Graph.Easing( 107, 36, 10, buf[INDEX_WAIT] - 41 - 20, 100);
 				g.SetColor( 116, 116, 116);
 				int newMax = Character.GetAppearNumMax( chara.level_ - 1, chara.generation_);
 				int currentMax = Character.GetAppearNumMax( chara.level_, chara.generation_);
 				if( currentMax > newMax) {		// 出現数が上がった時。
-					g.DrawString( "出現数", x + wi1, y + 33);
+					g.DrawString( "出現数", x + slideX, y + 33);
 					g.SetColor( 197, 197, 197);
-					g.DrawString( newMax, x + 35 + wi1, y + 33);
-					int wi2 = Graph.Easing( newMax, currentMax, 10, buf[INDEX_WAIT] - 41 - 30, -100);
-					int wi3 = Graph.Easing( 0, 15, 10, buf[INDEX_WAIT] - 41 - 30, 100);
-					int wi4 = Graph.Easing( 0, 10, 10, buf[INDEX_WAIT] - 41 - 32, 100);
-					g.ClipRect( x + 40 + wi1, y + 36, wi4, 9, true);
-					g.DrawString( "→", x + 40 + wi1, y + 33);
+					g.DrawString( newMax, x + 35 + slideX, y + 33);
+					int shownNum = Graph.Easing( newMax, currentMax, 10, buf[INDEX_WAIT] - 41 - 30, -100);
+					int numSlideX = Graph.Easing( 0, 15, 10, buf[INDEX_WAIT] - 41 - 30, 100);
+					int arrowClipWidth = Graph.Easing( 0, 10, 10, buf[INDEX_WAIT] - 41 - 32, 100);
+					g.ClipRect( x + 40 + slideX, y + 36, arrowClipWidth, 9, true);
+					g.DrawString( "→", x + 40 + slideX, y + 33);
 					g.PopClip();
-					int wi5 = Graph.Easing( 197, 0, 10, buf[INDEX_WAIT] - 41 - 30, -100);
-					int wi6 = Graph.Easing( 197, 106, 10, buf[INDEX_WAIT] - 41 - 30, -100);
-					int wi7 = Graph.Easing( 197, 255, 10, buf[INDEX_WAIT] - 41 - 30, -100);
-					g.SetColor( wi5, wi6, wi7);
-					g.DrawString( wi2, x + 35 + wi1 + wi3, y + 33);
+					int red = Graph.Easing( 197, 0, 10, buf[INDEX_WAIT] - 41 - 30, -100);
+					int green = Graph.Easing( 197, 106, 10, buf[INDEX_WAIT] - 41 - 30, -100);
+					int blue = Graph.Easing( 197, 255, 10, buf[INDEX_WAIT] - 41 - 30, -100);
+					g.SetColor( red, green, blue);
+					g.DrawString( shownNum, x + 35 + slideX + numSlideX, y + 33);
 				} else {						// 出現数が上がらない時。
-					g.DrawString( "出現変化なし…", x + wi1, y + 33);
+					g.DrawString( "出現変化なし…", x + slideX, y + 33);
 				}
 
 			

@@ -839,9 +839,9 @@ namespace main
 				if(people > 0){
 					lossRate = 100 - absent * 100 / people;
 				}
-				int rate2 = Graph.Easing(75, 125, 100, lossRate, 0);
+				int profitRate = Graph.Easing(75, 125, 100, lossRate, 0);
 			
-				profits = profits * rate2/100;
+				profits = profits * profitRate/100;
 				profits /= 12;
 
 				return ClampMin(profits * rate/100, 1);

@@ -838,8 +838,8 @@ namespace main {
 
 				g.ClipRect( x, y + 14, 107, 30, true);
 				ChipModel model = chipModels_[60];
-				int ack = model.seb_;
-				resChip_.DrawSeb( g, x - 17, y + 42, ack);
+				int sebId = model.seb_;
+				resChip_.DrawSeb( g, x - 17, y + 42, sebId);
 
 				DrawNumImage( g, resGame_, platformNo + 1,
 					34,

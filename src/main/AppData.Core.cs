@@ -379,7 +379,7 @@ public partial class AppData {
 	public readonly int DEF_SCROLL_BAR_BORDER_COLOR = Graphics.GetColorOfRGB(77, 62, 56);
 	public readonly int DEF_SCROLL_BAR_KNOB_BG_COLOR = Graphics.GetColorOfRGB(255, 160, 64);
 	public readonly int DEF_SCROLL_BAR_KNOB_BORDER_COLOR = Graphics.GetColorOfRGB(128, 64, 0);
-	/// <summary>チケット上限(TICKET_MAX) / 数字の奥行き</summary>
+	/// <summary>チケット上限(TICKET_MAX)</summary>
 	public const int RESCOM_SEB_NUM18 = 999;
 	/// <summary>青の成分</summary>
 	public const int RESCOM_SEB_NUM_S_02_BLUE_X2 = 255;

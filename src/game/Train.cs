@@ -231,13 +231,13 @@ namespace game {
 		}
 
 		private bool Move() {
-			float mvovlp = speed_ / 2.236f;
+			float diagonalStep = speed_ / 2.236f;
 			if (dir_ == 1) {
-				x_ += 2 * mvovlp;
-				y_ += 1 * mvovlp;
+				x_ += 2 * diagonalStep;
+				y_ += 1 * diagonalStep;
 			} else if (dir_ == 3) {
-				x_ -= 2 * mvovlp;
-				y_ -= 1 * mvovlp;
+				x_ -= 2 * diagonalStep;
+				y_ -= 1 * diagonalStep;
 			}
 			if (state_ == STATE_SPEED_UP) {
 				if (cars_.FirstElement().GetMapChip() == null && cars_.LastElement().GetMapChip() == null) {
@@ -370,11 +370,11 @@ namespace game {
 		}
 
 		public int CountPassengers() {
-			int num = 0;
+			int count = 0;
 			foreach (Car car in cars_) {
-				num += car.GetPassengersNum();
+				count += car.GetPassengersNum();
 			}
-			return num;
+			return count;
 		}
 
 		public int SumCapacity() {
@@ -399,11 +399,11 @@ namespace game {
 		}
 
 		private int GetPassengersNumMax() {
-			int num = 0;
+			int capacity = 0;
 			foreach (Car car in cars_) {
-				num += car.GetCapacity();
+				capacity += car.GetCapacity();
 			}
-			return AppData.ClampMax(num, GetRoute().population_);
+			return AppData.ClampMax(capacity, GetRoute().population_);
 		}
 
 		public int GetPassengersNum() {

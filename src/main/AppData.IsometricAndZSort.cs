@@ -29,11 +29,11 @@ namespace main
 				{
 					for (int k = quality; k >= 0; k--)
 					{
-						float sin_ = FastMath.Sin(angle - k * 2);
-						float cos_ = FastMath.Cos(angle - k * 2);
+						float sin = FastMath.Sin(angle - k * 2);
+						float cos = FastMath.Cos(angle - k * 2);
 						g.DrawImage(image, 
-                            (float)(dx + (int)(((j - (width / 2)) * cos_) - ((i - (height / 2)) * sin_))), 
-                            (float)(dy + (int)(((j - (width / 2)) * sin_) + ((i - (height / 2)) * cos_))), 
+                            (float)(dx + (int)(((j - (width / 2)) * cos) - ((i - (height / 2)) * sin))), 
+                            (float)(dy + (int)(((j - (width / 2)) * sin) + ((i - (height / 2)) * cos))), 
                             sx + j, sy + i, 1, 1);
 					}
 				}
@@ -232,17 +232,17 @@ namespace main
 
 		public void BitOn(int flag)
 		{
-			save_.ints[(int)(7)] = BitUtil.On(save_.ints[(int)(7)], flag);
+			save_.ints[7] = BitUtil.On(save_.ints[7], flag);
 		}
 
 		public void BitOff(int flag)
 		{
-			save_.ints[(int)(7)] = BitUtil.Off(save_.ints[(int)(7)], flag);
+			save_.ints[7] = BitUtil.Off(save_.ints[7], flag);
 		}
 
 		public bool Check(int flag)
 		{
-			return BitUtil.Check(save_.ints[(int)(7)], flag);
+			return BitUtil.Check(save_.ints[7], flag);
 		}
 
 		public void DrawWindow(Graphics g, int type, string title, int ofy = 0, int alpha = 255, int flag = 0)
@@ -524,26 +524,26 @@ namespace main
 				}
 				int sum = Lib.SumIntDoubleArray(newAff);
 				int[] table = new int[100];
-				int sebles = 0;
+				int filledCount = 0;
 				for (int i = 0; i < 3; i++)
 				{
 					for (int j = 0; j < 2; j++)
 					{
-						int num = (int)((((long)newAff[i][j]) * 100) / sum);
-						for (int k = 0; k < num; k++)
+						int slotCount = (int)((((long)newAff[i][j]) * 100) / sum);
+						for (int k = 0; k < slotCount; k++)
 						{
-							table[(sebles++)] = (int)(i * 2 + j);
-							if (sebles >= table.Length)
+							table[(filledCount++)] = i * 2 + j;
+							if (filledCount >= table.Length)
 							{
 								break;
 							}
 						}
-						if (sebles >= table.Length)
+						if (filledCount >= table.Length)
 						{
 							break;
 						}
 					}
-					if (sebles >= table.Length)
+					if (filledCount >= table.Length)
 					{
 						break;
 					}

@@ -441,8 +441,8 @@ namespace main
 					numIndex = 4;
 				}
 				int padWidth = 16 + Lib.MeasureNumImageWidth(numstr, 26);
-				InsertZSortObject(0, 9, mc.depth_+RESCOM_SEB_NUM18,  36, numIndex, drawX - padWidth/2 - 1, drawY - 21);
-				InsertZSortNum(0,   3,  mc.depth_+RESCOM_SEB_NUM18,  26, drawX + padWidth/2, drawY - 19, numstr, 4);
+				InsertZSortObject(0, 9, mc.depth_+999,  36, numIndex, drawX - padWidth/2 - 1, drawY - 21);
+				InsertZSortNum(0,   3,  mc.depth_+999,  26, drawX + padWidth/2, drawY - 19, numstr, 4);
 			}
 		}
 
@@ -452,13 +452,13 @@ namespace main
 		//-------------------------------------------------------------------------------
 		public int GetFoundRouteNum(int mapDataId)
 		{
-			int num = 0;
+			int count = 0;
 			foreach (RouteData r in routeData_) {
 				if(r.state_ == 1){
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		//-------------------------------------------------------------------------------
@@ -839,9 +839,9 @@ namespace main
 				if(people > 0){
 					lossRate = 100 - absent * 100 / people;
 				}
-				int rate2 = Graph.Easing(75, 125, 100, lossRate, 0);
+				int profitRate = Graph.Easing(75, 125, 100, lossRate, 0);
 			
-				profits = profits * rate2/100;
+				profits = profits * profitRate/100;
 				profits /= 12;
 
 				return ClampMin(profits * rate/100, 1);
@@ -1099,12 +1099,12 @@ namespace main
 
 			//季節ボーナス
 			if(popEvent.Check(1)){
-				Push(new SubForm(63));
+				Push(new SubForm(SubForm.TYPE_BACKGROUND_LOAD));
 			}
 
 			//新行き先
 			if(popEvent.Check(2)){
-				Push(new SubForm(64));
+				Push(new SubForm(SubForm.TYPE_ENTRANCE_LOAD));
 			}
 
 			Push(SubForm.CreateMapLevelUp(mapDataId, popEvent.id_, stock));

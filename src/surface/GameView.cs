@@ -856,22 +856,22 @@ namespace surface
                 {
                     if (CheckTouch(id, value))
                     {
-                        DrawImage(g, x + w - ID_VSCROLLBAR2, y + h / 2, TEX_MINUS_L);
+                        DrawImage(g, x + w - 15, y + h / 2, TEX_MINUS_L);
                     }
                     else
                     {
-                        DrawImage(g, x + w - ID_VSCROLLBAR2, y + h / 2, TEX_MINUS);
+                        DrawImage(g, x + w - 15, y + h / 2, TEX_MINUS);
                     }
                 }
                 else if (id == ID_PLUS)
                 {
                     if (CheckTouch(id, value))
                     {
-                        DrawImage(g, x + ID_VSCROLLBAR2, y + h / 2, TEX_PLUS_L);
+                        DrawImage(g, x + 15, y + h / 2, TEX_PLUS_L);
                     }
                     else
                     {
-                        DrawImage(g, x + ID_VSCROLLBAR2, y + h / 2, TEX_PLUS);
+                        DrawImage(g, x + 15, y + h / 2, TEX_PLUS);
                     }
                 }
                 else if (id == ID_MINUS2)
@@ -904,7 +904,7 @@ namespace surface
                     g.FillRect(x, y1 + 1, w, 2);
                     int xx = (w - 2) / (opt.dragCell[4] - 1);
                     DrawImage(g, x + Get(value) * xx, y1 + 2, TEX_TRACK_BAR);
-                    x = x + Get(value) * xx - ID_VSCROLLBAR2;
+                    x = x + Get(value) * xx - 15;
                     w = 32;
                 }
                 else if (id == ID_VSCROLLBAR || id == ID_VSCROLLBAR2
@@ -1207,14 +1207,14 @@ namespace surface
 
                 tc.SetPaint(pX, pY);
 
-                int a1 = 0;
+                int newBits = 0;
                 if (TOUCHPARAMS[id][TPARAM_COLLISION] == 1)
                 {
-                    a1 |= 1 << (id & 0xff);
+                    newBits |= 1 << (id & 0xff);
                 }
                 if (opt != null)
                 {
-                    a1 |= opt.collisionBits;
+                    newBits |= opt.collisionBits;
                 }
                 for (int i = GetComponentLength(), j = 0; j < i; j++)
                 {
@@ -1223,16 +1223,16 @@ namespace surface
                     {
                         continue;
                     }
-                    int a2 = 0;
+                    int otherBits = 0;
                     if (TOUCHPARAMS[c.id][TPARAM_COLLISION] == 1)
                     {
-                        a2 |= 1 << (c.id & 0xff);
+                        otherBits |= 1 << (c.id & 0xff);
                     }
                     if (c.option != null)
                     {
-                        a2 |= c.option.collisionBits;
+                        otherBits |= c.option.collisionBits;
                     }
-                    if ((a2 & (1 << tc.id)) != 0 || (a1 & (1 << c.id)) != 0)
+                    if ((otherBits & (1 << tc.id)) != 0 || (newBits & (1 << c.id)) != 0)
                     {
                         if (tc.GetPriority() == c.GetPriority() && CheckHitRect(tc.x, tc.y, tc.width, tc.height, c.x, c.y, c.width, c.height))
                         { // 衝突
@@ -1729,7 +1729,7 @@ namespace surface
             for (int i = 0; i < formMan_.GetFormsNum(); i++)
             {
                 kairo.unity.form.FormBase fb = formMan_.GetForm(i);
-                if (fb.GetId() == 4 && ((form.SubForm)fb).type_ == 2)
+                if (fb.GetId() == 4 && ((form.SubForm)fb).type_ == form.SubForm.TYPE_MENU)
                 {
                     subdlg = fb;
                     break;
@@ -2284,41 +2284,41 @@ namespace surface
             {
                 return null;
             }
-            int color1;
-            int color2;
+            int outerColor;
+            int innerColor;
             if (type == 0)
             {
                 if (touch)
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37); //	新デザイン対応に変更
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37); //	新デザイン対応に変更
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
                 }
                 else
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37);
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(17, 144, 37);
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(0, 235, 48);
                 }
             }
             else if (type == 1)
             {
                 if (touch)
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(240, 130, 0);
                 }
                 else
                 {
-                    color1 = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
-                    color2 = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
+                    outerColor = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
+                    innerColor = kairo.unity.ui.Graphics.GetColorOfRGB(255, 178, 16);
                 }
             }
             else
             {
-                color1 = color2 = 0;
+                outerColor = innerColor = 0;
             }
-            g.SetColor(color1);
+            g.SetColor(outerColor);
             g.DrawRect2(x + 1, baseY + 1, w - 2, baseH - 1);
-            g.SetColor(color2);
+            g.SetColor(innerColor);
             g.DrawRect2(x + 2, baseY + 2, w - 4, baseH - 3);
             drawVerticalScroll_tmp[0] = baseY;
             drawVerticalScroll_tmp[1] = baseH;
@@ -2343,9 +2343,9 @@ namespace surface
                     tex[T_U] * imgScale, tex[T_V] * imgScale,
                     tex[T_W] * imgScale, tex[T_H] * imgScale}
             };
-            TouchEffect eff2 = effMan_.AddEffect(this, id, x + tex[T_X] * scale,
+            TouchEffect effect = effMan_.AddEffect(this, id, x + tex[T_X] * scale,
                 y + tex[T_Y] * scale, c, arg);
-            return eff2;
+            return effect;
         }
 
         public TouchEffect AddButtonEffect(TouchComponent c, Seb seb, int frame, int layer)
@@ -2430,10 +2430,10 @@ namespace surface
 
         private void AddDelayPaintBuffer(Graphics g, int[] paint)
         {
-            int[] paint2 = new int[paint.Length + 1];
-            System.Array.Copy(paint, 0, paint2, 0, paint.Length);
-            paint2[paint2.Length - 1] = (int)(g.GetScale() * 100); // スケール
-            delayPaintBuffer_.Add(paint2);
+            int[] paintWithScale = new int[paint.Length + 1];
+            System.Array.Copy(paint, 0, paintWithScale, 0, paint.Length);
+            paintWithScale[paintWithScale.Length - 1] = (int)(g.GetScale() * 100); // スケール
+            delayPaintBuffer_.Add(paintWithScale);
         }
     }
 }

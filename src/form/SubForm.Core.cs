@@ -513,8 +513,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 	}
 
 	private void DialogSideCharasRender(Graphics g, int x, int y){
-		apdat_.DrawChara(g, x + 24, y + DialogBoxHeight + 6, TYPE_BALANCE_REPORT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE);
-		apdat_.DrawChara(g, x + DialogBoxWidth - 24, y + DialogBoxHeight + 6, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, x + 24, y + DialogBoxHeight + 6, 41, loopCounter_, 34, 100);
+		apdat_.DrawChara(g, x + DialogBoxWidth - 24, y + DialogBoxHeight + 6, 41, loopCounter_, 28, 100);
 	}
 
 	private void DialogGetCoinRender(Graphics g, int x, int y){
@@ -540,7 +540,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	}
 
 	private void DialogSpeedUpRender(Graphics g, int x, int y){
-		apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth / 2, y + 62, DLGID_SPEED_UP);
+		apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth / 2, y + 62, 86);
 	}
 
 	private void DialogRankingBonusRender(Graphics g, int x, int y){
@@ -552,7 +552,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	private void DialogHighSpeedModeRender(Graphics g, int x, int y){
 		g.SetColor(AppData.ColorBlack);
 		g.DrawString(LT(text_), x + DialogBoxWidth / 2, y + 12, HCENTER);
-		apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth / 2, y + 62, DLGID_IOS_HIGHSPEED_MODE_BUY);
+		apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth / 2, y + 62, 82);
 	}
 
 	//-------------------------------------------------------------------------
@@ -610,7 +610,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	/// <summary>決定で閉じる (押している間は早送り)</summary>
 	private bool UpdateEventNormal(){
-		apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+		apdat_.resCom_.seb[47].Frame();
 		int num = canvas_.CheckKeyState(1048576) ? 4 : 1;
 		for(int i = 0; i < num; i++){
 			frame_++;
@@ -656,11 +656,11 @@ public partial class SubForm : MyFormBase, JRunnable{
 	}
 
 	private void DrawEventHappy(Graphics g, int x, int y){
-		apdat_.DrawChara(g, x + EventBgWidth / 2, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
+		apdat_.DrawChara(g, x + EventBgWidth / 2, y + 126, 41, loopCounter_, 34, 200);
 	}
 
 	private void DrawEventSad(Graphics g, int x, int y){
-		apdat_.DrawChara(g, x + EventBgWidth / 2, y + 126, TYPE_BALANCE_REPORT, 0, TYPE_RESEARCH, 200);
+		apdat_.DrawChara(g, x + EventBgWidth / 2, y + 126, 41, 0, 28, 200);
 	}
 
 	private void DrawEventNewCustomer(Graphics g, int x, int y){
@@ -669,7 +669,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 			apdat_.DrawHuman(g, x + 115, y + 100, 1, loopCounter_, chara_, 200);
 		}
 		apdat_.DrawFukidashi(g, "新発見", AppData.ColorBlack,
-			x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, TYPE_HIGHSCORE, 34, true, 0);
+			x + 115 - 40, y + 9 + 5 - 13 + loopCounter_ / 10 % 2, 82, 21, 49, 34, true, 0);
 	}
 
 	private void DrawEventPresent(Graphics g, int x, int y){
@@ -694,15 +694,15 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	private void DrawEventResearchCompelte(Graphics g, int x, int y){
 		resEvent_.DrawSeb(g, x + 115, y + 9, 4);
-		apdat_.DrawChara(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, 34, 200);
-		apdat_.DrawChara(g, x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM, y + 126, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+		apdat_.DrawChara(g, x + 35, y + 126, 41, loopCounter_, 34, 200);
+		apdat_.DrawChara(g, x + EventBgWidth - 35, y + 126, 41, loopCounter_, 28, 200);
 	}
 
 	private void DrawEventOpening(Graphics g, int x, int y){
 		Lib.FillAlpha(g, Lib.BLACK, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), 200);
 		textLay_.Draw(g, x + 15, y + 40);
 		if(textLay_.IsEnd()){
-			apdat_.resCom_.DrawSeb(g, x + 204, y + 200, TYPE_ITEM_BOX);
+			apdat_.resCom_.DrawSeb(g, x + 204, y + 200, 47);
 		}
 		GameView.AddTouch(2);
 	}
@@ -710,7 +710,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	private void DrawEventBuildingLevelUp(Graphics g, int x, int y){
 		resEvent_.DrawSeb(g, x + 115, y + 9, 4);
 		if(chipModel_ != null){
-			DrawScaledChipModel(g, chipModel_, x + 115 - 30, y + 12, SHOP_SELECT_MENU_SIZE);
+			DrawScaledChipModel(g, chipModel_, x + 115 - 30, y + 12, 100);
 		}
 	}
 
@@ -729,7 +729,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 		if(frame_ < 40){
 			GameView.AddTouch(6);
 		}else{
-			apdat_.resCom_.DrawSeb(g, x + DialogBoxWidth, y + 60, TYPE_ITEM_BOX);
+			apdat_.resCom_.DrawSeb(g, x + 206, y + 60, 47);
 			GameView.AddTouch(2);
 		}
 	}

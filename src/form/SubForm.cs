@@ -67,8 +67,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 		else if(type_ == 6){ InitSave(); }
 		else if(type_ == 7){ InitNews(); }
 		else if(type_ == 8){ InitWait(); }
-		else if(type_ == 2){ InitMainMenu(); }
-		else if(type_ == 12){ InitBuild(); }
+		else if(type_ == TYPE_MENU){ InitMainMenu(); }
+		else if(type_ == TYPE_BUILD){ InitBuild(); }
 		else if(type_ == 14){ InitExpand(); }
 		else if(type_ == 15){ InitAddFloor(); }
 		else if(type_ == 16){ InitItemShop(); }
@@ -173,8 +173,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 		else if(type_ == 6){ UpdateSave(); }
 		else if(type_ == 7){ UpdateNews(); }
 		else if(type_ == 8){ UpdateWait(); }
-		else if(type_ == 2){ UpdateMainMenu(); }
-		else if(type_ == 12){ UpdateBuild(); }
+		else if(type_ == TYPE_MENU){ UpdateMainMenu(); }
+		else if(type_ == TYPE_BUILD){ UpdateBuild(); }
 		else if(type_ == 14){ UpdateExpand(); }
 		else if(type_ == 15){ UpdateAddFloor(); }
 		else if(type_ == 16){ UpdateItemShop(); }
@@ -236,12 +236,12 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public override void Draw(Graphics g){
 		base.Draw(g);
 		view_.BeginWindow(g);
-		if(type_ == 2 && !apdat_.IsTopForm(this)){
+		if(type_ == TYPE_MENU && !apdat_.IsTopForm(this)){
 			view_.EndWindow();
 			return;
 		}
 		if(apdat_.CountSubFormNum() > 1 && type_ != TYPE_CAMERA_MOVE){
-			int alpha = Graph.Easing(0, TYPE_ENTRANCE_LOAD, 5, loopCounter_, 80);
+			int alpha = Graph.Easing(0, 64, 5, loopCounter_, 80);
 			Lib.FillAlpha(g, Lib.BLACK, 0, 0, view_.GetGameWidth(), view_.GetGameHeight(), alpha);
 		}
 		int x = x_;
@@ -310,8 +310,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 		else if(type_ == 6){ DrawSave(g); }
 		else if(type_ == 7){ DrawNews(g); }
 		else if(type_ == 8){ DrawWait(g); }
-		else if(type_ == 2){ DrawMainMenu(g); }
-		else if(type_ == 12){ DrawBuild(g); }
+		else if(type_ == TYPE_MENU){ DrawMainMenu(g); }
+		else if(type_ == TYPE_BUILD){ DrawBuild(g); }
 		else if(type_ == 14){ DrawExpand(g); }
 		else if(type_ == 15){ DrawAddFloor(g); }
 		else if(type_ == 16){ DrawItemShop(g); }
@@ -423,7 +423,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 			DialogRender += meth;
 		}
 		if(dialogType_ == 7){
-			Push(new system.form.BillingForm(6));
+			Push(new system.form.BillingForm(system.form.BillingForm.TYPE_GET_LIST));
 		}
 	}
 
@@ -447,7 +447,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	public void DrawDialog(Graphics g){
 		DrawWindow(g, title_, 1);
-		int x = 8; int y = TYPE_RESEARCHER_LEVEL_UP;
+		int x = 8; int y = 33;
 		Lib.FillBox(g, x, y, DialogBoxWidth, DialogBoxHeight,
 			new int[]{Lib.GetColorOfRGB(197,205,219), Lib.GetColorOfRGB(245,251,247)});
 		g.PushFont(fontSize_);
@@ -487,8 +487,8 @@ public partial class SubForm : MyFormBase, JRunnable{
 
 	private bool UpdateTalk(){
 		textLay_.Frame();
-		apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
-		if(canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ENTRANCE_LOAD))){
+		apdat_.resCom_.seb[47].Frame();
+		if(canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))){
 			if(textLay_.IsEnd()){
 				textIdx_++;
 				if(textIdx_ < textAry_.Length){
@@ -509,16 +509,16 @@ public partial class SubForm : MyFormBase, JRunnable{
 		textLay_.Draw(g, x + 17, y + 20);
 		Character character = apdat_.characters_[humanCharaIndex_];
 		if(humanCharaIndex_ == 0){
-			apdat_.DrawChara(g, x + TYPE_TARGET_CUSTOMER_SELECT, y + 127, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 38, y + 127, 38, loopCounter_, 28, 100);
 		}else if(character.imgId_ != -1){
-			apdat_.DrawEventChara(g, x + TYPE_TARGET_CUSTOMER_SELECT, y + 127, character, false);
+			apdat_.DrawEventChara(g, x + 38, y + 127, character, false);
 		}else{
-			apdat_.DrawHuman(g, x + TYPE_TARGET_CUSTOMER_SELECT, y + 127, 1, loopCounter_, character, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawHuman(g, x + 38, y + 127, 1, loopCounter_, character, 100);
 		}
 		g.SetColor(255, 255, 255);
-		g.DrawStringBold(character.name_, (float)(x + main.AppData.WINDOW_SIZES[2][0] / 2), (float)(y + CoinShopBoxWidth), Lib.GetColorOfRGB(135, 135, 135), 2);
+		g.DrawStringBold(character.name_, x + main.AppData.WINDOW_SIZES[2][0] / 2, y + 112, Lib.GetColorOfRGB(135, 135, 135), 2);
 		if(textLay_.IsEnd()){
-			apdat_.resCom_.DrawSeb(g, x + 204, y + 114, TYPE_ITEM_BOX);
+			apdat_.resCom_.DrawSeb(g, x + 204, y + 114, 47);
 		}
 		GameView.AddTouch(2);
 	}

@@ -78,8 +78,8 @@ namespace form
             SoundPlayer soundPlayer = SoundPlayer.GetInstance();
             soundPlayer.SetVolume(0, apdat_.sysSave_.ints[3] * 0x33);
             soundPlayer.SetMute(0, (apdat_.sysSave_.ints[3] == 0));
-            soundPlayer.SetVolume(1, apdat_.sysSave_.ints[4] * 0x33);
-            soundPlayer.SetMute(1, (apdat_.sysSave_.ints[4] == 0));
+            soundPlayer.SetVolume(1, apdat_.sysSave_.ints[AppData.SYSSAVEI_SOUND_SE] * 0x33);
+            soundPlayer.SetMute(1, (apdat_.sysSave_.ints[AppData.SYSSAVEI_SOUND_SE] == 0));
 
             apdat_.InitGameData();
             return true;
@@ -137,7 +137,7 @@ namespace form
 
                 if (canvas_.CheckKeyPulse(1048576))
                 {
-                    int saveSlot = apdat_.sysSave_.ints[17];
+                    int saveSlot = apdat_.sysSave_.ints[AppData.SYSSAVEI_LAST_SAVE_SLOT];
                     Log.Print("slot = " + saveSlot);
 
                     if (!apdat_.SaveDataExists(saveSlot))
@@ -223,7 +223,7 @@ namespace form
         /// </summary>
         private bool ContinueGame()
         {
-            int selectedFile = apdat_.sysSave_.ints[17];
+            int selectedFile = apdat_.sysSave_.ints[AppData.SYSSAVEI_LAST_SAVE_SLOT];
             AppData.currentSaveSlot_ = selectedFile;
             if (!apdat_.SaveDataExists(selectedFile))
             {

@@ -104,7 +104,7 @@ namespace form
         };
 
         public BootForm()
-            : base(STATE_BOOT)
+            : base(0)
         {
         }
 
@@ -136,7 +136,7 @@ namespace form
                 useWaron = false;
             }
             service.Init(122, "dev-server.example", "game-server.example",
-                apdat_.sysSave_.bins[0], 0, useWaron);
+                apdat_.sysSave_.bins[AppData.SYSSAVEB_BRIRILIN_SERVICE], 0, useWaron);
 
             // テスト
             canvas_.SetKeyRepeatInterval(10);

@@ -123,12 +123,12 @@ namespace form
                     new string[] { "全発見 研究", "" },
                     new string[] { "全発見 マップ", "" },
                     new string[] { "お金", "← " + MyFormBase.Comma(apdat_.GetMoney()) + " →" },
-                    new string[] { "コイン", "← " + apdat_.sysSave_.ints[16] + " →" },
+                    new string[] { "コイン", "← " + apdat_.sysSave_.ints[AppData.COIN] + " →" },
                     new string[] { "ポイント", "← " + apdat_.GetPoint() + " →" },
-                    new string[] { "人口", "← " + apdat_.save_.ints[18] + " →" },
-                    new string[] { "ﾀｳﾝﾚﾍﾞﾙ", "← " + apdat_.save_.ints[22] + " →" },
+                    new string[] { "人口", "← " + apdat_.save_.ints[AppData.SAVEI_POP] + " →" },
+                    new string[] { "ﾀｳﾝﾚﾍﾞﾙ", "← " + apdat_.save_.ints[AppData.TOWN_LEVEL] + " →" },
                     new string[] { "年", "← " + (apdat_.GetYear() + 1) + " →" },
-                    new string[] { "月", "← " + (apdat_.save_.ints[10] + 1) + " →" },
+                    new string[] { "月", "← " + (apdat_.save_.ints[AppData.SAVEI_MONTH] + 1) + " →" },
                     new string[] { "全メニュー解放", "" },
                     new string[] { "マップ選択", "" },
                     new string[] { "全未発見 特別キャラ", "" },
@@ -282,8 +282,8 @@ namespace form
                         int pm_size = apdat_.popEventData_.Length;
                         PopEventData pm = apdat_.popEventData_[pm_size - 1];
                         int mapId = apdat_.map_.GetMapData().id_;
-                        apdat_.save_.ints[18] = pm.population_[mapId];
-                        apdat_.save_.ints[22] = 99;
+                        apdat_.save_.ints[AppData.SAVEI_POP] = pm.population_[mapId];
+                        apdat_.save_.ints[AppData.TOWN_LEVEL] = 99;
                     }
                 }
 
@@ -420,13 +420,13 @@ namespace form
                 {
                     if(canvas_.CheckKeyRepeat(KEY_RIGHT))
                     {
-                        apdat_.sysSave_.ints[16] =
-                            (apdat_.sysSave_.ints[16] + 10) % 9999;
+                        apdat_.sysSave_.ints[AppData.COIN] =
+                            (apdat_.sysSave_.ints[AppData.COIN] + 10) % 9999;
                     }
                     else if(canvas_.CheckKeyRepeat(KEY_LEFT))
                     {
-                        apdat_.sysSave_.ints[16] =
-                            (apdat_.sysSave_.ints[16] - 10 + 9999) % 9999;
+                        apdat_.sysSave_.ints[AppData.COIN] =
+                            (apdat_.sysSave_.ints[AppData.COIN] - 10 + 9999) % 9999;
                     }
                 }
                 
@@ -446,12 +446,12 @@ namespace form
                 {
                     if(canvas_.CheckKeyRepeat(KEY_RIGHT))
                     {
-                        apdat_.save_.ints[18] += 1000;
+                        apdat_.save_.ints[AppData.SAVEI_POP] += 1000;
                     }
                     else if(canvas_.CheckKeyRepeat(KEY_LEFT))
                     {
-                        apdat_.save_.ints[18] = AppData.ClampMin(
-                            apdat_.save_.ints[18] - 1000, 0);
+                        apdat_.save_.ints[AppData.SAVEI_POP] = AppData.ClampMin(
+                            apdat_.save_.ints[AppData.SAVEI_POP] - 1000, 0);
                     }
                 }
                 
@@ -459,12 +459,12 @@ namespace form
                 {
                     if(canvas_.CheckKeyRepeat(KEY_RIGHT))
                     {
-                        apdat_.save_.ints[22] += 1;
+                        apdat_.save_.ints[AppData.TOWN_LEVEL] += 1;
                     }
                     else if(canvas_.CheckKeyRepeat(KEY_LEFT))
                     {
-                        apdat_.save_.ints[22] = AppData.ClampMin(
-                            apdat_.save_.ints[22] - 1, 1);
+                        apdat_.save_.ints[AppData.TOWN_LEVEL] = AppData.ClampMin(
+                            apdat_.save_.ints[AppData.TOWN_LEVEL] - 1, 1);
                     }
                 }
 
@@ -485,17 +485,17 @@ namespace form
                     bool update = false;
                     if(canvas_.CheckKeyRepeat(KEY_RIGHT))
                     {
-                        apdat_.save_.ints[10] = (apdat_.save_.ints[10] + 1) % 12;
+                        apdat_.save_.ints[AppData.SAVEI_MONTH] = (apdat_.save_.ints[AppData.SAVEI_MONTH] + 1) % 12;
                         update = true;
                     }
                     else if(canvas_.CheckKeyRepeat(KEY_LEFT))
                     {
-                        apdat_.save_.ints[10] = (apdat_.save_.ints[10] - 1 + 12) % 12;
+                        apdat_.save_.ints[AppData.SAVEI_MONTH] = (apdat_.save_.ints[AppData.SAVEI_MONTH] - 1 + 12) % 12;
                         update = true;
                     }
                     if(update)
                     {
-                        int start = apdat_.save_.ints[10] + 1;
+                        int start = apdat_.save_.ints[AppData.SAVEI_MONTH] + 1;
                         apdat_.save_.ints[9] = apdat_.GetSeason(start);
                         apdat_.ChangeMapChipResource(apdat_.save_.ints[9]);
                     }
@@ -641,7 +641,7 @@ namespace form
                 {
                     if(canvas_.CheckKeyPulse(KEY_DECISION))
                     {
-                        return Push(new SubForm(58));
+                        return Push(new SubForm(SubForm.TYPE_SEASON_EVENT_SELECT));
                     }
                 }
                 else if(select_ == j++)

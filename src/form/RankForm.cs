@@ -87,7 +87,7 @@ namespace form
             registered_ = (false);
             rankUp_ = (false);
             
-            myRank_ = new string[(int)(MYRANK_ALL)];
+            myRank_ = new string[MYRANK_ALL];
             for (int i = (0);i < myRank_.Length;i++)
             {
                 myRank_[i] = (LT("<0>位/<1>位", "---\t---"));
@@ -151,14 +151,14 @@ namespace form
 					nextRankFocus_ = RANKFOCUS_HIGH;
 					Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(mode), "0"));
                 }
-                else if (apdat_.IsPushSoftLabel((int)(3)))
+                else if (apdat_.IsPushSoftLabel(3))
                 {
 					ChangeState(STATE_TOP);
                 }
             }
             else if (state_ == STATE_MY_RANK)
 			{
-                if (apdat_.IsPushSoftLabel((int)(3)))
+                if (apdat_.IsPushSoftLabel(3))
                 {
 					ChangeState(STATE_TOP);
                 }
@@ -184,7 +184,7 @@ namespace form
 			{
 				if (state_ == STATE_TOP)
 				{
-					string only = StringUtil.Split(JString.New((byte[])recv_), "\n")[(0)];
+					string only = StringUtil.Split(JString.New(recv_), "\n")[(0)];
 					string[] strs = StringUtil.Split(only, ",");
 					
 					myRank_ = new string[strs.Length];
@@ -194,7 +194,7 @@ namespace form
                         myRank_[i] = (LT("<0>位/<1>位", t[(0)] + "\t" + t[(1)]));
 					}
 					
-					long newScore = JLong.ParseLong(StringUtil.Split(JString.New((byte[])recv_), "\n")[(1)]);
+					long newScore = JLong.ParseLong(StringUtil.Split(JString.New(recv_), "\n")[(1)]);
 					if (page_ == 0)
 					{
 						apdat_.SetNetHighScore(newScore);
@@ -243,7 +243,7 @@ namespace form
 				}
 				else if (state_ == STATE_RANK_MENU || state_ == STATE_RANK)
 				{
-					string [] strs = StringUtil.Split(JString.New((byte[])recv_), "\n");
+					string [] strs = StringUtil.Split(JString.New(recv_), "\n");
 					string [] st = StringUtil.Split(strs[(0)], ",");
 					rankPage_ = JInteger.ParseInt(st[(0)]);
 					rankPageNext_ = JInteger.ParseInt(st[(1)]);
@@ -253,7 +253,7 @@ namespace form
 					{
 						rankData_[i] = StringUtil.Split(strs[i], "|");
 						rankData_[i][(1)] = Comma(JLong.ParseLong(rankData_[i][(1)]));
-                        rankData_[i][(2)] = JString.New((byte[])(Base64.Decode(rankData_[i][(2)])));
+                        rankData_[i][(2)] = JString.New(Base64.Decode(rankData_[i][(2)]));
 					}
 					rankFocus_ = nextRankFocus_;	
 					ChangeState(STATE_RANK);
@@ -394,7 +394,7 @@ namespace form
 				ChangeState(STATE_RANK);
                 Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(MYRANK_WEEK), "0"));
 			}
-            else if (apdat_.IsPushSoftLabel((int)(3)))
+            else if (apdat_.IsPushSoftLabel(3))
 			{
 				return (Pop());
 			}
@@ -431,11 +431,11 @@ namespace form
 			string str = "";
             if (page_ == 0)
 			{
-                str = LT("<0>pt", Comma((long)highScore));
+                str = LT("<0>pt", Comma(highScore));
 			}
             else if (page_ == 1)
 			{
-                str = YEN((long)highScore);
+                str = YEN(highScore);
 			}
 			g.SetColor(200, 100, 60);
 			g.DrawString(str, 173, 57, Graphics.RIGHT);
@@ -458,17 +458,17 @@ namespace form
                     g.DrawString(RANK_MENU[i], idx, iy);
                     int[] index = new int[]{(1), (3)};
 					int rank = index[i];
-					string str2;
+					string rankStr;
 					if (rank < myRank_.Length)
 					{
-						str2 = myRank_[rank];
+						rankStr = myRank_[rank];
 					}
 					else
 					{
-						str2 = "---位/---位";
+						rankStr = "---位/---位";
 					}
 					g.SetColor(AppData.DEF_COLOR_BLACK);
-                    g.DrawString(str2, idx + 109, iy, Graphics.HCENTER);
+                    g.DrawString(rankStr, idx + 109, iy, Graphics.HCENTER);
 					if (rankChanges_[i] != 0)
 					{
 						long ch = rankChanges_[i];
@@ -506,19 +506,19 @@ namespace form
 			{
 				Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(rankMenuSelect_), JString.ValueOf(rankPageNext_)));
 			}
-            else if (apdat_.IsPushSoftLabel((int)(12)))
+            else if (apdat_.IsPushSoftLabel(12))
             {
                 SetSoftLabel(main.AppData.softLabels_[13], main.AppData.softLabels_[3], null, null);
                 rankMenuSelect_ = (1);
                 Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(MYRANK_ALL), "0"));
             }
-            else if (apdat_.IsPushSoftLabel((int)(13)))
+            else if (apdat_.IsPushSoftLabel(13))
 			{
                 SetSoftLabel(main.AppData.softLabels_[12], main.AppData.softLabels_[3], null, null);
                 rankMenuSelect_ = (0);
                 Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(MYRANK_WEEK), "0"));
             }
-            else if (apdat_.IsPushSoftLabel((int)(3)))
+            else if (apdat_.IsPushSoftLabel(3))
 			{
 				formMan_.DrawAllForms();
 				ChangeState(STATE_TOP);
@@ -538,7 +538,7 @@ namespace form
                 }
                 if (rankPageNext_ != -1)
                 {
-                    surface.GameView.AddTouch(g, 5, 0, (int)213, view_.GetGameHeight(), view_.GetGameHeight() - 213 + 30, 19);
+                    surface.GameView.AddTouch(g, 5, 0, 213, view_.GetGameHeight(), view_.GetGameHeight() - 213 + 30, 19);
                 }
 
                 Font font = g.GetFont(null);
@@ -548,11 +548,11 @@ namespace form
 					long self = -1;
 					if (page_ == 0)
 					{
-						self = apdat_.sysSave_.lngs[0];
+						self = apdat_.sysSave_.lngs[AppData.SAVEDATAL_HIGH_SCORE];
 					}
 					if (page_ == 1)
 					{
-						self = apdat_.sysSave_.lngs[2];
+						self = apdat_.sysSave_.lngs[AppData.SAVEDATAL_HIGH_SCORE_MONEY];
 					}
                     if (self == JLong.ParseLong(StringUtil.Replace(rankData_[i][(1)], ",", "")))
 					{
@@ -610,21 +610,21 @@ namespace form
             {
             	return;
             }
-            int le = (int)((int)sl[(0)]);
-            int ri = (int)((int)sl[(1)]);
+            int le = sl[(0)];
+            int ri = sl[(1)];
             if (state_ == STATE_RANK)
             {
             	if (rankFocus_ == RANKFOCUS_MY)
 	            {
-		            le = ((int)10);
+		            le = 10;
 	            }
                 else if (rankMenuSelect_ == 0)
                 {
-                    le = ((int)12);
+                    le = 12;
                 }
                 else if (rankMenuSelect_ == 1)
                 {
-                    le = ((int)13);
+                    le = 13;
                 }
             }
 
@@ -636,7 +636,7 @@ namespace form
 			url_ = (url);
 			connected_ = (false);
 			SetSoftLabel("", "", null, null);
-            th_ = new JThread((JRunnable)this);
+            th_ = new JThread(this);
             th_.Start();
 		}
 		

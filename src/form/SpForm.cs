@@ -165,7 +165,7 @@ namespace form
                 int index = id % 10;
 
                 Property sysp = apdat_.sysSave_.pros[index];
-                int date = sysp.ints[1];
+                int date = sysp.ints[apdat.SAVESLOTI_DATE];
                 String name = sysp.strs[0];
                 String debug = sysp.strs[1];
 
@@ -412,7 +412,7 @@ namespace form
                 else if (succeed_)
                 {
                     apdat_.sysSave_.strs[2] = string.Empty;
-                    apdat_.sysSave_.strs[4] = string.Empty;
+                    apdat_.sysSave_.strs[apdat.SYSSAVES_ERROR] = string.Empty;
                     try
                     {
                         apdat_.SaveSystem();
@@ -460,9 +460,9 @@ namespace form
                                     Property sys = new Property(apdat.defSaveP_, apdat.defSaveI_, apdat.defSaveL_, apdat.defSaveS_, apdat.defSaveB_);
                                     sys.Load(w);
                                     Property pros = apdat_.sysSave_.pros[0];
-                                    if (pros.ints[1] < 1)
+                                    if (pros.ints[apdat.SAVESLOTI_DATE] < 1)
                                     {
-                                        pros.ints[1] = 1;
+                                        pros.ints[apdat.SAVESLOTI_DATE] = 1;
                                     }
                                     apdat_.SaveSystem();
                                 }
@@ -509,11 +509,11 @@ namespace form
                                                 {
                                                     Property pro = new Property(apdat.defSaveP_, apdat.defSaveI_, apdat.defSaveL_, apdat.defSaveS_, apdat.defSaveB_);
                                                     pro.Load(w);
-                                                    int index2 = i - 1;
-                                                    Property pros = apdat_.sysSave_.pros[index2];
-                                                    if (pros.ints[1] < 1)
+                                                    int slotIndex = i - 1;
+                                                    Property pros = apdat_.sysSave_.pros[slotIndex];
+                                                    if (pros.ints[apdat.SAVESLOTI_DATE] < 1)
                                                     {
-                                                        pros.ints[1] = 1;
+                                                        pros.ints[apdat.SAVESLOTI_DATE] = 1;
                                                     }
                                                 }
                                                 catch (System.Exception)
@@ -577,9 +577,9 @@ namespace form
                                 Property pro = new Property(apdat.defSaveP_, apdat.defSaveI_, apdat.defSaveL_, apdat.defSaveS_, apdat.defSaveB_);
                                 pro.Load(recv_);
                                 Property pros = apdat_.sysSave_.pros[0];
-                                if (pros.ints[1] < 1)
+                                if (pros.ints[apdat.SAVESLOTI_DATE] < 1)
                                 {
-                                    pros.ints[1] = 1;
+                                    pros.ints[apdat.SAVESLOTI_DATE] = 1;
                                 }
                                 pros.strs[0] = pro.strs[apdat.SAVES_NAME];
                                 apdat_.SaveSystem();
@@ -840,12 +840,12 @@ namespace form
 
         private void SetSoftLabel()
         {
-            int[] labels1 = softLabels_[state_];
-            if (labels1 == null)
+            int[] labels = softLabels_[state_];
+            if (labels == null)
             {
                 return;
             }
-            base.SetSoftLabel(apdat.softLabels_[labels1[0]], apdat.softLabels_[labels1[1]], null, null);
+            base.SetSoftLabel(apdat.softLabels_[labels[0]], apdat.softLabels_[labels[1]], null, null);
         }
 
         internal void ShowDialog(String text, String buttons)
@@ -1068,7 +1068,7 @@ namespace form
             info += ("\nfirst" + apdat_.sysSave_.ints[12]);
             info += ("\nver" + ver);
             info += ("\nerr=" + apdat_.sysSave_.strs[2]);
-            info += ("\nsaveErr=" + apdat_.sysSave_.strs[4] + "\n");
+            info += ("\nsaveErr=" + apdat_.sysSave_.strs[apdat.SYSSAVES_ERROR] + "\n");
             if (index == -1)
             {
                 info += "system";

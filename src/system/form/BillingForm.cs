@@ -369,7 +369,7 @@ namespace system.form
                         FillRect3(g, point[WNDRET_LEFT] + 9, point[WNDRET_TOP] + 4, 9 + 195, 18, Graphics.GetColorOfRGB(28, 64, 0), Graphics.GetColorOfRGB(115, 196, 1), Graphics.GetColorOfRGB(55, 123, 0));
                         string salesTitle = BririlinText.LT("いらっしゃいませ");
                         g.SetColor(255, 251, 240);
-                        g.DrawString(salesTitle, 120f, (float) (point[WNDRET_TOP] + 7), 2);
+                        g.DrawString(salesTitle, 120f, point[WNDRET_TOP] + 7, 2);
                         bool notPrice = false;
                         if (this.sales_ != null)
                         {
@@ -409,35 +409,35 @@ namespace system.form
                                 if (provision.Equals("coin"))
                                 {
                                         int temp = MyFormBase.Jp() ? 0 : 20;
-                                        resBilling_.DrawSeb(g, (float) (point[WNDRET_LEFT] + 20), (float) py, RESBILLING_SEB_TICKET, 0);
+                                        resBilling_.DrawSeb(g, point[WNDRET_LEFT] + 20, py, RESBILLING_SEB_TICKET, 0);
                                         string[] tempArry = StringUtil.Split(bitem.GetName(), "|");
                                         g.SetColor(79, 79, 79);
-                                        g.DrawString(MyFormBase.LF(",+40,"), tempArry[0], (float) (point[WNDRET_LEFT] + 22 + 20), (float) (py + 2), 1);
+                                        g.DrawString(MyFormBase.LF(",+40,"), tempArry[0], point[WNDRET_LEFT] + 22 + 20, py + 2, 1);
                                         this.apdat_.DrawNumImage(g, 999, bitem.GetProvisionValue(), point[WNDRET_LEFT] + 121 - 73 + 22 + 20 + temp + (MyFormBase.Jp() ? 0 : - 35), py + 3, 4, false, 100);
                                         g.SetColor(79, 79, 79);
-                                        g.DrawString(tempArry[1], (float) (point[WNDRET_LEFT] + 50 + 22 + 20 + temp), (float) (py + 2), 1);
+                                        g.DrawString(tempArry[1], point[WNDRET_LEFT] + 50 + 22 + 20 + temp, py + 2, 1);
                                 }
                                 else
                                 {
                                         g.SetColor(79, 79, 79);
-                                        g.DrawString(bitem.GetName(), (float) (point[WNDRET_LEFT] + 22 + 20), (float) (py + 2), 1);
+                                        g.DrawString(bitem.GetName(), point[WNDRET_LEFT] + 22 + 20, py + 2, 1);
                                 }
                                 
                                 if (bitem.GetState() != 0)
                                 {
                                         g.SetColor(255, 0, 0);
-                                        g.DrawString(BririlinText.LT("売り切れ"), (float) (point[WNDRET_LEFT] + 192), (float) (py + 3), 4);
+                                        g.DrawString(BririlinText.LT("売り切れ"), point[WNDRET_LEFT] + 192, py + 3, 4);
                                 }
                                 else
                                 {
                                         g.SetColor(248, 248, 251);
                                         if (StringEx.Length(bitem.GetPrice()) > 0 && !notPrice)
                                         {
-                                                g.DrawStringBold(bitem.GetPrice(), (float) (point[WNDRET_LEFT] + 192), (float) (py + 3), Graphics.GetColorOfRGB(29, 73, 156), 4);
+                                                g.DrawStringBold(bitem.GetPrice(), point[WNDRET_LEFT] + 192, py + 3, Graphics.GetColorOfRGB(29, 73, 156), 4);
                                         }
                                         else
                                         {
-                                                g.DrawStringBold("･･･", (float) (point[WNDRET_LEFT] + 192), (float) (py + 3), Graphics.GetColorOfRGB(29, 73, 156), 4);
+                                                g.DrawStringBold("･･･", point[WNDRET_LEFT] + 192, py + 3, Graphics.GetColorOfRGB(29, 73, 156), 4);
                                         }
                                 }
                                 GameView.AddTouch(g, 12, point[WNDRET_LEFT] + 12, py, 198, 16, 131072 | i, TouchOption.Create(16).Margin(40, 0, 10, 10));
@@ -454,9 +454,9 @@ namespace system.form
                                 explain = this.sales_[this.select_].GetExplain();
                         }
                         string suzume2 = explain;
-                        TextLayout.Draw(g, suzume2, (float) (point[WNDRET_LEFT] + 8), (float) (point[WNDRET_TOP] + 117 + 17), 190f, 38f, Graphics.GetColorOfRGB(37, 35, 54), 5, 34);
-                        g.SetClip(0f, (float) point[WNDRET_TOP], (float) this.view_.GetGameWidth(), (float) (43 + 125));
-                        resBilling_.DrawSeb(g, (float) (point[WNDRET_LEFT] + 200), (float) (point[WNDRET_TOP] + 159 + 16), RESBILLING_SEB_OWNER_L, 1);
+                        TextLayout.Draw(g, suzume2, point[WNDRET_LEFT] + 8, point[WNDRET_TOP] + 117 + 17, 190f, 38f, Graphics.GetColorOfRGB(37, 35, 54), 5, 34);
+                        g.SetClip(0f, point[WNDRET_TOP], this.view_.GetGameWidth(), 43 + 125);
+                        resBilling_.DrawSeb(g, point[WNDRET_LEFT] + 200, point[WNDRET_TOP] + 159 + 16, RESBILLING_SEB_OWNER_L, 1);
                         g.ClearClip();
                         if (Config.DEBUG)
                         {
@@ -481,7 +481,7 @@ namespace system.form
                         string title = BririlinText.LT("報告");
                         int drawFlag3 = WNDFLAG_BOX;
                         int[] point = this.DrawWindow(g, 214, 118, title, 6, 4, 7, drawFlag3);
-                        resBilling_.DrawSeb(g, (float) (point[WNDRET_BOX_LEFT] + 4), (float) (point[WNDRET_BOX_TOP] + 6), RESBILLING_SEB_FOUNDATION, 0);
+                        resBilling_.DrawSeb(g, point[WNDRET_BOX_LEFT] + 4, point[WNDRET_BOX_TOP] + 6, RESBILLING_SEB_FOUNDATION, 0);
                         int walkFrame = 20;
                         int wx = point[WNDRET_BOX_LEFT] + 46;
                         int wy = point[WNDRET_BOX_TOP] + 70;
@@ -491,14 +491,14 @@ namespace system.form
                                 animeFrame = this.frame_;
                         }
                         int mf = resBilling_.seb[RESBILLING_SEB_JUMP_ASSIST01].GetMaxFrame();
-                        resBilling_.seb[RESBILLING_SEB_JUMP_ASSIST01].DrawFrame(g, (float) wx, (float) wy, resBilling_.img, animeFrame % mf, -1);
+                        resBilling_.seb[RESBILLING_SEB_JUMP_ASSIST01].DrawFrame(g, wx, wy, resBilling_.img, animeFrame % mf, -1);
                         wx = point[WNDRET_BOX_LEFT] + 4;
                         wy = point[WNDRET_BOX_TOP] + 15;
-                        resBilling_.DrawSebAnchor(g, (float) (wx + 41), (float) (wy + 3), RESBILLING_SEB_GET, 2);
+                        resBilling_.DrawSebAnchor(g, wx + 41, wy + 3, RESBILLING_SEB_GET, 2);
                         if (this.frame_ >= 4 && this.frame_ < 20)
                         {
                                 animeFrame = (this.frame_ - 4) / 4;
-                                resBilling_.DrawSeb(g, (float) (wx + 8), (float) (wy + 8), RESBILLING_SEB_EFFECT00, animeFrame);
+                                resBilling_.DrawSeb(g, wx + 8, wy + 8, RESBILLING_SEB_EFFECT00, animeFrame);
                                 if (this.frame_ == 4)
                                 {
                                         this.apdat_.PlaySe(11);
@@ -511,7 +511,7 @@ namespace system.form
                         {
                                 plusmy = Graph.Easing(-80, 0, 10, this.frame_, -80);
                         }
-                        g.SetClip(117f, (float) wy, 100f, 16f);
+                        g.SetClip(117f, wy, 100f, 16f);
                         if (task_.IsGift() && string.IsNullOrEmpty((string) this.task_.name_))
                         {
                                 this.task_.name_ = (SecureString) (LT("コイン") + "|" + LT("枚"));
@@ -519,11 +519,11 @@ namespace system.form
                         string[] value = StringUtil.Split(SecureString.ToString(this.task_.name_), "|");
                         if (value.Length == 1)
                         {
-                                g.DrawString(value[0], (float) (167 + plusmy), (float) wy, 2);
+                                g.DrawString(value[0], 167 + plusmy, wy, 2);
                         }
                         else
                         {
-                                g.DrawString(BririlinText.LT(value[0]) + this.task_.provisionValueI_ + BririlinText.LT(value[1]), (float) (167 + plusmy), (float) wy, 2);
+                                g.DrawString(BririlinText.LT(value[0]) + this.task_.provisionValueI_ + BririlinText.LT(value[1]), 167 + plusmy, wy, 2);
                         }
                         g.ClearClip();
                         if (this.frame_ >= MAKET_ITEM_GET_END_FRAME)
@@ -534,14 +534,14 @@ namespace system.form
                                 {
                                         showHeight = this.view_.GetGameHeight() - wy;
                                 }
-                                g.SetClip(0f, (float) wy, (float) this.view_.GetGameWidth(), (float) showHeight);
+                                g.SetClip(0f, wy, this.view_.GetGameWidth(), showHeight);
                                 string text = BririlinText.LT("アイテムが無事に\n届きました");
-                                TextLayout.Draw(g, text, (float) (point[WNDRET_BOX_LEFT] + 102 - 4), (float) wy, 100f, 30f, Graphics.GetColorOfRGB(55, 55, 55), 4, 1);
+                                TextLayout.Draw(g, text, point[WNDRET_BOX_LEFT] + 102 - 4, wy, 100f, 30f, Graphics.GetColorOfRGB(55, 55, 55), 4, 1);
                                 g.ClearClip();
                         }
                         if (this.frame_ >= MAKET_ITEM_GET_END_FRAME2)
                         {
-                                this.apdat_.resCom_.seb[47].Draw(g, (float) (point[WNDRET_RIGHT] - 17), (float) (point[WNDRET_BOTTOM] - 14), this.apdat_.resCom_.img, -1);
+                                this.apdat_.resCom_.seb[47].Draw(g, point[WNDRET_RIGHT] - 17, point[WNDRET_BOTTOM] - 14, this.apdat_.resCom_.img, -1);
                         }
                         GameView.AddTouch(2);
                 }
@@ -558,7 +558,7 @@ namespace system.form
                                 FillRect3(g, centerX, centerY, width, height, Graphics.GetColorOfRGB(150, 153, 225), Graphics.GetColorOfRGB(85, 87, 171), Graphics.GetColorOfRGB(253, 253, 253));
                                 this.apdat_.DrawBox(g, centerX + 9, centerY + 24, right - 9, bottom - 6);
                                 g.SetColor(55, 55, 55);
-                                g.DrawString(BririlinText.LT("どちらに入店しますか"), 120f, (float) (centerY + 8), 2);
+                                g.DrawString(BririlinText.LT("どちらに入店しますか"), 120f, centerY + 8, 2);
                                 string[] title = new string[] { BririlinText.LT("パンプキン商会"), BririlinText.LT("チケットショップ") };
                                 int ycommand = centerY + 24 + 11;
                                 for (int i = 0; i < title.Length; i++)
@@ -566,14 +566,14 @@ namespace system.form
                                         g.SetColor(55, 55, 55);
                                         int[] tempPoint = this.DrawCommand(g, title[i], 125, ycommand + 2, 2, this.select_ == i, 1, this.select_ == i);
                                         GameView.AddTouch(g, 3, tempPoint[0], tempPoint[1], tempPoint[2], tempPoint[3], 131072 | i);
-                                        g.SetClip(0f, 0f, (float) this.view_.GetGameWidth(), (float) (ycommand + 16));
+                                        g.SetClip(0f, 0f, this.view_.GetGameWidth(), ycommand + 16);
                                         if (i == 0)
                                         {
-                                                resBilling_.DrawSeb(g, (float) (centerX + 22), (float) (ycommand + 24), RESBILLING_SEB_OWNER_R, 0);
+                                                resBilling_.DrawSeb(g, centerX + 22, ycommand + 24, RESBILLING_SEB_OWNER_R, 0);
                                         }
                                         else
                                         {
-                                                resBilling_.DrawSeb(g, (float) (centerX + 22), (float) (ycommand + 23), RESBILLING_SEB_OWNER_R, 1);
+                                                resBilling_.DrawSeb(g, centerX + 22, ycommand + 23, RESBILLING_SEB_OWNER_R, 1);
                                         }
                                         g.ClearClip();
                                         ycommand += 20 + 17;
@@ -1265,7 +1265,7 @@ namespace system.form
             public static void DrawLine(Graphics g, int x1, int y1, int x2, int y2, int color)
             {
                 g.SetColor(color);
-                g.DrawLine((float) x1, (float) y1, (float) x2, (float) y2, 1f);
+                g.DrawLine(x1, y1, x2, y2, 1f);
             }
             
             public static void DrawDotLine(Graphics g, int x1, int y1, int x2, int y2, int color)
@@ -1273,38 +1273,38 @@ namespace system.form
                 g.SetColor(color);
                 for (int x = x1; x < x2; x += 3)
                 {
-                        g.DrawLine((float) x, (float) y1, (float) (x + 1), (float) y2, 1f);
+                        g.DrawLine(x, y1, x + 1, y2, 1f);
                 }
             }
             
             public static void DrawRect(Graphics g, int x, int y, int width, int height, int color)
             {
                 g.SetColor(color);
-                g.DrawRect((float) x, (float) y, (float) width, (float) height);
+                g.DrawRect(x, y, width, height);
             }
             
             public static void DrawRect2(Graphics g, int x, int y, int width, int height, int color1, int color2)
             {
                 g.SetColor(color1);
-                g.DrawRect((float) x, (float) y, (float) width, (float) height);
+                g.DrawRect(x, y, width, height);
                 g.SetColor(color2);
-                g.DrawRect((float) (x + 1), (float) (y + 1), (float) (width - 2), (float) (height - 2));
+                g.DrawRect(x + 1, y + 1, width - 2, height - 2);
             }
             
             public static void DrawRect3(Graphics g, int x, int y, int width, int height, int color1, int color2, int color3)
             {
                 g.SetColor(color1);
-                g.DrawRect((float) x, (float) y, (float) width, (float) height);
+                g.DrawRect(x, y, width, height);
                 g.SetColor(color2);
-                g.DrawRect((float) (x + 1), (float) (y + 1), (float) (width - 2), (float) (height - 2));
+                g.DrawRect(x + 1, y + 1, width - 2, height - 2);
                 g.SetColor(color3);
-                g.DrawRect((float) (x + 2), (float) (y + 2), (float) (width - 4), (float) (height - 4));
+                g.DrawRect(x + 2, y + 2, width - 4, height - 4);
             }
             
             public static void FillRect(Graphics g, int x, int y, int width, int height, int color)
             {
                 g.SetColor(color);
-                g.FillRect((float) x, (float) y, (float) width, (float) height);
+                g.FillRect(x, y, width, height);
             }
 
             public static void FillRect2(Graphics g, int x, int y, int width, int height, int color1, int color2)
@@ -1382,7 +1382,7 @@ namespace system.form
                         {
                                 less = 4;
                         }
-                        g.FillRect((float) paintX1, (float) paintY1, (float) w, (float) less);
+                        g.FillRect(paintX1, paintY1, w, less);
                         paintY1 += less;
                         tr += difr;
                         tg += difg;
@@ -1421,7 +1421,7 @@ namespace system.form
                     {
                             LoadResource();
                             int[] sprite = resBilling_.seb[RESBILLING_SEB_AD_OFF].GetSprite(frame, 0);
-                            g.DrawScaledImage(resBilling_.img[sprite[1]], (float)dx, (float)dy, (float)dw, (float)dh, sprite[2], sprite[3], sprite[4], sprite[5]);
+                            g.DrawScaledImage(resBilling_.img[sprite[1]], dx, dy, dw, dh, sprite[2], sprite[3], sprite[4], sprite[5]);
                             int[] ret = drawAdOffButtoan_result;
                             ret[0] = dx;
                             ret[1] = dy;

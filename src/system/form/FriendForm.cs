@@ -846,10 +846,10 @@ namespace system.form
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(164,168,178));
 				g.DrawString(BririlinText.LT("ゲームの前に"),
-							 (float)(120), (float)(y + 10), 2);
+							 120, y + 10, 2);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("あなたのﾆｯｸﾈｰﾑを入力してね"),
-							 (float)(120), (float)(y + 28), 2);
+							 120, y + 28, 2);
 				FillRect2(g, x + 24, y + 47, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
@@ -859,15 +859,15 @@ namespace system.form
 					str = text_;
 				}
 				g.DrawString(str,
-							 (float)(120), (float)(y + 53), 2);
+							 120, y + 53, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 47, 171, 24, 131072, TouchOption.Create().Margin(5,5,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("※あとで変更できます※"),
-							 (float)(120), (float)(y + 77), 2);
+							 120, y + 77, 2);
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
 				int[] pos = DrawCommand(g, BririlinText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
-				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, (float)(x + 142), (float)(y + 109), resFriend_.img, 0);
+				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, x + 142, y + 109, resFriend_.img, 0);
 			}else if(type_ == TYPE_RENAME) {
 				int x = 12;
 				int y = 60;
@@ -879,7 +879,7 @@ namespace system.form
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("新しいﾆｯｸﾈｰﾑを入力してね"),
-							 (float)(120), (float)(y + 28), 2);
+							 120, y + 28, 2);
 				FillRect2(g, x + 24, y + 47, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
@@ -889,15 +889,15 @@ namespace system.form
 					str = text_;
 				}
 				g.DrawString(str,
-							 (float)(120), (float)(y + 53), 2);
+							 120, y + 53, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 47, 171, 24, 131072, TouchOption.Create().Margin(5,5,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("※あとで変更できます※"),
-							 (float)(120), (float)(y + 77), 2);
+							 120, y + 77, 2);
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
 				int[] pos = DrawCommand(g, BririlinText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
-				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, (float)(x + 142), (float)(y + 109), resFriend_.img, 0);
+				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, x + 142, y + 109, resFriend_.img, 0);
 			}else if(type_ == TYPE_FRIEND_LIST) {
 				int w = 224;
 				int h = 224;
@@ -1003,7 +1003,7 @@ namespace system.form
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("あなたのIDはこちら(ﾀｯﾁしてね)"),
-							 (float)(120), (float)(y + 10), 2);
+							 120, y + 10, 2);
 				FillRect2(g, x + 24, y + 25, 171, 24 ,
 						   Graphics.GetColorOfRGB(106,106,106),
 						   Graphics.GetColorOfRGB(152,152,152));
@@ -1022,11 +1022,11 @@ namespace system.form
 					id2 = string.Empty;
 				}
 				g.DrawString(id2,
-							 (float)(120), (float)(y + 32), 2);
+							 120, y + 32, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 25, 171, 24, (Graphics.KEY_LEFT*1000)+1, TouchOption.Create().Margin(40,40,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("検索はこちら"),
-							 (float)(120), (float)(y + 56), 2);
+							 120, y + 56, 2);
 				FillRect2(g, x + 24, y + 71, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
@@ -1036,7 +1036,7 @@ namespace system.form
 					str = text_;
 				}
 				g.DrawString(str,
-							 (float)(120), (float)(y + 77), 2);
+							 120, y + 77, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 71, 171, 24, 131072, TouchOption.Create().Margin(5,5,20,5));
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
 				int[] pos = DrawCommand(g, BririlinText.LT("検索"), 120, y + height - 25, 2, true, 10, select_ == 1);
@@ -1143,13 +1143,13 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(Graphics.GetColorOfRGB(0, 128, 255));
-				g.DrawString(BririlinText.LT("フレンド増加"), (float)(ret[WNDRET_BOX_LEFT] +124), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(BririlinText.LT("フレンド増加"), ret[WNDRET_BOX_LEFT] +124, ret[WNDRET_BOX_TOP]+19, 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
-				g.SetClip(0f, (float)y, 240f, (float)clipH);
+				g.SetClip(0f, y, 240f, clipH);
 				string str = BririlinText.LT("<co=0070FF><0>さん</co><br>を承認しました。");
 				str = StringUtil.Replace(str, SecureString.ToString(friend_.name_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 102, y, 100, 30, COLOR_BLACK, 4, (Jp() ? 1 : 2));
@@ -1386,13 +1386,13 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(COLOR_AQUA);
-				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), ret[WNDRET_BOX_LEFT] +120, ret[WNDRET_BOX_TOP]+19, 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
-				g.SetClip(0f, (float)y, 240f, (float)clipH);
+				g.SetClip(0f, y, 240f, clipH);
 				string str = BririlinText.LT("<co=0070FF>チケット<0>枚</co><br>入手できました。");
 				str = StringUtil.Replace(str, JString.ValueOf(value1_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 88, y, 120, 30, COLOR_BLACK, 4, 2);
@@ -1531,13 +1531,13 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(COLOR_AQUA);
-				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), ret[WNDRET_BOX_LEFT] +120, ret[WNDRET_BOX_TOP]+19, 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
-				g.SetClip(0f, (float)y, 240f, (float)clipH);
+				g.SetClip(0f, y, 240f, clipH);
 				string str = BririlinText.LT("<co=0,128,255><0></co>さんが<br>ﾌﾚﾝﾄﾞになりました!");
 				str = StringUtil.Replace(str, SecureString.ToString(friend_.name_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 88, y, 120, 30, COLOR_BLACK, 4, (Jp() ? 1 : 2));
@@ -1629,40 +1629,40 @@ namespace system.form
 		}
 		public static void DrawLine(Graphics g, int x1, int y1, int x2, int y2, int color) {
 			g.SetColor(color);
-			g.DrawLine((float)(x1), (float)(y1), (float)(x2), (float)(y2), 1f);
+			g.DrawLine(x1, y1, x2, y2, 1f);
 		}
 
 		public static void DrawDotLine(Graphics g, int x1, int y1, int x2, int y2, int color) {
 			g.SetColor(color);
 			for(int ii = x1; ii < x2; ii += 3) {
-				g.DrawLine((float)(ii), (float)(y1), (float)(ii + 1), (float)(y2), 1f);
+				g.DrawLine(ii, y1, ii + 1, y2, 1f);
 			}
 		}
 		
 		public static void DrawRect(Graphics g, int x, int y, int width, int height, int color) {
 			g.SetColor(color);
-			g.DrawRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.DrawRect(x, y, width, height);
 		}
 		
 		public static void DrawRect2(Graphics g, int x, int y, int width, int height, int color1, int color2) {
 			g.SetColor(color1);
-			g.DrawRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.DrawRect(x, y, width, height);
 			g.SetColor(color2);
-			g.DrawRect((float)(x + 1), (float)(y + 1), (float)(width - 2), (float)(height - 2));
+			g.DrawRect(x + 1, y + 1, width - 2, height - 2);
 		}
 
 		public static void DrawRect3(Graphics g, int x, int y, int width, int height, int color1, int color2, int color3) {
 			g.SetColor(color1);
-			g.DrawRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.DrawRect(x, y, width, height);
 			g.SetColor(color2);
-			g.DrawRect((float)(x + 1), (float)(y + 1), (float)(width - 2), (float)(height - 2));
+			g.DrawRect(x + 1, y + 1, width - 2, height - 2);
 			g.SetColor(color3);
-			g.DrawRect((float)(x + 2), (float)(y + 2), (float)(width - 4), (float)(height - 4));
+			g.DrawRect(x + 2, y + 2, width - 4, height - 4);
 		}
 
 		public static void FillRect(Graphics g, int x, int y, int width, int height, int color) {
 			g.SetColor(color);
-			g.FillRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.FillRect(x, y, width, height);
 		}
 		
 		public static void FillRect2(Graphics g, int x, int y, int width, int height, int color1, int color2) {
@@ -1728,7 +1728,7 @@ namespace system.form
 				}else{
 					tmpH = 4;
 				}
-				g.FillRect((float)x, (float)y, (float)w, (float)tmpH);
+				g.FillRect(x, y, w, tmpH);
 				y += tmpH;
 				r += divR;
 				gr += divG;
@@ -1844,11 +1844,11 @@ namespace system.form
 			g.DrawRect(x, y, w - 2, h - 2);
 			g.SetColor(Graphics.GetColorOfRGB(255,255,255));
 			string str = BririlinText.LT("<0>さん", SecureString.ToString(friend.name_));
-			g.DrawString(str, (float)(center), (float)(y + 4), 2);
+			g.DrawString(str, center, y + 4, 2);
 			str = BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60));
-			g.DrawString(str, (float)(center), (float)(y + 20), 2);
+			g.DrawString(str, center, y + 20, 2);
 			g.SetColor(Graphics.GetColorOfRGB(85, 50, 16));
-			g.DrawStringBold(BririlinText.LT("申請してみる"), (float)(center), (float)(y + 37), Graphics.GetColorOfRGB(255, 246, 222), 2);
+			g.DrawStringBold(BririlinText.LT("申請してみる"), center, y + 37, Graphics.GetColorOfRGB(255, 246, 222), 2);
 			resFriend_.seb[RESFRIEND_SEB_STUDENT].DrawFrame(g, x + 4, y + 50, resFriend_.img, 2);
 			resFriend_.seb[RESFRIEND_SEB_STUDENT].DrawFrame(g, x + 129, y + 50, resFriend_.img, 1);
 			resFriend_.seb[RESFRIEND_SEB_TRIAL].DrawFrame(g, x + 42, y - 11, resFriend_.img, 0);

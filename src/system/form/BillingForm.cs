@@ -148,12 +148,12 @@ namespace system.form
 
 		private static int[] drawAdOffButtoan_result = new int[4];
 
-                public BillingForm():base(900)
+                public BillingForm():base(FORMID_BILLING)
                 {
                         this.untilActiveHide_ = true;
                 }
 
-                public BillingForm(int type):base(900)
+                public BillingForm(int type):base(FORMID_BILLING)
                 {
                         this.type_ = type;
                         this.select_ = 0;
@@ -196,9 +196,9 @@ namespace system.form
                         this.frame_ = 0;
                         this.threadState_ = THSTATE_NONE;
                         Vector vec = new Vector();
-                        int index1 = configData_[this.type_][0];
-                        int index2 = configData_[this.type_][1];
-                        base.SetSoftLabel(AppData.softLabels_[index1], AppData.softLabels_[index2], null, null);
+                        int leftIndex = configData_[this.type_][0];
+                        int rightIndex = configData_[this.type_][1];
+                        base.SetSoftLabel(AppData.softLabels_[leftIndex], AppData.softLabels_[rightIndex], null, null);
                         if (this.type_ == TYPE_MARKET_NOTES)
                         {
                                 if (Config.APPLI_TYPE == 2) {
@@ -260,7 +260,7 @@ namespace system.form
                 base.Draw(g);
                 int x = this.x_;
                 int y = this.y_;
-                if (formMan_.GetForm(0) == (FormBase) this.apdat_.frmGame_)
+                if (formMan_.GetForm(0) == this.apdat_.frmGame_)
                 {
                         y += configData_[this.type_][2];
                 }
@@ -347,8 +347,8 @@ namespace system.form
                 }
                 if (this.type_ == TYPE_MARKET_NOTES)
                 {
-                        int drawFlag1 = MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW;
-                        this.DrawWindow(g, 180, 180, BririlinText.LT("購入の注意点") + " " + (this.page_ + 1) + "/" + this.marketNotes_.Length, 7, 25, 9, drawFlag1);
+                        int drawFlag = MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW;
+                        this.DrawWindow(g, 180, 180, BririlinText.LT("購入の注意点") + " " + (this.page_ + 1) + "/" + this.marketNotes_.Length, 7, 25, 9, drawFlag);
                         this.apdat_.DrawBox(g, 37, 55, 37 + 166, 55 + 147);
                         this.textLay_.Draw(g, 48f, 70f);
                 }
@@ -364,8 +364,8 @@ namespace system.form
                 }
                 else if (this.type_ == TYPE_SHOP)
                 {
-                        int drawFlag2 = 0;
-                        int[] point = this.DrawWindow(g, 222, 191, BririlinText.LT("チケットショップ"), 9, 21, 23, drawFlag2);
+                        int drawFlag = 0;
+                        int[] point = this.DrawWindow(g, 222, 191, BririlinText.LT("チケットショップ"), 9, 21, 23, drawFlag);
                         FillRect3(g, point[WNDRET_LEFT] + 9, point[WNDRET_TOP] + 4, 9 + 195, 18, Graphics.GetColorOfRGB(28, 64, 0), Graphics.GetColorOfRGB(115, 196, 1), Graphics.GetColorOfRGB(55, 123, 0));
                         string salesTitle = BririlinText.LT("いらっしゃいませ");
                         g.SetColor(255, 251, 240);
@@ -479,8 +479,8 @@ namespace system.form
                 else if (this.type_ == TYPE_RECEIVED_MARKET)
                 {
                         string title = BririlinText.LT("報告");
-                        int drawFlag3 = WNDFLAG_BOX;
-                        int[] point = this.DrawWindow(g, 214, 118, title, 6, 4, 7, drawFlag3);
+                        int drawFlag = WNDFLAG_BOX;
+                        int[] point = this.DrawWindow(g, 214, 118, title, 6, 4, 7, drawFlag);
                         resBilling_.DrawSeb(g, point[WNDRET_BOX_LEFT] + 4, point[WNDRET_BOX_TOP] + 6, RESBILLING_SEB_FOUNDATION, 0);
                         int walkFrame = 20;
                         int wx = point[WNDRET_BOX_LEFT] + 46;
@@ -869,20 +869,20 @@ namespace system.form
                                 MyBilling myBilling = MyBilling.GetInstance();
                                 if (this.select2_ == 0)
                                 {
-                                        Vector vec2 = myBilling.GetPurchaseLog();
+                                        Vector purchaseLog = myBilling.GetPurchaseLog();
                                         string text = string.Empty;
-                                        for (int k = 0; k < vec2.Size(); k++)
+                                        for (int k = 0; k < purchaseLog.Size(); k++)
                                         {
-                                                PurchaseRecord rec = (PurchaseRecord) vec2.ElementAt(k);
+                                                PurchaseRecord rec = (PurchaseRecord) purchaseLog.ElementAt(k);
                                                 if (StringEx.Length(text) > 0)
                                                 {
                                                         text += "\n\n";
                                                 }
                                                 text += rec;
                                         }
-                                        PurchaseLogView plv1 = new PurchaseLogView("過去の購入履歴");
-                                        plv1.SetLog(vec2.Size(), text, true);
-                                        plv1.Show();
+                                        PurchaseLogView logView = new PurchaseLogView("過去の購入履歴");
+                                        logView.SetLog(purchaseLog.Size(), text, true);
+                                        logView.Show();
                                 }
                                 else
                                 {
@@ -904,9 +904,9 @@ namespace system.form
                                                         }
                                                 }
                                         }
-                                        PurchaseLogView plv2 = new PurchaseLogView("現在の購入状態");
-                                        plv2.SetLog(num, text, false);
-                                        plv2.Show();
+                                        PurchaseLogView logView = new PurchaseLogView("現在の購入状態");
+                                        logView.SetLog(num, text, false);
+                                        logView.Show();
                                 }
                         }
                 }
@@ -959,14 +959,14 @@ namespace system.form
                 }
                 else if (this.type_ == TYPE_SHOP_CHOICE)
                 {
-                        int num2 = 2;
+                        int choiceCount = 2;
                         if (this.canvas_.CheckKeyRepeat(131072))
                         {
-                                this.select_ = (this.select_ - 1 + num2) % num2;
+                                this.select_ = (this.select_ - 1 + choiceCount) % choiceCount;
                         }
                         else if (this.canvas_.CheckKeyRepeat(524288))
                         {
-                                this.select_ = (this.select_ + 1 + num2) % num2;
+                                this.select_ = (this.select_ + 1 + choiceCount) % choiceCount;
                         }
                         
                         if (this.canvas_.CheckKeyPulse(1048576))

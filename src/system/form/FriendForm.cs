@@ -350,12 +350,12 @@ namespace system.form
 						}
 					}
 				}else{
-					int num2 = 2;
+					int choiceCount = 2;
 					if(canvas_.CheckKeyPulse(Graphics.KEY_LEFT)) {
-						select2_ = (select2_ - 1 + num2) % num2;
+						select2_ = (select2_ - 1 + choiceCount) % choiceCount;
 					}
 					if(canvas_.CheckKeyPulse(Graphics.KEY_RIGHT)) {
-						select2_ = (select2_ + 1) % num2;
+						select2_ = (select2_ + 1) % choiceCount;
 					}
 				}
 				if(canvas_.CheckKeyPulse(Graphics.KEY_FIRE)) {
@@ -902,7 +902,7 @@ namespace system.form
 				int w = 224;
 				int h = 224;
 				int page_max = (friendData_.FRIEND_MAX + FRIEND_LIST_MAX - 1) / FRIEND_LIST_MAX;
-				string title = BririlinText.LT("<0>  <1>時間 <2>分", ((string)(friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t"))
+				string title = BririlinText.LT("<0>  <1>時間 <2>分", (friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t")
 				                                                  + friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get() / 60
 				                                                  + "\t"
 				                                                  + friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get() % 60);
@@ -919,7 +919,7 @@ namespace system.form
 				g.SetColor(COLOR_BLUE);
 				g.DrawString(LF("10,,+1"), BririlinText.LT("累計"), ret[WNDRET_BOX_LEFT] + 91, y);
 				int minute = friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_PREVIOUS].Get();
-				g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(minute / 60 + "\t"))
+				g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", (minute / 60 + "\t")
 				                                                  + (minute % 60))
 								, ret[WNDRET_BOX_RIGHT] - 5, y, 4);
 				int x2 = ret[WNDRET_BOX_LEFT] + 10;
@@ -960,7 +960,7 @@ namespace system.form
 							g.SetColor(COLOR_BLACK);
 							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y3, 1);
 							g.SetColor(COLOR_RED);
-							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y3, 4);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", (friend.minute_.Get() / 60 + "\t") + (friend.minute_.Get() % 60)), x4, y3, 4);
 						}else if(apply) {
 							FillRect2(g, ret[WNDRET_BOX_LEFT] + 3, y, 196, 32 ,
 									  Graphics.GetColorOfRGB(31,80,75),
@@ -968,7 +968,7 @@ namespace system.form
 							friend = (Friend)friendData_.applyList_.FirstElement();
 							g.SetColor(COLOR_BLACK);
 							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y1, 1);
-							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y1, 4);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", (friend.minute_.Get() / 60 + "\t") + (friend.minute_.Get() % 60)), x4, y1, 4);
 							g.DrawString(LF("10,,+1"), BririlinText.LT("から申請があります。"), x2, y2, 1);
 							if(friendData_.applyList_.Size() - 1 > 0) {
 								g.DrawString(LF("10,,+1"), BririlinText.LT("他<0>件", friendData_.applyList_.Size() - 1), x4, y2, 4);
@@ -1009,19 +1009,19 @@ namespace system.form
 						   Graphics.GetColorOfRGB(152,152,152));
 				g.SetColor(Graphics.GetColorOfRGB(255,255,255));
 				string id = friendData_.GetFriendID();
-				string id2 = string.Empty;
+				string idWithCommas = string.Empty;
 				try {
 					for(int ii = StringEx.Length(id) - 1; ii >= 0; ii--) {
-						id2 = (string)(StringEx.SubstringJ(id, ii, ii + 1) + id2);
+						idWithCommas = StringEx.SubstringJ(id, ii, ii + 1) + idWithCommas;
 						int s = StringEx.Length(id) - 1 - ii;
 						if(ii != 0 && s % 3 == 2) {
-							id2 = (string)("," + id2);
+							idWithCommas = "," + idWithCommas;
 						}
 					}
 				}catch(System.Exception) {
-					id2 = string.Empty;
+					idWithCommas = string.Empty;
 				}
-				g.DrawString(id2,
+				g.DrawString(idWithCommas,
 							 120, y + 32, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 25, 171, 24, (Graphics.KEY_LEFT*1000)+1, TouchOption.Create().Margin(40,40,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
@@ -1055,7 +1055,7 @@ namespace system.form
 				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), (friend_.minute_.Get() / 60 + "\t") + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
@@ -1104,7 +1104,7 @@ namespace system.form
 				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), (friend_.minute_.Get() / 60 + "\t") + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
@@ -1175,7 +1175,7 @@ namespace system.form
 				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), (friend_.minute_.Get() / 60 + "\t") + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
@@ -1330,7 +1330,7 @@ namespace system.form
 					}
 					g.ClearClip();
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-					string str = BririlinText.LT("ﾌﾚﾝﾄﾞから <co=254,233,1><0></co>時間<co=254,233,1><1></co>分 取得", ((string)(friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() / 60 + "\t")) + (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() % 60));
+					string str = BririlinText.LT("ﾌﾚﾝﾄﾞから <co=254,233,1><0></co>時間<co=254,233,1><1></co>分 取得", (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() / 60 + "\t") + (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() % 60));
 					TextLayout.Draw(LF("10,,+1"), g, str, x1 + width3/2, y1 + 5, COLOR_WHITE, 2);
 					res.DrawSeb(g, x1 + 59, y1 + 9 + 9, RESFRIEND_SEB_TICKET);
 					int value = friendData_.GetPlayBonus();
@@ -1375,7 +1375,7 @@ namespace system.form
 				x = ret[WNDRET_BOX_LEFT] + 14;
 				y = ret[WNDRET_BOX_TOP] + 15;
 				res.DrawSeb(g, x, y, RESFRIEND_SEB_TICKET);
-				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, (long)value1_, x + 21 + 7, y + 3, 0, 2);
+				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, value1_, x + 21 + 7, y + 3, 0, 2);
 				res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x + 39, y + 3, res.img, 0);
 				if(frame_ >= f && frame_ < f + 16) {
 					f2 = (frame_ - f) / 4;
@@ -1483,7 +1483,7 @@ namespace system.form
 					TextLayout.Draw(g, str, x1 + width3/2, y1 + 5, COLOR_WHITE, 2);
 					res.DrawSeb(g, x1 + 59, y1 + 9 + 9, RESFRIEND_SEB_TICKET);
 					int value = friendData_.PLAY_NEW_FRIEND_BONUS * friendData_.newFriendList_.Size();
-					DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, (long)value, x1 + 80 + 7, y1 + 12 + 9, 0, 2);
+					DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, value, x1 + 80 + 7, y1 + 12 + 9, 0, 2);
 					res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x1 + 98, y1 + 11 + 9, res.img, 0);
 				}
 				if(frame_ >= PLAY_BONUS_END_FRAME) {
@@ -1520,7 +1520,7 @@ namespace system.form
 				x = ret[WNDRET_BOX_LEFT] + 14;
 				y = ret[WNDRET_BOX_TOP] + 15;
 				res.DrawSeb(g, x, y, RESFRIEND_SEB_TICKET);
-				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, (long)friendData_.PLAY_NEW_FRIEND_BONUS, x + 21 + 7, y + 3, 0, 2);
+				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, friendData_.PLAY_NEW_FRIEND_BONUS, x + 21 + 7, y + 3, 0, 2);
 				res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x + 39, y + 3, res.img, 0);
 				if(frame_ >= f && frame_ < f + 16) {
 					f2 = (frame_ - f) / 4;
@@ -1845,7 +1845,7 @@ namespace system.form
 			g.SetColor(Graphics.GetColorOfRGB(255,255,255));
 			string str = BririlinText.LT("<0>さん", SecureString.ToString(friend.name_));
 			g.DrawString(str, center, y + 4, 2);
-			str = BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60));
+			str = BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分", (friend.minute_.Get() / 60 + "\t") + (friend.minute_.Get() % 60));
 			g.DrawString(str, center, y + 20, 2);
 			g.SetColor(Graphics.GetColorOfRGB(85, 50, 16));
 			g.DrawStringBold(BririlinText.LT("申請してみる"), center, y + 37, Graphics.GetColorOfRGB(255, 246, 222), 2);

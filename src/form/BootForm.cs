@@ -859,8 +859,7 @@ namespace form
                         }
                         else if (i == 1)
                         {
-                            byte[] vb = BririlinPlugin.GetPreference("sys");
-                            jb = vb;
+                            jb = BririlinPlugin.GetPreference("sys");
                         } else if (i == 2)
                         {
                             // リバース用のセーブがあれば

@@ -453,8 +453,7 @@ namespace system.form
                         {
                                 explain = this.sales_[this.select_].GetExplain();
                         }
-                        string suzume2 = explain;
-                        TextLayout.Draw(g, suzume2, point[WNDRET_LEFT] + 8, point[WNDRET_TOP] + 117 + 17, 190f, 38f, Graphics.GetColorOfRGB(37, 35, 54), 5, 34);
+                        TextLayout.Draw(g, explain, point[WNDRET_LEFT] + 8, point[WNDRET_TOP] + 117 + 17, 190f, 38f, Graphics.GetColorOfRGB(37, 35, 54), 5, 34);
                         g.SetClip(0f, point[WNDRET_TOP], this.view_.GetGameWidth(), 43 + 125);
                         resBilling_.DrawSeb(g, point[WNDRET_LEFT] + 200, point[WNDRET_TOP] + 159 + 16, RESBILLING_SEB_OWNER_L, 1);
                         g.ClearClip();

@@ -984,13 +984,13 @@ namespace system.form
 					}
 					y += 32;
 				}
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = GetBoxFooterY(ret[WNDRET_BOX_BOTTOM]);
-				int[] pos = DrawCommand(g, BririlinText.LT("ﾌﾚﾝﾄﾞ説明"), x5, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 0, 10, select_ == FRIEND_LIST_MAX && select2_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("ﾌﾚﾝﾄﾞ説明"), leftButtonX, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 0, 10, select_ == FRIEND_LIST_MAX && select2_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072|FRIEND_LIST_MAX, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("IDを教える"), x6, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 1, 10, select_ == FRIEND_LIST_MAX && select2_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("IDを教える"), rightButtonX, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 1, 10, select_ == FRIEND_LIST_MAX && select2_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072|FRIEND_LIST_MAX+1, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_SEARCH) {
 				int x = 12;
@@ -1060,13 +1060,13 @@ namespace system.form
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 				g.DrawString(BririlinText.LT("承認まで時間がかかります"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("申請する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("申請する"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("やめる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("やめる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPLY_CONFIRM) {
 				int w = 232;
@@ -1082,13 +1082,13 @@ namespace system.form
 				y = ret[WNDRET_BOX_TOP] + 46;
 				g.DrawString(BririlinText.LT("許可されるまでお待ちください"),
 							 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 8;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 24;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 8;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 24;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("友達に知らせよう"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("友達に知らせよう"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("閉じる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("閉じる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPROVE) {
 				int w = 212;
@@ -1109,13 +1109,13 @@ namespace system.form
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 				g.DrawString(BririlinText.LT("反映まで時間がかかります"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("承認する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("承認する"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("拒否する"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("拒否する"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPROVE2) {
 				int w = 212;
@@ -1182,17 +1182,17 @@ namespace system.form
 				y = ret[WNDRET_BOX_TOP] + 46;
 
 				g.DrawString(BririlinText.LT("※相手には通知されません※"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
 				string str = BririlinText.LT("拒否する");
 				if(friend_.state_.Get() == 3) {
 					str = BririlinText.LT("削除する");
 				}
-				int[] pos = DrawCommand(g, str, x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, str, leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("もどる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_REFUSE2) {
 				int w = 212;
@@ -1212,13 +1212,13 @@ namespace system.form
 				y = ret[WNDRET_BOX_TOP] + 46;
 
 				g.DrawString(BririlinText.LT("※相手には通知されません※"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("削除する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("削除する"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("もどる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_ERROR_MSG) {
 				int w = 212;

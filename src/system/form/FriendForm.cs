@@ -350,12 +350,12 @@ namespace system.form
 						}
 					}
 				}else{
-					int num2 = 2;
+					int choiceCount = 2;
 					if(canvas_.CheckKeyPulse(Graphics.KEY_LEFT)) {
-						select2_ = (select2_ - 1 + num2) % num2;
+						select2_ = (select2_ - 1 + choiceCount) % choiceCount;
 					}
 					if(canvas_.CheckKeyPulse(Graphics.KEY_RIGHT)) {
-						select2_ = (select2_ + 1) % num2;
+						select2_ = (select2_ + 1) % choiceCount;
 					}
 				}
 				if(canvas_.CheckKeyPulse(Graphics.KEY_FIRE)) {
@@ -846,10 +846,10 @@ namespace system.form
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(164,168,178));
 				g.DrawString(BririlinText.LT("ゲームの前に"),
-							 (float)(120), (float)(y + 10), 2);
+							 120, y + 10, 2);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("あなたのﾆｯｸﾈｰﾑを入力してね"),
-							 (float)(120), (float)(y + 28), 2);
+							 120, y + 28, 2);
 				FillRect2(g, x + 24, y + 47, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
@@ -859,15 +859,15 @@ namespace system.form
 					str = text_;
 				}
 				g.DrawString(str,
-							 (float)(120), (float)(y + 53), 2);
+							 120, y + 53, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 47, 171, 24, 131072, TouchOption.Create().Margin(5,5,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("※あとで変更できます※"),
-							 (float)(120), (float)(y + 77), 2);
+							 120, y + 77, 2);
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
 				int[] pos = DrawCommand(g, BririlinText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
-				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, (float)(x + 142), (float)(y + 109), resFriend_.img, 0);
+				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, x + 142, y + 109, resFriend_.img, 0);
 			}else if(type_ == TYPE_RENAME) {
 				int x = 12;
 				int y = 60;
@@ -879,7 +879,7 @@ namespace system.form
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("新しいﾆｯｸﾈｰﾑを入力してね"),
-							 (float)(120), (float)(y + 28), 2);
+							 120, y + 28, 2);
 				FillRect2(g, x + 24, y + 47, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
@@ -889,20 +889,20 @@ namespace system.form
 					str = text_;
 				}
 				g.DrawString(str,
-							 (float)(120), (float)(y + 53), 2);
+							 120, y + 53, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 47, 171, 24, 131072, TouchOption.Create().Margin(5,5,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("※あとで変更できます※"),
-							 (float)(120), (float)(y + 77), 2);
+							 120, y + 77, 2);
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
 				int[] pos = DrawCommand(g, BririlinText.LT("OK"), 120, y + height - 25, 2, true, 20, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(40,40,10,20));
-				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, (float)(x + 142), (float)(y + 109), resFriend_.img, 0);
+				resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, x + 142, y + 109, resFriend_.img, 0);
 			}else if(type_ == TYPE_FRIEND_LIST) {
 				int w = 224;
 				int h = 224;
 				int page_max = (friendData_.FRIEND_MAX + FRIEND_LIST_MAX - 1) / FRIEND_LIST_MAX;
-				string title = BririlinText.LT("<0>  <1>時間 <2>分", ((string)(friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t"))
+				string title = BririlinText.LT("<0>  <1>時間 <2>分", (friendData_.friSave_.strs[FriendData.FRISAVES_FRIEND_NAME] + "\t")
 				                                                  + friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get() / 60
 				                                                  + "\t"
 				                                                  + friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_MY].Get() % 60);
@@ -919,7 +919,7 @@ namespace system.form
 				g.SetColor(COLOR_BLUE);
 				g.DrawString(LF("10,,+1"), BririlinText.LT("累計"), ret[WNDRET_BOX_LEFT] + 91, y);
 				int minute = friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_PREVIOUS].Get();
-				g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(minute / 60 + "\t"))
+				g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", (minute / 60 + "\t")
 				                                                  + (minute % 60))
 								, ret[WNDRET_BOX_RIGHT] - 5, y, 4);
 				int x2 = ret[WNDRET_BOX_LEFT] + 10;
@@ -960,7 +960,7 @@ namespace system.form
 							g.SetColor(COLOR_BLACK);
 							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y3, 1);
 							g.SetColor(COLOR_RED);
-							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y3, 4);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", (friend.minute_.Get() / 60 + "\t") + (friend.minute_.Get() % 60)), x4, y3, 4);
 						}else if(apply) {
 							FillRect2(g, ret[WNDRET_BOX_LEFT] + 3, y, 196, 32 ,
 									  Graphics.GetColorOfRGB(31,80,75),
@@ -968,7 +968,7 @@ namespace system.form
 							friend = (Friend)friendData_.applyList_.FirstElement();
 							g.SetColor(COLOR_BLACK);
 							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>さん", SecureString.ToString(friend.name_)), x2, y1, 1);
-							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60)), x4, y1, 4);
+							g.DrawString(LF("10,,+1"), BririlinText.LT("<0>時間<1>分", (friend.minute_.Get() / 60 + "\t") + (friend.minute_.Get() % 60)), x4, y1, 4);
 							g.DrawString(LF("10,,+1"), BririlinText.LT("から申請があります。"), x2, y2, 1);
 							if(friendData_.applyList_.Size() - 1 > 0) {
 								g.DrawString(LF("10,,+1"), BririlinText.LT("他<0>件", friendData_.applyList_.Size() - 1), x4, y2, 4);
@@ -984,13 +984,13 @@ namespace system.form
 					}
 					y += 32;
 				}
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = GetBoxFooterY(ret[WNDRET_BOX_BOTTOM]);
-				int[] pos = DrawCommand(g, BririlinText.LT("ﾌﾚﾝﾄﾞ説明"), x5, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 0, 10, select_ == FRIEND_LIST_MAX && select2_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("ﾌﾚﾝﾄﾞ説明"), leftButtonX, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 0, 10, select_ == FRIEND_LIST_MAX && select2_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072|FRIEND_LIST_MAX, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("IDを教える"), x6, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 1, 10, select_ == FRIEND_LIST_MAX && select2_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("IDを教える"), rightButtonX, y, 2, select_ == FRIEND_LIST_MAX && select2_ == 1, 10, select_ == FRIEND_LIST_MAX && select2_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072|FRIEND_LIST_MAX+1, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_SEARCH) {
 				int x = 12;
@@ -1003,30 +1003,30 @@ namespace system.form
 				DrawGradation(g, x + 2, y + 2, 0, 0, width -4, height - 4, 1, 125, 255, 107, 220, 255);
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("あなたのIDはこちら(ﾀｯﾁしてね)"),
-							 (float)(120), (float)(y + 10), 2);
+							 120, y + 10, 2);
 				FillRect2(g, x + 24, y + 25, 171, 24 ,
 						   Graphics.GetColorOfRGB(106,106,106),
 						   Graphics.GetColorOfRGB(152,152,152));
 				g.SetColor(Graphics.GetColorOfRGB(255,255,255));
 				string id = friendData_.GetFriendID();
-				string id2 = string.Empty;
+				string idWithCommas = string.Empty;
 				try {
 					for(int ii = StringEx.Length(id) - 1; ii >= 0; ii--) {
-						id2 = (string)(StringEx.SubstringJ(id, ii, ii + 1) + id2);
+						idWithCommas = StringEx.SubstringJ(id, ii, ii + 1) + idWithCommas;
 						int s = StringEx.Length(id) - 1 - ii;
 						if(ii != 0 && s % 3 == 2) {
-							id2 = (string)("," + id2);
+							idWithCommas = "," + idWithCommas;
 						}
 					}
 				}catch(System.Exception) {
-					id2 = string.Empty;
+					idWithCommas = string.Empty;
 				}
-				g.DrawString(id2,
-							 (float)(120), (float)(y + 32), 2);
+				g.DrawString(idWithCommas,
+							 120, y + 32, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 25, 171, 24, (Graphics.KEY_LEFT*1000)+1, TouchOption.Create().Margin(40,40,10,10));
 				g.SetColor(Graphics.GetColorOfRGB(207,245,255));
 				g.DrawString(BririlinText.LT("検索はこちら"),
-							 (float)(120), (float)(y + 56), 2);
+							 120, y + 56, 2);
 				FillRect2(g, x + 24, y + 71, 171, 24 ,
 						   Graphics.GetColorOfRGB(184,184,184),
 						   Graphics.GetColorOfRGB(255,255,255));
@@ -1036,7 +1036,7 @@ namespace system.form
 					str = text_;
 				}
 				g.DrawString(str,
-							 (float)(120), (float)(y + 77), 2);
+							 120, y + 77, 2);
 				GameView.AddTouch(g, 3, x + 24, y + 71, 171, 24, 131072, TouchOption.Create().Margin(5,5,20,5));
 				g.SetColor(Graphics.GetColorOfRGB(70,70,70));
 				int[] pos = DrawCommand(g, BririlinText.LT("検索"), 120, y + height - 25, 2, true, 10, select_ == 1);
@@ -1055,18 +1055,18 @@ namespace system.form
 				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), (friend_.minute_.Get() / 60 + "\t") + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 				g.DrawString(BririlinText.LT("承認まで時間がかかります"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("申請する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("申請する"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("やめる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("やめる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPLY_CONFIRM) {
 				int w = 232;
@@ -1082,13 +1082,13 @@ namespace system.form
 				y = ret[WNDRET_BOX_TOP] + 46;
 				g.DrawString(BririlinText.LT("許可されるまでお待ちください"),
 							 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 8;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 24;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 8;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 24;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("友達に知らせよう"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("友達に知らせよう"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("閉じる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("閉じる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPROVE) {
 				int w = 212;
@@ -1104,18 +1104,18 @@ namespace system.form
 				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), (friend_.minute_.Get() / 60 + "\t") + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 				g.DrawString(BririlinText.LT("反映まで時間がかかります"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("承認する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("承認する"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("拒否する"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("拒否する"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_APPROVE2) {
 				int w = 212;
@@ -1143,13 +1143,13 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(Graphics.GetColorOfRGB(0, 128, 255));
-				g.DrawString(BririlinText.LT("フレンド増加"), (float)(ret[WNDRET_BOX_LEFT] +124), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(BririlinText.LT("フレンド増加"), ret[WNDRET_BOX_LEFT] +124, ret[WNDRET_BOX_TOP]+19, 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
-				g.SetClip(0f, (float)y, 240f, (float)clipH);
+				g.SetClip(0f, y, 240f, clipH);
 				string str = BririlinText.LT("<co=0070FF><0>さん</co><br>を承認しました。");
 				str = StringUtil.Replace(str, SecureString.ToString(friend_.name_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 102, y, 100, 30, COLOR_BLACK, 4, (Jp() ? 1 : 2));
@@ -1175,24 +1175,24 @@ namespace system.form
 				string name = StringUtil.Replace(BririlinText.LT("<0>さん"),  SecureString.ToString(friend_.name_));
 				g.DrawString(name, 120, y, 2);
 				y = ret[WNDRET_BOX_TOP] + 27;
-				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), ((string)(friend_.minute_.Get() / 60 + "\t")) + (friend_.minute_.Get() % 60));
+				string minute = StringUtil.Replace(BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分"), (friend_.minute_.Get() / 60 + "\t") + (friend_.minute_.Get() % 60));
 				g.DrawString(minute, 120, y, 2);
 
 				g.SetColor(Graphics.GetColorOfRGB(181,181,186));
 				y = ret[WNDRET_BOX_TOP] + 46;
 
 				g.DrawString(BririlinText.LT("※相手には通知されません※"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
 				string str = BririlinText.LT("拒否する");
 				if(friend_.state_.Get() == 3) {
 					str = BririlinText.LT("削除する");
 				}
-				int[] pos = DrawCommand(g, str, x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, str, leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("もどる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_REFUSE2) {
 				int w = 212;
@@ -1212,13 +1212,13 @@ namespace system.form
 				y = ret[WNDRET_BOX_TOP] + 46;
 
 				g.DrawString(BririlinText.LT("※相手には通知されません※"), 120, y,  2);
-				int x5 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
-				int x6 = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
+				int leftButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 1 / 3 - 16;
+				int rightButtonX = ret[WNDRET_BOX_LEFT] + ret[WNDRET_BOX_WIDTH] * 2 / 3 + 16;
 				g.SetColor(COLOR_BLACK);
 				y = ret[WNDRET_BOX_BOTTOM] - 19;
-				int[] pos = DrawCommand(g, BririlinText.LT("削除する"), x5, y, 2, select_ == 0, 10, select_ == 0);
+				int[] pos = DrawCommand(g, BririlinText.LT("削除する"), leftButtonX, y, 2, select_ == 0, 10, select_ == 0);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131072, TouchOption.Create().Margin(20,20,10,10));
-				pos = DrawCommand(g, BririlinText.LT("もどる"), x6, y, 2, select_ == 1, 10, select_ == 1);
+				pos = DrawCommand(g, BririlinText.LT("もどる"), rightButtonX, y, 2, select_ == 1, 10, select_ == 1);
 				GameView.AddTouch(g, 3, pos[0], pos[1], pos[2], pos[3], 131073, TouchOption.Create().Margin(20,20,10,10));
 			}else if(type_ == TYPE_ERROR_MSG) {
 				int w = 212;
@@ -1330,7 +1330,7 @@ namespace system.form
 					}
 					g.ClearClip();
 					g.SetColor(Graphics.GetColorOfRGB(255,255,255));
-					string str = BririlinText.LT("ﾌﾚﾝﾄﾞから <co=254,233,1><0></co>時間<co=254,233,1><1></co>分 取得", ((string)(friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() / 60 + "\t")) + (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() % 60));
+					string str = BririlinText.LT("ﾌﾚﾝﾄﾞから <co=254,233,1><0></co>時間<co=254,233,1><1></co>分 取得", (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() / 60 + "\t") + (friendData_.friSave_.ints[FriendData.FRISAVEI_MINUTE_DIFF].Get() % 60));
 					TextLayout.Draw(LF("10,,+1"), g, str, x1 + width3/2, y1 + 5, COLOR_WHITE, 2);
 					res.DrawSeb(g, x1 + 59, y1 + 9 + 9, RESFRIEND_SEB_TICKET);
 					int value = friendData_.GetPlayBonus();
@@ -1375,7 +1375,7 @@ namespace system.form
 				x = ret[WNDRET_BOX_LEFT] + 14;
 				y = ret[WNDRET_BOX_TOP] + 15;
 				res.DrawSeb(g, x, y, RESFRIEND_SEB_TICKET);
-				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, (long)value1_, x + 21 + 7, y + 3, 0, 2);
+				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, value1_, x + 21 + 7, y + 3, 0, 2);
 				res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x + 39, y + 3, res.img, 0);
 				if(frame_ >= f && frame_ < f + 16) {
 					f2 = (frame_ - f) / 4;
@@ -1386,13 +1386,13 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(COLOR_AQUA);
-				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), ret[WNDRET_BOX_LEFT] +120, ret[WNDRET_BOX_TOP]+19, 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
-				g.SetClip(0f, (float)y, 240f, (float)clipH);
+				g.SetClip(0f, y, 240f, clipH);
 				string str = BririlinText.LT("<co=0070FF>チケット<0>枚</co><br>入手できました。");
 				str = StringUtil.Replace(str, JString.ValueOf(value1_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 88, y, 120, 30, COLOR_BLACK, 4, 2);
@@ -1483,7 +1483,7 @@ namespace system.form
 					TextLayout.Draw(g, str, x1 + width3/2, y1 + 5, COLOR_WHITE, 2);
 					res.DrawSeb(g, x1 + 59, y1 + 9 + 9, RESFRIEND_SEB_TICKET);
 					int value = friendData_.PLAY_NEW_FRIEND_BONUS * friendData_.newFriendList_.Size();
-					DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, (long)value, x1 + 80 + 7, y1 + 12 + 9, 0, 2);
+					DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, value, x1 + 80 + 7, y1 + 12 + 9, 0, 2);
 					res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x1 + 98, y1 + 11 + 9, res.img, 0);
 				}
 				if(frame_ >= PLAY_BONUS_END_FRAME) {
@@ -1520,7 +1520,7 @@ namespace system.form
 				x = ret[WNDRET_BOX_LEFT] + 14;
 				y = ret[WNDRET_BOX_TOP] + 15;
 				res.DrawSeb(g, x, y, RESFRIEND_SEB_TICKET);
-				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, (long)friendData_.PLAY_NEW_FRIEND_BONUS, x + 21 + 7, y + 3, 0, 2);
+				DrawNumImage(g, RESFRIEND_SEB_NUM_TICKET, friendData_.PLAY_NEW_FRIEND_BONUS, x + 21 + 7, y + 3, 0, 2);
 				res.seb[RESFRIEND_SEB_GET].DrawFrame(g, x + 39, y + 3, res.img, 0);
 				if(frame_ >= f && frame_ < f + 16) {
 					f2 = (frame_ - f) / 4;
@@ -1531,13 +1531,13 @@ namespace system.form
 				}
 				res.seb[RESFRIEND_SEB_EXCLAMATION_MARK00].DrawFrame(g, ret[WNDRET_BOX_LEFT] + 94, ret[WNDRET_BOX_TOP] + 13, res.img, 0);
 				g.SetColor(COLOR_AQUA);
-				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), (float)(ret[WNDRET_BOX_LEFT] +120), (float)(ret[WNDRET_BOX_TOP]+19), 1);
+				g.DrawString(LF("10,,+1"), BririlinText.LT("ﾌﾚﾝﾄﾞﾎﾞｰﾅｽGET"), ret[WNDRET_BOX_LEFT] +120, ret[WNDRET_BOX_TOP]+19, 1);
 				y = ret[WNDRET_BOX_TOP] + 41;
 				int clipH = frame_;
 				if(clipH > 240 - y) {
 					clipH = 240 - y;
 				}
-				g.SetClip(0f, (float)y, 240f, (float)clipH);
+				g.SetClip(0f, y, 240f, clipH);
 				string str = BririlinText.LT("<co=0,128,255><0></co>さんが<br>ﾌﾚﾝﾄﾞになりました!");
 				str = StringUtil.Replace(str, SecureString.ToString(friend_.name_));
 				TextLayout.Draw(g, str, ret[WNDRET_BOX_LEFT] + 88, y, 120, 30, COLOR_BLACK, 4, (Jp() ? 1 : 2));
@@ -1629,40 +1629,40 @@ namespace system.form
 		}
 		public static void DrawLine(Graphics g, int x1, int y1, int x2, int y2, int color) {
 			g.SetColor(color);
-			g.DrawLine((float)(x1), (float)(y1), (float)(x2), (float)(y2), 1f);
+			g.DrawLine(x1, y1, x2, y2, 1f);
 		}
 
 		public static void DrawDotLine(Graphics g, int x1, int y1, int x2, int y2, int color) {
 			g.SetColor(color);
 			for(int ii = x1; ii < x2; ii += 3) {
-				g.DrawLine((float)(ii), (float)(y1), (float)(ii + 1), (float)(y2), 1f);
+				g.DrawLine(ii, y1, ii + 1, y2, 1f);
 			}
 		}
 		
 		public static void DrawRect(Graphics g, int x, int y, int width, int height, int color) {
 			g.SetColor(color);
-			g.DrawRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.DrawRect(x, y, width, height);
 		}
 		
 		public static void DrawRect2(Graphics g, int x, int y, int width, int height, int color1, int color2) {
 			g.SetColor(color1);
-			g.DrawRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.DrawRect(x, y, width, height);
 			g.SetColor(color2);
-			g.DrawRect((float)(x + 1), (float)(y + 1), (float)(width - 2), (float)(height - 2));
+			g.DrawRect(x + 1, y + 1, width - 2, height - 2);
 		}
 
 		public static void DrawRect3(Graphics g, int x, int y, int width, int height, int color1, int color2, int color3) {
 			g.SetColor(color1);
-			g.DrawRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.DrawRect(x, y, width, height);
 			g.SetColor(color2);
-			g.DrawRect((float)(x + 1), (float)(y + 1), (float)(width - 2), (float)(height - 2));
+			g.DrawRect(x + 1, y + 1, width - 2, height - 2);
 			g.SetColor(color3);
-			g.DrawRect((float)(x + 2), (float)(y + 2), (float)(width - 4), (float)(height - 4));
+			g.DrawRect(x + 2, y + 2, width - 4, height - 4);
 		}
 
 		public static void FillRect(Graphics g, int x, int y, int width, int height, int color) {
 			g.SetColor(color);
-			g.FillRect((float)(x), (float)(y), (float)(width), (float)(height));
+			g.FillRect(x, y, width, height);
 		}
 		
 		public static void FillRect2(Graphics g, int x, int y, int width, int height, int color1, int color2) {
@@ -1728,7 +1728,7 @@ namespace system.form
 				}else{
 					tmpH = 4;
 				}
-				g.FillRect((float)x, (float)y, (float)w, (float)tmpH);
+				g.FillRect(x, y, w, tmpH);
 				y += tmpH;
 				r += divR;
 				gr += divG;
@@ -1844,11 +1844,11 @@ namespace system.form
 			g.DrawRect(x, y, w - 2, h - 2);
 			g.SetColor(Graphics.GetColorOfRGB(255,255,255));
 			string str = BririlinText.LT("<0>さん", SecureString.ToString(friend.name_));
-			g.DrawString(str, (float)(center), (float)(y + 4), 2);
-			str = BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分", ((string)(friend.minute_.Get() / 60 + "\t")) + (friend.minute_.Get() % 60));
-			g.DrawString(str, (float)(center), (float)(y + 20), 2);
+			g.DrawString(str, center, y + 4, 2);
+			str = BririlinText.LT("ﾌﾟﾚｲ <0>時間<1>分", (friend.minute_.Get() / 60 + "\t") + (friend.minute_.Get() % 60));
+			g.DrawString(str, center, y + 20, 2);
 			g.SetColor(Graphics.GetColorOfRGB(85, 50, 16));
-			g.DrawStringBold(BririlinText.LT("申請してみる"), (float)(center), (float)(y + 37), Graphics.GetColorOfRGB(255, 246, 222), 2);
+			g.DrawStringBold(BririlinText.LT("申請してみる"), center, y + 37, Graphics.GetColorOfRGB(255, 246, 222), 2);
 			resFriend_.seb[RESFRIEND_SEB_STUDENT].DrawFrame(g, x + 4, y + 50, resFriend_.img, 2);
 			resFriend_.seb[RESFRIEND_SEB_STUDENT].DrawFrame(g, x + 129, y + 50, resFriend_.img, 1);
 			resFriend_.seb[RESFRIEND_SEB_TRIAL].DrawFrame(g, x + 42, y - 11, resFriend_.img, 0);

@@ -74,7 +74,7 @@ public partial class SubForm : MyFormBase, JRunnable{
 	public const int DLGID_LAYOFF = 85;
 	public const int DLGID_SPEED_UP = 86;
 	public const int DLGID_24H_AD = 87;
-	public const int DLGID_TRAIN_SET_CONFIRM = 97;	// ハイスコアの「年間スコア」を枠 (幅 194) の中央に置く値でもある
+	public const int DLGID_TRAIN_SET_CONFIRM = 97;
 	public const int DLGID_RENEW = 89;
 	public const int DLGID_CHARA_LEVEL_UNLOCK = 90;
 	public const int DLGID_PURCHASE_HIGHSPEED_MODE = 99;
@@ -82,16 +82,16 @@ public partial class SubForm : MyFormBase, JRunnable{
 	//-------------------------------------------------------------------------
 	// 大きさ・その他の定数
 	//-------------------------------------------------------------------------
-	/// <summary>ショップ選択の枠の大きさ (拡大率 100% の値でもある)</summary>
+	/// <summary>ショップ選択の枠の大きさ</summary>
 	public const int SHOP_SELECT_MENU_SIZE = 100;
 	/// <summary>建設リストのボタンの幅</summary>
 	public const int BUILD_BUTTON_WIDTH = 104;
 	/// <summary>ダイアログの文章枠</summary>
 	public const int DialogBoxWidth = 206;
-	public const int DialogBoxHeight = 74;	// 年間報告書の値の行 (ラベル 76, pt 74) にも使われる
+	public const int DialogBoxHeight = 74;
 	/// <summary>イベント画面の背景</summary>
 	public const int EventBgWidth = 230;
-	public const int EventBgHeight = 130;	// 収支一覧の収入と支出の境の線 (収入の右端 127) にも使われる
+	public const int EventBgHeight = 130;
 	public const int ItemShopBoxWidth = 110;
 	public const int CoinShopBoxWidth = 112;
 	public const int HCENTER = Graphics.HCENTER;

@@ -53,7 +53,7 @@ namespace form {
 		/// <summary>画面写真モードに入る</summary>
 		public void CaptureMode() {
 			captured_ = false;
-			ChangeState(9);
+			ChangeState(STATE_CAPTURE);
 		}
 
 		/// <summary>撮影して共有する</summary>

@@ -209,7 +209,7 @@ using Object = System.Object;
         }
         
         private void DrawVisibleFloorButtons(Graphics g) {
-            if (state_ == 9) {
+            if (state_ == STATE_CAPTURE) {
                 return;
             }
             Map map = apdat_.map_;
@@ -234,7 +234,7 @@ using Object = System.Object;
             int scale = GetFloorButtonScale();
             Boolean checked_ = visibleFloor_[floor];
             apdat_.resGame_.DrawSebScaleLine(g, x, y, 12, state, (checked_ ? 1 : 0), scale);
-            if (state_ == 5) {
+            if (state_ == STATE_EXPAND) {
                 int w = (checked_ ? 25 : 18);
                 w = w * scale / 100;
                 int bw = 28 * scale / 100;
@@ -262,7 +262,7 @@ using Object = System.Object;
             if (!apdat_.IsTopForm(this)) {
                 return;
             }
-            if (state_ != 1 && state_ != 2 && state_ != 7 && state_ != 3) {
+            if (state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE && state_ != STATE_DESTRUCT) {
                 return;
             }
             g.PushOrigin(0, 0, false);
@@ -297,7 +297,7 @@ using Object = System.Object;
         }
         
         private void DrawPopup(Graphics g) {
-            if (state_ == 9) {
+            if (state_ == STATE_CAPTURE) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -307,17 +307,17 @@ using Object = System.Object;
             if (this.IsBuildingInfoShow()) {
                 popupY += GetBuildingInfoOffsetY();
             }
-            if (state_ == 0 && MissionManager.GetInstance().IsChallenging()) {
+            if (state_ == STATE_MAIN && MissionManager.GetInstance().IsChallenging()) {
                 popupY -= 32;
             }
-            if (state_ == 2) {
+            if (state_ == STATE_BUILD_ROAD) {
                 popupY = VIEW_H - 65;
             }
             PopupSystem.GetInstance().Draw(g, popupY);
         }
         
         public void DrawMissionFrame(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -345,7 +345,7 @@ using Object = System.Object;
         }
         
         private void DrawTutorialFrame(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -369,7 +369,7 @@ using Object = System.Object;
         }
         
         private void DrawCustomerLevelUp(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -379,7 +379,7 @@ using Object = System.Object;
         }
         
         private void DrawFareUpPopup(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -389,7 +389,7 @@ using Object = System.Object;
         }
 
         public void DrawFeverGauge(Graphics g) {
-            if (state_ == 9) {
+            if (state_ == STATE_CAPTURE) {
                 return;
             }
             int gameGrahicOffsetX = view_.GetGameWidth();
@@ -398,7 +398,7 @@ using Object = System.Object;
         }
         
         public void DrawFeverButton(Graphics g) {
-            if (state_ == 9) {
+            if (state_ == STATE_CAPTURE) {
                 return;
             }
             int gameGrahicOffsetX = view_.GetGameWidth() - 58 + 7;
@@ -410,7 +410,7 @@ using Object = System.Object;
         }
         
         public void DrawFeverMeter(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -422,7 +422,7 @@ using Object = System.Object;
         }
         
         public void DrawParticles(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -435,7 +435,7 @@ using Object = System.Object;
             if (captured_) {
                 return;
             }
-            if (state_ != 9) {
+            if (state_ != STATE_CAPTURE) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -447,7 +447,7 @@ using Object = System.Object;
         }
         
         private void DrawVipButton(Graphics g) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {
@@ -473,7 +473,7 @@ using Object = System.Object;
         }
         
         private void DrawFrontCutButton(Graphics g) {
-            if (state_ != 1 && state_ != 2 && state_ != 7 && state_ != 3) {
+            if (state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE && state_ != STATE_DESTRUCT) {
                 return;
             }
             if (!apdat_.IsTopForm(this)) {

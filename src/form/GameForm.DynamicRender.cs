@@ -34,10 +34,10 @@ namespace form {
             try {
                 VIEW_W = GetGameWidth();
                 VIEW_H = GetGameHeight();
-                MapChip selChip = GetCursorChip(state_ == 1 || state_ == 3 || state_ == 7 || state_ == 8);
+                MapChip selChip = GetCursorChip(state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT);
                 bool isBuildable = selChip != null;
                 if (isBuildable) {
-                    if (state_ == 1) {
+                    if (state_ == STATE_BUILD) {
                         buildBlinkWait_ = (buildBlinkWait_ + 1) % 20;
                         buildTouchFrame_ = (buildTouchFrame_ + 1) % 20;
                     }
@@ -74,12 +74,12 @@ namespace form {
                 }
 
                 Map map = apdat_.maps_[0];
-                if (state_ == 0) {
+                if (state_ == STATE_MAIN) {
                     if (selChip != null) {
                         DrawBuildingButtons(g, selChip, false, deltaX, deltaY);
                     }
                 }
-                else if (state_ == 1 || state_ == 2 || state_ == 7) {
+                else if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE) {
                     if (selChip != null) {
                         data.ChipModel buildModel = apdat_.chipModels_[buildNo_];
                         int buildChipFrame = main.AppData.ClampMin(buildDir_, 0);
@@ -93,7 +93,7 @@ namespace form {
                         int chipHeight = selChip.GetModel(false).height_;
                         java.util.Vector<Building> aroundBuildings = map.GetAroundBuildings(selChip.floor_, selChip.xi_, selChip.yi_, buildModel.sizeWidth_, buildModel.sizeHeight_, 2, false);
                         foreach (Building aroundBuilding in aroundBuildings) {
-                            if (state_ != 7 || aroundBuilding != replaceBuilding_) {
+                            if (state_ != STATE_REPLACE || aroundBuilding != replaceBuilding_) {
                                 AffinityData affinityData = apdat_.SearchChipModelAffinity(aroundBuilding.model_.id_, buildModel.id_);
                                 if (affinityData != null) {
                                     bool isGood = AffinityData.GetValue(affinityData, 2) > 0;
@@ -106,7 +106,7 @@ namespace form {
 
                         int badAffinity = 0;
                         foreach (Building aroundBuilding in aroundBuildings) {
-                            if (state_ != 7 || aroundBuilding != replaceBuilding_) {
+                            if (state_ != STATE_REPLACE || aroundBuilding != replaceBuilding_) {
                                 AffinityData affinityData2 = apdat_.SearchChipModelAffinity(buildModel.id_, aroundBuilding.model_.id_);
                                 if (affinityData2 != null) {
                                     bool isGood = AffinityData.GetValue(affinityData2, 2) > 0;
@@ -177,10 +177,10 @@ namespace form {
                             selectFrame3 = 10;
                         }
 
-                        if (state_ == 1 || state_ == 7) {
+                        if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
                             DrawSelectFramesInArea(g, buildArea, selChip.floor_, selectFrame3, deltaX, deltaY - chipHeight);
                         }
-                        else if (state_ == 2) {
+                        else if (state_ == STATE_BUILD_ROAD) {
                             java.util.Vector<int[]> buildRoadLocations = GetBuildRoadLocations(selChip);
                             if (buildRoadLocations != null) {
                                 MapChip mapChipAt = map.GetMapChipAt(buildRoadStartFloor_, buildRoadStartX_, buildRoadStartY_);
@@ -224,7 +224,7 @@ namespace form {
 
                         DrawFloorLabel(g, selChip.floor_, selChip.drawX_ + 30 + deltaX, selChip.drawY_ + 29 - selChip.GetModel(false).height_ - 5 + deltaY);
                         DrawBuildingButtons(g, selChip, buildPossible[0] && buildPossible[1], deltaX, deltaY);
-                        if (state_ == 1 && !buildModel.IsInifinity()) {
+                        if (state_ == STATE_BUILD && !buildModel.IsInifinity()) {
                             int buildStock = buildModel.GetBuildStock();
                             int stockX = selChip.drawX_ - 7 + 60 + deltaX + (isBadLocation ? 10 : 0);
                             int stockY = selChip.drawY_ - 8 - selChip.GetModel(false).height_ - (buildModel.sizeHeight_ - 1) * 29 + deltaY;
@@ -439,19 +439,19 @@ namespace form {
                 return;
             }
 
-            if (state_ == 1 || state_ == 6 || state_ == 4 || state_ == 5 || state_ == 7 || state_ == 9) {
+            if (state_ == STATE_BUILD || state_ == STATE_PLATFORM || state_ == STATE_CATCH || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CAPTURE) {
                 return;
             }
 
-            if (drawsSelectFrame && (state_ == 3 || cursorHideWait_ > 0)) {
-                if (state_ != 3 && state_ != 8 && !IsSelectable(selChip)) {
+            if (drawsSelectFrame && (state_ == STATE_DESTRUCT || cursorHideWait_ > 0)) {
+                if (state_ != STATE_DESTRUCT && state_ != STATE_CHIP_SELECT && !IsSelectable(selChip)) {
                     return;
                 }
 
                 data.ChipModel model = selChip.GetModel(false);
                 int drawY = selChip.drawY_ - model.height_;
                 int buttonFrame = 1;
-                if (state_ == 3) {
+                if (state_ == STATE_DESTRUCT) {
                     buttonFrame = 0;
                 }
 
@@ -460,11 +460,11 @@ namespace form {
         }
 
         void DrawFingerCursor(Graphics g, MapChip selChip, int offX, int offY) {
-            if (!apdat_.IsTopForm(this) || state_ == 1 || state_ == 3 || state_ == 7 || state_ == 9) {
+            if (!apdat_.IsTopForm(this) || state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CAPTURE) {
                 return;
             }
 
-            if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != 6) {
+            if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != STATE_PLATFORM) {
                 apdat_.resCom_.DrawSeb(g, selChip.drawX_ + 30 + offX, selChip.drawY_ + 15 + offY - selChip.GetModel(false).height_, 0);
                 return;
             }
@@ -475,7 +475,7 @@ namespace form {
         }
 
         void DrawPresentPopup(Graphics g, int offX, int offY) {
-            if (state_ == 9) {
+            if (state_ == STATE_CAPTURE) {
                 return;
             }
 
@@ -494,10 +494,10 @@ namespace form {
 
         void DrawBuildingButtons(Graphics g, MapChip selChip, bool isBuildPossible, int offX, int offY) {
             data.ChipModel model;
-            if (state_ == 0 && IsSelectable(selChip)) {
+            if (state_ == STATE_MAIN && IsSelectable(selChip)) {
                 model = selChip.GetModel();
             }
-            else if (state_ == 1 || state_ == 7) {
+            else if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
                 model = apdat_.chipModels_[buildNo_];
             }
             else {
@@ -506,7 +506,7 @@ namespace form {
 
             selChip = selChip.GetParent();
             int modelSize = Math.Max(model.sizeWidth_, model.sizeHeight_);
-            if (state_ == 1) {
+            if (state_ == STATE_BUILD) {
                 int buttonX = selChip.drawX_ + 30 - 43 + offX;
                 int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
                 apdat_.resGame2_.DrawSeb(g, buttonX, buttonY, 13, 2);
@@ -520,7 +520,7 @@ namespace form {
                 AddTouch(g, 5, buttonX, buttonY, 24, 24, 65556, TouchOption.Create().Margin(10, 10, 10, 10));
             }
 
-            if (state_ == 1 || state_ == 7) {
+            if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
                 if (!model.Check(8192)) {
                     int buttonX = selChip.drawX_ + 30 + 19 + offX;
                     int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
@@ -529,14 +529,14 @@ namespace form {
                 }
             }
 
-            if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !model.Check(8388608) && cursorHideWait_ > 0) {
+            if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !model.Check(8388608) && cursorHideWait_ > 0) {
                 int buttonX = selChip.drawX_ + 30 + 9 + offX;
                 int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
                 apdat_.resGame2_.DrawSeb(g, buttonX, buttonY, 13, 4);
                 AddTouch(g, 5, buttonX, buttonY, 24, 24, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
             }
 
-            if (state_ == 0 && IsSelectable(selChip) && model.Check(512) && model.Check(2048)) {
+            if (state_ == STATE_MAIN && IsSelectable(selChip) && model.Check(512) && model.Check(2048)) {
                 if (cursorHideWait_ <= 0) {
                     return;
                 }
@@ -549,7 +549,7 @@ namespace form {
         }
 
         void DrawRouteSelectionMessage(Graphics g, int offX, int offY) {
-            if (state_ != 0) {
+            if (state_ != STATE_MAIN) {
                 return;
             }
 
@@ -579,7 +579,7 @@ namespace form {
         }
 
         void DrawExpandableAreas(Graphics g, int offX, int offY) {
-            if (state_ != 5 || expandMode_ != 1) {
+            if (state_ != STATE_EXPAND || expandMode_ != 1) {
                 return;
             }
 
@@ -613,7 +613,7 @@ namespace form {
         }
 
         void DrawPlatformExpandableAreas(Graphics g, int offX, int offY) {
-            if (state_ != 5 || expandMode_ != 0) {
+            if (state_ != STATE_EXPAND || expandMode_ != 0) {
                 return;
             }
 
@@ -654,7 +654,7 @@ namespace form {
         }
 
         void DrawFloorExpandableAreas(Graphics g, int offX, int offY) {
-            if (state_ != 5 || expandMode_ != 0) {
+            if (state_ != STATE_EXPAND || expandMode_ != 0) {
                 return;
             }
 

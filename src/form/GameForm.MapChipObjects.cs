@@ -28,11 +28,11 @@ public partial class GameForm : MyFormBase
         for (int i = 0; i < sourceChips.Size(); i++)
         {
             global::game.MapChip mapChip = sourceChips.ElementAt(i);
-            if (mapChip.Check(16384) && (state_ == 0 || state_ == 4 || state_ == 6 || state_ == 9))
+            if (mapChip.Check(16384) && (state_ == STATE_MAIN || state_ == STATE_CATCH || state_ == STATE_PLATFORM || state_ == STATE_CAPTURE))
             {
                 continue;
             }
-            if (mapChip.floor_ != map.GetGroundFloorIndex() && (mapChip.GetModelType() == 1 || mapChip.GetModelId() == 58) && (state_ == 1 || state_ == 7))
+            if (mapChip.floor_ != map.GetGroundFloorIndex() && (mapChip.GetModelType() == 1 || mapChip.GetModelId() == 58) && (state_ == STATE_BUILD || state_ == STATE_REPLACE))
             {
                 continue;
             }
@@ -153,7 +153,7 @@ public partial class GameForm : MyFormBase
                 }
             }
         }
-        if (state_ == 1 || state_ == 7)
+        if (state_ == STATE_BUILD || state_ == STATE_REPLACE)
         {
             global::data.ChipModel buildModel = apdat_.chipModels_[buildNo_];
             int buildType = buildModel.type_;
@@ -172,15 +172,15 @@ public partial class GameForm : MyFormBase
             global::data.ChipModel groundModel = viewChip.GetModel(building: false);
             bool isUnderground = map.IsUnderground(viewChip.floor_);
             int tint = -1;
-            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsBuildPossibleOn(viewChip, buildNo_, null, -1, isUpperFloor: false) || (state_ == 0 && viewChip.CheckView(2)))
+            if ((state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE) && !IsBuildPossibleOn(viewChip, buildNo_, null, -1, isUpperFloor: false) || (state_ == STATE_MAIN && viewChip.CheckView(2)))
             {
                 alpha = 128;
             }
-            if ((state_ == 1 || state_ == 2 || state_ == 7) && !IsVisible(viewChip.floor_))
+            if ((state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE) && !IsVisible(viewChip.floor_))
             {
                 tint = Lib.GetColorOfRGB(160, 160, 160);
             }
-            if (apdat_.GetPriority() == 0 && (state_ == 0 || state_ == 9) && groundModel.Check(65536) && !isUnderground)
+            if (apdat_.GetPriority() == 0 && (state_ == STATE_MAIN || state_ == STATE_CAPTURE) && groundModel.Check(65536) && !isUnderground)
             {
                 tint = timeZoneColors_[0];
             }
@@ -199,7 +199,7 @@ public partial class GameForm : MyFormBase
                 int groundSeb = groundModel.seb_;
                 int groundFrame = viewChip.GetFrame(building: false);
                 bool drawsGroundLight = true;
-                bool isExpandTarget = state_ == 5 && viewChip.CheckView(1) && ((expandMode_ == 1 && groundModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (groundModel.id_ == apdat_.hideChip_ || groundModel.id_ == 54 || groundModel.id_ == 59)));
+                bool isExpandTarget = state_ == STATE_EXPAND && viewChip.CheckView(1) && ((expandMode_ == 1 && groundModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (groundModel.id_ == apdat_.hideChip_ || groundModel.id_ == 54 || groundModel.id_ == 59)));
                 if (isExpandTarget)
                 {
                     global::data.ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
@@ -433,7 +433,7 @@ public partial class GameForm : MyFormBase
                 continue;
             }
             global::data.ChipModel chipModel = viewChip.GetModel();
-            if (isFrontCut_ && (state_ == 1 || state_ == 2 || state_ == 7 || state_ == 3))
+            if (isFrontCut_ && (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_REPLACE || state_ == STATE_DESTRUCT))
             {
                 global::game.MapChip cursorChip = GetCursorChip(ignoreViewFlag: true);
                 if (cursorChip != null)
@@ -484,7 +484,7 @@ public partial class GameForm : MyFormBase
             int sebId = chipModel.seb_;
             int frame = viewChip.GetFrame();
             bool drawsLight = true;
-            if (state_ == 5 && expandMode_ == 0 && viewChip.CheckView(1))
+            if (state_ == STATE_EXPAND && expandMode_ == 0 && viewChip.CheckView(1))
             {
                 global::data.ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
                 sebId = hideModel.seb_;
@@ -515,7 +515,7 @@ public partial class GameForm : MyFormBase
             {
                 tint = Color(128, 128, 128, 255);
             }
-            if (state_ == 1 || state_ == 3 || state_ == 7)
+            if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE)
             {
                 if (chipModel.type_ == 6)
                 {
@@ -855,7 +855,7 @@ public partial class GameForm : MyFormBase
 
     private void DrawVisitorList(Graphics g, int x, int y, global::game.MapChip chip)
     {
-        if (state_ == 9 || !chip.GetModel().Check(16) || !chip.GetModel().Check(131072))
+        if (state_ == STATE_CAPTURE || !chip.GetModel().Check(16) || !chip.GetModel().Check(131072))
         {
             return;
         }

@@ -229,7 +229,7 @@ namespace form {
 						return false;
 					}
 				} else {
-					if (state_ == 7 && selectedMapChip_ != null
+					if (state_ == STATE_REPLACE && selectedMapChip_ != null
 						&& selectedMapChip_.building_ == chip.building_)
 					{
 						return true;
@@ -473,7 +473,7 @@ namespace form {
 			if (!apdat_.IsTopForm (this)) {
 				return;
 			}
-			if (state_ != 0) {
+			if (state_ != STATE_MAIN) {
 				return;
 			}
 			var arrowSeb = apdat_.resCom_.seb [13];
@@ -528,7 +528,7 @@ namespace form {
 		}
 
 		void DrawMailIcon(Graphics g) {
-			if (!apdat_.IsTopForm (this) || state_ != 0) {
+			if (!apdat_.IsTopForm (this) || state_ != STATE_MAIN) {
 				return;
 			}
 			apdat_.DrawMailIcon (g, false);
@@ -562,7 +562,7 @@ namespace form {
 		}
 
 		bool UpdateMonthlyReport() {
-			if (state_ != 0) {
+			if (state_ != STATE_MAIN) {
 				return false;
 			}
 			if (monthlyReportStep_ == 0) {
@@ -613,7 +613,7 @@ namespace form {
         /// </summary>
         /// <param name="g"></param>
 		void DrawMonthlyReport(Graphics g) {
-			if (state_ != 0) {
+			if (state_ != STATE_MAIN) {
 				return;
 			}
 			int boxX = 0;
@@ -782,12 +782,12 @@ namespace form {
 
 		bool UpdateBuildingInfo() {
 			if (selectedMapChip_ == null || selectedMapChip_.building_ == null) {
-				if (state_ != 1 && state_ != 2 && state_ != 7) {
+				if (state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE) {
 					drawMethods_.Remove (DrawBuildingInfo);
 					return true;
 				}
 			}
-			if (state_ != 1 && state_ != 2 && state_ != 7) {
+			if (state_ != STATE_BUILD && state_ != STATE_BUILD_ROAD && state_ != STATE_REPLACE) {
 				if (canvas_.CheckKeyPulse (268435456) &&
 					!selectedMapChip_.Check (16777216)) {
 					Destruct (selectedMapChip_);
@@ -805,7 +805,7 @@ namespace form {
 			buildingInfoFrame_ ++;
 			if (buildingInfoFrame_ >= BUILDING_INFO_FRAME_LENGTH) {
 				buildingInfoFrame_ = BUILDING_INFO_FRAME_LENGTH;
-				if (state_ != 1 && state_ != 7) {
+				if (state_ != STATE_BUILD && state_ != STATE_REPLACE) {
 					drawMethods_.Remove (DrawBuildingInfo);
 					selectedMapChip_ = null;
 					return true;

@@ -50,7 +50,7 @@ namespace form {
         }
 
         private void DrawRewardGauge(MapChip chip, int x, int y) {
-            if (state_ == 9) {
+            if (state_ == STATE_CAPTURE) {
                 return;
             }
             ChipModel model = chip.GetModel();
@@ -116,17 +116,17 @@ namespace form {
         }
 
         public void ChangeState(int state) {
-            if ((state_ == 1) || (state_ == 7)) {
+            if ((state_ == STATE_BUILD) || (state_ == STATE_REPLACE)) {
                 updateMethods_.Remove(new UpdateMethod(UpdateBuildingInfo));
-            } else if (state_ == 2) {
+            } else if (state_ == STATE_BUILD_ROAD) {
                 PopupSystem.GetInstance().RemoveAllInfinityPopups();
-            } else if (state_ == 6) {
+            } else if (state_ == STATE_PLATFORM) {
                 apdat_.map_.ClearOverwrite(platformArea_.floor_);
                 PopupSystem.GetInstance().RemoveAllInfinityPopups();
-            } else if (state_ == 8) {
+            } else if (state_ == STATE_CHIP_SELECT) {
                 item_ = null;
                 PopupSystem.GetInstance().RemoveAllInfinityPopups();
-            } else if (state_ == 5) {
+            } else if (state_ == STATE_EXPAND) {
                 PopupSystem.GetInstance().RemoveAllInfinityPopups();
             }
             this.SetStateSoftLabel(state);
@@ -165,7 +165,7 @@ namespace form {
             catchFrame_ = 0;
             this.catchStartCursorX_ = apdat_.save_.ints[1];
             this.catchStartCursorY_ = apdat_.save_.ints[2];
-            this.ChangeState(4);
+            this.ChangeState(STATE_CATCH);
             this.trackingFocus_ = true;
         }
 
@@ -199,16 +199,16 @@ namespace form {
                             if (chip.IsEmptyChip()) {
                                 continue;
                             }
-                            if (chip.Check(0x4000) && (state_ != 1) && (state_ != 7)) {
+                            if (chip.Check(0x4000) && (state_ != STATE_BUILD) && (state_ != STATE_REPLACE)) {
                                 continue;
                             }
                             if (((chip.GetModelType() == 1) || (chip.GetModelId() == 0x3a))
-                                && ((state_ == 1) || (state_ == 7))) {
+                                && ((state_ == STATE_BUILD) || (state_ == STATE_REPLACE))) {
                                 continue;
                             }
                             if ((!ignoreViewFlag && (i > map.GetGroundFloorIndex()))
                                 && (((chip.GetModelId(false) == apdat_.hideChip_) || (chip.GetModelId(false) == apdat_.expandableChip_)))) {
-                                if (state_ == 5) {
+                                if (state_ == STATE_EXPAND) {
                                     if (!chip.CheckView(1)) {
                                         continue;
                                     }
@@ -380,7 +380,7 @@ namespace form {
                 }
             }
             else if (id == 0x18) {
-                if ((type == 2) && (state_ == 6)) {
+                if ((type == 2) && (state_ == STATE_PLATFORM)) {
                     Map map2 = apdat_.maps_[0];
                     if (!map2.IsLastPlatformArea(platformArea_)) {
                         platformDir_ = component.value & 0xffff;
@@ -501,7 +501,7 @@ namespace form {
                     this.isBuildTrack_ = false;
                     this.buildLock_ = true;
                     this.touchBuildDragFrame_ = 0;
-                    if (this.state_ == 0) {
+                    if (this.state_ == STATE_MAIN) {
                         apdat_.save_.ints[1] = x;
                         apdat_.save_.ints[2] = y;
                         MapChip chip = this.GetCursorChip(false);
@@ -527,7 +527,7 @@ namespace form {
                             this.touchedChip_ = chip;
                         }
                     }
-                    else if (((((this.state_ == 1) || (this.state_ == 2)) || (this.state_ == 3)) || (this.state_ == 5)) || ((this.state_ == 7) || (this.state_ == 8))) {
+                    else if (((((this.state_ == STATE_BUILD) || (this.state_ == STATE_BUILD_ROAD)) || (this.state_ == STATE_DESTRUCT)) || (this.state_ == STATE_EXPAND)) || ((this.state_ == STATE_REPLACE) || (this.state_ == STATE_CHIP_SELECT))) {
                         this.touchBuildDrag_ = false;
                         MapChip downChip = this.GetChip(x, y, true);
                         if (downChip != null) {
@@ -567,7 +567,7 @@ namespace form {
 
                 case 5:
                     if (this.touchCameraPoint_.Size() == 0) {
-                        if (this.state_ == 0) {
+                        if (this.state_ == STATE_MAIN) {
                             if (this.focus_ != null) {
                                 if (this.trackingFocus_) {
                                     int touchX = (this.camX_ + ((e.x * 100) / this.scale_));
@@ -593,11 +593,11 @@ namespace form {
                         if (this.touchBuildDrag_) {
                             this.canvas_.KeyClick(0x100000);
                             MapChip mc = this.GetCursorChip(true);
-                            if (((this.state_ == 1) || (this.state_ == 7)) && (mc != null)) {
+                            if (((this.state_ == STATE_BUILD) || (this.state_ == STATE_REPLACE)) && (mc != null)) {
                                 surface.TouchEffect effect2 = this.view_.AddEffect(surface.TouchEffect.ID_MAPCHIP, 0, 0, -1, null);
                                 effect2.arg_ = new int[] { mc.xi_, mc.yi_, this.buildNo_, mc.floor_, this.buildDir_, mc.GetModel(false).height_ };
                             }
-                        } else if ((this.state_ == 3) || (this.state_ == 8)) {
+                        } else if ((this.state_ == STATE_DESTRUCT) || (this.state_ == STATE_CHIP_SELECT)) {
                             int touchX = (this.camX_ + ((e.x * 100) / this.scale_));
                             int touchY = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
                             MapChip touchChip = this.GetChip(touchX, touchY, true);
@@ -606,7 +606,7 @@ namespace form {
                                 apdat_.save_.ints[2] = this.camY_ + (this.GetGameHeight() / 2);
                                 this.StartCatch2(touchChip);
                             }
-                        } else if (this.state_ == 5) {
+                        } else if (this.state_ == STATE_EXPAND) {
                             int touchX = (this.camX_ + ((e.x * 100) / this.scale_));
                             int touchY = (this.camY_ + (((e.y - VIEW_Y) * 100) / this.scale_));
                             MapChip touchChip = this.GetChip(touchX, touchY, false);
@@ -666,7 +666,7 @@ namespace form {
                                 this.touchSkip_ = true;
                             }
                             this.cursorHideWait_ = 0;
-                            if (((((this.state_ == 1) || (this.state_ == 2)) || (this.state_ == 3)) || (this.state_ == 5)) || ((this.state_ == 7) || (this.state_ == 8))) {
+                            if (((((this.state_ == STATE_BUILD) || (this.state_ == STATE_BUILD_ROAD)) || (this.state_ == STATE_DESTRUCT)) || (this.state_ == STATE_EXPAND)) || ((this.state_ == STATE_REPLACE) || (this.state_ == STATE_CHIP_SELECT))) {
                                 this.SetCursor(apdat_.save_.ints[1] - ((int)dx), apdat_.save_.ints[2] - ((int)dy));
                             }
                             else {
@@ -679,9 +679,9 @@ namespace form {
                             this.touchCursorRevision_ = true;
                             this.UpdateStaticRender();
                         }
-                        if (((this.state_ == 1) || (this.state_ == 2)) || ((this.state_ == 3) || (this.state_ == 5))) {
+                        if (((this.state_ == STATE_BUILD) || (this.state_ == STATE_BUILD_ROAD)) || ((this.state_ == STATE_DESTRUCT) || (this.state_ == STATE_EXPAND))) {
                             this.cursorHideWait_ = 40;
-                        } else if ((this.state_ == 7) || (this.state_ == 8)) {
+                        } else if ((this.state_ == STATE_REPLACE) || (this.state_ == STATE_CHIP_SELECT)) {
                             this.cursorHideWait_ = 40;
                         }
                         point = null;
@@ -845,11 +845,11 @@ namespace form {
             this.buildRoadStartX_ = -1;
             this.buildRoadStartY_ = -1;
             if (model.type_ == 9) {
-                this.ChangeState(2);
+                this.ChangeState(STATE_BUILD_ROAD);
                 string text1 = MyFormBase.LT("どこから<0>を敷きますか?", model.name_);
                 PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 0x1c, text1, true, string.Empty, new object[0]);
             } else {
-                this.ChangeState(1);
+                this.ChangeState(STATE_BUILD);
             }
             this.buildBlinkWait_ = 0;
             this.focus_ = null;
@@ -868,7 +868,7 @@ namespace form {
         }
 
         public bool DestructMode() {
-            this.ChangeState(3);
+            this.ChangeState(STATE_DESTRUCT);
             this.focus_ = null;
             this.trackingFocus_ = false;
             this.catchHuman_ = null;

@@ -18,7 +18,7 @@ namespace form
 	{
 		private void DrawPlatformDirSelection(Graphics g, int offX, int offY)
 		{
-			if(state_ != 6)
+			if(state_ != STATE_PLATFORM)
 			{
 				return;
 			}
@@ -188,10 +188,10 @@ namespace form
 		{
 			if(isFrontCut_)
 			{
-				if(	state_ == 1
-				 ||	state_ == 2
-				 ||	state_ == 7
-				 || state_ == 3 )
+				if(	state_ == STATE_BUILD
+				 ||	state_ == STATE_BUILD_ROAD
+				 ||	state_ == STATE_REPLACE
+				 || state_ == STATE_DESTRUCT )
 				{
 					return;
 				}
@@ -366,10 +366,10 @@ namespace form
 		{
 			if(isFrontCut_)
 			{
-				if(	state_ == 1
-				 ||	state_ == 2
-				 ||	state_ == 7
-				 || state_ == 3 )
+				if(	state_ == STATE_BUILD
+				 ||	state_ == STATE_BUILD_ROAD
+				 ||	state_ == STATE_REPLACE
+				 || state_ == STATE_DESTRUCT )
 				{
 					return;
 				}

@@ -171,7 +171,7 @@ namespace form
 					if (human == catchHuman_)
 					{
 						catchHuman_ = null;
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 	
 					map.allHumans_.Remove(human);
@@ -229,7 +229,7 @@ namespace form
 					item_.SubStock(1);
 					
 					apdat_.ExecEvent(25, null, string.Empty, -1); // スキル習得
-					ChangeState(0);
+					ChangeState(STATE_MAIN);
 				} else if (item_.type_ == 4) {
 					// 時間加速装置付加
 					if (!building.AttachItem(item_)) return true;
@@ -237,7 +237,7 @@ namespace form
 					item_.SubStock(1);
 					
 					apdat_.ExecEvent(27, null, string.Empty, -1); // スキル習得
-					ChangeState(0);
+					ChangeState(STATE_MAIN);
 				} else if (item_.type_ == 5) {
 					// ポイント付加
 					if (!building.AttachItem(item_)) return true;
@@ -245,7 +245,7 @@ namespace form
 					item_.SubStock(1);
 					
 					apdat_.ExecEvent(29, null, string.Empty, -1); // スキル習得
-					ChangeState(0);
+					ChangeState(STATE_MAIN);
 				} else if (item_.type_ == 6) {
 				    // レベルアップ
 				    data.ChipModel model = building.model_;
@@ -257,7 +257,7 @@ namespace form
 				
 				    item_.SubStock(1);
 				
-				    ChangeState(0);
+				    ChangeState(STATE_MAIN);
 				}
 				return true;
 			}
@@ -461,9 +461,9 @@ namespace form
 					else if (buildDir_ == 3) { xd = 1; yd = 0; }
 				}
 
-				map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + xd, sel.yi_ + yd, false, dir + 1, state_ == 7, update);
+				map.Build(model.id_ + 1, sel.floor_ + 1, sel.xi_ + xd, sel.yi_ + yd, false, dir + 1, state_ == STATE_REPLACE, update);
 
-				map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, false, dir, state_ == 7, update);
+				map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, false, dir, state_ == STATE_REPLACE, update);
 			}
 			else if (model.type_ == 8)
 			{
@@ -493,7 +493,7 @@ namespace form
 				for (int floor = sel.floor_; floor < sel.floor_ + 2; floor++) {
 					MapChip chip = map.GetMapChipAt(floor, xi, yi);
 					if (chip.GetModelType() != 8) {
-						map.Build(model.id_, floor, xi, yi, false, dir, state_ == 7, update);
+						map.Build(model.id_, floor, xi, yi, false, dir, state_ == STATE_REPLACE, update);
 					}
 					// 一階に
 					if (floor == sel.floor_) {
@@ -508,7 +508,7 @@ namespace form
 			}
 			else
 			{
-				map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, skip, dir, state_ == 7, update);
+				map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, skip, dir, state_ == STATE_REPLACE, update);
 			}
 
 			buildEffectX_ = sel.xi_;
@@ -531,7 +531,7 @@ namespace form
 			Building tmp = selectedMapChip_.building_;
 			bool destructed = Destruct(selectedMapChip_);
 			Build(sel, model, true, true);
-			if (destructed && state_ != 7 && model.type_ != 6 && model.type_ != 8) {
+			if (destructed && state_ != STATE_REPLACE && model.type_ != 6 && model.type_ != 8) {
 				model.SubBuildStock(1);
 				model.AddBuildNum(1);
 			}
@@ -539,7 +539,7 @@ namespace form
 			selectedMapChip_.UpdateAroundBonusParam();
 			selectedMapChip_ = null;
 			tmp = null;
-			ChangeState(0);
+			ChangeState(STATE_MAIN);
 		}
 	
 		/// <summary>取り壊しの処理.</summary>
@@ -558,7 +558,7 @@ namespace form
 			buildEffectY_ = chip.yi_;
 			buildEffectWait_ = 40;
 		
-			bool isOpen = state_ == 7;
+			bool isOpen = state_ == STATE_REPLACE;
 		
 			if (model.type_ == 6) {
 				map.DestructStair(chip, isOpen);
@@ -639,7 +639,7 @@ namespace form
 			
 			if(!up && !down && !left && !right)
 			{
-				if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+				if(state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 				{
 					if(view_.CheckFirstTouch(19) && !isBuildTrack_ && touchBuildDrag_)
 					{
@@ -713,7 +713,7 @@ namespace form
 					y = (int)touchCameraDecimal_.GetZ();
 					touchCameraDecimal_.Add(-x, 0, -y);
 					
-					if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8)
+					if(state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT)
 					{
 						SetCursor(apdat_.save_.ints[1] + x, apdat_.save_.ints[2] + y);
 					}
@@ -723,7 +723,7 @@ namespace form
 					{
 						cursorHideWait_ = 40;
 					}
-					else if (state_ == 0 || state_ == 4) cursorHideWait_ = 0;
+					else if (state_ == STATE_MAIN || state_ == STATE_CATCH) cursorHideWait_ = 0;
 					
 					UpdateStaticRender();
 					

@@ -350,7 +350,7 @@ namespace form
 			this.pinchScaleValue_ = 120;
 			this.InitOffscreen();
 			this.SetCursor(this.apdat_.save_.ints[1], this.apdat_.save_.ints[2]);
-			this.ChangeState(0);
+			this.ChangeState(STATE_MAIN);
 			app_.SetOrientation(0);
 			SetTouchValue(393216, this.GetTouchValue(393216, 0));
 			this.isBuildTrack_ = false;
@@ -446,15 +446,15 @@ namespace form
 				return base.Push(new SubForm(6));
 			}
 			if (this.apdat_.IsPushSoftLabel(3)) {
-				if (this.state_ == 1) {
+				if (this.state_ == STATE_BUILD) {
 					kairo.unity.form.FormBase formBase = this.formMan_.PopTmpStack();
 					if (formBase != null && formBase.GetId() == 4) {
 						base.Push(formBase);
 					}
-				} else if (this.state_ == 9) {
+				} else if (this.state_ == STATE_CAPTURE) {
 					this.FinishCapture();
 				}
-				this.ChangeState(0);
+				this.ChangeState(STATE_MAIN);
 				return true;
 			}
 			this.UpdateMiniMenu();
@@ -558,7 +558,7 @@ namespace form
 							int dir = platform.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 							chip.map_.ExpandArea(platform, dir);
 							this.apdat_.save_.ints[23]++;
-							this.ChangeState(0);
+							this.ChangeState(STATE_MAIN);
 						});
 						return true;
 					}
@@ -575,7 +575,7 @@ namespace form
 							int dir = expandableArea.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 							chip.map_.ExpandArea(expandableArea, dir);
 							this.apdat_.save_.ints[23]++;
-							this.ChangeState(0);
+							this.ChangeState(STATE_MAIN);
 						});
 						return true;
 					}
@@ -623,7 +623,7 @@ namespace form
 							{
 								this.apdat_.ExecEvent(104, null, string.Empty, -1);
 							}
-							this.ChangeState(0);
+							this.ChangeState(STATE_MAIN);
 						});
 						return true;
 					}
@@ -662,11 +662,11 @@ namespace form
 				else if (dlg.result_ == 0)
 				{
 					MapChip cursorChip = this.GetCursorChip(true);
-					if (this.state_ == 1)
+					if (this.state_ == STATE_BUILD)
 					{
 						this.Build(cursorChip, 2);
 					}
-					else if (this.state_ == 2)
+					else if (this.state_ == STATE_BUILD_ROAD)
 					{
 						this.BuildRoad(cursorChip, 2);
 					}
@@ -680,7 +680,7 @@ namespace form
 			{
 				return false;
 			}
-			if (this.state_ == 4 || this.isBuildTrack_)
+			if (this.state_ == STATE_CATCH || this.isBuildTrack_)
 			{
 				int cursorX = 0;
 				int cursorY = 0;
@@ -700,9 +700,9 @@ namespace form
 				this.cursorHideWait_ = 40;
 				if (++this.catchFrame_ >= 6)
 				{
-					if (this.state_ == 4)
+					if (this.state_ == STATE_CATCH)
 					{
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					}
 					else
 					{
@@ -715,14 +715,14 @@ namespace form
 				return true;
 			}
 			this.apdat_.game_.Update();
-			if (this.state_ == 0)
+			if (this.state_ == STATE_MAIN)
 			{
 				if (this.UpdateMain(frameCount))
 				{
 					return true;
 				}
 			}
-			else if (this.state_ == 1 || this.state_ == 2 || this.state_ == 7)
+			else if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_REPLACE)
 			{
 				if (this.buildEffectWait_ > 0)
 				{
@@ -755,7 +755,7 @@ namespace form
 				}
 				else if (this.apdat_.IsPushSoftLabel(22))
 				{
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 					if (this.apdat_.sysSave_.ints[36] == 0)
 					{
 						this.apdat_.OnSaveGame(true);
@@ -777,11 +777,11 @@ namespace form
 				}
 				if (this.canvas_.CheckKeyPulse(1048576))
 				{
-					if (this.state_ == 1)
+					if (this.state_ == STATE_BUILD)
 					{
 						this.Build(cursorChip2, 1);
 					}
-					else if (this.state_ == 2)
+					else if (this.state_ == STATE_BUILD_ROAD)
 					{
 						if (this.buildRoadStartX_ == -1)
 						{
@@ -801,13 +801,13 @@ namespace form
 							this.BuildRoad(cursorChip2, 1);
 						}
 					}
-					else if (this.state_ == 7)
+					else if (this.state_ == STATE_REPLACE)
 					{
 						this.Replace(cursorChip2);
 					}
 				}
 			}
-			else if (this.state_ == 3)
+			else if (this.state_ == STATE_DESTRUCT)
 			{
 				this.MoveCursor();
 				MapChip cursorChip3 = this.GetCursorChip(true);
@@ -831,7 +831,7 @@ namespace form
 					this.Destruct(cursorChip3);
 				}
 			}
-			else if (this.state_ == 5)
+			else if (this.state_ == STATE_EXPAND)
 			{
 				this.MoveCursor();
 				this.apdat_.resGame2_.seb[5].Frame();
@@ -868,7 +868,7 @@ namespace form
 					}
 				}
 			}
-			else if (this.state_ == 6)
+			else if (this.state_ == STATE_PLATFORM)
 			{
 				if (this.canvas_.CheckKeyRepeat(262144) || this.canvas_.CheckKeyRepeat(65536))
 				{
@@ -890,11 +890,11 @@ namespace form
 					return false;
 				}
 			}
-			else if (this.state_ == 8)
+			else if (this.state_ == STATE_CHIP_SELECT)
 			{
 				this.UpdateChipSelect();
 			}
-			else if (this.state_ == 9)
+			else if (this.state_ == STATE_CAPTURE)
 			{
 				if (this.captured_)
 				{
@@ -907,12 +907,12 @@ namespace form
 					return true;
 				}
 			}
-			if (this.state_ != 9)
+			if (this.state_ != STATE_CAPTURE)
 			{
 				PopupSystem.GetInstance().Update();
 				this.apdat_.game_.UpdateFeverGauge();
 			}
-			if (this.state_ == 0)
+			if (this.state_ == STATE_MAIN)
 			{
 				this.apdat_.game_.UpdateFever();
 			}

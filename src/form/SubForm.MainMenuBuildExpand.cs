@@ -776,7 +776,7 @@ namespace form
 						}
 						game.ConstructArea constructArea = map.AddFloorArea(this.value1_, this.value2_);
 						this.apdat_.frmGame_.visibleFloor_[this.value2_] = true;
-						this.apdat_.frmGame_.ChangeState(0);
+						this.apdat_.frmGame_.ChangeState(GameForm.STATE_MAIN);
 						this.apdat_.save_.ints[24]++;
 						if (this.bool1_)
 						{
@@ -838,7 +838,7 @@ namespace form
 					{
 						if (this.apdat_.IsPushSoftLabel(3))
 						{
-							this.apdat_.frmGame_.ChangeState(0);
+							this.apdat_.frmGame_.ChangeState(GameForm.STATE_MAIN);
 							return this.Pop();
 						}
 					}

@@ -252,7 +252,7 @@ namespace game
 						apdat_.InsertZSortObject(car.modelId_,7, depth+2, 9, car.index_ / 3 % 3, x, y, 1, 255, dintsCol);
 					}
 				}
-				if (apdat_.frmGame_.state_ == 0 && apdat_.save_.ints[50] == 0) {
+				if (apdat_.frmGame_.state_ == form.GameForm.STATE_MAIN && apdat_.save_.ints[50] == 0) {
 					int carIndex = (train.dir_ == 3 ? n/2+1 : n/2-1 );
 					carIndex = Math.Min(Math.Max(carIndex,0),n-1);
 					DrawPassengerNum(offX, offY, train, train.cars_.ElementAt(carIndex).depth_ + 10);

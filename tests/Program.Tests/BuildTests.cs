@@ -18,7 +18,7 @@ namespace Program.Tests
 			+ "key select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\nkey select\nframes 20\n";
 
 		/// データの file の id の行の欄 field を value に変える
-		private static (string, System.Func<string, string>) Set(string file, string id, int field, string value)
+		internal static (string, System.Func<string, string>) Set(string file, string id, int field, string value)
 		{
 			return (file, text => string.Join("\n", text.Split('\n').Select(line => {
 				string[] f = line.Split('\t');

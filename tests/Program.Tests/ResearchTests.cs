@@ -132,11 +132,7 @@ namespace Program.Tests
 			Assert.Contains("使えるアイテムがありません", s[8]);	// 経験値にして使い切った
 
 			// 経験値がちょうど Lv2 までの 3,000 のモップを 1 個持って始めるデータで: 使うと経験値がすべて足されて Lv2 になる
-			string dir = PlayerRun.PlayerWith(("item.txt", text => string.Join("\n", text.Split('\n').Select(line => {
-				string[] f = line.Split('\t');
-				if (f[0] == "0") { f[13] = "1"; f[15] = "3000"; }
-				return string.Join("\t", f);
-			}))));
+			string dir = PlayerRun.PlayerWith(BuildTests.Set("item.txt", "0", 13, "1"), BuildTests.Set("item.txt", "0", 15, "3000"));
 			s = PlayerRun.Screens(PlayerRun.Run(START + WAIT_15 + OPEN_RESEARCH + HIRE + FIRST_MENU + "tap 160 180\nframes 5\ntap 160 180\nframes 20\n" + TALK
 				+ "tap 25 115\nframes 10\ntap 160 250\nframes 10\ntap 110 250\nframes 150\nscreen\n", null, dir));
 			Assert.Contains("Lv1→Lv2", s[1]);

@@ -175,8 +175,10 @@ namespace form
 							}
 						}
 					}
-					g.PopClip();
-					g.PopFont();
+					if (processStep_ != 5) {
+						g.PopClip();
+						g.PopFont();
+					}
 
 					if (processStep_ == 4) {
 						if (value2_ > 0) {

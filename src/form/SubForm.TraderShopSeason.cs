@@ -487,10 +487,12 @@ namespace form
     	} else if (canvas_.CheckKeyPulse(67108864)) {
     		// 決定
     		game.SeasonEventManager sem = game.SeasonEventManager.GetInstance();
+    		int[] total = new int[3];	// 通貨ごとの合計
     		for (int i = 0; i < array1_.Length; i++) {
     			if (array1_[i] != 0) continue;
     			data.SeasonEventData sed = ary1_.ElementAt(i) as data.SeasonEventData;
-	        if (apdat_.CheckCost(sem.GetCost(sed), sed.costType_) == false) {
+	        total[sed.costType_] += sem.GetCost(sed);
+	        if (apdat_.CheckCost(total[sed.costType_], sed.costType_) == false) {
 	          apdat_.ExecNotEnoughEvent(sed.costType_);
 	          return true;
 	        }

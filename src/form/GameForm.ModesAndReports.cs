@@ -302,7 +302,7 @@ namespace form {
 				var backDir = (buildDir + 2) % 4;
 				var dir = game.Map.DIRECT[backDir];
 				var backChip = map.GetNeighborChip (chip, dir [0] * 2, dir [1] * 2);
-				if (backChip.GetModelType () == 6) {
+				if (backChip != null && backChip.GetModelType () == 6) {
 					var backFrame = backChip.GetFrame ();
 					if (backFrame % 2 == 0 && !isUpperFloor) {
 						var stairDir = backFrame / 2;

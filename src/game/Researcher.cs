@@ -206,7 +206,8 @@ namespace game
 		/// <returns>研究進行割合</returns>
 		public int GetProgressRatio()
 		{
-			int totalPeriod = GetResearch().periodHour_.ConvertHourToTime();
+			int totalPeriod = GetResearch().periodHour_.ConvertHourToTime() * 100
+				/ ResearchManager.GetInstance().GetResearchSpeedRate(GetResearch().type_);
 			return 100 - Lib.GetRatio(remainingTime_, totalPeriod);
 		}
 

@@ -149,8 +149,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
                         apdat_.resCom_.DrawSebAnchor( g, x2 + 111 - numW - 3, y2-1, 34, 4 );
                     }
                 }
+                g.PopFont();
             }
-            g.PopFont();
 
             // 装備
             x = 4; y = 115;

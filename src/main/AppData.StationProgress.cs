@@ -541,8 +541,7 @@ namespace main
 				return null;
 			}
 
-			int size = facilityIndices.Size();
-			int facIdx = facilityIndices.ElementAt(Lib.Random(size));
+			int facIdx = facilityIndices.ElementAt(0);
 			return facilities.ElementAt(facIdx);
 		}
 

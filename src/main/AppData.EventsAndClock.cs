@@ -117,7 +117,7 @@ namespace main {
 			} else if( command == Script.Type.FloorAddNum) {
 				return apdat_.map_.GetFloorAddCount() >= scr[1];
 			} else if( command == Script.Type.Item) {
-				return itemData_[scr[1]].GetStock() >= 0;
+				return itemData_[scr[1]].GetStock() > 0;
 			} else if( command == Script.Type.Coin) {
 				if(scr.Length >= 3 && scr[2] == 2) {
 					return sysSave_.ints[(int)PropertyKey.COIN] <= scr[1];

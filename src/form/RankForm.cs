@@ -500,11 +500,11 @@ namespace form
 		{
 			if (canvas_.CheckKeyPulse(KEY_UP) && rankPage_ > 0)
 			{
-				Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(rankMenuSelect_), JString.ValueOf(rankPage_ - 1)));
+				Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf((rankMenuSelect_ == 0) ? (MYRANK_WEEK) : (MYRANK_ALL)), JString.ValueOf(rankPage_ - 1)));
 			}
 			else if (canvas_.CheckKeyPulse(KEY_DOWN) && rankPageNext_ != -1)
 			{
-				Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf(rankMenuSelect_), JString.ValueOf(rankPageNext_)));
+				Connect(apdat_.CgiRankingURL(JString.ValueOf(page_), JString.ValueOf((rankMenuSelect_ == 0) ? (MYRANK_WEEK) : (MYRANK_ALL)), JString.ValueOf(rankPageNext_)));
 			}
             else if (apdat_.IsPushSoftLabel(12))
             {
@@ -530,7 +530,7 @@ namespace form
 		{
             int[] res = DrawWindow(g, 180, 220, system.BririlinText.LT("<0>のﾗﾝｷﾝｸﾞ", system.BririlinText.LT(RANK_MENU[rankMenuSelect_])), 8, 8, 8, WNDFLAG_BOX);
 
-			if (th_ == null && !connected_)
+			if (th_ == null && !connected_ && rankData_ != null)
 			{
                 if (rankPage_ > 0)
                 {

@@ -515,7 +515,7 @@ namespace form{
                 scrollList_.ResetScroll();
             }
 
-            if (canvas_.CheckKeyPulse(Canvas.SELECT_PRESSED)){
+            if (canvas_.CheckKeyPulse(Canvas.SELECT_PRESSED) && !ary1_.IsEmpty()){
                 var page = ary1_.ElementAt(page_) as Vector<Building>;
                 Building building = page.ElementAt(select_);
                 return Push(CreateBuildInfo(building));

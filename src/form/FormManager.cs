@@ -251,7 +251,8 @@ namespace form
 			capture_ = () => {
 				try {
 					string dir = UnityEngine.Application.persistentDataPath;
-					dir = dir.Substring(0, dir.IndexOf("/Android")) + "/welmelia/";
+					int android = dir.IndexOf("/Android");
+					dir = (android < 0 ? dir : dir.Substring(0, android)) + "/welmelia/";
 					string[] files = new string[tables == null ? 0 : tables.Length];
 					for (int i = 0; i < files.Length; i++) {
 						files[i] = tables[i].Substring(tables[i].IndexOf(',') + 1) + ".png";

@@ -47,7 +47,8 @@ namespace ext.util
 				string textureUrl;
 
 				string tmpDir = UnityEngine.Application.persistentDataPath;
-				tmpDir = tmpDir.Substring(0, tmpDir.IndexOf("/Android"));
+				int android = tmpDir.IndexOf("/Android");
+				tmpDir = android < 0 ? tmpDir : tmpDir.Substring(0, android);
 				tmpDir += "/welmelia/";
 				textureUrl = tmpDir + file;
 

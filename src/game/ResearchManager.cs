@@ -253,6 +253,7 @@ namespace game
 		private string[][] MakeTermTexts(ResearchData research)
 		{
 			int[][] terms = research.termScript_;
+			if (terms == null) return new string[0][];
 			string[][] termTexts = new string[terms.Length][];
 			for (int i = 0; i < terms.Length; i++)
 			{

@@ -108,7 +108,7 @@ namespace game
 			{
 				return;
 			}
-			if (state_ != STATE_MOVE && floor == floor_ && state_ != STATE_STOP)
+			if (floor == floor_ && (state_ == STATE_OPEN || state_ == STATE_DOOR && opening_))
 			{
 				// 扉が開いているならそのまま乗れる
 				return;

@@ -54,6 +54,18 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void SeasonEventsChosenTogetherAreRefusedWhenTheirSumExceedsThePoints()
+		{
+			// 紅葉狩りと初詣も 7月にしたデータで: 6 月に 2 つ (各 10pt) を選んで決定 → オーナーの 10 ポイントでは合計 20pt に足りない
+			string[] s = PlayerRun.Screens(PlayerRun.Run(UntilSeasonEvent() + "tap 100 183\nframes 2\ntap 100 221\nframes 2\nscreen\ntap 125 280\nframes 5\nscreen\n",
+				null, PlayerRun.PlayerWith(BuildTests.Set("seasonevent.txt", "2", 3, "6"), BuildTests.Set("seasonevent.txt", "3", 3, "6"))));
+			Assert.Contains("合計 2つ実施", s[1]);
+			Assert.Contains("(172,17) 10", s[1]);	// 持っているポイント
+			Assert.Contains("ポイントが足りません…", s[2]);
+			Assert.Contains("(172,17) 10", s[2]);
+		}
+
+		[Fact]
 		public void TownDevelopAndAutumnEventReadEveryAttributeOfTheRoute()
 		{
 			// みどり線の駅で: 研究員を雇って周辺の開発 (街の特色 1〜6 に路線の値も) → 6月はスキップ → 9月に紅葉狩り (特色 5) → 10月の列車で団体

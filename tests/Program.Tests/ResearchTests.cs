@@ -161,6 +161,11 @@ namespace Program.Tests
 			Assert.Contains("投資のお話しは現在ありません。", s[1]);
 			Assert.Contains("周辺の開発", s[2]);
 			Assert.Contains("投資のお話しは現在ありません。", s[2]);
+
+			// 地下鉄車両開発 (研究 0, 費用 10, 期間 24) の解放条件を無し (-1) にしたデータで: 未解放の一覧に入っても車両の開発が開き, 条件を見られる
+			string dir = PlayerRun.PlayerWith(("research.txt", t => t.Replace("\t10\t24\t1\t3\t0\t1\t1\t", "\t10\t24\t-1\t")));
+			s = PlayerRun.Screens(PlayerRun.Run(START + OPEN_RESEARCH + HIRE + FIRST_MENU + "tap 60 100\nframes 5\ntap 60 100\nframes 10\n" + TALK + "tap 160 280\nframes 10\nscreen\n", null, dir));
+			Assert.Contains("ﾀｳﾝﾚﾍﾞﾙが2になる", s[1]);			// 特急車両開発の条件
 		}
 
 		[Fact]

@@ -84,6 +84,23 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void StairWhoseBackFacesTheMapEdgeIsRefusedWithoutError()
+		{
+			// ホームを右へ 2 回延長して右端の (22,*) まで広げ, 階段を左向き (後ろ 2 マスがマップの外) にして建てようとする
+			string corner = "drag 230 280 5 50\nframes 10\ndrag 230 280 5 50\nframes 10\ndrag 230 280 5 50\nframes 10\n";	// カーソルを右下の角へ
+			string expand = "key soft2\nframes 5\ntap 33 90\nframes 20\n";
+			string decide = "frames 10\nkey select\nframes 20\ntap 120 190\nframes 2\ntap 120 190\nframes 20\n";
+			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME
+				+ expand + string.Concat(Enumerable.Repeat("key select\nframes 40\n", 5)) + corner + "drag 5 50 166 227\nframes 10\ndrag 5 50 166 227\n" + decide	// (16,4)
+				+ "key select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nframes 2000\n"
+				+ expand + corner + "drag 5 50 119 204\nframes 10\ndrag 5 50 119 204\n" + decide + "frames 2000\n"	// (20,4)
+				+ "key soft2\nframes 5\nkey select\nframes 20\n" + TALK + "tap 90 65\nframes 5\ntap 60 160\nframes 2\ntap 60 160\nframes 5\ntap 60 160\nframes 10\n"	// 階段
+				+ corner + "drag 5 50 96 192\nframes 10\ndrag 5 50 96 192\nframes 10\ntap 153 91\nframes 10\nkey select\nframes 10\nscreen\n"));	// (22,4) で回転して決定
+			Assert.Contains("400万", s[1]);	// 延長 200万 + 400万
+			Assert.Contains("そこには建てられません", s[1]);
+		}
+
+		[Fact]
 		public void ConstructionFinishesAtOnceWithTheCoinsTheFirstBuildGave()
 		{
 			string[] s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + TICKET_MACHINE + BUILD_AT_13_5	// 初めての建設でコイン 3 枚
@@ -120,6 +137,9 @@ namespace Program.Tests
 			Assert.DoesNotContain("をセット", s[5]);
 		}
 
+		/// メニュー → その他 → 施設一覧
+		private const string FACILITY_LIST = "key soft2\nframes 5\nkey down\nkey down\nkey down\nframes 3\ntap 33 128\nframes 2\ntap 33 128\nframes 20\n";
+
 		[Fact]
 		public void FacilityListShowsBuiltBenchByFloorAndAffinityListOpensInBuildMode()
 		{
@@ -128,13 +148,17 @@ namespace Program.Tests
 				+ "key 4\nframes 10\nscreen\nkey soft2\nframes 5\n"	// 相性の一覧
 				+ BUILD_AT_13_5
 				+ "key soft1\nframes 10\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\nkey select\nframes 40\n"
-				+ "key soft2\nframes 5\nkey down\nkey down\nkey down\nframes 3\ntap 33 128\nframes 2\ntap 33 128\nframes 20\nscreen\nkey soft1\nframes 5\nscreen\n"));	// その他 → 施設一覧 → 切替
+				+ FACILITY_LIST + "screen\nkey soft1\nframes 5\nscreen\n"));	// 施設一覧 → 切替
 			Assert.Contains("ベンチの相性の良い施設一覧", s[1]);
 			Assert.Contains("995万", s[2]);
 			Assert.Contains("施設一覧 1/1", s[3]);
 			Assert.Contains("#1", s[3]);
 			Assert.Contains("ベンチ", s[3]);
 			Assert.Contains("施設の相性 1/1", s[4]);
+
+			// 施設の無い駅の一覧で決定: 一覧のまま
+			s = PlayerRun.Screens(PlayerRun.Run(PlayerRun.NEW_GAME + FACILITY_LIST + "key select\nframes 10\nscreen\n"));
+			Assert.Contains("施設がありません", s[1]);
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace Program.Tests
 		{
 			// 始まりのイベント (event 0) に「モップ (item 0) を持っている」条件を足したデータで: 持たずに始めると「ようこそ」が出ず, 初めから 1 つ持つと出る
 			string start = PlayerRun.NEW_GAME.Substring(0, PlayerRun.NEW_GAME.IndexOf("until 駅長助手")) + "frames 100\nscreen\n";
-			var term = BuildTests.Set("event.txt", "0", 2, "3\t2\t15\t0");	// 条件 2 行 → 3 行: 先頭に [Item, 0]
+			(string, System.Func<string, string>) term = BuildTests.Set("event.txt", "0", 2, "3\t2\t15\t0");	// 条件 2 行 → 3 行: 先頭に [Item, 0]
 			Assert.DoesNotContain("ようこそ", PlayerRun.Screens(PlayerRun.Run(start, null, PlayerRun.PlayerWith(term)))[1]);
 			Assert.Contains("みどり町へようこそ", PlayerRun.Screens(PlayerRun.Run(start, null, PlayerRun.PlayerWith(term, BuildTests.Set("item.txt", "0", 13, "1"))))[1]);
 		}
